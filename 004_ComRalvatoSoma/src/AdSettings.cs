@@ -1,0 +1,6 @@
+namespace Com.Ralvato.Soma
+{
+    public partial class AdSettings
+	{
+    }
+}

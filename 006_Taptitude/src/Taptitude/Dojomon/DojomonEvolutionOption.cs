@@ -1,0 +1,17 @@
+using System;
+using SelsaVik.GameActivity;
+using SelsaVik.Services;
+using Taptitude.Management;
+using MiveNix;
+
+namespace Taptitude.Dojomon
+{
+    /// <summary>
+    /// Both fields are public and unset by default, so an option can lack a requirement.
+    /// </summary>
+    public class DojomonEvolutionOption
+    {
+        public DojomonType Type;
+        public Descriptors.DojomonTrainingRequirement TrainingRequirement;
+    }
+}

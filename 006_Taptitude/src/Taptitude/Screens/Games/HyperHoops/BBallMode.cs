@@ -1,0 +1,14 @@
+namespace Taptitude.Screens.Games.HyperHoops
+{
+    /// <summary>
+    /// Ball modes in Hyper Hoops.
+    /// </summary>
+    public enum BBallMode
+    {
+        Normal,
+        OnFire,
+        Money,
+        Mini
+    }
+
+}

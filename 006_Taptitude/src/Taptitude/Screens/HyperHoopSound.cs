@@ -1,0 +1,19 @@
+namespace Taptitude.Screens
+{
+    /// <summary>
+    /// Sound cues Hyper Hoops can play.
+    /// </summary>
+    public enum HyperHoopSound
+    {
+        Throw,
+        Floor,
+        Wall,
+        Backboard,
+        Rim,
+        MakeBasket,
+        BallOnBallAction,
+        TimerCountDown,
+        Buzzer
+
+    }
+}

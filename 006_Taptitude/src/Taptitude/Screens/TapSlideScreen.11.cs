@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using MiveNix.Screens;
+using Microsoft.Xna.Framework;
+using MiveNix;
+using MiveNix.Core;
+using MiveNix.Graphics;
+using MiveNix.Entities;
+using MiveNix.Util;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using MiveNix.Graphics.Primitives;
+using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Input;
+using MiveNix.UI.Controls;
+using MiveNix.UI;
+using MiveNix.Localization;
+using MiveNix.Shapes.Geometry;
+using MiveNix.Animation;
+using Taptitude.Sprites;
+
+namespace Taptitude.Screens
+{
+	public partial class TapSlideScreen: TaptitudeGameScreen
+	{
+		private struct RoundInfo
+		{
+			public Func<IEnumerable<IOperation>> Operation;
+			public string Description;
+		}
+
+		/// <summary>
+		/// Runs the round sequence until the level is flagged complete; whichever finishes first
+		/// ends the race, then OnLevelComplete always runs once.
+		/// </summary>
+		IEnumerable<IOperation> MainGame()
+		{
+			yield return BasicOps.Race(
+				BasicOps.SubSequence(MainGameSequence()),
+				BasicOps.WaitUntil(elapsed => { return IsNowLevelComplete; }));
+			OnLevelComplete();
+		}
+				
+		/// <summary>
+		/// Creates one numbered circle per position, labelled from startIndex upward, then waits
+		/// for them to be tapped strictly in that order. maxPositions is not read here.
+		/// </summary>
+		IEnumerable<IOperation> AddCircles(int startIndex, List<Vector2> positions, List<Vector2> maxPositions, float radius, bool randomlyMove)
+		{
+			List<Sprite> circles = new List<Sprite>();
+			for (int i = 0; i < positions.Count; ++i)
+			{
+				var circle = new TaptitudeCircleSprite(Content)
+					{
+						Text = (startIndex + i).ToString(),
+						Radius = radius,
+						StrokeThickness=3,
+						Position = positions[i],
+					};
+
+				if (randomlyMove)
+				{
+					AddRecursiveRandomMoveAnimation(circle);
+				}
+
+				MainLayer.SpriteManager.Root.Children.Add(circle);
+				DoAddAnimation(circle);
+				circles.Add(circle);
+			}
+
+			// Every circle is already on screen before waiting starts, so taps on later circles
+			// are ignored until each earlier one has been tapped.
+			foreach (var circle in circles)
+			{
+				// Copied into a local so each wait lambda captures its own circle.
+				Sprite mark = circle;
+				yield return BasicOps.WaitUntil(elapsed => { 
+					return mark.IsTouchedBeganThisFrame(); });
+				HandleTappedCircle(mark);
+				// A circle may carry a Clock in its Tag; it is stopped once the circle is tapped.
+				if(mark.Tag is Clock) 
+				{
+					(mark.Tag as Clock).Stop();
+				}
+			}
+		}		
+	}
+}

@@ -1,0 +1,11 @@
+namespace Taptitude.Sprites
+{
+    /// <summary>
+    /// Colour theme for card backs.
+    /// </summary>
+    public enum CardBackTheme
+    {
+        Red,
+        Blue,
+    }
+}

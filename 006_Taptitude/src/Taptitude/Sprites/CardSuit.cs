@@ -1,0 +1,13 @@
+namespace Taptitude.Sprites
+{
+    /// <summary>
+    /// The four card suits.
+    /// </summary>
+    public enum CardSuit
+    {
+        Heart,
+        Diamond,
+        Spade,
+        Club
+    }
+}

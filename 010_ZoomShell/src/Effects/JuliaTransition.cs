@@ -1,0 +1,16 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using MiveNix.Graphics;
+using MiveNix.Screens;
+
+namespace ZoomShell.Effects
+{
+    public class JuliaTransition : ShaderTransition
+    {
+        public JuliaTransition(ScreenManager manager)
+            : base(manager, @"Effects\Transitions\BasicTransitions", "Julia")
+        {
+        }
+    }
+}

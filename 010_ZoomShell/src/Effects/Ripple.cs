@@ -1,0 +1,17 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using MiveNix.Graphics;
+using MiveNix.Screens;
+
+namespace ZoomShell.Effects
+{
+    public class Ripple : ShaderTransition
+    {
+        public Ripple(ScreenManager manager)
+            : base(manager, @"Effects\Transitions\BasicTransitions", "Ripple")
+        {
+
+        }
+    }
+}
