@@ -3,7 +3,6 @@ using MiveNix.Graphics;
 using MiveNix.Util;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using MiveNix.Reflection;
 using MiveNix.Core;
 using MiveNix.Animation;
 

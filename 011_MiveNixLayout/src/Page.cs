@@ -9,7 +9,6 @@ using MiveNix.Graphics;
 using MiveNix.Screens;
 using MiveNix.Util;
 using MiveNix.Core;
-using MiveNix.Resources;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix;
 using MiveNix.Animation;
@@ -133,7 +132,7 @@ namespace MiveNix.Layout
             }
         }
 
-        protected override void OnAttached()
+        protected internal override void OnAttached()
         {
             _stopUpdate = false;
             ScreenLayer.Screen.RegisterUpdateCallback(OnUpdate);
@@ -316,7 +315,7 @@ namespace MiveNix.Layout
             }
         }
 
-        protected override void OnDetached()
+        protected internal override void OnDetached()
         {
             _stopUpdate = true;
             base.OnDetached();

@@ -6,12 +6,11 @@ using System.Xml.Linq;
 using System.Linq;
 using MiveNix.Graphics;
 using MiveNix.Screens;
-using MiveNix.Layout.Renderers;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;
 using MiveNix.Util;
-using MiveNix.Util.Settings;
+using static MiveNix.Util.Settings;
 
 namespace MiveNix.Layout
 {

@@ -10,7 +10,7 @@ using MiveNix.Input;
 using MiveNix.Screens;
 using MiveNix.Storage;
 using MiveNix.Util;
-using MiveNix.Util.Settings;
+using static MiveNix.Util.Settings;
 using System.Threading;
 
 namespace MiveNix.Core

@@ -9,7 +9,6 @@ using MiveNix.Animation;
 using MiveNix.Audio;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.Graphics.Animation;
 using MiveNix.Input;
 using MiveNix.Layout;
 using MiveNix.Screens;
