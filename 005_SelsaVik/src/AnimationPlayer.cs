@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix;
-using MiveNix.Serialization;
 
 namespace SelsaVik
 {

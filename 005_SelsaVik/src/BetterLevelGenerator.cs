@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using SelsaVik.Objects;
-using SelsaVik.Algorithms;
 using Microsoft.Xna.Framework.Graphics;
 using SelsaVik.AI;
 

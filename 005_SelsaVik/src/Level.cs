@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using SelsaVik.Actions;
 using SelsaVik.AI;
-using SelsaVik.Lighting;
 using SelsaVik.Objects;
 using SelsaVik.Particles;
 using MiveNix;

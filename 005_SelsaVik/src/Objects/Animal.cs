@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using SelsaVik.Assets;
-using SelsaVik.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SelsaVik.Maps;
 using SelsaVik.AI;
 
 namespace SelsaVik.Objects

@@ -1,7 +1,6 @@
 using SelsaVik.AI;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
-using BeltaRen.Helpers;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 

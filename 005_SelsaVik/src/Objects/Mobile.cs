@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SelsaVik.Interfaces;
 using SelsaVik.Objects.Stats;
 using SelsaVik.Particles;
-using SelsaVik.Maps;
 using SelsaVik.Actions.SpellEffects;
 using SelsaVik.AI;
-using SelsaVik.Screens;
-using SelsaVik.Graphics;
 using SelsaVik.UI;
 
 namespace SelsaVik.Objects

@@ -1,10 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
-using SelsaVik.Assets;
 using Microsoft.Xna.Framework.Graphics;
 using SelsaVik.Particles;
 using SelsaVik.UI;
-using SelsaVik.Maps;
 using SelsaVik.AI;
 
 namespace SelsaVik.Objects

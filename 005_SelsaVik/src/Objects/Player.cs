@@ -2,8 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using SelsaVik.Items;
-using SelsaVik.Input;
 
 namespace SelsaVik.Objects
 {

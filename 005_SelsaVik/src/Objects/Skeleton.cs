@@ -1,6 +1,4 @@
 using System;
-using SelsaVik.Items;
-using RenderPipeline;
 using Microsoft.Xna.Framework;
 using SelsaVik.AI;
 

@@ -1,8 +1,6 @@
 using System;
-using RenderPipeline;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SelsaVik.Items;
 using SelsaVik.AI;
 
 namespace SelsaVik.Objects

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using MiveNix;
-using MiveNix.Helpers;
 
 namespace SelsaVik.PaperDolls
 {

@@ -10,7 +10,6 @@ using MiveNix.Screens;
 using Microsoft.Xna.Framework.Content;
 using MiveNix.Util;
 using MiveNix.Graphics;
-using MiveNix.Particles;
 using Taptitude.Screens;
 using MiveNix.Animation;
 

@@ -5,7 +5,6 @@ using MiveNix.Core;
 using MiveNix.Input;
 using MiveNix.Util;
 using MiveNix.Graphics;
-using ZoomUI;
 using TalreRia;
 using MiveNix.Audio;
 using Taptitude;
@@ -13,7 +12,6 @@ using System.Xml.Linq;
 using Taptitude.Descriptors;
 using Taptitude.Storage;
 using Microsoft.Xna.Framework.GamerServices;
-using Taptitude.Leaderboards;
 using System.Linq;
 
 #if MONOGAME

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using MiveNix.Animation;
 using Microsoft.Xna.Framework;
 using Isometric.Blocks;
-using Isometric.Creatures;
-using Isometric.Props;
 using Isometric.Objects;
-using Isometric.Dialogue;
 
 namespace Isometric.Actions
 {

@@ -4,7 +4,6 @@ using Isometric.Objects;
 using MiveNix.Animation;
 using Microsoft.Xna.Framework;
 using Isometric.Blocks;
-using Isometric.Gems;
 
 namespace Isometric.Actions
 {

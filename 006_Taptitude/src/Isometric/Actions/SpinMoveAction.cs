@@ -8,8 +8,6 @@ using MiveNix.Animation;
 
 using Isometric.Blocks;
 using Isometric.Objects;
-using Isometric.Primitives;
-using Isometric.Shapes;
 #endregion
 
 namespace Isometric.Actions

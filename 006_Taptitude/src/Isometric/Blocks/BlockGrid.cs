@@ -1,6 +1,5 @@
 #region Using Directives
 
-using Isometric.Primitives;
 #endregion
 
 namespace Isometric.Blocks

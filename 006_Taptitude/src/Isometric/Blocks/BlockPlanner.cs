@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Isometric.Algorithms;
-using Isometric.Primitives;
 
 namespace Isometric.Blocks
 {

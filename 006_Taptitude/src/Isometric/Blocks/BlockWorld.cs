@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Isometric.Projection;
 using Isometric.Objects;
 
 using MiveNix.Core;
 using MiveNix.Input;
-using MiveNix.Mathematics;
 using Microsoft.Xna.Framework;
 
 namespace Isometric.Blocks

@@ -1,7 +1,6 @@
 using System;
 using Isometric.Objects;
 using MiveNix.Graphics;
-using Isometric.Logic;
 using Microsoft.Xna.Framework;
 
 namespace Isometric.View

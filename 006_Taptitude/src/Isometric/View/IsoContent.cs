@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Isometric.Map;
 using Isometric.Objects;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;

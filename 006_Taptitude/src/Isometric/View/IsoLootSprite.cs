@@ -2,7 +2,6 @@ using System;
 using Isometric.Objects;
 using MiveNix.Graphics;
 using Taptitude.Sprites;
-using Isometric.Logic;
 using Microsoft.Xna.Framework;
 
 namespace Isometric.View

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using MiveNix.Graphics;
 using XnaEngine.Components;
 using Microsoft.Xna.Framework;
-using C3.XNA;
 
 namespace MoonMiner.Components
 {

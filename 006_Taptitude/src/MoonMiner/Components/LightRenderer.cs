@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Input;
 using MiveNix.Input;
 using XnaEngine.Components;
-using MiveNix.Utility;
 using MiveNix.Animation;
 
 namespace MoonMiner.Components

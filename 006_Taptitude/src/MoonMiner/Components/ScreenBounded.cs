@@ -2,9 +2,7 @@ using System;
 
 using Microsoft.Xna.Framework;
 
-using XnaEngine.Blocks;
 using XnaEngine.Components;
-using XnaEngine.Messages;
 
 namespace MoonMiner.Components
 {

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
 
 using XnaEngine.Components;

@@ -8,7 +8,6 @@ using MiveNix.Core;
 using System.Collections;
 using MiveNix.Util;
 using MiveNix.Audio;
-using MiveNix.Gameplay;
 using System.Xml.Serialization;
 using Taptitude.ProgressTracker;
 using Taptitude.Storage;

@@ -9,8 +9,6 @@ using Taptitude.Screens;
 using SelsaVik;
 using MiveNix.Screens;
 using TalreRia;
-using ZoomShell.Extensions;
-using ZoomUI;
 
 namespace Taptitude.Descriptors
 {

@@ -1,11 +1,6 @@
 using Microsoft.Xna.Framework;
 using MiveNix;
-using MiveNix.Spline;
 using MiveNix.Layout;
-using Taptitude.GameActivity;
-using Taptitude.Position;
-using SelsaVik.GameActivity;
-using SelsaVik.Descriptors;
 
 namespace Taptitude.Descriptors
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SelsaVik.Descriptors;
-using SelsaVik.Management;
 
 namespace Taptitude.Descriptors
 {

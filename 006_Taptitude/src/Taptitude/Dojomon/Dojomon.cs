@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using System.Xml.Linq;
 using Taptitude.Upgrades;
-using Taptitude.Dojomon.Battle;
 
 namespace Taptitude.Dojomon
 {

@@ -1,7 +1,4 @@
 using System;
-using SelsaVik.GameActivity;
-using SelsaVik.Services;
-using Taptitude.Management;
 using MiveNix;
 
 namespace Taptitude.Dojomon

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Content;
 using Taptitude.Storage;
 using MiveNix.Util;
 using Taptitude.ProgressTracker;
-using Taptitude.Quests.Requirements;
 using Taptitude.Upgrades;
 
 namespace Taptitude.Dojomon

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MiveNix.Klass;
 using MiveNix.Input;
 using MiveNix.Graphics;
 using Microsoft.Xna.Framework;

@@ -10,7 +10,6 @@ using MiveNix.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MiveNix.Input;
-using Taptitude.Drawers;
 
 namespace Taptitude.Layout
 {

@@ -11,12 +11,9 @@ using Taptitude.Screens;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Util;
 using MiveNix.Content;
-using MiveNix.Graphics.ImageTransformers;
 using Taptitude.Sprites;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Content;
-using MiveNix.Input.Devices;
-using MiveNix.Media;
 using Taptitude.Descriptors;
 
 namespace Taptitude.Layout

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Taptitude.Stats;
-using Taptitude.ServiceBus;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Layout;

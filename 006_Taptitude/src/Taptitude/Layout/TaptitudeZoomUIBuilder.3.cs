@@ -18,7 +18,6 @@ using TalreRia;
 using ApolloLauncher;
 using Taptitude.Crafting;
 using Taptitude.Descriptors;
-using Taptitude.Input;
 using Taptitude.Screens;
 using Taptitude.Stats;
 using Taptitude.Tutorials;

@@ -10,7 +10,6 @@ namespace Taptitude.Layout
     using Taptitude.Store;
     using System.Xml.Linq;
     using Taptitude.Screens;
-    using Taptitude.Achievements;
     using MiveNix.Util;
     using MiveNix.Screens;
     using System.Collections.Generic;

@@ -15,33 +15,22 @@ using Taptitude.Descriptors;
 using Taptitude.Screens;
 
 using System.Xml.Linq;
-using Taptitude.Upgrades.Effects;
 
 using MiveNix.Core;
 
-using Taptitude.Challenges;
 
-using MiveNix.Profiler;
 
 using SelsaVik;
 using MiveNix.Input;
 
-using TopXUtil;
 
-using Taptitude.Screens.Ads;
 
-using Taptitude.Rituals;
-using Taptitude.Factions;
 
 using ServiceBus;
 
-using flapfapCommon.UserData;
-using ServiceBus.Reward;
 using Taptitude.Store;
 
-using Taptitude.Loyalty;
 
-using Taptitude.Offers;
 using Newtonsoft.Json.Linq;
 using Taptitude.Crafting;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using MiveNix.Animation;
 using MiveNix.Core;
-using MiveNix.Effects;
 using MiveNix.Graphics;
 using MiveNix.Screens;
 using Taptitude.Descriptors;

@@ -12,12 +12,10 @@ using MiveNix.Core;
 using MiveNix.Screens;
 using MiveNix.Graphics;
 using MiveNix.Animation;
-using MiveNix.Particles;
 using MiveNix.Util;
 using MiveNix.Audio;
 using MiveNix.Layout;
 
-using Taptitude.GameObjects;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
 using Taptitude.Upgrades;

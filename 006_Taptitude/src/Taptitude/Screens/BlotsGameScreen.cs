@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MiveNix.Controls;
 using MiveNix.Screens;
 using MiveNix.Graphics;
 using Microsoft.Xna.Framework;
@@ -10,7 +9,6 @@ using MiveNix.Animation;
 using MiveNix.Util;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
-using Taptitude.Services;
 using MiveNix;
 using MiveNix.Input;
 using Microsoft.Xna.Framework.Input;

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Box2D.XNA;
 using SelsaVik;
-using SelsaVik.Graphics;
-using Taptitude.Levels;
 using Taptitude.Entities;
 using MiveNix.Graphics;
 using MiveNix.Input;

@@ -2,8 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SelsaVik;
-using SelsaVik.Graphics;
-using Taptitude.Levels;
 using MiveNix.Graphics;
 using MiveNix.Entities;
 using Taptitude.Entities;

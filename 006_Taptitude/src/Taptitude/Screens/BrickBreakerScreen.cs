@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Box2D.XNA;
-using Taptitude.Overlays;
 using Taptitude.Entities;
 using MiveNix.Graphics;
 using MiveNix.Entities;
@@ -16,7 +15,6 @@ using MiveNix.Screens;
 
 using Taptitude.Upgrades;
 using MiveNix.Core;
-using Taptitude.Themes;
 using Taptitude.Sprites;
 
 using MiveNix;

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Storage;
 using MiveNix;
 using MiveNix.Core;
 using MiveNix.Graphics;
@@ -16,11 +15,8 @@ using MiveNix.Animation;
 using MiveNix.Screens;
 using MiveNix.Layout;
 using Taptitude.Sprites;
-using Taptitude.Painting;
-using Taptitude.Sprites.Animation;
 using Taptitude.Screens.Games.BubblePopple;
 using Taptitude.Upgrades;
-using Taptitude.Screens.BubblePopple;
 using Taptitude.Descriptors;
 
 namespace Taptitude.Screens

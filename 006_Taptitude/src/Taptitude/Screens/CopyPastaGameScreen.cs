@@ -8,14 +8,10 @@ using MiveNix.Graphics;
 using Taptitude.Sprites;
 using MiveNix.Core;
 using Taptitude.Descriptors;
-using Taptitude.Services;
 using Taptitude.Upgrades;
-using Taptitude.Assets;
 using MiveNix.Layout;
 using System.IO.IsolatedStorage;
 using MiveNix.Util;
-using Box2D.Dynamics;
-using Box2D.Common;
 
 namespace Taptitude.Screens
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using MiveNix.Screens;
 using MiveNix.Util;
 using Microsoft.Xna.Framework;
-using MiveNix.Scenes;
 using Taptitude.Sprites;
 using MiveNix.Graphics;
 using Taptitude.Upgrades;
@@ -17,7 +16,6 @@ using MiveNix.Layout;
 using Taptitude.Layout;
 using MiveNix.Audio;
 using Taptitude.Stats;
-using Taptitude.Sprites.Game;
 using MiveNix.Core;
 
 namespace Taptitude.Screens

@@ -9,10 +9,8 @@ using Microsoft.Xna.Framework.Input.Touch;
 
 using MiveNix;
 using MiveNix.Core;
-using MiveNix.Collision;
 using MiveNix.Graphics;
 using MiveNix.Animation;
-using MiveNix.Scripting;
 using MiveNix.Input;
 using MiveNix.Audio;
 using MiveNix.Util;
@@ -20,13 +18,10 @@ using MiveNix.Screens;
 using MiveNix.Layout;
 
 using Taptitude.Upgrades;
-using Taptitude.Tiles;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
-using Taptitude.Json;
 using Taptitude.Stats;
 using Taptitude.Layout;
-using Taptitude.Menus;
 using Taptitude.Crafting;
 
 namespace Taptitude.Screens

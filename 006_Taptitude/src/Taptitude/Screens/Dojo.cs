@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MiveNix;
 using MiveNix.Animation;
-using MiveNix.Assets;
 using Taptitude.Dojomon;
 
 namespace Taptitude.Screens

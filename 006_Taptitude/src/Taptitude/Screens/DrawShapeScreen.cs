@@ -8,7 +8,6 @@ using MiveNix.Graphics;
 using MiveNix.Screens;
 using MiveNix.Util;
 using Taptitude.Descriptors;
-using Taptitude.Extensions;
 using System.Diagnostics;
 using Taptitude.Stats;
 using Taptitude.Upgrades;

@@ -11,7 +11,6 @@ using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Util;
 using System.Xml.Linq;
-using MiveNix.Util.Serialization;
 
 namespace Taptitude.Screens
 {

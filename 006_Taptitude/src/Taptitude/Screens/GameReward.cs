@@ -1,5 +1,4 @@
 using Taptitude.Upgrades;
-using Taptitude.Util;
 using Taptitude.Stats;
 using Taptitude.Crafting;
 using MiveNix.Graphics;

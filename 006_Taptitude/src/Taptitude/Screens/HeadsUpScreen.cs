@@ -6,7 +6,6 @@ using MiveNix.Animation;
 using MiveNix.Graphics;
 using MiveNix.Util;
 using MiveNix.Screens;
-using SelsaVik.Levels;
 using MiveNix.Core;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;

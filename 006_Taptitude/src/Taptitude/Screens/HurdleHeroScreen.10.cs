@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using GameBase;
 using Microsoft.Xna.Framework;
 using Taptitude.Sprites;
-using ZoomUtil;
 
 namespace Taptitude.Screens
 {

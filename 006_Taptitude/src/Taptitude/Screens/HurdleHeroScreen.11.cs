@@ -2,12 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Zoom.Utils;
-using Zoom.Graphics;
-using Zoom.Content;
-using Zoom.Entities;
-using Zoom.Shell;
-using Zoom.UI;
 
 using Taptitude.Sprites;
 

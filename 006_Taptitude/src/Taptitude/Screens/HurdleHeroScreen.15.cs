@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Taptitude.Simulations;
 using Taptitude.Sprites;
 
 namespace Taptitude.Screens

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Taptitude.Sprites;
-using SelsaVik.Utilities;
 
 namespace Taptitude.Screens
 {

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Taptitude.Logic;
 using Taptitude.Sprites;
 using SelsaVik;
-using SelsaVik.Extensions;
-using SelsaVik.TiledMaps.ObjectLayerComponents;
-using Taptitude.Screens.Common;
-using Taptitude.Managers;
 
 namespace Taptitude.Screens
 {

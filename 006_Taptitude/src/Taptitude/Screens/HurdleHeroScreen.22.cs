@@ -3,14 +3,8 @@ using Microsoft.Xna.Framework;
 using MiveNix;
 using MiveNix.Core;
 using MiveNix.Extensions;
-using MiveNix.Rendering;
 using Taptitude.Sprites;
-using Taptitude.Data;
 using Microsoft.Xna.Framework.Graphics;
-using Taptitude.Game;
-using MiveNix.Sprite;
-using Taptitude.Effects;
-using Taptitude.Input;
 
 namespace Taptitude.Screens
 {

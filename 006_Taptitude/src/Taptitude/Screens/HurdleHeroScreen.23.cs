@@ -1,11 +1,5 @@
 using System.Collections.Generic;
-using Taptitude.Hud;
-using Taptitude.Infrastructure;
 using Taptitude.Sprites;
-using Taptitude.Tracks;
-using Taptitude.TypeExtensions;
-using MiveNix.Scoring;
-using MiveNix.Sprites;
 
 namespace Taptitude.Screens
 {

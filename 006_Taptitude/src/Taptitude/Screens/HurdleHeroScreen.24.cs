@@ -9,10 +9,8 @@ using Microsoft.Xna.Framework.Audio;
 using Newtonsoft.Json;
 using Microsoft.Xna.Framework.Input;
 using MiveNix;
-using ZoomUI;
 using Taptitude.Screens;
 using TalreRiaClient;
-using Box2DX.Dynamics;
 
 namespace Taptitude.Screens
 {

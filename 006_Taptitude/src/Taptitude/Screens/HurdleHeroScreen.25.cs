@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZoomUI.GestureRecognizers;
-using MiveNix.Base;
 using Box2D.XNA;
-using MiveNix.External;
-using MiveNix.Conversion;
-using MiveNix.Constants;
 using Microsoft.Xna.Framework;
 using Taptitude.Sprites;
 

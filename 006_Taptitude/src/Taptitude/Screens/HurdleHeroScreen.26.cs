@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using MiveNix;
-using MiveNix.Sprites;
 using MiveNix.Extensions;
 using MiveNix.Graphics;
-using Taptitude.Paths;
-using Taptitude.Scripts;
 using Taptitude.Sprites;
-using TalreRia.Types;
-using Taptitude.Types;
 
 namespace Taptitude.Screens
 {

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Taptitude.Sprites;
-using Taptitude.Tracks;
-using Taptitude.UI;
-using Zoom.Core.Audio;
-using Zoom.Scenes;
 
 namespace Taptitude.Screens
 {

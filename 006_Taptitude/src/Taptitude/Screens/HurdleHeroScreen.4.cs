@@ -6,15 +6,10 @@ using Microsoft.Xna.Framework.Graphics;
 using SelsaVik;
 using MiveNix;
 using MiveNix.Extensions;
-using MiveNix.Feed;
 using MiveNix.Input;
-using MiveNix.Pooling;
 using MiveNix.Physics;
 using MiveNix.Screens;
-using MiveNix.Sprites;
-using MiveNix.Spriting;
 using TalreRiaClient;
-using ZoomShell.AppLogic;
 using Taptitude.Sprites;
 
 namespace Taptitude.Screens

@@ -1,16 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SelsaVik;
-using Zoom.Core;
-using Zoom.Graphics;
-using Zoom.Input;
-using Zoom.Sprites.Animations;
-using Zoom.Sprites.Renderables;
-using Zoom.UI;
 using Taptitude.Sprites;
-using Taptitude.GameObjects;
-using Taptitude.Progress;
-using Taptitude.Content;
 
 namespace Taptitude.Screens
 {

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Taptitude.Sprites;
-using SelsaVik.Sprites;
 using MiveNix.Extensions;
-using MiveNix.Sprites;
 using Microsoft.Xna.Framework;
-using MiveNix.Utilities;
 
 namespace Taptitude.Screens
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using VelraRia.Engine;
 using MiveNix.Input;
 using MiveNix.Util;
 using ZoomShell;

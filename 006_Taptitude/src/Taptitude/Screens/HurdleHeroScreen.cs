@@ -5,27 +5,19 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using MiveNix.Animations;
 using MiveNix.Audio;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Input;
 using MiveNix.Layout;
-using MiveNix.Logging;
-using MiveNix.OverlayScreens;
 using MiveNix.Screens;
 using MiveNix.Storage;
-using MiveNix.Sys;
 using MiveNix.Util;
 
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
 using Taptitude.Layout;
 using Taptitude.Upgrades;
-using Taptitude.OverlayScreens;
-using Taptitude.Inputs;
-using Taptitude.Adapters;
-using Taptitude.Extensions;
 
 using Taptitude.Screens.Games.HurdleHero;
 

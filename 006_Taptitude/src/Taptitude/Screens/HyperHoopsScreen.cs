@@ -18,7 +18,6 @@ using Taptitude.Sprites;
 using MiveNix.Animation;
 using MiveNix.Audio;
 using BEPUphysics;
-using MiveNix.Collision;
 using BEPUphysics.NarrowPhaseSystems.Pairs;
 using BEPUphysics.Collidables;
 using BEPUphysics.Collidables.Events;

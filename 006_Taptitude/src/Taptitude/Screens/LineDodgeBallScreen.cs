@@ -5,8 +5,6 @@ using MiveNix.Animation;
 using MiveNix.Core;
 using MiveNix.Util;
 using Taptitude.Descriptors;
-using Taptitude.Audio;
-using Taptitude.Proto;
 using Taptitude.Sprites;
 
 namespace Taptitude.Screens

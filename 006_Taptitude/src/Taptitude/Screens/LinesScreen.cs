@@ -8,16 +8,11 @@ using System.Linq;
 using MiveNix.Animation;
 using MiveNix.Audio;
 using MiveNix.Core;
-using MiveNix.Core.Serialization;
 using MiveNix.Graphics;
-using MiveNix.Intersection;
 using MiveNix.Layout;
 using MiveNix.Screens;
 using MiveNix.Util;
-using MiveNix.Util.Parallel;
-using Taptitude.Upgrades.HUD;
 using Taptitude.Sprites;
-using Taptitude.Obstacles;
 
 namespace Taptitude.Screens
 {

@@ -12,7 +12,6 @@ using Taptitude.Descriptors;
 using MiveNix.Layout;
 using MiveNix.Screens;
 using Taptitude.Upgrades;
-using Taptitude.Levels;
 using Taptitude.Stats;
 using Taptitude.Tutorials;
 

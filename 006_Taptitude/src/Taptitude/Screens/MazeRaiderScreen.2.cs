@@ -1,23 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Box2D.Dynamics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
-using Taptitude.Data;
-using Taptitude.Views;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Input;
 using MiveNix.Util;
 using Microsoft.Xna.Framework.Input;
-using Taptitude.Screens.Menus;
-using TalreRia.Local;
 using MiveNix;
 using System.Xml.Linq;
-using ZoomUI;
 using Isometric.View;
 
 

@@ -19,7 +19,6 @@ namespace Taptitude.Screens
     using MiveNix.Util;
 
     using Taptitude.Upgrades;
-    using Taptitude.Backpacking;
     using Taptitude.Sprites;
 
     /// <summary>

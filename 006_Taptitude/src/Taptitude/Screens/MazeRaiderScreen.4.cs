@@ -7,14 +7,12 @@ using Microsoft.Xna.Framework.Input.Touch;
 using MiveNix.Animation;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.Graphics.Util;
 using MiveNix.Input;
 using MiveNix.Util;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
 using Taptitude.Stats;
 using Taptitude.Upgrades;
-using Taptitude.Descriptors.Particles;
 
 namespace Taptitude.Screens
 {

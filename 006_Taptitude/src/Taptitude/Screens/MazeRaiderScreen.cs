@@ -1,25 +1,13 @@
-using MonoGame.Framework.Components;
-using MonoGame.Framework.Graphics;
 using System;
 using System.Collections.Generic;
-using XNAGameStudio.Components;
-using MiveNix.Animations;
 using MiveNix.Graphics;
 using MiveNix.Input;
 using MiveNix.Layout;
 using MiveNix.Screens;
-using MiveNix.Serialization.Level;
 using Microsoft.Xna.Framework;
-using Taptitude.FacebookVelraRia;
-using MiveNix.Utilities;
-using Taptitude.ClientServices.ServiceTypes;
-using MiveNix.Services.Interfaces;
 using MiveNix;
-using MiveNix.Factories;
 using Taptitude.Descriptors;
 using SelsaVik.Objects;
-using SelsaVik.Sprites;
-using SelsaVik.Powers;
 
 
 namespace Taptitude.Screens

@@ -8,18 +8,12 @@ using Microsoft.Xna.Framework.Audio;
 using MiveNix.Core;
 using MiveNix.Util;
 using MiveNix.Graphics;
-using MiveNix.Scenes;
 using MiveNix.Input;
 using MiveNix.Screens;
-using MiveNix.UI.Controls;
-using MiveNix.UI.Widgets;
-using MiveNix.UI.Panels;
-using MiveNix.UI;
 using MiveNix.Animation;
 using SelsaVik;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
-using Taptitude.Levels;
 using Taptitude.Upgrades;
 
 namespace Taptitude.Screens

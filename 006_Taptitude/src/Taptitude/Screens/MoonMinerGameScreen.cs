@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
 
@@ -13,29 +12,19 @@ using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Layout;
 using MiveNix.Screens;
-using MiveNix.Transitions;
-using MiveNix.UserInterface;
 using MiveNix.Util;
 
 using XnaEngine.Components;
-using XnaEngine.Graphics;
-using XnaEngine.Util;
 
 using SelsaVik;
-using SelsaVik.Achievements;
-using SelsaVik.UserInterface;
 
 using Taptitude;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
-using Taptitude.Source.Audio;
 using Taptitude.Source.Screens.Games;
-using Taptitude.Source.Screens.Games.Components;
-using Taptitude.Source.Screens.Games.Components.Operations;
 using Taptitude.Source.Screens.Games.Elematch;
 using Taptitude.Tutorials;
 using Taptitude.Upgrades;
-using Taptitude.Source.Upgrades.Targets;
 
 
 namespace Taptitude.Screens
@@ -47,10 +36,6 @@ namespace Taptitude.Screens
 	using UpgradeLoot = Taptitude.Sprites.UpgradeLoot;
 	
 	using Taptitude.Source.Screens.Games.MoonMiner;
-	using Taptitude.Source.Screens.Games.MoonMiner.Components;
-	using Taptitude.Source.Screens.Games.MoonMiner.Entities;
-	using Taptitude.Source.Screens.Games.MoonMiner.Sprites;
-	using Taptitude.Source.Screens.Games.MoonMiner.UserInterface;
 	
 	public class MoonMinerGameScreen : TaptitudeGameScreen
 	{

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Taptitude.Upgrades;
-using melnero;
 
 namespace Taptitude.Screens
 {

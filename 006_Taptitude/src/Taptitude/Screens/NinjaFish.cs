@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SelsaVik.FishFeeder;
-using SelsaVik.Upgrades;
 using Taptitude.Sprites;
 using Taptitude.Upgrades;
 using MiveNix.Graphics;

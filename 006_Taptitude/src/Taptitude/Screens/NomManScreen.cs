@@ -10,14 +10,10 @@ using MiveNix.Core;
 using MiveNix.Util;
 using Taptitude.Descriptors;
 using MiveNix.Animation;
-using Taptitude.Services;
 using Taptitude.Upgrades;
-using MiveNix.Font;
 using Taptitude.Source.Screens.Games.NomMan;
 using Taptitude.Sprites;
 using Taptitude.Screens.Games.NomMan;
-using Microsoft.Xna.Framework.Storage;
-using Taptitude.Publisher;
 
 namespace Taptitude.Screens
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SelsaVik;
-using SelsaVik.Graphics;
-using SelsaVik.Util;
 using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using MiveNix.Util;

@@ -3,18 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-using ZE;
-using ZE.TMath;
-using ZE.Utils;
-using ZE.Input;
-using ZE.Screens;
-using ZE.Graphics;
-using ZE.Graphics.Text;
-using ZE.Graphics.Drawables;
-using ZE.Graphics.Animation;
-using ZE.Graphics.Animation.Easing;
 
-using ZUI;
 
 using Taptitude.Sprites;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using MiveNix.Serialization;
 using MiveNix.Graphics;
-using MiveNix.Assets;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;

@@ -1,6 +1,4 @@
-using MiveNix.Serialization;
 using MiveNix.Graphics;
-using MiveNix.Assets;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using MiveNix;
-using MiveNix.Serialization;
 using MiveNix.Graphics;
-using MiveNix.Assets;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;
@@ -16,7 +14,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
 using MiveNix.Layout;
 using MiveNix.Util;
-using Taptitude.GameModes;
 using Taptitude.Upgrades;
 using MiveNix.Animation;
 

@@ -11,7 +11,6 @@ using MiveNix.Input;
 using MiveNix.Screens;
 using MiveNix.Util;
 using Taptitude.Sprites;
-using Taptitude.Dialogs;
 using Taptitude.Descriptors;
 using Taptitude.Upgrades;
 

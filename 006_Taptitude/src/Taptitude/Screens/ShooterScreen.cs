@@ -8,7 +8,6 @@ using XNAEngine;
 using MiveNix;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.Opertations;
 using MiveNix.Screens;
 using Taptitude.Source.Screens.Games.Shooter;
 using MiveNix.Layout;

@@ -13,13 +13,11 @@ using MiveNix.Graphics;
 using MiveNix.Screens;
 using MiveNix.Util;
 using MiveNix.Animation;
-using MiveNix.SceneManagement.Behaviors;
 
 using Taptitude.Descriptors;
 using Taptitude.Screens.Games.ShootingGallery;
 using Taptitude.Sprites;
 using MiveNix.Input;
-using MiveNix.Rendering;
 using Taptitude.Upgrades;
 using Taptitude.Stats;
 

@@ -8,10 +8,7 @@ using Taptitude.Sprites;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Screens;
 using MiveNix.Audio;
-using SelsaVik.FishFeeder;
 using Newtonsoft.Json.Linq;
-using MiveNix.Json;
-using SelsaVik.Upgrades;
 using Taptitude.Upgrades;
 
 namespace Taptitude.Screens

@@ -4,9 +4,7 @@ using Taptitude.Sprites;
 using MiveNix.Animation;
 using MiveNix.Util;
 using Microsoft.Xna.Framework.Content;
-using MiveNix.Spritesheet;
 using MiveNix.Graphics;
-using MiveNix.Time;
 using Microsoft.Xna.Framework;
 
 namespace Taptitude.Screens

@@ -4,7 +4,6 @@ using Taptitude.Entities;
 using Taptitude.Sprites;
 using MiveNix.Core;
 using MiveNix.Screens;
-using MiveNix.Services.Server;
 using MiveNix.Util;
 using Microsoft.Xna.Framework;
 using MiveNix.Graphics;

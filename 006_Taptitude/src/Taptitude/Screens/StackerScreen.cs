@@ -15,10 +15,8 @@ using MiveNix.Util;
 using MiveNix.Screens;
 using MiveNix.Layout;
 
-using ZoomUI;
 
 using Taptitude.Sprites;
-using Taptitude.DependencyInjection;
 using Taptitude.Descriptors;
 using Taptitude.Upgrades;
 

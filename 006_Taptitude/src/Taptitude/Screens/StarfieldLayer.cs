@@ -1,14 +1,10 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Taptitude.Engine;
 using Taptitude.Entities;
-using Taptitude.Managers;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.Maths;
 using MiveNix.Screens;
-using ZoomUI;
 
 using Taptitude.Source.Screens.Games.ParticleShooter;
 

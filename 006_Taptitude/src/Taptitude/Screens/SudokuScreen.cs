@@ -12,7 +12,6 @@ using MiveNix.Input;
 using Taptitude.Descriptors;
 using MiveNix.Animation;
 using Taptitude.Upgrades;
-using Taptitude.Screens.Popups;
 
 namespace Taptitude.Screens
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZoomGameplay;
 
 namespace Taptitude.Screens {
     public class SudokuSolution {

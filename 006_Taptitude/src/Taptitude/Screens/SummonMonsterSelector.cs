@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using MiveNix.Graphics.Renderables;
 using SelsaVik;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using SelsaVik.Mobs;
 using MiveNix.Graphics;
-using ZoomUI;
 using SelsaVik.Objects.Mobs;
-using MiveNix.UI;
 using Taptitude.Upgrades;
-using Taptitude.UI;
 using SelsaVik.Damage;
 using SelsaVik.Objects.Animal;
 

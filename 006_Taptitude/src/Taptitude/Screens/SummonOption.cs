@@ -1,12 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
 using MiveNix.Graphics;
-using MiveNix.Graphics.UI;
-using MiveNix.Graphics.UI.Layout;
-using MiveNix.Localization;
 using Taptitude.Upgrades;
 using SelsaVik.Objects.Mobs;
-using Taptitude.Save;
 
 namespace Taptitude.Screens {
     /// <summary>

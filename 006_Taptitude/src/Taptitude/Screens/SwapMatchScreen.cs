@@ -8,7 +8,6 @@ using MiveNix.Graphics;
 using MiveNix.Input;
 using MiveNix.Screens;
 using MiveNix.Util;
-using ZoomUI;
 using Taptitude.Descriptors;
 using Taptitude.Sprites;
 using Taptitude.Upgrades;

@@ -10,7 +10,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Storage;
 
 #else
 
@@ -22,15 +21,12 @@ using MiveNix;
 using MiveNix.Animation;
 using MiveNix.Audio;
 using MiveNix.Core;
-using MiveNix.Effects;
 using MiveNix.Graphics;
 using MiveNix.Input;
 using MiveNix.Layout;
-using MiveNix.Persistence;
 using MiveNix.Screens;
 using MiveNix.Util;
 
-using Taptitude.Core;
 using Taptitude.Descriptors;
 using Taptitude.Layout;
 using Taptitude.Screens.Games.HurdleHero;

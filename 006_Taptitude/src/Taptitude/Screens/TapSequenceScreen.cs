@@ -9,7 +9,6 @@ using MiveNix.Graphics;
 using MiveNix.Screens;
 using MiveNix.Util;
 using Taptitude.Sprites;
-using Taptitude.Dialogs;
 using Taptitude.Descriptors;
 using Taptitude.Upgrades;
 

@@ -9,13 +9,8 @@ using MiveNix.Entities;
 using MiveNix.Util;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using MiveNix.Graphics.Primitives;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
-using MiveNix.UI.Controls;
-using MiveNix.UI;
-using MiveNix.Localization;
-using MiveNix.Shapes.Geometry;
 using MiveNix.Animation;
 using Taptitude.Sprites;
 

@@ -4,7 +4,6 @@ namespace Taptitude.Screens {
     using System.Collections.Generic;
     using System.Linq;
     using Microsoft.Xna.Framework;
-    using Taptitude.Audio;
     using Taptitude.Descriptors;
     using Taptitude.Sprites;
     using MiveNix;
@@ -14,9 +13,7 @@ namespace Taptitude.Screens {
     using MiveNix.Graphics;
     using MiveNix.Screens;
     using MiveNix.Util;
-    using MiveNix.Buildables;
     using Microsoft.Xna.Framework.Input.Touch;
-    using MiveNix.Graphics.UI;
     using Taptitude.Upgrades;
 
     public partial class TapSlideScreen : TaptitudeGameScreen {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Taptitude.Descriptors;
 using MiveNix;
 using MiveNix.Animation;
-using MiveNix.Controls;
 using MiveNix.Graphics;
 using Action = System.Action;
 

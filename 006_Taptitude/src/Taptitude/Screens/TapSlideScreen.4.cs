@@ -9,25 +9,12 @@ using Microsoft.Xna.Framework.Input.Touch;
 using MiveNix.Graphics;
 using MiveNix.Util;
 using MiveNix.Input;
-using MiveNix.LowLevelDebug;
 using MiveNix;
-using MiveNix.ParticleEffect;
-using MiveNix.Emitter;
-using MiveNix.ParticleEffect.ParticleInitializer;
-using MiveNix.ParticleEffect.ParticleUpdater;
 
-using ZoomUI;
-using ZoomUI.Widgets;
-using ZoomUI.Layout;
 
-using SelsaVik.Sound;
 
-using ApolloDatabase;
 
-using Taptitude.Levels;
-using Taptitude.Levels.Tutorial;
 
-using MiveNix.Debug;
 #endregion
 
 namespace Taptitude.Screens

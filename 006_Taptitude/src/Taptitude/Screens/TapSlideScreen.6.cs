@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MiveNix;
 using MiveNix.Util;
-using ZoomUI;
 
 namespace Taptitude.Screens
 {

@@ -2,20 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiveNix;
-using MiveNix.Animations;
-using MiveNix.Ops;
 using MiveNix.Screens;
 using MiveNix.Util;
-using ZoomUI;
-using ZoomUI.TeachingTooltips;
-using TalreRia.Platform;
-using ZoomShell.App;
-using ZoomShell.App.Stats;
-using ZoomUI.Widgets;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using MiveNix.UI;
 
 namespace Taptitude.Screens
 {

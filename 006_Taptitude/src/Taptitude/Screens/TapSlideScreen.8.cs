@@ -7,15 +7,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 
-using ZoomUI;
 using MiveNix.Screens;
 using MiveNix.Graphics;
 using MiveNix.Util;
-using MiveNix.Util.Math;
 
 using MiveNix;
 
-using SelsaVik.Util;
 #endregion
 
 namespace Taptitude.Screens

@@ -11,7 +11,6 @@ using MiveNix.Util;
 using MiveNix;
 using Microsoft.Xna.Framework.Graphics;
 using Taptitude.Upgrades;
-using MiveNix.Input.Touch;
 
 namespace Taptitude.Screens
 {

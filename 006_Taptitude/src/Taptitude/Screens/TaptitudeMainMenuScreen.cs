@@ -5,19 +5,15 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using ApolloLauncher.Messaging;
 
 using ZoomShell;
-using ZoomShell.Messaging;
 using ZoomShell.Screens;
 
 using MiveNix;
-using MiveNix.Base;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Input;
 using MiveNix.Layout;
-using MiveNix.Scene;
 using MiveNix.Screens;
 using MiveNix.Util;
 

@@ -10,7 +10,6 @@ using MiveNix.Screens;
 using MiveNix.Util;
 using MiveNix.Animation;
 using System.Collections.Generic;
-using MiveNix.Resources;
 
 namespace Taptitude.Screens
 {

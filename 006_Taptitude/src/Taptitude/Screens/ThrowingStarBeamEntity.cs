@@ -5,7 +5,6 @@ using MiveNix.Entities;
 using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using MiveNix.Graphics;
-using MiveNix.Graphics.Primitives;
 using Microsoft.Xna.Framework.Content;
 using MiveNix.Core;
 using MiveNix.Audio;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MiveNix.Entities;
 using MiveNix.Graphics;
 using Microsoft.Xna.Framework;
-using MiveNix.Graphics.Primitives;
 using Microsoft.Xna.Framework.Content;
 using MiveNix.Animation;
 using Taptitude.Sprites;

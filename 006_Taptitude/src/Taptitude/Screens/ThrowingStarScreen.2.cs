@@ -10,15 +10,12 @@ using Box2D.XNA;
 
 using MiveNix;
 using MiveNix.Entities;
-using MiveNix.Resources;
 using MiveNix.Screens;
-using MiveNix.Upsell;
 using MiveNix.Audio;
 
 using TalreRiaClient;
 
 using Taptitude.Entities;
-using Taptitude.Attempts;
 
 namespace Taptitude.Screens
 {

@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using MiveNix;
 using MiveNix.Entities;
 using MiveNix.Animation;
-using MiveNix.Misc;
-using MiveNix.Events;
 
 namespace Taptitude.Screens
 {

@@ -5,10 +5,8 @@ using Microsoft.Xna.Framework;
 using Taptitude.Entities;
 using MiveNix;
 using MiveNix.Entities;
-using MiveNix.VelraRia;
 using MiveNix.Util;
 using ZoomShell.Screens;
-using ZoomUI;
 
 namespace Taptitude.Screens
 {

@@ -1,11 +1,9 @@
 using Microsoft.Xna.Framework;
 using MiveNix;
-using MiveNix.Gfx;
 using MiveNix.Screens;
 using MiveNix.Entities;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
-using MiveNix.Gfx.Renderers;
 using Taptitude.Entities;
 using MiveNix.Util;
 

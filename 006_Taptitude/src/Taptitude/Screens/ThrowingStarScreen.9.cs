@@ -3,22 +3,13 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using System.Linq;
 using MiveNix;
-using MiveNix.Services;
 using MiveNix.Util;
 using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Graphics;
-using MiveNix.Actions;
 using MiveNix.Entities;
-using MiveNix.Animations;
-using Taptitude.Entities.Hud;
-using Taptitude.Misc;
 using Taptitude.Entities;
 using Microsoft.Xna.Framework.Input;
-using Taptitude.Backends;
 using Microsoft.Xna.Framework.Input.Touch;
-using MiveNix.Rendering;
-using Apollo;
-using Apollo.Logging;
 
 namespace Taptitude.Screens
 {

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using MiveNix.Core;
 using MiveNix.Animation;
-using MiveNix.Zoom;
 using System;
 using System.Collections.Generic;
 using Taptitude.Descriptors;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;
-using MiveNix.Effects;
 using MiveNix.Graphics;
 using MiveNix.Screens;
 using Taptitude.Descriptors;

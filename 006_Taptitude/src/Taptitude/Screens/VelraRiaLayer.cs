@@ -2,11 +2,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.Graphics.Structures;
 using MiveNix.Screens;
 using Taptitude.Upgrades;
 using SelsaVik;
-using MiveNix.Sounds;
 
 namespace Taptitude.Screens {
     public class VelraRiaLayer : ScreenLayer

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Wellezo.Apollo;
-using Wellezo.Apollo.Json;
 using Taptitude.Upgrades;
 
 namespace Taptitude.Screens

@@ -4,13 +4,11 @@ using System.Linq;
 using MiveNix;
 using Microsoft.Xna.Framework;
 using MiveNix.Screens;
-using MiveNix.Common;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Animation;
 using MiveNix.Graphics;
 using Taptitude.Sprites;
 using MiveNix.Util;
-using Taptitude.Screens.Buttons;
 using Microsoft.Xna.Framework.Input.Touch;
 using Taptitude.Descriptors;
 

@@ -18,7 +18,6 @@ using TalreRiaClient.Services;
 using Taptitude.Source;
 using Taptitude.Source.Entities;
 using MiveNix;
-using MiveNix.View;
 using MiveNix.Audio;
 using Taptitude.Sprites;
 using Taptitude.Stats;

@@ -11,9 +11,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Animation;
 using MiveNix.Util;
 using MiveNix.Core;
-using MiveNix.Touch;
 using MiveNix.Input;
-using SelsaVik.Graphics;
 
 namespace Taptitude.Screens
 {

@@ -4,8 +4,6 @@ using MiveNix.Animation;
 using MiveNix.Core;
 using MiveNix.Util;
 using Taptitude.Descriptors;
-using Taptitude.Audio;
-using Taptitude.Proto;
 using Taptitude.Screens;
 using Taptitude.Sprites;
 

@@ -13,7 +13,6 @@ using MiveNix.Screens;
 using MiveNix.Animation;
 using MiveNix.Util;
 using MiveNix.Layout;
-using Taptitude.ZoomUI.Extensions;
 using Taptitude.Sprites;
 using Taptitude.Stats;
 using Taptitude.Descriptors;

@@ -13,7 +13,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 
 using Taptitude.Screens;
-using Taptitude.Levels;
 
 namespace Taptitude.Sprites
 {

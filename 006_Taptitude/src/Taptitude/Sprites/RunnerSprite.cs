@@ -11,7 +11,6 @@ namespace Taptitude.Sprites
     using Taptitude.Screens;
     using Taptitude.Screens.Games.HurdleHero;
     using System.Xml.Linq;
-    using Taptitude.Screens.HurdleHero;
     using Taptitude.Stats;
 
     public class RunnerSprite : LittleDude

@@ -8,7 +8,6 @@ namespace Taptitude.Sprites
     using MiveNix.Animation;
     using MiveNix.Graphics;
     using MiveNix.Input;
-    using MiveNix.Services;
     using MiveNix.Util;
 
     /// <summary>

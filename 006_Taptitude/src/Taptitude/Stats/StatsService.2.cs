@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;
-using Taptitude.Debug;
 using Taptitude.Storage;
 using Taptitude.Upgrades;
 using MiveNix.Util;
-using Taptitude.Recipes;
-using MiveNix.Problems;
-using Taptitude.ProductBus;
-using Taptitude.CoreComponents.UIElements;
 using Taptitude.Tutorials;
 using System.Text;
 

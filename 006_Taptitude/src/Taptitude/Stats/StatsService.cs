@@ -5,15 +5,11 @@ using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;
 using MiveNix.Util;
-using MiveNix.Framework;
-using MiveNix.Framework.Messaging;
 using Taptitude.Storage;
 using TalreRia;
 using Newtonsoft.Json.Linq;
 using Taptitude.Descriptors;
-using Taptitude.Messaging;
 using ServiceBus;
-using SelsaVik.Quests;
 
 namespace Taptitude.Stats
 {

@@ -3,18 +3,9 @@ using MiveNix.Core;
 using MiveNix.Storage;
 using System.Xml.Linq;
 using MiveNix.Util;
-using Microsoft.Xna.Framework.Storage;
-using Taptitude.ProductBus;
 using Newtonsoft.Json.Serialization;
-using Taptitude.NetworkService;
 using Taptitude;
 using Taptitude.Upgrades;
-using Taptitude.Shop;
-using Taptitude.Recipes;
-using Taptitude.WorkBench;
-using Taptitude.StitchHisCoins;
-using Taptitude.Debug;
-using MiveNix.Problems;
 using ZoomShell;
 
 namespace Taptitude.Storage

@@ -9,7 +9,6 @@ using Taptitude.Storage;
 using MiveNix.Core;
 using MiveNix.Util;
 using TalreRia;
-using TalreRia.Save;
 
 namespace Taptitude.Store
 {

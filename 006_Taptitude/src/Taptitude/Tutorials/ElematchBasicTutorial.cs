@@ -9,7 +9,6 @@ using MiveNix.Graphics;
 using MiveNix.Layout;
 using Microsoft.Xna.Framework.Content;
 using MiveNix.Util;
-using ZoomUI;
 using MiveNix.Audio;
 
 namespace Taptitude.Tutorials

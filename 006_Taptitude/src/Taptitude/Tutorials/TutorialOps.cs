@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiveNix;
-using MiveNix.Components;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Input;

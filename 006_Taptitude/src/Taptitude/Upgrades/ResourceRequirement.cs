@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MiveNix.Screens;
-using MiveNix.UserInterface.Rendering;
 using MiveNix.Util;
 
 namespace Taptitude.Upgrades

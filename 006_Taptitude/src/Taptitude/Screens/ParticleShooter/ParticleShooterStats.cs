@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MiveNix.Util;
 using Taptitude.Stats;
 using MiveNix.Core;
-using MiveNix.Config;
 
 namespace Taptitude.Screens.ParticleShooter
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ZoomUI;
 using MiveNix;
 using MiveNix.Util;
 using Taptitude.Sprites;

@@ -7,13 +7,11 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using MiveNix;
 using MiveNix.Animation;
-using MiveNix.Compare;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Input;
 using MiveNix.Physics;
 using MiveNix.Screens;
-using MiveNix.Tools;
 using MiveNix.Util;
 
 namespace Taptitude.Screens.Games.HurdleHero

@@ -1,6 +1,5 @@
 using MiveNix.Graphics;
 using Microsoft.Xna.Framework;
-using ZoomShell.Input;
 using Microsoft.Xna.Framework.Input;
 using SelsaVik.Data;
 

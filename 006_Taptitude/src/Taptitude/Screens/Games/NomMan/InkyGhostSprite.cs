@@ -1,8 +1,6 @@
 using MiveNix.Graphics;
 using Microsoft.Xna.Framework;
-using ZoomShell.Input;
 using Microsoft.Xna.Framework.Input;
-using MiveNix.UserInterface;
 using SelsaVik.Data;
 
 

@@ -6,9 +6,7 @@ using MiveNix.Audio;
 using MiveNix.Core;
 using MiveNix.Animation;
 using MiveNix.Util;
-using MiveNix.Font;
 using MiveNix.Graphics;
-using Taptitude.Services;
 using Taptitude.Screens;
 
 namespace Taptitude.Screens.Games.NomMan

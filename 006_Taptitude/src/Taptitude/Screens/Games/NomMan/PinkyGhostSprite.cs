@@ -5,7 +5,6 @@ using MiveNix.Audio;
 using MiveNix.Core;
 using MiveNix.Animation;
 using MiveNix.Util;
-using MiveNix.Font;
 using MiveNix.Graphics;
 
 namespace Taptitude.Screens.Games.NomMan

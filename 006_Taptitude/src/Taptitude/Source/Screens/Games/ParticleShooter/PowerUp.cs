@@ -4,11 +4,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Util;
 using MiveNix.Input;
-using ZoomUI;
 using Taptitude.Source;
 using MiveNix.Core;
-using MiveNix.Media;
-using ZoomUI.Shapes;
 using XnaEngine.Particles;
 
 namespace Taptitude.Source.Screens.Games.ParticleShooter

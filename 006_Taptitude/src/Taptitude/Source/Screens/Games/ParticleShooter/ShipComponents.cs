@@ -6,7 +6,6 @@ using MiveNix.Core;
 using MiveNix.Util;
 using MiveNix.Graphics;
 using MiveNix.Input;
-using Taptitude.Services;
 using Taptitude.Screens;
 
 

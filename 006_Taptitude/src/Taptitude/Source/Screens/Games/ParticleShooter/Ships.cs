@@ -4,7 +4,6 @@ using XNAEngine.PixelArt;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Taptitude.Screens;
-using XnaEngine.LayeredGraphics;
 using XnaEngine;
 
 namespace Taptitude.Source.Screens.Games.ParticleShooter {

@@ -5,15 +5,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using MiveNix.Core;
-using MiveNix.Actions;
 using MiveNix.Graphics;
-using MiveNix.Collision;
 
 using Taptitude.Sprites;
-using Taptitude.Levels.Isometric;
 using Taptitude.Screens;
 using Taptitude.Screens.Shooter;
-using Taptitude.Screens.Halloween;
 
 namespace Taptitude.Source.Screens.Games.Shooter
 {

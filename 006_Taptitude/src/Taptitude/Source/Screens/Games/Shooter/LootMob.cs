@@ -4,13 +4,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using MiveNix.Core;
-using MiveNix.Actions;
-using MiveNix.Collision;
 
 using Taptitude.Sprites;
 using Taptitude.Screens;
 using Taptitude.Screens.Shooter;
-using Taptitude.Levels.Isometric;
 
 namespace Taptitude.Source.Screens.Games.Shooter
 {

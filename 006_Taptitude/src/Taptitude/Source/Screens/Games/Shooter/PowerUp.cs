@@ -6,17 +6,10 @@ using MiveNix.Util;
 using MiveNix.Input;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.Actions;
-using MiveNix.Collision;
-using MiveNix.Animations.Transition;
-using MiveNix.Components;
 
-using Taptitude.Levels;
 using Taptitude.Sprites;
-using Taptitude.ScreenNodes;
 using Taptitude.Screens;
 using Taptitude.Screens.Shooter;
-using Taptitude.Screens.Halloween;
 
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.GamerServices;

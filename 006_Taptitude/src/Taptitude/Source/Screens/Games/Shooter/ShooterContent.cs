@@ -12,13 +12,8 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 
 using SelsaVik;
-using SelsaVik.Graphics;
 using SelsaVik.Actions;
-using SelsaVik.Interface;
-using SelsaVik.Application;
-using SelsaVik.Animations.Transition;
 
-using Taptitude.Utilities;
 using Taptitude.Sprites;
 
 using Newtonsoft;

@@ -2,16 +2,11 @@ using Microsoft.Xna.Framework;
 using XNAEngine;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.UI;
 using Taptitude.Screens;
-using Taptitude.Content;
 using System.Collections.Generic;
 using System;
 using MiveNix.Content;
-using Taptitude.General.User;
 using MiveNix.Util;
-using Taptitude.General.Achievements;
-using MiveNix.AI;
 
 namespace Taptitude.Source.Screens.Games.Voltage
 {

@@ -2,12 +2,9 @@ using Microsoft.Xna.Framework;
 using XNAEngine;
 using MiveNix.Core;
 using MiveNix.Graphics;
-using MiveNix.UI;
 using Taptitude.Screens;
-using Taptitude.Content;
 using System;
 using System.Collections.Generic;
-using MiveNix.AI;
 using MiveNix.Util;
 
 namespace Taptitude.Source.Screens.Games.Voltage

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Util;
 
 using Taptitude.Upgrades;
-using Taptitude.Buttons;
 using Taptitude.Screens;
 
 namespace Taptitude.Source.Screens.Games.Elematch.Buttons

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 
 using Taptitude.Upgrades;
-using Taptitude.Buttons;
 using Taptitude.Screens;
 
 namespace Taptitude.Source.Screens.Games.Elematch.Buttons

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 
 using Taptitude.Upgrades;
-using Taptitude.Buttons;
 using Taptitude.Screens;
 
 namespace Taptitude.Source.Screens.Games.Elematch.Buttons

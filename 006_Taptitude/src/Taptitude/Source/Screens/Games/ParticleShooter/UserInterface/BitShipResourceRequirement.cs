@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VelraRia.UpgradeService.ObjectModel;
 using Taptitude.Upgrades;
 using Taptitude.Store;
 using MiveNix.Util;

@@ -11,8 +11,6 @@ using MiveNix.Screens;
 using MiveNix.Util;
 using Taptitude.Screens;
 using Taptitude.Screens.Games.ParticleShooter;
-using Taptitude.Screens.Games.HoldProtectGame;
-using Taptitude.Source.Screens.Games.HoldProtectGame;
 using XNAEngine.PixelArt;
 using Taptitude.Descriptors;
 

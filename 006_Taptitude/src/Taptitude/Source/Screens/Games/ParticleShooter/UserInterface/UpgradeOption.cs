@@ -3,7 +3,6 @@ using MiveNix.Graphics;
 using Microsoft.Xna.Framework;
 using MiveNix.Util;
 using MiveNix.Core;
-using Taptitude.Sprites.Dialogs;
 using Taptitude.Upgrades;
 
 namespace Taptitude.Source.Screens.Games.ParticleShooter.UserInterface
