@@ -806,6 +806,6 @@ namespace TalreRia
 	public enum SortDirection
 	{
 		Ascending,
-		Decending
+		Descending
 	}
 }

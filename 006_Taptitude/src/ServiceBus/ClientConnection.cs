@@ -66,7 +66,7 @@ namespace ServiceBus
             set { _playerId = value; }
         }
 
-        public void AddRequest(RequestPayload request, bool replaceExisting)
+        public void AddRequest(RequestPayload request, bool replaceExisting = false)
         {
             if (replaceExisting)
             {

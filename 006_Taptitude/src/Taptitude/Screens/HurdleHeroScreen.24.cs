@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using Microsoft.Xna.Framework.Input;
 using MiveNix;
 using Taptitude.Screens;
-using TalreRiaClient;
 
 namespace Taptitude.Screens
 {

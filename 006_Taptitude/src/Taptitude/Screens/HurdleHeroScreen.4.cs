@@ -9,7 +9,6 @@ using MiveNix.Extensions;
 using MiveNix.Input;
 using MiveNix.Physics;
 using MiveNix.Screens;
-using TalreRiaClient;
 using Taptitude.Sprites;
 
 namespace Taptitude.Screens

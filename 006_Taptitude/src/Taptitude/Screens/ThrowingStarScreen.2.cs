@@ -13,7 +13,6 @@ using MiveNix.Entities;
 using MiveNix.Screens;
 using MiveNix.Audio;
 
-using TalreRiaClient;
 
 using Taptitude.Entities;
 

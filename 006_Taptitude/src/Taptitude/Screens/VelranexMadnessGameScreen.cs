@@ -14,7 +14,6 @@ using MiveNix.Animation;
 using MiveNix.Graphics;
 using MiveNix.Screens;
 using MiveNix.Layout;
-using TalreRiaClient.Services;
 using Taptitude.Source;
 using Taptitude.Source.Entities;
 using MiveNix;
