@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Input;
 using SelsaVik.Objects;
 using SelsaVik.Actions;
 
-using Console = MiveNix.Console;
-
 namespace SelsaVik.AI
 {
     public class UserInput : Input
