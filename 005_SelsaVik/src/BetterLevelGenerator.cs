@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using SelsaVik.Objects;
 using Microsoft.Xna.Framework.Graphics;
 using SelsaVik.AI;
+using Algorithms;
 
 namespace SelsaVik
 {
@@ -1022,7 +1023,7 @@ namespace SelsaVik
 
             // The stairs must be set before DecorateRooms, because AddMonster and AddChest reject
             // spots next to UpStairs or DownStairs.
-            tiles[inx, iny] = (TileType)((level.Depth == 0) ?  TileType.UpStairs2 : TileType.UpStairs);
+            tiles[inx, iny] = (TileType)((level.Depth == 0) ?  TileType.DungeonEntrance : TileType.UpStairs);
             
             DecorateRooms(level);
 

@@ -18,7 +18,12 @@ namespace SelsaVik
 			Fire = 0x1 << 1,
 			Ice = 0x1 << 2,
 			Lightning = 0x1 << 3,
-			Acid = 0x1 << 4
+			Acid = 0x1 << 4,
+			Slashing = 0x1 << 5,
+			Piercing = 0x1 << 6,
+			Bludgeoning = 0x1 << 7,
+			Sharp = Slashing | Piercing,
+			Blunt = Bludgeoning
 		}
 
 		DamageType type;

@@ -17,7 +17,7 @@ namespace SelsaVik.Actions
         int spCost;
         bool complete;
 
-        public AttackAction(Mobile attacker, Mobile target, int spCost)
+        public AttackAction(Mobile attacker, Mobile target, int spCost = 0)
         {
             this.attacker = attacker;
             this.target = target;

@@ -99,9 +99,9 @@ namespace SelsaVik.Actions
                     targetLocation = mob.Level.GetTileLocation(mob.TileX, mob.TileY);
 
                     if (chest is BigChest)
-                        mob.Level.Game.Scoreboard.IncreaseScore(Score.Type.LargeChestsOpened);
+                        mob.Level.Game.Scoreboard.IncreaseScore(Score.Type.LargeChestsOpened, 1);
                     else
-                        mob.Level.Game.Scoreboard.IncreaseScore(Score.Type.VelraRiaChestsOpened);
+                        mob.Level.Game.Scoreboard.IncreaseScore(Score.Type.VelraRiaChestsOpened, 1);
                     // The save is started right after the score and the contents are granted, so a
                     // reward that has been collected is also saved.
                     mob.Level.Game.BeginSave();

@@ -42,7 +42,7 @@ namespace SelsaVik.Objects
                 case AnimalType.Bird:
                     this.damageTypeImmune = (int)Damage.DamageType.Sharp;
                     // No CharacterWall in the mask, so these fly over character walls.
-                    this.collidesWith = (int)(TileType.Solid | TileType.ArrowWall | TileType.DoorClosed);
+                    this.collidesWith = (int)(TileType.Wall | TileType.Ceiling | TileType.ClosedDoor | TileType.LockedDoor);
                     break;
 
             }
@@ -200,7 +200,7 @@ namespace SelsaVik.Objects
          public Bat()
         {
             // Leaving out CharacterWall lets bats pass over character walls.
-            this.collidesWith = (int)(TileType.Solid | TileType.ArrowWall | TileType.DoorClosed);
+            this.collidesWith = (int)(TileType.Wall | TileType.Ceiling | TileType.ClosedDoor | TileType.LockedDoor);
             this.damageTypeImmune = (int)Damage.DamageType.Sharp;
             this.damageTypeWeakness = (int)Damage.DamageType.Blunt;
             Statistics.Speed.Base = 6;

@@ -60,7 +60,7 @@ namespace SelsaVik.Objects
         protected Dictionary<string, Item> Inventory = new Dictionary<string, Item>();
 
         // what tiles this unit collides with
-        protected int collidesWith = (int)(TileType.Solid | TileType.ArrowWall | TileType.CharacterWall | TileType.DoorClosed);
+        protected int collidesWith = (int)(TileType.Wall | TileType.Ceiling | TileType.Pit | TileType.Lava | TileType.Water | TileType.ClosedDoor | TileType.LockedDoor);
 
         // damage time is time since last hit so that we can blink.
         protected float damageTime = 0;

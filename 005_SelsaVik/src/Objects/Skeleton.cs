@@ -16,7 +16,7 @@ namespace SelsaVik.Objects
         public Skeleton(bool inventory, bool boss)
         {
             this.boss = boss;
-            this.damageTypeResistant = DamageType.Slashing | DamageType.Piercing | DamageType.Bludgeoning;
+            this.damageTypeResistant = (int)(Damage.DamageType.Slashing | Damage.DamageType.Piercing | Damage.DamageType.Bludgeoning);
             this.Statistics.Speed.Base = 4;
             this.Statistics.Vitality.Base = 4;
             this.Statistics.Defense.Base = 4;

@@ -14,8 +14,8 @@ namespace SelsaVik.Objects
     {
         public Slime()
         {
-            this.damageTypeResistant = DamageType.Piercing | DamageType.Bludgeoning;
-            this.damageTypeWeakness = DamageType.Fire | DamageType.Slashing;
+            this.damageTypeResistant = (int)(Damage.DamageType.Piercing | Damage.DamageType.Bludgeoning);
+            this.damageTypeWeakness = (int)(Damage.DamageType.Fire | Damage.DamageType.Slashing);
             this.Statistics.Speed.Base = 4;
             this.Statistics.Vitality.Base = 4;
             this.Statistics.Defense.Base = 4;

@@ -17,8 +17,8 @@ namespace SelsaVik.Objects
         public Zombie(bool inventory, bool boss)
         {
             this.boss = boss;
-            this.damageTypeResistant = DamageType.Bludgeoning;
-            this.damageTypeWeakness = DamageType.Fire;
+            this.damageTypeResistant = (int)Damage.DamageType.Bludgeoning;
+            this.damageTypeWeakness = (int)Damage.DamageType.Fire;
             this.Statistics.Speed.Base = 3;
             this.Statistics.Vitality.Base = 6;
             this.Statistics.Defense.Base = 4;

@@ -17,7 +17,7 @@ namespace SelsaVik.UI
 			public Action OnCancel;
 			public bool ShowCancel;
 
-			public Message(string text, bool showCancel)
+			public Message(string text, bool showCancel = false)
 			{
 				Text = text;
 				ShowCancel = showCancel;

@@ -54,7 +54,7 @@ namespace SelsaVik.UI
         private Mobile userCharacter = null;
         private RenderTarget2D levelTexture = null;
         private Texture2D bit = null, progressTexture;
-        private SpritePlayer hudSpritePlayer = null;
+        private SpritePlayer hudSpritePlayer;
         private bool[] buttonClicks = new bool[6];
         private Rectangle[] buttonAreas = new Rectangle[6];
         private Sprite noneSprite = null;

@@ -81,7 +81,7 @@ namespace SelsaVik.Objects.Stats
         /// Five times the enemy's level squared, divided by the hero's level: a level 1 hero gets 5
         /// from a level 1 enemy.
         /// </summary>
-        public static int GetExperienceFromEnemy(Mobile player, Mobile enemy)
+        public int GetExperienceFromEnemy(Mobile player, Mobile enemy)
         {
             int enemyLevel = enemy.Statistics.Level;
             return Math.Max(1, 5 * enemyLevel * enemyLevel / Math.Max(1, player.Statistics.Level));
