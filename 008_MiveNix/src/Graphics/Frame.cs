@@ -14,12 +14,12 @@ namespace MiveNix.Graphics
         {
         }
 
-        public Frame(Texture2D texture, Vector2 centerPoint, SpriteEffects flipMode)
+        public Frame(Texture2D texture, Vector2 centerPoint, SpriteEffects flipMode = SpriteEffects.None)
             : this(texture, texture == null ? Rectangle.Empty : texture.Bounds, centerPoint, flipMode)
         {
         }
 
-        public Frame(Texture2D texture, Rectangle sourceRect, Vector2 centerPoint, SpriteEffects flipMode)
+        public Frame(Texture2D texture, Rectangle sourceRect, Vector2 centerPoint, SpriteEffects flipMode = SpriteEffects.None)
         {
             Texture = texture;
             SourceRect = sourceRect;

@@ -12,6 +12,12 @@ namespace Isometric.Blocks
 	/// </summary>
 	public class BlockStack
 	{
+        /// <summary>
+        /// Half the drawn width and the full drawn height of a block, in pixels.
+        /// </summary>
+        public const int HALF_WIDTH = 32;
+        public const int HEIGHT = 64;
+
         public int Ticks;
         public int MaxTicks;
 

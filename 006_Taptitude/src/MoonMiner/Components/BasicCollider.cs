@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using XnaEngine.Components;
+using static SelsaVik.RectangleExtensions;
 
 namespace MoonMiner.Components
 {

@@ -300,7 +300,7 @@ namespace MoonMiner.Components
 			} else {
 				// The idle gun is only drawn with the default touch controls, and that needs a
 				// TouchpadInput component, which is not among the dependencies.
-				if (Entity.GetComponent<TouchpadInput>().Controls == TouchpadInput.TouchControls.Default) {
+				if (Entity.GetComponent<TouchpadInput>().Controls == TouchpadInput.ControlMode.Digging) {
 					if (!lastEnd.HasValue || end != lastEnd.Value || !lastPosition.HasValue || Entity.GetComponent<Physical>().Position != lastPosition.Value) {
 					
 					gunFrame.FlipMode = Entity.GetComponent<Facing>().Left ? SpriteEffects.FlipHorizontally : SpriteEffects.None;

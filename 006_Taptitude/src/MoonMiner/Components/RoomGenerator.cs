@@ -45,7 +45,7 @@ namespace MoonMiner.Components
             var data = storage.GetTile(x, y);
             if (data != null)
             {
-                if (data.Type == Source.Screens.Games.MoonMiner.TileData.TileType.Air)
+                if (data.Type == Source.Screens.Games.MoonMiner.TileData.TileType.Space)
                 {
                     var floor = MoonMiner.Entities.Floor.Create(Entity.Manager, Vector2.Zero, new Rectangle(0, 0, 32, 32));
                     floor.GetComponent<Physical>().Position = position;

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 using XnaEngine.Components;
 
 using MoonMiner.Components;
+using BoundingBox = MoonMiner.Components.BoundingBox;
 
 namespace MoonMiner.Entities
 {

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using XnaEngine.Components;
 
 using MoonMiner.Components;
+using BoundingBox = MoonMiner.Components.BoundingBox;
 using MiveNix.Graphics;
 
 namespace MoonMiner.Entities

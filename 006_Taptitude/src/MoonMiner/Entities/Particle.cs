@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using XnaEngine.Components;
 
 using MoonMiner.Components;
+using BoundingBox = MoonMiner.Components.BoundingBox;
 
 namespace MoonMiner.Entities
 {

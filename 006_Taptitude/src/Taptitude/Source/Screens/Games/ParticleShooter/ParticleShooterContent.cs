@@ -7,7 +7,6 @@ using System;
 using XNAEngine.PixelArt;
 using MiveNix;
 using MiveNix.Screens;
-using GeomTerrain = GeomTerrain.GeometricalTerrain;
 using Color = Microsoft.Xna.Framework.Color;
 using MiveNix.Content;
 

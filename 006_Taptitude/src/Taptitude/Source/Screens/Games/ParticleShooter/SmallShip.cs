@@ -625,7 +625,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
                 }
 
                 // Only Regular-class ships evolve, and AssimilationRate 0 turns it off.
-                if (ship.Seed.Class == PixelSpaceship.ShipClass.Regular && AssimilationRate > 0f && SpaceshipSeedHelper.EvolveSeed(ship.Seed, p.Seed, .4f * AssimilationRate))
+                if (ship.Seed.Class == SpaceshipSeed.SeedClass.Normal && AssimilationRate > 0f && SpaceshipSeedHelper.EvolveSeed(ship.Seed, p.Seed, .4f * AssimilationRate))
                 {
                     changed = true;
                 }

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using XNAEngine;
+using Taptitude.Screens;
 using System;
 
 namespace Taptitude.Source.Screens.Games.Shooter

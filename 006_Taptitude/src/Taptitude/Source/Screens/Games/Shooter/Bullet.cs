@@ -171,7 +171,7 @@ namespace Taptitude.Source.Screens.Games.Shooter
         protected override void OnSetTeam()
         {
             moveSpeed = 400f;
-            if (Team != MobileTeam.Good)
+            if (Team != MobileTeam.Player)
             {
                 moveSpeed = 250f;
             }

@@ -89,7 +89,7 @@ namespace Taptitude.Source.Screens.Games.Shooter
                     accuracy++;
                     break;
             }
-            if (Team == MobileTeam.Good)
+            if (Team == MobileTeam.Player)
             {
                 // Player heads fire four times as often, every 0.25 s.
                 rateOfFire /= 4;
@@ -196,7 +196,7 @@ namespace Taptitude.Source.Screens.Games.Shooter
                 {
                     // The shot speed must match Bullet's team speeds. The shooter is treated as
                     // still.
-                    target = FirstOrderIntercept(parent.Position, Vector2.Zero, Team == MobileTeam.Good ? 400 : 250,
+                    target = FirstOrderIntercept(parent.Position, Vector2.Zero, Team == MobileTeam.Player ? 400 : 250,
                         target2.Position, target2.Velocity);
 
                     // Blend by accuracy, e.g. at 0.5 the aim point is halfway between the

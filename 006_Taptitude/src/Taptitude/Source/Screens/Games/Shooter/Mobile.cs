@@ -5,6 +5,7 @@ using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Input;
 using XNAEngine;
+using Taptitude.Screens;
 using Taptitude.Source.Screens.Games.Shooter.AI;
 
 namespace Taptitude.Source.Screens.Games.Shooter

@@ -15,7 +15,7 @@ namespace Taptitude.Source.Screens.Games.Shooter.Mobs
         protected System.Collections.Generic.List<Mobile> toAdd = new System.Collections.Generic.List<Mobile>();
         protected System.Collections.Generic.List<Mobile> toRemove = new System.Collections.Generic.List<Mobile>();
         private bool spatial = true;
-        private MiveNix.Collision.SpatialSpriteIndex spatialPartition;
+        private SpatialSpriteIndex spatialPartition;
 
         public int Count
         {
@@ -27,7 +27,7 @@ namespace Taptitude.Source.Screens.Games.Shooter.Mobs
             }
         }
 
-        public MobileList(MiveNix.Collision.SpatialSpriteIndex spatialIndex, bool spatial)
+        public MobileList(SpatialSpriteIndex spatialIndex, bool spatial)
         {
             this.spatialPartition= spatialIndex;
             this.spatial = spatial;

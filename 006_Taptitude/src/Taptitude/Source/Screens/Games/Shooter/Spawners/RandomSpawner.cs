@@ -8,7 +8,7 @@ namespace Taptitude.Source.Screens.Games.Shooter.Spawners
 {
 	public class RandomSpawner : MobileSpawner
 	{
-		public RandomSpawner(ShooterScreen screen, IMobileFactory mobFactory, IAIFactory aiFactory) : base(screen, mobFactory, aiFactory) {}
+		public RandomSpawner(ShooterScreen screen, IMobileFactory mobFactory, IAIFactory aiFactory = null) : base(screen, mobFactory, aiFactory) {}
 
 		/// <summary>
 		/// Spawns a cluster of mobs within 64 units of a random centre at least 464 units from the

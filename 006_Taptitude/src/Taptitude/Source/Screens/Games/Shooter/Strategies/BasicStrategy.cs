@@ -7,6 +7,7 @@ using Taptitude.Screens;
 using Taptitude.Upgrades;
 using Taptitude.Source.Screens.Games.Shooter.Factories;
 using Taptitude.Source.Screens.Games.Shooter.Spawners;
+using RandomSpawner = Taptitude.Source.Screens.Games.Shooter.Spawners.RandomSpawner;
 
 namespace Taptitude.Source.Screens.Games.Shooter.Strategies
 {

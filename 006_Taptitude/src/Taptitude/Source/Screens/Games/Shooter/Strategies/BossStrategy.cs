@@ -6,6 +6,7 @@ using MiveNix.Util;
 using Taptitude.Screens;
 using Taptitude.Source.Screens.Games.Shooter.Factories;
 using Taptitude.Source.Screens.Games.Shooter.Spawners;
+using RandomSpawner = Taptitude.Source.Screens.Games.Shooter.Spawners.RandomSpawner;
 using MiveNix;
 
 namespace Taptitude.Source.Screens.Games.Shooter.Strategies

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using MiveNix.Util;
 using Taptitude.Screens;
 using Taptitude.Source.Screens.Games.Shooter.Spawners;
+using RandomSpawner = Taptitude.Source.Screens.Games.Shooter.Spawners.RandomSpawner;
 using MiveNix;
 
 namespace Taptitude.Source.Screens.Games.Shooter.Strategies
