@@ -13,7 +13,7 @@ namespace Isometric.Blocks
     {
         public Taptitude.Sound.SoundInterface SoundInterface;
         public int Level = 0;                
-        public Mobile Player;
+        public Human Player;
         public List<Mobile> Mobs = new List<Mobile>();
 
         protected int GridSize { get { return gridSize; } }

@@ -25,6 +25,11 @@ namespace XNAEngine.PixelArt
         #endregion
 
         #region Instance Functions
+        public SpaceshipSeed Copy()
+        {
+            return SpaceshipSeedHelper.Copy(this);
+        }
+
         /// <summary>
         /// Equals compares all four fields. Style must not be null here. GetHashCode is not
         /// overridden, so equal seeds can land in different hash buckets.

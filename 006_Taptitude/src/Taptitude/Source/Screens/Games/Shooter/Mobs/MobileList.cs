@@ -27,7 +27,7 @@ namespace Taptitude.Source.Screens.Games.Shooter.Mobs
             }
         }
 
-        public MobileList(SpatialSpriteIndex spatialIndex, bool spatial)
+        public MobileList(SpatialSpriteIndex spatialIndex, bool spatial = true)
         {
             this.spatialPartition= spatialIndex;
             this.spatial = spatial;
