@@ -14,7 +14,7 @@ namespace MiveNix.Physics {
         /// Reused for each polygon to avoid allocating per frame; it is sized for Box2D's vertex
         /// limit.
         /// </summary>
-        private IList<Vector2> _vertices = new List<Vector2>( Settings.b2_maxPolygonVertices );
+        private IList<Vector2> _vertices = new List<Vector2>( Box2D.XNA.Settings.b2_maxPolygonVertices );
 
         public BodySprite() {
             StrokeColor = Color.Transparent;
