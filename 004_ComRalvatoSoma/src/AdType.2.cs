@@ -7,7 +7,7 @@ namespace Com.Ralvato.Soma {
 	/// the Java type must already exist in the bound library.
 	/// </summary>
 	[global::Android.Runtime.RegisterAttribute ("com/ralvato/soma/AdType", DoNotGenerateAcw=true)]
-	public sealed class AdType : global::Java.Lang.Enum {
+	public sealed partial class AdType : global::Java.Lang.Enum {
 		static IntPtr ALL_jfieldId;
 
 		[global::Android.Runtime.RegisterAttribute ("ALL")]

@@ -1,14 +1,14 @@
 using System;
 
 namespace Com.Ralvato.Soma {
-	[Android.Runtime.Register ("mono/com/ralvato/soma/BannerStateListenerImplementor")]
+	[global::Android.Runtime.Register ("mono/com/ralvato/soma/BannerStateListenerImplementor")]
 	internal sealed class IBannerStateListenerImplementor : Java.Lang.Object, IBannerStateListener {
 		public System.EventHandler<WillCloseLandingPageEventArgs> OnWillCloseLandingPageHandler;
 		public System.EventHandler<WillOpenLandingPageEventArgs> OnWillOpenLandingPageHandler;
 
 		private object sender;
 
-		public IBannerStateListenerImplementor (object sender) : base (Android.Runtime.JNIEnv.CreateInstance ("mono/com/ralvato/soma/BannerStateListenerImplementor", "()V", new Android.Runtime.JValue[0]), Android.Runtime.JniHandleOwnership.TransferLocalRef)
+		public IBannerStateListenerImplementor (object sender) : base (global::Android.Runtime.JNIEnv.CreateInstance ("mono/com/ralvato/soma/BannerStateListenerImplementor", "()V", new global::Android.Runtime.JValue[0]), global::Android.Runtime.JniHandleOwnership.TransferLocalRef)
 		{
 			this.sender = sender;
 		}

@@ -8,7 +8,7 @@ using Com.Ralvato.Soma.Internal.Statemachine;
 namespace Com.Ralvato.Soma
 {
 	[Register ("com/ralvato/soma/BannerView", DoNotGenerateAcw = true)]
-	public partial class BannerView : Android.Widget.RelativeLayout, IAdDownloaderInterface, IAdListenerInterface
+	public partial class BannerView : global::Android.Widget.RelativeLayout, IAdDownloaderInterface, IAdListenerInterface
 	{
 		/// <summary>
 		/// These values must match the Java constants of the same names, because both sides

@@ -9,7 +9,7 @@ namespace Com.Ralvato.Soma
 		/// This type binds a Java inner class, and the Java type itself is not generated here.
 		/// </summary>
 		[Register ("com/ralvato/soma/BannerView$BannerHandler", DoNotGenerateAcw = true)]
-		public abstract class BannerHandler : Android.OS.Handler
+		public abstract class BannerHandler : global::Android.OS.Handler
 		{
 			static IntPtr mParentRef_jfieldId;
 

@@ -10,7 +10,7 @@ namespace Com.Ralvato.Soma
 		/// created from managed code.
 		/// </summary>
 		[Register ("com/ralvato/soma/BannerView$ExpandAnimation", DoNotGenerateAcw = true)]
-		public class ExpandAnimation : Android.Views.Animations.Animation
+		public class ExpandAnimation : global::Android.Views.Animations.Animation
 		{
 			protected ExpandAnimation (IntPtr handle, JniHandleOwnership transfer) : base (handle, transfer)
 			{

@@ -7,7 +7,7 @@ namespace Com.Ralvato.Soma {
 	/// strings name the connector methods in the invoker type of the RalvatoAndroidBinding assembly.
 	/// </summary>
 	[global::Android.Runtime.Register("com/ralvato/soma/AdDownloaderInterface", "", "Com.Ralvato.Soma.IAdDownloaderInterfaceInvoker")]
-	public interface IAdDownloaderInterface : global::Android.Runtime.IJavaObject, global::System.IDisposable {
+	public partial interface IAdDownloaderInterface : global::Android.Runtime.IJavaObject, global::System.IDisposable {
 
 		/// <summary>
 		/// Maps onto the getAdSettings/setAdSettings pair; each access makes a JNI call and does

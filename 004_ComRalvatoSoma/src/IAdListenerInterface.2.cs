@@ -7,7 +7,7 @@ namespace Com.Ralvato.Soma {
 	/// Callback interface that managed code implements to receive ad results.
 	/// </summary>
 	[global::Android.Runtime.Register("com/ralvato/soma/AdListenerInterface", "", "Com.Ralvato.Soma.IAdListenerInterfaceInvoker")]
-	public interface IAdListenerInterface : global::Android.Runtime.IJavaObject, global::System.IDisposable {
+	public partial interface IAdListenerInterface : global::Android.Runtime.IJavaObject, global::System.IDisposable {
 
 		/// <summary>
 		/// p0 is the downloader that raised the callback, and p1 is the banner it received.

@@ -1,7 +1,6 @@
 using Android.Runtime;
 using Java.Lang;
 
-using Com.Ralvato.Soma.Exception;
 
 namespace Com.Ralvato.Soma
 {   

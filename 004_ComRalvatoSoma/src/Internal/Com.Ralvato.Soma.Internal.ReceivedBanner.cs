@@ -8,7 +8,7 @@ namespace Com.Ralvato.Soma.Internal {
 
 	// Metadata.xml XPath class reference: path="/api/package[@name='com.ralvato.soma.internal']/class[@name='ReceivedBanner']"
 	[global::Android.Runtime.Register ("com/ralvato/soma/internal/ReceivedBanner", DoNotGenerateAcw=true)]
-	public class ReceivedBanner : global::Java.Lang.Object, global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface {
+	public class ReceivedBanner : global::Java.Lang.Object, global::Com.Ralvato.Soma.IReceivedBannerInterface {
 		internal static IntPtr java_class_handle;
 		/// <summary>
 		/// FindClass fills java_class_handle on first use and returns the cached handle afterwards.
@@ -244,7 +244,7 @@ namespace Com.Ralvato.Soma.Internal {
 			global::Com.Ralvato.Soma.Internal.ReceivedBanner __this = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.Internal.ReceivedBanner> (native__this, JniHandleOwnership.DoNotTransfer);
 			// The managed list is turned into a Java list handle that Java receives as the return
 			// value.
-			return Android.Runtime.JavaList<string>.ToLocalJniHandle (__this.Beacons);
+			return global::Android.Runtime.JavaList<string>.ToLocalJniHandle (__this.Beacons);
 		}
 
 		static Delegate cb_setBeacons_Ljava_util_List_;
@@ -260,7 +260,7 @@ namespace Com.Ralvato.Soma.Internal {
 			global::Com.Ralvato.Soma.Internal.ReceivedBanner __this = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.Internal.ReceivedBanner> (native__this, JniHandleOwnership.DoNotTransfer);
 			// The incoming Java list is wrapped as IList<string> and is not copied, so later
 			// changes on the Java side can show through this list.
-			System.Collections.Generic.IList<string> p0 = Android.Runtime.JavaList<string>.FromJniHandle (native_p0, JniHandleOwnership.DoNotTransfer);
+			System.Collections.Generic.IList<string> p0 = global::Android.Runtime.JavaList<string>.FromJniHandle (native_p0, JniHandleOwnership.DoNotTransfer);
 			__this.Beacons = p0;
 		}
 
@@ -274,9 +274,9 @@ namespace Com.Ralvato.Soma.Internal {
 				if (id_getBeacons == IntPtr.Zero)
 					id_getBeacons = JNIEnv.GetMethodID (class_ref, "getBeacons", "()Ljava/util/List;");
 				if (GetType () == ThresholdType)
-					return Android.Runtime.JavaList<string>.FromJniHandle (JNIEnv.CallObjectMethod  (Handle, id_getBeacons), JniHandleOwnership.TransferLocalRef);
+					return global::Android.Runtime.JavaList<string>.FromJniHandle (JNIEnv.CallObjectMethod  (Handle, id_getBeacons), JniHandleOwnership.TransferLocalRef);
 				else
-					return Android.Runtime.JavaList<string>.FromJniHandle (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, id_getBeacons), JniHandleOwnership.TransferLocalRef);
+					return global::Android.Runtime.JavaList<string>.FromJniHandle (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, id_getBeacons), JniHandleOwnership.TransferLocalRef);
 			}
 			// Metadata.xml XPath method reference: path="/api/package[@name='com.ralvato.soma.internal']/class[@name='ReceivedBanner']/method[@name='setBeacons' and count(parameter)=1 and parameter[1][@type='java.util.List&lt;java.lang.String&gt;']]"
 			[Register ("setBeacons", "(Ljava/util/List;)V", "GetSetBeacons_Ljava_util_List_Handler")]
@@ -284,7 +284,7 @@ namespace Com.Ralvato.Soma.Internal {
 				const string __id = "setBeacons.(Ljava/util/List;)V";
 				if (id_setBeacons_Ljava_util_List_ == IntPtr.Zero)
 					id_setBeacons_Ljava_util_List_ = JNIEnv.GetMethodID (class_ref, "setBeacons", "(Ljava/util/List;)V");
-				IntPtr native_value = Android.Runtime.JavaList<string>.ToLocalJniHandle (value);
+				IntPtr native_value = global::Android.Runtime.JavaList<string>.ToLocalJniHandle (value);
 				if (GetType () == ThresholdType)
 					JNIEnv.CallVoidMethod  (Handle, id_setBeacons_Ljava_util_List_, new JValue ((IJavaObject) global::Java.Interop.JavaObjectExtensions.ToInteroperableCollection<string> (value)));
 				else

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Android.Runtime;
 using Java.Interop;
-using Java.IO;
 using Com.Ralvato.Soma.Internal;
 
 namespace Com.Ralvato.Soma.Internal {

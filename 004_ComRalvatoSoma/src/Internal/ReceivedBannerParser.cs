@@ -86,7 +86,7 @@ namespace Com.Ralvato.Soma.Internal {
 
 		static IntPtr id_doParsing_Ljava_io_InputStream_;
 		[global::Android.Runtime.Register ("doParsing", "(Ljava/io/InputStream;)Lcom/ralvato/soma/ReceivedBannerInterface;", "GetDoParsing_Ljava_io_InputStream_Handler")]
-		public virtual unsafe global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface DoParsing (global::System.IO.Stream p0)
+		public virtual unsafe global::Com.Ralvato.Soma.IReceivedBannerInterface DoParsing (global::System.IO.Stream p0)
 		{
 			// Method IDs stay valid while the class is loaded, so the first lookup is cached for
 			// later calls.
@@ -95,14 +95,14 @@ namespace Com.Ralvato.Soma.Internal {
 			// Wraps the C# stream as a Java InputStream local reference that this method owns
 			// until it is deleted below.
 			IntPtr native_p0 = global::Android.Runtime.InputStreamAdapter.ToLocalJniHandle (p0);
-			global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface __ret;
+			global::Com.Ralvato.Soma.IReceivedBannerInterface __ret;
 				// Calling the Java method virtually here would dispatch back into an overriding C#
 				// subclass and recurse; only the exact bound type may use a virtual call,
 				// subclasses go through the nonvirtual call on ThresholdClass.
 				if (GetType () == ThresholdType)
-					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface> (JNIEnv.CallObjectMethod  (Handle, id_doParsing_Ljava_io_InputStream_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
+					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.IReceivedBannerInterface> (JNIEnv.CallObjectMethod  (Handle, id_doParsing_Ljava_io_InputStream_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
 				else
-					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface> (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, id_doParsing_Ljava_io_InputStream_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
+					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.IReceivedBannerInterface> (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, id_doParsing_Ljava_io_InputStream_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
 			// The local reference made for the argument is released after the call; skipping this
 			// leaks local references, which are limited per native frame.
 			JNIEnv.DeleteLocalRef (native_p0);
@@ -129,17 +129,17 @@ namespace Com.Ralvato.Soma.Internal {
 
 		static IntPtr id_doParsing_Ljava_lang_String_;
 		[global::Android.Runtime.Register ("doParsing", "(Ljava/lang/String;)Lcom/ralvato/soma/ReceivedBannerInterface;", "GetDoParsing_Ljava_lang_String_Handler")]
-		public virtual unsafe global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface DoParsing (string p0)
+		public virtual unsafe global::Com.Ralvato.Soma.IReceivedBannerInterface DoParsing (string p0)
 		{
 			if (id_doParsing_Ljava_lang_String_ == IntPtr.Zero)
 				id_doParsing_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "doParsing", "(Ljava/lang/String;)Lcom/ralvato/soma/ReceivedBannerInterface;");
 			// Copies the C# string into a new Java string that this method must delete.
 			IntPtr native_p0 = JNIEnv.NewString (p0);
-			global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface __ret;
+			global::Com.Ralvato.Soma.IReceivedBannerInterface __ret;
 				if (GetType () == ThresholdType)
-					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface> (JNIEnv.CallObjectMethod  (Handle, id_doParsing_Ljava_lang_String_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
+					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.IReceivedBannerInterface> (JNIEnv.CallObjectMethod  (Handle, id_doParsing_Ljava_lang_String_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
 				else
-					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.Internal.IReceivedBannerInterface> (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, id_doParsing_Ljava_lang_String_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
+					__ret = global::Java.Lang.Object.GetObject<global::Com.Ralvato.Soma.IReceivedBannerInterface> (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, id_doParsing_Ljava_lang_String_, new JValue (native_p0)), JniHandleOwnership.TransferLocalRef);
 			// Releases the temporary Java string, including when the call returns null.
 			JNIEnv.DeleteLocalRef (native_p0);
 			return __ret;

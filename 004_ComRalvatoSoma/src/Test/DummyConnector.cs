@@ -1,7 +1,7 @@
 namespace Com.Ralvato.Soma.Test
 {
 	using System;
-	using Android.Runtime;
+	using global::Android.Runtime;
 
 	// Metadata.xml XPath class reference: path="/api/package[@name='com.ralvato.soma.test']/class[@name='DummyConnector']"
 	[global::Android.Runtime.Register ("com/ralvato/soma/test/DummyConnector", DoNotGenerateAcw=true)]

@@ -1,11 +1,8 @@
 using System;
 using Android.Content;
-using Android.Content.PM;
 using Android.Runtime;
 using Android.Util;
 using Android.OS;
-using Org.Json;
-using Android.Text;
 namespace Com.Android.Iabhelper
 {
     /// <summary>

@@ -1,13 +1,9 @@
 using System;
 using Android.Content;
-using Android.Content.PM;
 using Android.Runtime;
 using Android.Util;
 using Java.Security;
-using Java.Security.Spec;
 using Android.OS;
-using Org.Json;
-using Android.Text;
 namespace Com.Android.Iabhelper
 {
     /// <summary>

@@ -4,7 +4,7 @@ using Android.Runtime;
 namespace Com.Ralvato.Soma.Internal.Statemachine
 {
 	// Metadata.xml XPath class reference: path="/api/package[@name='com.ralvato.soma.internal.statemachine']/class[@name='LoadingState']"
-	[Android.Runtime.Register ("com/ralvato/soma/internal/statemachine/LoadingState", DoNotGenerateAcw=true)]
+	[global::Android.Runtime.Register ("com/ralvato/soma/internal/statemachine/LoadingState", DoNotGenerateAcw=true)]
 	public class LoadingState : global::Java.Lang.Object {
 		/// <summary>
 		/// FindClass fills this on first use and returns the cached value afterwards. Every ID
@@ -398,7 +398,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 		/// State wraps the nested Java enum LoadingState$State. The constructor is internal, so
 		/// instances only come from the Java constants, ValueOf or Values.
 		/// </summary>
-		[Android.Runtime.RegisterAttribute ("com/ralvato/soma/internal/statemachine/LoadingState$State", DoNotGenerateAcw=true)]
+		[global::Android.Runtime.RegisterAttribute ("com/ralvato/soma/internal/statemachine/LoadingState$State", DoNotGenerateAcw=true)]
 		public sealed class State : global::Java.Lang.Enum {
 			/// <summary>
 			/// This class reference is cached separately from the outer LoadingState class.
@@ -430,7 +430,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 			/// </summary>
 			static IntPtr STATE_BANNERLOADING_jfieldId;
 
-			[Android.Runtime.Register ("STATE_BANNERLOADING")]
+			[global::Android.Runtime.Register ("STATE_BANNERLOADING")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.State StateBannerloading {
 				get {
 					if (STATE_BANNERLOADING_jfieldId == IntPtr.Zero)
@@ -456,7 +456,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr STATE_BLOCKED_jfieldId;
 
-			[Android.Runtime.Register ("STATE_BLOCKED")]
+			[global::Android.Runtime.Register ("STATE_BLOCKED")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.State StateBlocked {
 				get {
 					if (STATE_BLOCKED_jfieldId == IntPtr.Zero)
@@ -475,7 +475,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr STATE_IDLE_jfieldId;
 
-			[Android.Runtime.Register ("STATE_IDLE")]
+			[global::Android.Runtime.Register ("STATE_IDLE")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.State StateIdle {
 				get {
 					if (STATE_IDLE_jfieldId == IntPtr.Zero)
@@ -494,7 +494,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr STATE_XMLLOADING_jfieldId;
 
-			[Android.Runtime.Register ("STATE_XMLLOADING")]
+			[global::Android.Runtime.Register ("STATE_XMLLOADING")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.State StateXmlloading {
 				get {
 					if (STATE_XMLLOADING_jfieldId == IntPtr.Zero)
@@ -543,7 +543,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 		}
 
 		// Metadata.xml XPath class reference: path="/api/package[@name='com.ralvato.soma.internal.statemachine']/class[@name='LoadingState.Transition']"
-		[Android.Runtime.Register ("com/ralvato/soma/internal/statemachine/LoadingState$Transition", DoNotGenerateAcw=true)]
+		[global::Android.Runtime.Register ("com/ralvato/soma/internal/statemachine/LoadingState$Transition", DoNotGenerateAcw=true)]
 		public sealed class Transition : global::Java.Lang.Enum {
 
 			internal static IntPtr java_class_handle;
@@ -570,7 +570,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr TRANSITION_BLOCKLOADING_jfieldId;
 
-			[Android.Runtime.Register ("TRANSITION_BLOCKLOADING")]
+			[global::Android.Runtime.Register ("TRANSITION_BLOCKLOADING")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.Transition TransitionBlockloading {
 				get {
 					if (TRANSITION_BLOCKLOADING_jfieldId == IntPtr.Zero)
@@ -591,7 +591,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr TRANSITION_ERRORLOADING_jfieldId;
 
-			[Android.Runtime.Register ("TRANSITION_ERRORLOADING")]
+			[global::Android.Runtime.Register ("TRANSITION_ERRORLOADING")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.Transition TransitionErrorloading {
 				get {
 					if (TRANSITION_ERRORLOADING_jfieldId == IntPtr.Zero)
@@ -610,7 +610,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr TRANSITION_FINISHLOADING_jfieldId;
 
-			[Android.Runtime.Register ("TRANSITION_FINISHLOADING")]
+			[global::Android.Runtime.Register ("TRANSITION_FINISHLOADING")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.Transition TransitionFinishloading {
 				get {
 					if (TRANSITION_FINISHLOADING_jfieldId == IntPtr.Zero)
@@ -629,7 +629,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr TRANSITION_LOADBANNER_jfieldId;
 
-			[Android.Runtime.Register ("TRANSITION_LOADBANNER")]
+			[global::Android.Runtime.Register ("TRANSITION_LOADBANNER")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.Transition TransitionLoadbanner {
 				get {
 					if (TRANSITION_LOADBANNER_jfieldId == IntPtr.Zero)
@@ -648,7 +648,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr TRANSITION_LOADXML_jfieldId;
 
-			[Android.Runtime.Register ("TRANSITION_LOADXML")]
+			[global::Android.Runtime.Register ("TRANSITION_LOADXML")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.Transition TransitionLoadxml {
 				get {
 					if (TRANSITION_LOADXML_jfieldId == IntPtr.Zero)
@@ -667,7 +667,7 @@ namespace Com.Ralvato.Soma.Internal.Statemachine
 
 			static IntPtr TRANSITION_UNBLOCKLOADING_jfieldId;
 
-			[Android.Runtime.Register ("TRANSITION_UNBLOCKLOADING")]
+			[global::Android.Runtime.Register ("TRANSITION_UNBLOCKLOADING")]
 			public static global::Com.Ralvato.Soma.Internal.Statemachine.LoadingState.Transition TransitionUnblockloading {
 				get {
 					// This ID is shared by the getter and setter, and a zero value means it has
