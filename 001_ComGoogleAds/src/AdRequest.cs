@@ -51,8 +51,8 @@ namespace Com.Google.Ads {
 		[global::Android.Runtime.Register ("com/google/ads/AdRequest$ErrorCode", DoNotGenerateAcw=true)]
 		public sealed class ErrorCode : global::Java.Lang.Enum {
 
-			internal static new IntPtr java_class_handle;
-			internal static new IntPtr class_ref {
+			internal static IntPtr java_class_handle;
+			internal static IntPtr class_ref {
 				get {
 					return JNIEnv.FindClass ("com/google/ads/AdRequest$ErrorCode", ref java_class_handle);
 				}

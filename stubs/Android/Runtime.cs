@@ -42,17 +42,11 @@ namespace Android.Runtime
     /// <summary>One JNI call argument.</summary>
     public struct JValue
     {
-        public static readonly JValue Zero = new JValue(IntPtr.Zero);
-
         readonly long value;
         readonly IntPtr handle;
 
         public JValue(bool value) : this((long)(value ? 1 : 0)) { }
-        public JValue(sbyte value) : this((long)value) { }
-        public JValue(char value) : this((long)value) { }
-        public JValue(short value) : this((long)value) { }
         public JValue(int value) : this((long)value) { }
-        public JValue(float value) : this((long)BitConverter.SingleToInt32Bits(value)) { }
         public JValue(double value) : this(BitConverter.DoubleToInt64Bits(value)) { }
         public JValue(long value) { this.value = value; handle = IntPtr.Zero; }
         public JValue(IntPtr value) { this.value = 0; handle = value; }
@@ -86,7 +80,6 @@ namespace Android.Runtime
                 cachedJniClassHandle = FindClass(classname);
             return cachedJniClassHandle;
         }
-        public static IntPtr FindClass(Type type) { return IntPtr.Zero; }
 
         public static IntPtr GetMethodID(IntPtr kls, string name, string signature) { return IntPtr.Zero; }
         public static IntPtr GetStaticMethodID(IntPtr kls, string name, string signature) { return IntPtr.Zero; }
@@ -96,39 +89,30 @@ namespace Android.Runtime
         public static IntPtr NewObject(IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return IntPtr.Zero; }
         public static IntPtr CreateInstance(Type type, string signature, params JValue[] constructorParameters) { return IntPtr.Zero; }
         public static IntPtr CreateInstance(string jniClassName, string signature, params JValue[] constructorParameters) { return IntPtr.Zero; }
-        public static IntPtr CreateInstance(IntPtr jniClass, string signature, params JValue[] constructorParameters) { return IntPtr.Zero; }
 
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) { }
         public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return false; }
         public static int CallIntMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return 0; }
         public static long CallLongMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return 0; }
-        public static float CallFloatMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return 0; }
         public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod, params JValue[] parms) { return IntPtr.Zero; }
 
         public static void CallNonvirtualVoidMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { }
         public static bool CallNonvirtualBooleanMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return false; }
         public static int CallNonvirtualIntMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
         public static long CallNonvirtualLongMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
-        public static float CallNonvirtualFloatMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
         public static IntPtr CallNonvirtualObjectMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return IntPtr.Zero; }
 
         public static void CallStaticVoidMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) { }
         public static bool CallStaticBooleanMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return false; }
-        public static int CallStaticIntMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return 0; }
         public static IntPtr CallStaticObjectMethod(IntPtr jclass, IntPtr jmethod, params JValue[] parms) { return IntPtr.Zero; }
 
         public static bool GetBooleanField(IntPtr jobject, IntPtr jfieldID) { return false; }
-        public static int GetIntField(IntPtr jobject, IntPtr jfieldID) { return 0; }
         public static IntPtr GetObjectField(IntPtr jobject, IntPtr jfieldID) { return IntPtr.Zero; }
         public static int GetStaticIntField(IntPtr jclass, IntPtr jfieldID) { return 0; }
-        public static bool GetStaticBooleanField(IntPtr jclass, IntPtr jfieldID) { return false; }
         public static IntPtr GetStaticObjectField(IntPtr jclass, IntPtr jfieldID) { return IntPtr.Zero; }
 
         public static void SetField(IntPtr jobject, IntPtr jfieldID, bool val) { }
-        public static void SetField(IntPtr jobject, IntPtr jfieldID, int val) { }
         public static void SetField(IntPtr jobject, IntPtr jfieldID, IntPtr val) { }
-        public static void SetStaticField(IntPtr jclass, IntPtr jfieldID, bool val) { }
-        public static void SetStaticField(IntPtr jclass, IntPtr jfieldID, int val) { }
         public static void SetStaticField(IntPtr jclass, IntPtr jfieldID, IntPtr val) { }
 
         public static IntPtr NewString(string text) { return IntPtr.Zero; }
@@ -220,19 +204,6 @@ namespace Java.Interop
                 for (int i = 0; i < packages.Length; i++)
                     TypeManager.packages[packages[i]] = lookups[i];
             }
-        }
-
-        /// <summary>Finds the managed type of a Java class in its package's lookup.</summary>
-        public static Type GetJavaToManagedType(string javaClass)
-        {
-            int slash = javaClass.LastIndexOf('/');
-            Converter<string, Type> lookup;
-            lock (packages)
-            {
-                if (slash < 0 || !packages.TryGetValue(javaClass.Substring(0, slash), out lookup))
-                    return null;
-            }
-            return lookup(javaClass);
         }
 
         /// <summary>Each mapping is "javaName:ManagedType".</summary>

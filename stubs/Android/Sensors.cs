@@ -23,7 +23,7 @@ namespace Microsoft.Devices.Sensors
         public T SensorReading { get; set; }
     }
 
-    public sealed class Accelerometer : IDisposable
+    public sealed class Accelerometer
     {
         const float StandardGravity = 9.80665f;
 
@@ -32,10 +32,6 @@ namespace Microsoft.Devices.Sensors
         public static bool IsSupported { get { return true; } }
 
         public TimeSpan TimeBetweenUpdates { get; set; } = TimeSpan.FromMilliseconds(20);
-
-        public bool IsDataValid { get; private set; }
-
-        public AccelerometerReading CurrentValue { get; private set; }
 
         public event EventHandler<SensorReadingEventArgs<AccelerometerReading>> CurrentValueChanged;
 
@@ -54,16 +50,9 @@ namespace Microsoft.Devices.Sensors
             }
         }
 
-        public void Dispose()
-        {
-            Stop();
-        }
-
         void Report()
         {
             var reading = new AccelerometerReading { Acceleration = new Vector3(0, 0, StandardGravity), Timestamp = DateTimeOffset.Now };
-            CurrentValue = reading;
-            IsDataValid = true;
             var handler = CurrentValueChanged;
             if (handler != null)
                 handler(this, new SensorReadingEventArgs<AccelerometerReading> { SensorReading = reading });
