@@ -122,18 +122,18 @@ namespace ZoomShell
 			Screen nextScreen = null;
 			switch (e.ExitRequestType)
 			{
-				case ExitRequestType.NextScreen:
+				case ExitRequestType.MainMenu:
 					nextScreen = CreateMainMenuScreen();
 					break;
-				case ExitRequestType.PreviousScreen:
+				case ExitRequestType.Title:
 					nextScreen = CreateTitleScreen();
 					break;
-				case ExitRequestType.Exit:
+				case ExitRequestType.Dashboard:
 					// Exit leaves nextScreen null, so the calling screen is then removed with no
 					// replacement.
 					Exit();
 					break;
-				case ExitRequestType.Custom:
+				case ExitRequestType.Screen:
 					nextScreen = e.Screen;
 					break;
 			}

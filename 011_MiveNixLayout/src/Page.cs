@@ -73,7 +73,7 @@ namespace MiveNix.Layout
             _scrollViewer.Children.Add(_groupStackPanel);
             Children.Add(_scrollViewer);
             // The scrollbar is shown only when the platform reports touch input.
-            _scrollBarEnabled = ServiceCache<PlatformServices>.Get(layer.Screen.ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.TouchInput);
+            _scrollBarEnabled = ServiceCache<PlatformServices>.Get(layer.Screen.ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.Touch);
         }
 
         public float ScrollOffsetY
@@ -741,12 +741,12 @@ namespace MiveNix.Layout
             if (SubPage != null)
             {
                 ServiceCache<SoundManager>.Get(ScreenLayer.Screen.ScreenManager.Game).
-                    PlayEffect("menuPage", SoundEffectPlayFlags.Interruptable);
+                    PlayEffect("menuPage", SoundEffectPlayFlags.None);
             }
             else
             {
                 ServiceCache<SoundManager>.Get(ScreenLayer.Screen.ScreenManager.Game).
-                    PlayEffect("menuButton", SoundEffectPlayFlags.Interruptable);
+                    PlayEffect("menuButton", SoundEffectPlayFlags.None);
             }
         }
 

@@ -436,7 +436,7 @@ namespace MiveNix.Layout
         public override bool OnPreviewBeginAction(InputMapper sender, ActionEventArgs e)
         {
 
-            if (ServiceCache<PlatformServices>.Get(ScreenLayer.Screen.ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.KeyboardPresent))
+            if (ServiceCache<PlatformServices>.Get(ScreenLayer.Screen.ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.Keyboard))
             {
                 KeyboardNavigationMode = true;
             }

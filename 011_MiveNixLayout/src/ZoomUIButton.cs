@@ -80,7 +80,7 @@ namespace MiveNix.Layout
             {
                 // SkipIfPlaying stops repeated presses from stacking the same sound; plays at half
                 // volume.
-                ServiceCache<SoundManager>.Get(ScreenLayer.Screen.ScreenManager.Game).PlayEffect("menuButton", SoundEffectPlayFlags.SkipIfPlaying, 0.5f);
+                ServiceCache<SoundManager>.Get(ScreenLayer.Screen.ScreenManager.Game).PlayEffect("menuButton", SoundEffectPlayFlags.None, 0.5f);
             }
         }
         protected virtual void OnPressed()

@@ -61,17 +61,17 @@ namespace MiveNix.Layout
                 {
                     case "WINDOWS":
                         // WINDOWS excludes both Windows and iOS.
-                        include = platformServices.Platform != RuntimePlatform.Windows &&
-                                    platformServices.Platform != RuntimePlatform.iOS;
+                        include = platformServices.Platform != RuntimePlatform.WINDOWS &&
+                                    platformServices.Platform != RuntimePlatform.IOS;
                         break;
                     case "WINDOWS_PHONE":
-                        include = platformServices.Platform != RuntimePlatform.WindowsPhone;
+                        include = platformServices.Platform != RuntimePlatform.WINDOWS_PHONE;
                         break;
                     case "ANDROID":
-                        include = platformServices.Platform != RuntimePlatform.Android;
+                        include = platformServices.Platform != RuntimePlatform.ANDROID;
                         break;
                     case "IOS":
-                        include = platformServices.Platform != RuntimePlatform.iOS;
+                        include = platformServices.Platform != RuntimePlatform.IOS;
                         break;
                 }
             }

@@ -44,7 +44,7 @@ namespace MiveNix.Layout
 
         protected virtual void OnZoomUIExit(object sender, EventArgs e)
         {
-            OnExitRequested(new ExitRequestEventArgs(ExitRequestType.DiscardChanges));
+            OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Remove));
         }
 
         /// <summary>

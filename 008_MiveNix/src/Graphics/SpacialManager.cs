@@ -96,7 +96,7 @@ namespace MiveNix.Graphics
 
 			// With no ad height, gameplay is top-aligned. Otherwise the platform flag picks
 			// Middle, and without it the alignment is Bottom.
-			var vAlign = DrawingContext.MinimumNonGameSpace.Height == 0 ? Layout.VerticalAlignment.Top : platSvcs.IsFeatureEnabled(PlatformFeatures.ApplyMinimumAdSpaceBottom) ? Layout.VerticalAlignment.Middle : VerticalAlignment.Bottom;
+			var vAlign = DrawingContext.MinimumNonGameSpace.Height == 0 ? Layout.VerticalAlignment.Top : platSvcs.IsFeatureEnabled(PlatformFeatures.ApplyMinimumAdSpaceBottom) ? Layout.VerticalAlignment.Center : VerticalAlignment.Bottom;
 			var clipOrigin = Vector2.Zero;
 			if (platSvcs.IsFeatureEnabled(PlatformFeatures.ClipTop80Pixels))
 				clipOrigin = new Vector2(0, 80);

@@ -53,14 +53,14 @@ namespace MiveNix.Layout
             // assume a size of infinity unless we find out otherwise
             Vector2 frameworkLimitedSize = new Vector2(float.PositiveInfinity);
             // if we stretch horizontally then we're limited to the available width
-            if (this.HorizontalAlignment == Layout.Alignment.Stretch)
+            if (this.HorizontalAlignment == Layout.HorizontalAlignment.Stretch)
             {
                 // Only a stretched border is bound by the parent's space; otherwise it may grow to
                 // fit its children.
                 frameworkLimitedSize.X = availableSize.X;
             }
             // if we stretch vertically then we're limited to the available height
-            if (this.VerticalAlignment == Layout.Alignment.Stretch)
+            if (this.VerticalAlignment == Layout.VerticalAlignment.Stretch)
             {
                 frameworkLimitedSize.Y = availableSize.Y;
             }

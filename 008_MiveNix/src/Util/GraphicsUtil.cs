@@ -5,6 +5,18 @@ using Microsoft.Xna.Framework.Graphics;
 namespace MiveNix.Util {
     public static class GraphicsUtil {
 
+        /// <summary>
+        /// Draws a texture region through a 2D transform: the matrix is split into translation,
+        /// rotation and scale, and the origin is the point of the region that the transform places.
+        /// </summary>
+        public static void Draw(this SpriteBatch spriteBatch, Texture2D texture, Rectangle sourceRect, Color color, Vector2 origin, ref Matrix transform, SpriteEffects effects, float layerDepth) {
+            Vector2 position;
+            float rotation;
+            Vector2 scale;
+            MathUtil.DecomposeMatrix(ref transform, out position, out rotation, out scale);
+            spriteBatch.Draw(texture, position, sourceRect, color, rotation, origin, scale, effects, layerDepth);
+        }
+
         public static void Draw(this SpriteBatch spriteBatch, Texture2D texture, Rectangle dest, BoundingRect? sourceRect, Color color) {
 
             BoundingRect srcRect;

@@ -26,10 +26,10 @@ namespace ZoomShell.Effects
 
             Matrix transform = Matrix.Identity;
 
-            ScreenManager.DrawingContext.Draw(frame1, Color.White, ref transform);
+            ScreenManager.DrawingContext.Draw(ref frame1, Color.White, ref transform);
             // At EffectiveProgress 0 the second frame is invisible; at 1 it fully covers the
             // first.
-            ScreenManager.DrawingContext.Draw(frame2, Color.White * EffectiveProgress, ref transform);
+            ScreenManager.DrawingContext.Draw(ref frame2, Color.White * EffectiveProgress, ref transform);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace ZoomShell.Effects
 
             // The colour is premultiplied by Alpha, so values outside 0..1 give an out-of-range
             // tint.
-            ScreenLayer.Screen.ScreenManager.DrawingContext.Draw(frame1, Color.White * Alpha, ref transform);
+            ScreenLayer.Screen.ScreenManager.DrawingContext.Draw(ref frame1, Color.White * Alpha, ref transform);
         }
     }
 }

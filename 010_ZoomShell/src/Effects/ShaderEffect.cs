@@ -118,7 +118,7 @@ namespace ZoomShell.Effects
             Frame frame = new Frame(texture);
 
             Matrix transform = Matrix.Identity;
-            ScreenLayer.Screen.ScreenManager.DrawingContext.Draw(frame, _effect, Microsoft.Xna.Framework.Color.White, ref transform);
+            ScreenLayer.Screen.ScreenManager.DrawingContext.Draw(ref frame, _effect, Microsoft.Xna.Framework.Color.White, ref transform);
         }
     }
 }

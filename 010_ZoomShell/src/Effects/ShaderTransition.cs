@@ -115,7 +115,7 @@ namespace ZoomShell.Effects
             Frame firstFrame = new Frame(tex);
 
             Matrix transform = Matrix.Identity;           
-            ScreenManager.DrawingContext.Draw(firstFrame, _effect, Microsoft.Xna.Framework.Color.White, ref transform);
+            ScreenManager.DrawingContext.Draw(ref firstFrame, _effect, Microsoft.Xna.Framework.Color.White, ref transform);
         }
 
         /// <summary>

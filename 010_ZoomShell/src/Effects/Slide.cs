@@ -85,8 +85,8 @@ namespace ZoomShell.Effects
             Matrix transform = Matrix.CreateTranslation(pos.X, pos.Y, 0);
             Matrix transform2 = Matrix.CreateTranslation(pos2.X, pos2.Y, 0);
 
-            ScreenManager.DrawingContext.Draw(frame1, Color.White, ref transform);
-            ScreenManager.DrawingContext.Draw(frame2, Color.White, ref transform2);
+            ScreenManager.DrawingContext.Draw(ref frame1, Color.White, ref transform);
+            ScreenManager.DrawingContext.Draw(ref frame2, Color.White, ref transform2);
         }
     }
 }

@@ -24,13 +24,13 @@ namespace ZoomShell.Effects
 
             Matrix matrix = Matrix.Identity;
 
-            ScreenManager.DrawingContext.Draw(popUpFrame, Color.White, ref matrix);
+            ScreenManager.DrawingContext.Draw(ref popUpFrame, Color.White, ref matrix);
 
             // Scaling happens before the translation, so the scale is about the frame's own
             // origin. The result is then moved by half the second texture's size. Width / 2 is
             // integer division.
             matrix = Matrix.CreateScale(EffectiveProgress) * Matrix.CreateTranslation(new Vector3(texture2.Width / 2, texture2.Height / 2, 0));
-            ScreenManager.DrawingContext.Draw(baseFrame, Color.White, ref matrix);
+            ScreenManager.DrawingContext.Draw(ref baseFrame, Color.White, ref matrix);
         }
     }
 }

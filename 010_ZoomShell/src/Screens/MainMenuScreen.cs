@@ -45,7 +45,7 @@ namespace ZoomShell.Screens
 			// Null, the default, means no music is played; derived screens override the property
 			// to supply an asset.
 			if (BackgroundMusicEffectAsset != null)
-				((ZoomGame)ScreenManager.Game).SoundManager.PlayEffect(BackgroundMusicEffectAsset, SoundEffectPlayFlags.InfiniteLoop, 0.5f);
+				((ZoomGame)ScreenManager.Game).SoundManager.PlayEffect(BackgroundMusicEffectAsset, SoundEffectPlayFlags.Loop, 0.5f);
 		}
 
         protected virtual string BackgroundMusicEffectAsset
@@ -90,7 +90,7 @@ namespace ZoomShell.Screens
                 ((ZoomGame)ScreenManager.Game).TransitionToScreen(null, _mainMenuUI);
                 // A plain exit from the menu UI is mapped to PreviousScreen, which the game turns
                 // into the title screen.
-                _mainMenuUI.ExitRequested += (s, e) => OnExitRequested(new ExitRequestEventArgs(ExitRequestType.PreviousScreen));
+                _mainMenuUI.ExitRequested += (s, e) => OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Title));
 				_mainMenuUI.RequestExitCalled += (s, e) => OnExitRequested(e);
 			}
 			base.OnUpdate(time);

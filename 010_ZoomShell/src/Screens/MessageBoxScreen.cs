@@ -106,7 +106,7 @@ namespace ZoomShell.Screens
 		{
 			// Button dismissal is allowed when no timer exists yet or when the delay timer reports
 			// On for player one; tap dismissal ignores this check.
-			if (_delayTimer == null || (_delayTimer.State == ClockState.On && e.GamePad.Slot == PlayerSlot.One))
+			if (_delayTimer == null || (_delayTimer.State == ClockState.Playing && e.GamePad.Slot == PlayerSlot.First))
 				if (e.Action.Name == "Start" || e.Action.Name == "A" || e.Action.Name == "B")
 					Dismiss();
 			base.OnEndAction(sender, e);
@@ -149,7 +149,7 @@ namespace ZoomShell.Screens
 			
 			// The timer is recreated on each activation, so Delay must be set before Show to take
 			// effect.
-			_delayTimer = new Timer(ClockManager, Delay, true);
+			_delayTimer = new Timer(ClockManager, Delay, true, null);
 		}
 
 		protected override void OnDeactivated()

@@ -75,9 +75,9 @@ namespace ZoomShell.Screens
 		protected override void OnUpdate(GameEngineTime time)
 		{
 			// The result is not used; only the two flags decide when to exit.
-			bool anyPlayer = ServiceCache<IInputManager>.Get(ScreenManager.Game).GamePads.Any;
+			bool anyPlayer = ServiceCache<IInputManager>.Get(ScreenManager.Game).GamePads.Any != null;
 			if (_contentLoaded && _minLimitReached)
-				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.PreviousScreen));
+				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Title));
 			base.OnUpdate(time);
 		}
 		

@@ -62,7 +62,7 @@ namespace ZoomShell.Screens
 			// Whoever taps becomes the first player for later input handling.
 			ServiceCache<IInputManager>.Get(ScreenManager.Game).FirstPlayer = PlayerIndexEx.One;
 			// Only leaves for the main menu when the ZoomUI is not attached elsewhere.
-			if (ZoomUI.Parent == null) OnExitRequested(new ExitRequestEventArgs(ExitRequestType.NextScreen));
+			if (ZoomUI.Parent == null) OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
 
 
 			base.OnTap(position, timeStamp);
