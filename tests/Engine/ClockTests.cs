@@ -64,9 +64,9 @@ namespace Tests.Engine
             var animation = new FloatFromToAnimation(manager) { From = 0, To = 1, Duration = 1, BeginOffset = 0.5, Apply = values.Add };
             animation.Start();
 
-            Advance(manager, 0.25, 2);
-            Assert.Empty(values);
             Advance(manager, 0.25, 1);
+            Assert.Empty(values);
+            Advance(manager, 0.5, 1);
             Assert.Equal(0.25f, values[values.Count - 1], 3);
 
             animation.Pause();
