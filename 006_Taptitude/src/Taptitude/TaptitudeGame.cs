@@ -28,7 +28,7 @@ using MiveNix.Layout;
 using MiveNix.Screens;
 using MiveNix.Storage;
 using MiveNix.Util;
-using MiveNix.Util.Settings;
+using static MiveNix.Util.Settings;
 using TalreRia;
 using ZoomShell;
 using Newtonsoft.Json;

@@ -56,6 +56,7 @@ namespace Taptitude.Layout
 
         private float _lastLevelSelectOffsetY = -1.0f;
 
+#if REPEAT_OF_TaptitudeZoomUIBuilder_10 // .10.cs holds CoinIcon and CreditIcon with loading on first use
         public MiveNix.Graphics.Frame CoinIcon
         {
             get { return _coin; }
@@ -65,6 +66,7 @@ namespace Taptitude.Layout
         {
             get { return _credit; }
         }
+#endif
 
         private DateTime _lastRewardsCall = DateTime.MinValue;
 

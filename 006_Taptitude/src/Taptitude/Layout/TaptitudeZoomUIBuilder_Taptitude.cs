@@ -18,6 +18,7 @@ namespace Taptitude.Layout
 {
 	public partial class TaptitudeZoomUIBuilder
 	{
+#if REPEAT_OF_TaptitudeZoomUIBuilder_cs // TaptitudeZoomUIBuilder.cs declares LeaderboardPageType
 		public enum LeaderboardPageType
 		{
 			Local,
@@ -25,6 +26,7 @@ namespace Taptitude.Layout
 			World,
 			Weekly
 		}
+#endif
 
 		private void BuildUpgradeInfoPage(ScreenLayer layer, LevelDescriptor lvl, UpgradeInventoryService inventory, UpgradeStoreZoomUIButton upgradeSubpageButton, int cost, bool forSale, Upgrade upgrade, Frame upgradeIcon, ZoomUIParser parser, object parsingContext)
 		{

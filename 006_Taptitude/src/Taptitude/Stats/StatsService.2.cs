@@ -21,7 +21,9 @@ namespace Taptitude.Stats
         public bool IsLoaded { get; private set; }
         public TaptitudeGame TaptitudeGame { get; private set; }
 
+#if REPEAT_OF_StatsService_cs // StatDeltas is declared in StatsService.cs
         private Dictionary<Stat, double> StatDeltas { get; set; }
+#endif
         #endregion
 
         //you'll want to make an add you can use to add new stats to the service easily

@@ -177,6 +177,7 @@ namespace Taptitude.Storage
         }
     }
 
+#if REPEAT_OF_IDataContext_cs // IDataContext.cs holds the interface every implementer fits; only CloudStorageManager has StorageChanged
     /// <summary>
     /// When a stroage system is visible by the IDataContext when loading or saving,
     /// then save off root in a seperate document.
@@ -187,4 +188,5 @@ namespace Taptitude.Storage
         void Load(XElement root);
         event EventHandler StorageChanged;
     }
+#endif
 }
