@@ -58,7 +58,7 @@ namespace Taptitude.Layout
                     Color = Color,
                     Text = _text,
                     HorizontalAlignment = TextHorizontalAlignment.Left,
-                    VerticalAlignment = TextVerticalAlignment.Middle,
+                    VerticalAlignment = TextVerticalAlignment.Center,
                 };
 
                 foreach (TextSprite currentSprite in textSprite.DecomposeCharacters())

@@ -35,13 +35,13 @@ namespace Taptitude.Layout
 			var flamesPanel = new StackPanel ();
 			flamesPanel.Orientation = Orientation.Horizontal; 
 			flamesPanel.HorizontalAlignment = HorizontalAlignment.Right;
-			flamesPanel.VerticalAlignment = VerticalAlignment.Middle; 
+			flamesPanel.VerticalAlignment = VerticalAlignment.Center; 
 			flamesPanel.Margin = new Thickness(0, 0, 30, 0);
 			
 			// List the index of all flames progressively - using on, and off flames.
 			for (var i = 0; i < _maxFlames; i++) {
 				var image = new Image() { 
-					VerticalAlignment = VerticalAlignment.Middle, 
+					VerticalAlignment = VerticalAlignment.Center, 
 					HorizontalAlignment = HorizontalAlignment.Right, 
 					Color = Color.White * 0.0f,
 					Frame = new Frame(_content.Load<Texture2D>("Icons\\hot")),

@@ -113,7 +113,7 @@ namespace Taptitude.Layout
             _sliderElement = new StackPanel()
             {
                 Orientation = Orientation.Horizontal,
-                VerticalAlignment = VerticalAlignment.Middle,
+                VerticalAlignment = VerticalAlignment.Center,
                 HorizontalAlignment = HorizontalAlignment.Stretch,
                 Margin = new Thickness(0, 00, 40, 0),
                 Width = _sliderWidth,
@@ -128,7 +128,7 @@ namespace Taptitude.Layout
                         Margin = new Thickness(-60, -30, 15, 0),
                         Width=40,
                         Height=40,
-                        VerticalAlignment = VerticalAlignment.Middle,
+                        VerticalAlignment = VerticalAlignment.Center,
  SuperText =
                         "<Text Align=\"Center\" Font=\"Fonts\\TaptitudeZoomUI\" Color=\"White\" Scale=\"1.0\">-</Text>"
 
@@ -187,7 +187,7 @@ namespace Taptitude.Layout
                         Margin = new Thickness(15, -30, 0, 0),
                         Width = 40,
                         Height = 40,
-                        VerticalAlignment = VerticalAlignment.Middle,
+                        VerticalAlignment = VerticalAlignment.Center,
                         SuperText =
                          "<Text Align=\"Center\" Font=\"Fonts\\TaptitudeZoomUI\" Color=\"White\" Scale=\"1.0\">+</Text>"
                     };

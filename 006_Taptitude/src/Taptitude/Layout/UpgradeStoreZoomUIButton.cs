@@ -108,11 +108,11 @@ namespace Taptitude.Layout
                      Frame = starIcon,
                      Width = 28.5f,
                      Height = 28.5f,
-                     VerticalAlignment = VerticalAlignment.Middle
+                     VerticalAlignment = VerticalAlignment.Center
                  };
                  StarText = new TextBlock(font)
                  {
-                     VerticalAlignment = VerticalAlignment.Middle,
+                     VerticalAlignment = VerticalAlignment.Center,
                      Margin = new Thickness(5, 0, 0, 0),
                      Text = "x " + string.Format("{0:n0}", starCount),
                      Scale = new Vector2(0.5f),
@@ -142,11 +142,11 @@ namespace Taptitude.Layout
                     Frame = creditIcon,
                     Width = 28.5f,
                     Height = 28.5f,
-                    VerticalAlignment = VerticalAlignment.Middle
+                    VerticalAlignment = VerticalAlignment.Center
                 };
                 CreditText = new TextBlock(font)
                 {
-                    VerticalAlignment = VerticalAlignment.Middle,
+                    VerticalAlignment = VerticalAlignment.Center,
                     Margin = new Thickness(5, 0, 0, 0),
                     Text = "x " + string.Format("{0:n0}", creditCount),
                     Scale = new Vector2(0.5f),
@@ -173,11 +173,11 @@ namespace Taptitude.Layout
                     Frame = coinIcon,
                     Width = 28.5f,
                     Height = 28.5f,
-                    VerticalAlignment = VerticalAlignment.Middle
+                    VerticalAlignment = VerticalAlignment.Center
                 };
                 CoinText = new TextBlock(font)
                 {
-                    VerticalAlignment = VerticalAlignment.Middle,
+                    VerticalAlignment = VerticalAlignment.Center,
                     Margin = new Thickness(5, 0, 0, 0),
                     Text = "x " + string.Format("{0:n0}", coinCount),
                     Scale = new Vector2(0.5f),
@@ -203,7 +203,7 @@ namespace Taptitude.Layout
             {
                 Orientation = Orientation.Horizontal,
                 HorizontalAlignment = HorizontalAlignment.Right,
-                VerticalAlignment=VerticalAlignment.Middle,
+                VerticalAlignment=VerticalAlignment.Center,
                 Margin=new Thickness(0,0,30,0)
             };
 
@@ -214,7 +214,7 @@ namespace Taptitude.Layout
             {
                 Image statusImage = new Image()
                 {
-                    VerticalAlignment = VerticalAlignment.Middle,
+                    VerticalAlignment = VerticalAlignment.Center,
                     HorizontalAlignment = HorizontalAlignment.Right,
                     Color = Color.White * 0,
                     Margin=new Thickness(-10,0,10,0)
@@ -281,7 +281,7 @@ namespace Taptitude.Layout
 
                 _quantityText = new TextBlock(this.TextBlock.Font)
                 {
-                    VerticalAlignment = VerticalAlignment.Middle,
+                    VerticalAlignment = VerticalAlignment.Center,
                     HorizontalAlignment = HorizontalAlignment.Stretch,
                     Margin = new Thickness(10, 0, 40, 0),
                     Text = text,
@@ -334,7 +334,7 @@ namespace Taptitude.Layout
                 string text = value ? "On" : "Off";
                 _onOff = new TextBlock(this.TextBlock.Font)
                 {
-                    VerticalAlignment = VerticalAlignment.Middle,
+                    VerticalAlignment = VerticalAlignment.Center,
                     HorizontalAlignment = HorizontalAlignment.Right,
                     Margin = new Thickness(10, 0, 40, 0),
                     Text = text,
