@@ -454,6 +454,7 @@ namespace Taptitude.Layout
             return totalsItem;;
         }
         
+#if REPEAT_OF_TaptitudeZoomUIBuilder_Taptitude // the copy in TaptitudeZoomUIBuilder_Taptitude.cs is built: it confirms, spends and awards through members that exist
         public UpgradeStoreZoomUIButton BuildPurchaseWithCreditsButton(ScreenLayer layer, string itemId, 
             Func<int> creditCost, Frame itemIcon, Func<List<TalreRia.RedeemAsset>> rewards, Action onPurchase)
         {
@@ -498,6 +499,7 @@ namespace Taptitude.Layout
             return purchaseCredits;
         }
         
+#endif
         private Page BuildStoreInformationPage(ScreenLayer layer)
         {
             var page = new Page(layer, "Credits");

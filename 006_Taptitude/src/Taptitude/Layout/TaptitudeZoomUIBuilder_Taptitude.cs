@@ -32,7 +32,7 @@ namespace Taptitude.Layout
 		{
 			UpgradeState upgradeState = upgrade.GetUpgradeState(lvl.ID);
 			Page upgradeInfoPage = new Page(layer, upgrade.DisplayName);
-			Group group = new Group(layer, base.TaptitudeGame.ZoomUIFont);
+			Group group = new Group(layer, this.TaptitudeGame.ZoomUIFont);
 			upgradeInfoPage.AddGroup(group);
 			Action onPurchased = delegate
 			{
@@ -47,7 +47,7 @@ namespace Taptitude.Layout
 			// the toggle, quantity and sell controls.
 			if (!upgradeState.IsPurchased && !upgrade.IsConsumable)
 			{
-				StoreService storeService = ServiceCache<StoreService>.Get(base.TaptitudeGame);
+				StoreService storeService = ServiceCache<StoreService>.Get(this.TaptitudeGame);
 				if (storeService.Enabled && upgrade.IsPurchasable)
 				{
 					// Store item id is the serialized name and level id joined by "!", so one
@@ -71,7 +71,7 @@ namespace Taptitude.Layout
 			{
 				if (upgradeState.IsPurchased)
 				{
-					ToggleZoomUIButton enable = new ToggleZoomUIButton(layer, "Enabled", base.TaptitudeGame.ZoomUIFont)
+					ToggleZoomUIButton enable = new ToggleZoomUIButton(layer, "Enabled", this.TaptitudeGame.ZoomUIFont)
 					{
 						On = upgradeState.IsEnabled,
 						Icon = upgradeIcon,
@@ -115,15 +115,15 @@ namespace Taptitude.Layout
 					if (forSale)
 					{
 						Func<int> purchaseWithCreditsComputer = null;
-						Group purchaseGroup = new Group(layer, base.TaptitudeGame.ZoomUIFont);
+						Group purchaseGroup = new Group(layer, this.TaptitudeGame.ZoomUIFont);
 						// Slider upper bound is coins/cost clamped to 10..100, so it never drops
 						// below 10 even when fewer are affordable. E.g. 250 coins at cost 20 gives
 						// 12; 5000 coins gives 100; 30 coins gives 10.
 						long maxQuantity = Math.Max(10L, Math.Min(100L, coinCount / cost));
-						SliderControl purchaseSlider = new SliderControl(layer, "Purchase Quantity", base.TaptitudeGame.ZoomUIFont, 1, (int)maxQuantity);
+						SliderControl purchaseSlider = new SliderControl(layer, "Purchase Quantity", this.TaptitudeGame.ZoomUIFont, 1, (int)maxQuantity);
 						purchaseGroup.AddItem(purchaseSlider);
 						Func<int> purchaseValueComputer = () => purchaseSlider.Value * upgrade.Cost / upgrade.PurchaseQuantity;
-						StoreService storeService = ServiceCache<StoreService>.Get(base.TaptitudeGame);
+						StoreService storeService = ServiceCache<StoreService>.Get(this.TaptitudeGame);
 						if (storeService.Enabled)
 						{
 							purchaseWithCreditsComputer = () => (int)storeService.ExchangeCoinsForCredits(purchaseValueComputer.Invoke());
@@ -168,7 +168,7 @@ namespace Taptitude.Layout
 						}
 						if (canAfford)
 						{
-							UpgradeStoreZoomUIButton purchase = new UpgradeStoreZoomUIButton(layer, "Purchase", purchaseValueComputer(), true, base.CoinIcon, base.TaptitudeGame.ZoomUIFont)
+							UpgradeStoreZoomUIButton purchase = new UpgradeStoreZoomUIButton(layer, "Purchase", purchaseValueComputer(), true, this.CoinIcon, this.TaptitudeGame.ZoomUIFont)
 							{
 								HideArrow = true
 							};
@@ -181,12 +181,12 @@ namespace Taptitude.Layout
 								// page checks stop a purchase from a page that is no longer shown.
 								if (!didPurchase && purchase.Group != null && purchase.Group.Page != null && purchase.Group.Page.ZoomUI != null && inventory.GetCoinCount() >= (long)(cost * purchaseSlider.Value))
 								{
-									base.TaptitudeGame.TalreRia.QueueTelemetry("upgrade", upgrade.SerializeName);
+									this.TaptitudeGame.TalreRia.QueueTelemetry("upgrade", upgrade.SerializeName);
 									// didPurchase blocks a second purchase from the same page only
 									// when TryPurchase succeeded; a failed attempt leaves the
 									// button usable.
 									didPurchase = upgrade.TryPurchase(lvl.ID, purchaseSlider.Value);
-									ServiceCache<StatsService>.Get(base.TaptitudeGame).AddStatValue("PurchasedCount_" + upgrade.SerializeName, purchaseSlider.Value);
+									ServiceCache<StatsService>.Get(this.TaptitudeGame).AddStatValue("PurchasedCount_" + upgrade.SerializeName, purchaseSlider.Value);
 									onPurchased();
 								}
 							};
@@ -198,7 +198,7 @@ namespace Taptitude.Layout
 					// upgrade is unlocked.
 					if (IsCraftableGame(lvl) && upgrade.RecipesThatProduceThis != null && upgrade.RecipesThatProduceThis.Count > 0 && upgrade.IsAnyRecipeUnlocked)
 					{
-						Group recipeGroup = new Group(layer, base.TaptitudeGame.ZoomUIFont)
+						Group recipeGroup = new Group(layer, this.TaptitudeGame.ZoomUIFont)
 						{
 							Text = "Recipe"
 						};
@@ -214,13 +214,13 @@ namespace Taptitude.Layout
 					UpgradeState upgradeState2 = upgrade.GetUpgradeState(lvl.ID);
 					if (upgradeState2.Quantity > 0)
 					{
-						Group sellGroup = new Group(layer, base.TaptitudeGame.ZoomUIFont);
+						Group sellGroup = new Group(layer, this.TaptitudeGame.ZoomUIFont);
 						// The sell slider spans 1 to the quantity held, so it is built only when
 						// at least one is owned.
-						SliderControl sellSlider = new SliderControl(layer, "Sell Quantity", base.TaptitudeGame.ZoomUIFont, 1, upgradeState2.Quantity);
+						SliderControl sellSlider = new SliderControl(layer, "Sell Quantity", this.TaptitudeGame.ZoomUIFont, 1, upgradeState2.Quantity);
 						sellGroup.AddItem(sellSlider);
 						Func<int> sellValueComputer = () => sellSlider.Value * upgrade.SellValue;
-						UpgradeStoreZoomUIButton sell = new UpgradeStoreZoomUIButton(layer, "Sell", sellValueComputer(), true, base.CoinIcon, base.TaptitudeGame.ZoomUIFont)
+						UpgradeStoreZoomUIButton sell = new UpgradeStoreZoomUIButton(layer, "Sell", sellValueComputer(), true, this.CoinIcon, this.TaptitudeGame.ZoomUIFont)
 						{
 							HideArrow = true,
 							IgnoreCostColor = true
@@ -234,7 +234,7 @@ namespace Taptitude.Layout
 							if (!didSell)
 							{
 								didSell = true;
-								base.TaptitudeGame.TalreRia.QueueTelemetry("sell", upgrade.SerializeName);
+								this.TaptitudeGame.TalreRia.QueueTelemetry("sell", upgrade.SerializeName);
 								// The upgrade is switched on before consuming.
 								upgrade.SetIsEnabled(lvl.ID, true);
 								if (upgrade.TryConsume(lvl.ID, sellSlider.Value))
@@ -272,9 +272,9 @@ namespace Taptitude.Layout
 			upgradeSubpageButton.SubPage = upgradeInfoPage;
 		}
 
-		protected UpgradeStoreZoomUIButton BuildPurchaseWithCreditsButton(ScreenLayer layer, string itemId, Func<int> creditCost, Frame icon, Func<List<RedeemAsset>> rewards, Action onPurchase)
+		public UpgradeStoreZoomUIButton BuildPurchaseWithCreditsButton(ScreenLayer layer, string itemId, Func<int> creditCost, Frame icon, Func<List<RedeemAsset>> rewards, Action onPurchase)
 		{
-			StoreService storeService = ServiceCache<StoreService>.Get(base.TaptitudeGame);
+			StoreService storeService = ServiceCache<StoreService>.Get(this.TaptitudeGame);
 			long? credits = storeService.Credits;
 			bool canAffordCredits = credits.HasValue && credits.Value >= creditCost();
 			int diffCredits = creditCost() - (credits.HasValue ? ((int)credits.Value) : 0);
@@ -282,14 +282,14 @@ namespace Taptitude.Layout
 			// Shortfall text, e.g. cost 120 with 100 credits gives "Need 20 More Credits"; with no
 			// credit balance known the full cost is the shortfall.
 			spendCreditsText = (canAffordCredits ? spendCreditsText : ("Need " + string.Format("{0:n0}", diffCredits) + " More " + ((diffCredits > 1) ? "Credits" : "Credit")));
-			UpgradeStoreZoomUIButton purchaseCredits = new UpgradeStoreZoomUIButton(layer, spendCreditsText, 0, true, icon, base.TaptitudeGame.ZoomUIFont)
+			UpgradeStoreZoomUIButton purchaseCredits = new UpgradeStoreZoomUIButton(layer, spendCreditsText, 0, true, icon, this.TaptitudeGame.ZoomUIFont)
 			{
 				IconythingyShow = false,
 				Image = null,
 				HideArrow = canAffordCredits
 			};
 			purchaseCredits.IconColor = (Element.Clear);
-			base.CreditIcon.ApplyToImage((Image)purchaseCredits);
+			this.CreditIcon.ApplyToImage((Image)purchaseCredits);
 			purchaseCredits.BindCreditValue(creditCost);
 			bool hasPurchased = false;
 			((ZoomUIButton)purchaseCredits).Pressed += delegate
@@ -308,7 +308,7 @@ namespace Taptitude.Layout
 					{
 						confirmedAssets = rewards();
 					}
-					((ZoomUIButton)purchaseCredits).SubPage = BuildConfirmSpendPage(layer, 0, confirmedCreditCost, confirmedAssets, delegate
+					purchaseCredits.SubPage = BuildConfirmSpendPage(layer, 0, confirmedCreditCost, confirmedAssets, delegate
 					{
 						// Set before SpendCredits so a second confirm cannot spend twice; it is
 						// never reset, even when the spend fails.
@@ -319,7 +319,7 @@ namespace Taptitude.Layout
 							// either way.
 							if (success && rewards != null)
 							{
-								AwardAssets(base.TaptitudeGame, confirmedAssets);
+								AwardAssets(this.TaptitudeGame, confirmedAssets);
 							}
 							if (onPurchase != null)
 							{
@@ -330,7 +330,7 @@ namespace Taptitude.Layout
 				}
 				else if (storeService.IsStoreAvailable)
 				{
-					((ZoomUIButton)purchaseCredits).SubPage = BuildStorePage(layer, "credits", delegate
+					purchaseCredits.SubPage = BuildStorePage(layer, "credits", delegate
 					{
 						// Runs when the credits store page closes: credits are read again, the
 						// label and arrow refreshed, and the subpage cleared so the next press
@@ -342,17 +342,17 @@ namespace Taptitude.Layout
 						spendCreditsText = (canAffordCredits ? spendCreditsText : ("Need " + string.Format("{0:n0}", diffCredits) + " More " + ((diffCredits > 1) ? "Credits" : "Credit")));
 						((ButtonBase)purchaseCredits).Text = spendCreditsText;
 						purchaseCredits.HideArrow = canAffordCredits;
-						((ZoomUIButton)purchaseCredits).SubPage = (Page)null;
+						purchaseCredits.SubPage = (Page)null;
 					}, false);
 				}
 				else
 				{
 					Page page = new Page(layer, "Need credits.");
-					Group group = new Group(layer, base.TaptitudeGame.ZoomUIFont);
+					Group group = new Group(layer, this.TaptitudeGame.ZoomUIFont);
 					TextFlowItem needCreditsText = new TextFlowItem(layer, XElement.Parse("<Text Font=\"Fonts\\TaptitudeZoomUI\" Scale=\"0.5\">You need more credits..</Text>"));
 					group.AddItem(needCreditsText);
 					page.AddGroup(group);
-					((ZoomUIButton)purchaseCredits).SubPage = page;
+					purchaseCredits.SubPage = page;
 				}
 			};
 			return purchaseCredits;
@@ -392,10 +392,10 @@ namespace Taptitude.Layout
 			// The options page is rebuilt on every press so the toggle shows the stored mode.
 			bgOpt.PrePressed += delegate
 			{
-				TaptitudeGameStorage storage = ServiceCache<TaptitudeGameStorage>.Get(base.TaptitudeGame);
+				TaptitudeGameStorage storage = ServiceCache<TaptitudeGameStorage>.Get(this.TaptitudeGame);
 				Page page = new Page(layer, ((ButtonBase)bgOpt).Text);
-				Group group = new Group(layer, base.TaptitudeGame.ZoomUIFont);
-				ToggleZoomUIButton toggleMarble = new ToggleZoomUIButton(layer, "Marble Background", base.TaptitudeGame.ZoomUIFont)
+				Group group = new Group(layer, this.TaptitudeGame.ZoomUIFont);
+				ToggleZoomUIButton toggleMarble = new ToggleZoomUIButton(layer, "Marble Background", this.TaptitudeGame.ZoomUIFont)
 				{
 					On = (storage.BackgroundMode == 1)
 				};
@@ -404,7 +404,7 @@ namespace Taptitude.Layout
 					// Background mode 1 is marble and 0 is the other style; the game is told at
 					// once so the change shows without restarting.
 					storage.BackgroundMode = (toggleMarble.On ? 1 : 0);
-					base.TaptitudeGame.OnBackgroundModeChanged();
+					this.TaptitudeGame.OnBackgroundModeChanged();
 				};
 				group.AddItem(toggleMarble);
 				page.AddGroup(group);
