@@ -9,6 +9,6 @@ namespace Taptitude.Dojomon
     public class DojomonEvolutionOption
     {
         public DojomonType Type;
-        public Descriptors.DojomonTrainingRequirement TrainingRequirement;
+        public DojomonTrainingRequirement TrainingRequirement;
     }
 }

@@ -19,17 +19,17 @@ namespace Taptitude.Dojomon
     public class DojomonManagerService : GameEngineComponent, IDataContext, IProgressTrackerListener {
         public DojomonManagerService(TaptitudeGame game) : base(game) {
             TaptitudeGame = game;
-            ProgressTrackerService progressTracker = game.CachedService<ProgressTrackerService>();
+            ProgressTrackerService progressTracker = ServiceCache<ProgressTrackerService>.Get(game);
             progressTracker.AddProgressListener(this);
 
 			IsLoaded = false;
             // Abilities are built before loading because loaded fighters may refer to them.
             InitAbilities();
-            _dojomonStorage = TaptitudeGame.CachedService<CloudStorageManager>().GetStorageSystem(CloudStorageManager.DojomonStorageName);
+            _dojomonStorage = ServiceCache<CloudStorageManager>.Get(TaptitudeGame).GetStorageSystem(CloudStorageManager.DojomonStorageName);
 			TryLoad();
 		
 			// A cloud storage change throws away the in-memory roster and reloads it.
-			TaptitudeGame.CachedService<CloudStorageManager>().StorageChanged += delegate(object s, EventArgs e) {
+			ServiceCache<CloudStorageManager>.Get(TaptitudeGame).StorageChanged += delegate(object s, EventArgs e) {
 				TryLoad();
 			};
         }
@@ -156,7 +156,7 @@ namespace Taptitude.Dojomon
             Reputation += reputation;
             // The stat keeps the highest total ever reached, so negative reputation never lowers
             // it.
-            TaptitudeGame.CachedService<Stats.StatsService>().SetValueIfBetter("DojomonTotalReputation", Reputation);
+            ServiceCache<Stats.StatsService>.Get(TaptitudeGame).SetValueIfBetter("DojomonTotalReputation", Reputation);
             MakeDirty();
         }
 
