@@ -79,7 +79,7 @@ namespace Taptitude.Stats
 		{
 			var shouldUpdate = false;
 
-			if (SortDirection == TalreRia.SortDirection.Decending && Value < value)
+			if (SortDirection == TalreRia.SortDirection.Descending && Value < value)
 			{
 				shouldUpdate = true;
 			}
