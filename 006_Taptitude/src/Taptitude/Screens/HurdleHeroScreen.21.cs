@@ -16,7 +16,7 @@ namespace Taptitude.Screens
 		/// <summary>
 		/// Generates a predefined custom map
 		/// </summary>
-		public override IEnumerable<TrackSprite> GetCustomTrackSprites {
+		public IEnumerable<TrackSprite> GetCustomTrackSprites {
 			// The getter is an iterator, so each stretch is built only when the caller asks for
 			// the next one. The order of the yields is the order of the course, and enumerating
 			// twice builds a fresh set of sprites each time.

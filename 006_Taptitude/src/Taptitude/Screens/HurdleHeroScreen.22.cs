@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using MiveNix;
 using MiveNix.Core;
-using MiveNix.Extensions;
 using Taptitude.Sprites;
 using Microsoft.Xna.Framework.Graphics;
 

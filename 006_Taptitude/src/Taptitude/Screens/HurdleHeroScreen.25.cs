@@ -13,7 +13,7 @@ namespace Taptitude.Screens
         /// yields is the order the runner meets the track, and the sequence always ends after the
         /// final bomb wave.
         /// </summary>
-        protected override IEnumerable<TrackSprite> CreateTrackShapes()
+        protected IEnumerable<TrackSprite> CreateTrackShapes()
         {
             for(var i = 0; i < 3; i++)
                 yield return CombineTrackParts(CreateDirtTrack(), null,

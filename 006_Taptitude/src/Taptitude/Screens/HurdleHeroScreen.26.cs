@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MiveNix;
-using MiveNix.Extensions;
 using MiveNix.Graphics;
 using Taptitude.Sprites;
 

@@ -18,7 +18,7 @@ using Taptitude.Upgrades;
 using System.Xml.Linq;
 using MiveNix.Screens;
 using Taptitude.Layout;
-using Taptitude.Descriptors.LevelManager;
+using static Taptitude.Descriptors.LevelManager;
 using Taptitude.Screens.Games.HurdleHero;
 using MiveNix.Audio;
 using System.Collections;

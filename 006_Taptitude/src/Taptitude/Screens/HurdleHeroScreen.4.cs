@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SelsaVik;
 using MiveNix;
-using MiveNix.Extensions;
 using MiveNix.Input;
 using MiveNix.Physics;
 using MiveNix.Screens;

@@ -47,7 +47,7 @@ namespace Taptitude.Screens
         /// Same pattern as GetTrackParts, with single bomb hurdles. Three health pieces sit between
         /// two empty stretches of three, all before the first hurdle.
         /// </summary>
-        protected override IEnumerable<TrackSprite> GetTrackPartsGauntlet()
+        protected IEnumerable<TrackSprite> GetTrackPartsGauntlet()
         {
             for (int i = 0; i < 3; i++)
                 yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0));
@@ -87,7 +87,7 @@ namespace Taptitude.Screens
         /// Same layout as GetTrackParts, with single super-bomb hurdles, plus a closing double
         /// hurdle.
         /// </summary>
-        protected override IEnumerable<TrackSprite> GetSuperBombTrackPartsGauntlet()
+        protected IEnumerable<TrackSprite> GetSuperBombTrackPartsGauntlet()
         {
             for (int i = 0; i < 10; i++)
                 yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0));

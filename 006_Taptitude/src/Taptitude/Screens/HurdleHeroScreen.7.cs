@@ -11,7 +11,7 @@ namespace Taptitude.Screens
         /// of the yields is the order of the track. It ends after the last super bomb loop, so the
         /// caller gets a finite run of pieces.
         /// </summary>
-        protected override IEnumerable<TrackSprite> MakeBackTrack()
+        protected IEnumerable<TrackSprite> MakeBackTrack()
         {
             // A null hurdle argument gives a piece with no hurdles. These opening pieces hold only
             // ground and loot created with 0.

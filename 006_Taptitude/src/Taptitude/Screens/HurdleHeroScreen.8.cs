@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Taptitude.Sprites;
-using MiveNix.Extensions;
+using MiveNix;
 using Microsoft.Xna.Framework;
 
 namespace Taptitude.Screens

@@ -8,7 +8,7 @@ namespace Taptitude.Screens
 {
 	public partial class TapSlideScreen : TaptitudeGameScreen
 	{
-		public override IEnumerable<IOperation> InGameSteps {
+		public IEnumerable<IOperation> InGameSteps {
 			get {
 				// The loot spawner and the crossing pattern run as a race against each other.
 				yield return BasicOps.Race(

@@ -16,7 +16,7 @@ namespace Taptitude.Screens
 		/// fly-out, or waits until the current targets are hit. All positions are given on a 480 by
 		/// 800 layout and divided by _scale.
 		/// </summary>
-		public override IEnumerable<IOperation> SetupCoroutine ()
+		public IEnumerable<IOperation> SetupCoroutine ()
 		{
 			// settings
 			_velranex.Position = new Vector2 (370, 730) / _scale;
@@ -162,7 +162,7 @@ namespace Taptitude.Screens
 		/// <summary>
 		/// Runs the harder sequence, built on stacked beams that later rotate.
 		/// </summary>
-		public override IEnumerable<MiveNix.IOperation> SetupCoroutinePerformance ()
+		public IEnumerable<MiveNix.IOperation> SetupCoroutinePerformance ()
 		{
 			// world
 			var beam1 = CreateBeam (480 / _scale, 20 / _scale, ThrowingStarBeamType.Metal);
