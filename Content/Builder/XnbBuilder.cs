@@ -35,7 +35,7 @@ public class XnbBuilder : Task
         foreach (var file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
         {
             string rel = file.Substring(root.Length).Replace('\\', '/');
-            if (rel.StartsWith("Builder/") || rel.StartsWith("Placeholders/"))
+            if (rel.StartsWith("Builder/") || rel.StartsWith("Placeholders/") || rel.EndsWith(".md"))
                 continue;
             string name = rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
             if (!_written.Add(name))
