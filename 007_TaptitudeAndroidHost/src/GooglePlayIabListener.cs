@@ -60,10 +60,10 @@ namespace TaptitudeAndroidHost
             {
                 if (_startSetupAsync != null)
                 {
-                    _startSetupAsync.SetResult(false, ApolloAsyncStatus.Cancelled);
+                    _startSetupAsync.SetResult(false, ApolloAsyncStatus.Canceled);
                 }
 
-                _startSetupAsync = new ManagedAsyncOperation<bool>();
+                _startSetupAsync = new ManagedAsyncOperation<bool>(_store.SynchronizationContext);
 
                 if (!_fDidSetup)
                 {
@@ -76,7 +76,7 @@ namespace TaptitudeAndroidHost
             }
             catch
             {
-                _startSetupAsync = new ManagedAsyncOperation<bool>();
+                _startSetupAsync = new ManagedAsyncOperation<bool>(_store.SynchronizationContext);
                 _startSetupAsync.SetResult(false, ApolloAsyncStatus.Error);
             }
 
@@ -93,16 +93,16 @@ namespace TaptitudeAndroidHost
             {
                 if (_getInventoryAsync != null)
                 {
-                    _getInventoryAsync.SetResult(null, ApolloAsyncStatus.Cancelled);
+                    _getInventoryAsync.SetResult(null, ApolloAsyncStatus.Canceled);
                 }
 
-                _getInventoryAsync = new ManagedAsyncOperation<ListingInformationBase>();
+                _getInventoryAsync = new ManagedAsyncOperation<ListingInformationBase>(_store.SynchronizationContext);
 
                 _helper.QueryInventoryAsync(true, _knownSKUs, this);
             }
             catch
             {
-                _getInventoryAsync = new ManagedAsyncOperation<ListingInformationBase>();
+                _getInventoryAsync = new ManagedAsyncOperation<ListingInformationBase>(_store.SynchronizationContext);
                 _getInventoryAsync.SetResult(null, ApolloAsyncStatus.Error);
             }
 
@@ -120,16 +120,16 @@ namespace TaptitudeAndroidHost
             {
                 if (_launchPurchaseFlowAsync != null)
                 {
-                    _launchPurchaseFlowAsync.SetResult(null, ApolloAsyncStatus.Cancelled);
+                    _launchPurchaseFlowAsync.SetResult(null, ApolloAsyncStatus.Canceled);
                 }
 
-                _launchPurchaseFlowAsync = new ManagedAsyncOperation<string>();
+                _launchPurchaseFlowAsync = new ManagedAsyncOperation<string>(_store.SynchronizationContext);
 
                 _helper.LaunchPurchaseFlow(Game.Activity, sku, LaunchPurchaseFlowRequestCode, this);
             }
             catch
             {
-                _launchPurchaseFlowAsync = new ManagedAsyncOperation<string>();
+                _launchPurchaseFlowAsync = new ManagedAsyncOperation<string>(_store.SynchronizationContext);
                 _launchPurchaseFlowAsync.SetResult(null, ApolloAsyncStatus.Error);
             }
 
@@ -146,16 +146,16 @@ namespace TaptitudeAndroidHost
             {
                 if (_getPurchasesAsync != null)
                 {
-                    _getPurchasesAsync.SetResult(null, ApolloAsyncStatus.Cancelled);
+                    _getPurchasesAsync.SetResult(null, ApolloAsyncStatus.Canceled);
                 }
 
-                _getPurchasesAsync = new ManagedAsyncOperation<LicenseInformationBase>();
+                _getPurchasesAsync = new ManagedAsyncOperation<LicenseInformationBase>(_store.SynchronizationContext);
 
                 _helper.QueryInventoryAsync(false, null, this);
             }
             catch
             {
-                _getPurchasesAsync = new ManagedAsyncOperation<LicenseInformationBase>();
+                _getPurchasesAsync = new ManagedAsyncOperation<LicenseInformationBase>(_store.SynchronizationContext);
                 _getPurchasesAsync.SetResult(null, ApolloAsyncStatus.Error);
             }
 

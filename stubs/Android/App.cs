@@ -1,6 +1,6 @@
-// Stand-in for Mono.Android's Android.App, Android.Content, Android.OS and Android.Accounts types the
-// host and the SDK bindings use. No Android runs here: there is no other activity to answer
-// StartActivityForResult, and the device holds no accounts.
+// Stand-in for Mono.Android's Android.App, Android.Content, Android.Net, Android.OS, Android.Provider and Android.Accounts
+// types the host and the SDK bindings use. No Android runs here: there is no other activity to answer
+// StartActivity(ForResult), and the device holds no accounts.
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -12,13 +12,55 @@ namespace Android.Content
     {
         public Context() { }
         protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        /// <summary>The package the app is installed as: here its namespace in lower case.</summary>
+        public string PackageName { get { return GetType().Namespace.ToLowerInvariant(); } }
+
+        public ContentResolver ContentResolver { get { return new ContentResolver(); } }
+
+        /// <summary>No other activity (browser, store, mail) exists here to start.</summary>
+        public virtual void StartActivity(Intent intent) { }
+    }
+
+    public class ContentResolver : Java.Lang.Object
+    {
     }
 
     public class Intent : Java.Lang.Object
     {
-        readonly Dictionary<string, string> extras = new Dictionary<string, string>();
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string ActionSend = "android.intent.action.SEND";
+        public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ExtraEmail = "android.intent.extra.EMAIL";
+        public const string ExtraCc = "android.intent.extra.CC";
+        public const string ExtraSubject = "android.intent.extra.SUBJECT";
+        public const string ExtraText = "android.intent.extra.TEXT";
+        public const string ExtraTitle = "android.intent.extra.TITLE";
+        public const string ExtraIntent = "android.intent.extra.INTENT";
+
+        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
 
         public Intent() { }
+
+        public Intent(string action)
+        {
+            Action = action;
+        }
+
+        public Intent(string action, Android.Net.Uri uri) : this(action)
+        {
+            Data = uri;
+        }
+
+        public string Action { get; private set; }
+        public Android.Net.Uri Data { get; private set; }
+        public string Type { get; private set; }
+
+        public Intent SetType(string type)
+        {
+            Type = type;
+            return this;
+        }
 
         public Intent PutExtra(string name, string value)
         {
@@ -26,10 +68,73 @@ namespace Android.Content
             return this;
         }
 
+        public Intent PutExtra(string name, string[] value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, Intent value)
+        {
+            extras[name] = value;
+            return this;
+        }
+
         public string GetStringExtra(string name)
         {
-            string value;
-            return extras.TryGetValue(name, out value) ? value : null;
+            object value;
+            return extras.TryGetValue(name, out value) ? value as string : null;
+        }
+
+        /// <summary>An intent that lets the user pick the activity that handles target.</summary>
+        public static Intent CreateChooser(Intent target, string title)
+        {
+            return new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
+        }
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri : Java.Lang.Object
+    {
+        readonly string uriString;
+
+        Uri(string uriString)
+        {
+            this.uriString = uriString;
+        }
+
+        public static Uri Parse(string uriString)
+        {
+            return new Uri(uriString);
+        }
+
+        public override string ToString()
+        {
+            return uriString;
+        }
+    }
+}
+
+namespace Android.Provider
+{
+    using Android.Content;
+
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            /// <summary>Only AndroidId is known: 16 hex digits, stable for this machine and user.</summary>
+            public static string GetString(ContentResolver resolver, string name)
+            {
+                if (name != AndroidId)
+                    return null;
+                var hash = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+                return Convert.ToHexString(hash, 0, 8).ToLowerInvariant();
+            }
         }
     }
 }
@@ -134,12 +239,19 @@ namespace Android.OS
         JellyBean = 16,
     }
 
+    /// <summary>The stand-in device: this machine, with the API level below.</summary>
     public static class Build
     {
+        public static string Manufacturer { get { return "unknown"; } }
+        public static string Model { get { return Environment.MachineName; } }
+        public static string Hardware { get { return System.Runtime.InteropServices.RuntimeInformation.OSArchitecture.ToString().ToLowerInvariant(); } }
+
         public static class VERSION
         {
             /// <summary>The API level the stand-in device reports.</summary>
             public static BuildVersionCodes SdkInt { get { return BuildVersionCodes.JellyBean; } }
+
+            public static string Release { get { return "4.1"; } }
         }
     }
 }

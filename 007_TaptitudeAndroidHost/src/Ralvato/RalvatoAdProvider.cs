@@ -63,7 +63,7 @@ namespace TaptitudeAndroidHost.Ralvato
                 var g = Game.Activity as TaptitudeGameActivity;
                 _adView = new BannerView(g);
 
-                _adView.SetBackgroundColor(Color.Transparent);
+                _adView.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
                 _adView.AddAdListener(_listener);
 
