@@ -100,7 +100,7 @@ namespace Taptitude {
                 animation.BeginOffset = beginOffset;
                 animation.Duration = 0.4f;
                 animation.ProgressTransform = ProgressTransforms.Snake;
-                animation.Apply = v => (this._contentSprite.Color = v);
+                animation.Apply = v => this._contentSprite.Color = v;
                 animation.Start();
                 animation.Complete += (s,e) => _inAnimation = false;
                 IsSelected = true;
@@ -115,7 +115,7 @@ namespace Taptitude {
                 animation.BeginOffset = beginOffset;
                 animation.Duration = 0.4f;
                 animation.ProgressTransform = ProgressTransforms.Snake;
-                animation.Apply = v => (this._contentSprite.Color = v);
+                animation.Apply = v => this._contentSprite.Color = v;
                 animation.Complete += (s,e) => _inAnimation = false;
                 animation.Start();
                 IsSelected = false;
@@ -134,7 +134,7 @@ namespace Taptitude {
                 // halves, ending on the colour it started from.
                 animation.AutoReverse = true;
                 animation.ProgressTransform = ProgressTransforms.Snake;
-                animation.Apply = v => (this._contentSprite.Color = v);
+                animation.Apply = v => this._contentSprite.Color = v;
                 animation.Complete += (s,e) => _inAnimation = false;
                 animation.Start();
             }

@@ -86,7 +86,7 @@ namespace Taptitude
 
 		public LeaderboardEffect2 GetLeaderboardEffect()
 		{
-			var leaderboard = HasTaptitudeGold() ? LeaderboardEffect2.Titlefold : LeaderboardEffect2.BloodMoon;
+			var leaderboard = HasTaptitudeGold() ? LeaderboardEffect2.Gold : LeaderboardEffect2.None;
 			return leaderboard;
 		}
 
@@ -110,7 +110,7 @@ namespace Taptitude
 		{
 			var platformServices = ServiceCache<PlatformServices>.Get(this);
 
-			return platformServices.IsFeatureEnabled(PlatformFeatures.CanUseTopScreenArea);
+			return platformServices.IsFeatureEnabled(PlatformFeatures.CanUseTop80Pixels);
 		}
 
 		public bool HasTaptitudeGold()
@@ -477,16 +477,16 @@ namespace Taptitude
 			string platform = "";
 			switch (platformServices.Platform)
 			{
-				case RuntimePlatform.WindowsPhone:
+				case RuntimePlatform.WINDOWS_PHONE:
 					platform = "WindowsPhone";
 					break;
-				case RuntimePlatform.Windows:
+				case RuntimePlatform.WINDOWS:
 					platform = "Windows";
 					break;
-				case RuntimePlatform.Android:
+				case RuntimePlatform.ANDROID:
 					platform = "GooglePlay";
 					break;
-				case RuntimePlatform.iOS:
+				case RuntimePlatform.IOS:
 					platform = "iTunes";
 					break;
 			}
@@ -554,7 +554,7 @@ namespace Taptitude
 								GetDeviceProperty("OSVersion"),
 								maxBbDimension.ToString(),
 								minBbDimension.ToString(),
-								platformServices.IsFeatureEnabled(PlatformFeatures.HasTopLeftScreenOverlay).ToString().ToLower(),
+								platformServices.IsFeatureEnabled(PlatformFeatures.ClipTop80Pixels).ToString().ToLower(),
 								(r) =>
 								{
 									if (r != null)

@@ -627,7 +627,7 @@ namespace Taptitude.Layout
                                                       TaptitudeGame)
                                                   .PlayEffect(
                                                       soundEffect1,
-                                                      SoundEffectPlayFlags.Blocking);
+                                                      SoundEffectPlayFlags.None);
                                           // The normal press sound is turned off so it does not
                                           // overlap the effect under test.
                                           button1.PressSoundDisabled = true;
@@ -847,7 +847,7 @@ namespace Taptitude.Layout
             if (string.IsNullOrEmpty(filter) &&
                 ServiceCache<PlatformServices>.Get(TaptitudeGame).Platform ==
                 MiveNix.Util.Settings
-                    .RuntimePlatform.iOS)
+                    .RuntimePlatform.IOS)
             {
                 // Restore appears only on iOS and only on the unfiltered store page.
                 var restoreGroup =

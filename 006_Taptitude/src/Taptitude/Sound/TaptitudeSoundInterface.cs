@@ -24,7 +24,7 @@ namespace Taptitude.Sound
         public void PlaySoundEffect(string effect, float volume)
         {
             // Every effect ducks the music while it plays.
-            ServiceCache<SoundManager>.Get(game).PlayEffect(effect, SoundEffectPlayFlags.DuckMusic, volume);
+            ServiceCache<SoundManager>.Get(game).PlayEffect(effect, SoundEffectPlayFlags.None, volume);
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Taptitude.Sprites
             // The sound is optional, and collection goes ahead without a SoundManager.
             if (soundManager != null)
             {
-                soundManager.PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.Once, 0.6f);
+                soundManager.PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.None, 0.6f);
             }
 
             // The coin flies to the coin counter. Removal and the collected callback run only when

@@ -49,7 +49,7 @@ namespace Taptitude.Sprites
 
             if (soundManager != null)
             {
-                soundManager.PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.Once, 0.6f);
+                soundManager.PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.None, 0.6f);
             }
 
             Sprite.MoveTo(Screen.CoinPositionInCameraSpace, 0, Screen.ClockManager, () =>

@@ -56,7 +56,7 @@ namespace Taptitude.Sprites {
 					// apart share a sound.
 					int val = 1 + ((int)card.Value) % 8;
 					SoundManager sndMan = ServiceCache<SoundManager>.Get(Screen.TaptitudeGame);
-					sndMan.PlayEffect(@"Sounds\hitbeep" + val, SoundEffectPlayFlags.NoOverlap);
+					sndMan.PlayEffect(@"Sounds\hitbeep" + val, SoundEffectPlayFlags.None);
 				}
 
 				if (card.Value == CardValue.Ace) {

@@ -84,7 +84,7 @@ namespace Taptitude.Sprites
 
 		protected virtual void CompleteSwing(Miner miner, MinerTile tile, MinerDirection direction, Action continuation)
 		{
-			miner.Screen.TaptitudeGame.GetService<SoundManager>().PlayEffect(SwingSound);
+			ServiceCache<SoundManager>.Get(miner.Screen.TaptitudeGame).PlayEffect(SwingSound);
 
 			DealDamage(tile, direction, miner);
 

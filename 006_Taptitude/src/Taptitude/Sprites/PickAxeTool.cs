@@ -197,7 +197,7 @@ namespace Taptitude.Sprites
 			if (!(tile is TnTMinerTile))
 				base.DealDamage(tile, direction, miner);
 
-			Screen.TaptitudeGame.GetService<Taptitude.Stats.StatsService>().AddStatValue("FishSmacks", 1);
+			ServiceCache<Taptitude.Stats.StatsService>.Get(Screen.TaptitudeGame).AddStatValue("FishSmacks", 1);
 		}
 
 		protected override string SwingSound { get { return "Sounds\\Fish"; } }

@@ -46,7 +46,7 @@ namespace Taptitude.Sprites
 
             if (soundManager != null)
             {
-                soundManager.PlayEffect("Sounds\\clockloot", SoundEffectPlayFlags.Once, 1);
+                soundManager.PlayEffect("Sounds\\clockloot", SoundEffectPlayFlags.None, 1);
             }
 
             // The timer flies to the time counter, not the coin counter. The screen is told only

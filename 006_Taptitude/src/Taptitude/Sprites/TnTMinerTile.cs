@@ -62,7 +62,7 @@ namespace Taptitude.Sprites
 
                 new Timer(Screen.ClockManager, 0.25f, true, (s, e) =>
                                                                 {
-                                                                    ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect(SoundEffectPlayFlags.IgnoreVolume, @"Sounds\Explosion1", @"Sounds\Explosion2");
+                                                                    ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, @"Sounds\Explosion1", @"Sounds\Explosion2");
 
                                                                     // A tile with no Parent is skipped. A hit of 100 can
                                                                     // kill other TNT and chain the explosion.

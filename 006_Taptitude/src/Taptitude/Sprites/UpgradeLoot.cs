@@ -50,7 +50,7 @@ namespace Taptitude.Sprites
 
             if (soundManager != null)
             {
-                soundManager.PlayEffect("Sounds\\upgradeloot", SoundEffectPlayFlags.Once, 0.6f);
+                soundManager.PlayEffect("Sounds\\upgradeloot", SoundEffectPlayFlags.None, 0.6f);
             }
 			Sprite.MoveTo(Screen.CoinPositionInCameraSpace, 0, Screen.ClockManager, () =>
 			{

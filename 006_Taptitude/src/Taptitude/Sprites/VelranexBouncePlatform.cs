@@ -75,7 +75,7 @@ namespace Taptitude.Sprites
 		{
 			var soundMan = ServiceCache<SoundManager>.Get (ball.Screen.ScreenManager.Game);
 			if (soundMan != null) {
-				ServiceCache<SoundManager>.Get (ball.Screen.ScreenManager.Game).PlayEffect (SoundEffectPlayFlags.InterruptCurrent, "Sounds\\Explosion1", "Sounds\\Explosion2");
+				ServiceCache<SoundManager>.Get (ball.Screen.ScreenManager.Game).PlayEffect (SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
 			}
 
 			ball.OnHitKillerPlatform (ClockManager);

@@ -58,7 +58,7 @@ namespace Taptitude.Storage
         {
             TaptitudeGame = game as TaptitudeGame;
 
-            bool enableObfuscation = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.StorageObfuscation);
+            bool enableObfuscation = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.ObfuscateStorage);
             // Registration order does not matter, but each StorageName must be unique or
             // RegisterStorageSystem throws.
             RegisterStorageSystem(new StorageSystem(TaptitudeGame, TaptitudeGameStorageName, TaptitudeGameStorageRootNode, enableObfuscation));

@@ -73,13 +73,13 @@ namespace Taptitude.Store
                             var enabledAsync = _store.InitializeSetup();
                             enabledAsync.Completed = (async0, status0) =>
                             {
-                                if (status0 == ApolloAsyncStatus.Complete && enabledAsync.GetResults())
+                                if (status0 == ApolloAsyncStatus.Completed && enabledAsync.GetResults())
                                 {
                                     // Get the purchase receipt data (if any)
                                     var licenceAsync = _store.GetLicenseInformation();
                                     licenceAsync.Completed = (async, status) =>
                                     {
-                                        if (status == ApolloAsyncStatus.Complete)
+                                        if (status == ApolloAsyncStatus.Completed)
                                         {
                                             var licenseInfo = licenceAsync.GetResults();
                                             FulfillPurchases(licenseInfo, (success) => { });
@@ -237,7 +237,7 @@ namespace Taptitude.Store
                         var licenceAsync = _store.GetLicenseInformation();
                         licenceAsync.Completed = (async2, status2) =>
                         {
-                            if (status2 == ApolloAsyncStatus.Complete)
+                            if (status2 == ApolloAsyncStatus.Completed)
                             {
                                 var licenseInfo = licenceAsync.GetResults();
                                 FulfillPurchases(licenseInfo, (success) =>
@@ -406,7 +406,7 @@ namespace Taptitude.Store
                 {
                     try
                     {
-                        if (status == ApolloAsyncStatus.Complete)
+                        if (status == ApolloAsyncStatus.Completed)
                         {
                             var orderToken = asyncResult.GetResults();
                             if (orderToken != null && orderToken != string.Empty)
@@ -415,7 +415,7 @@ namespace Taptitude.Store
                                 var licenceAsync = _store.GetLicenseInformation();
                                 licenceAsync.Completed = (async2, status2) =>
                                 {
-                                    if (status2 == ApolloAsyncStatus.Complete)
+                                    if (status2 == ApolloAsyncStatus.Completed)
                                     {
                                         // Track the purchase
                                         _game.TalreRia.QueueTelemetry("iap_purchase", item.Id);
@@ -448,7 +448,7 @@ namespace Taptitude.Store
                         }
                         else
                         {
-                            if (status == ApolloAsyncStatus.Failed)
+                            if (status == ApolloAsyncStatus.Error)
                             {
                                 asyncResult.GetResults();
                             }

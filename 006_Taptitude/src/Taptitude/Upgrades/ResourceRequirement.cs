@@ -40,7 +40,7 @@ namespace Taptitude.Upgrades
 
 		public bool CanAffordCoins()
 		{
-			UpgradeInventoryService inventory = _game.GetService<UpgradeInventoryService>();
+			UpgradeInventoryService inventory = ServiceCache<UpgradeInventoryService>.Get(_game);
 
 			// Experience and credits are not checked here; only coins and consumables are.
 			bool canAfford = inventory.GetCoinCount() >= Coins;
@@ -50,7 +50,7 @@ namespace Taptitude.Upgrades
 
 		public bool CanAffordConsumableResource(ConsumableResource resource)
 		{
-	        UpgradeInventoryService inventory = _game.GetService<UpgradeInventoryService>();
+	        UpgradeInventoryService inventory = ServiceCache<UpgradeInventoryService>.Get(_game);
 
         
             Upgrade upgrade = inventory.GetUpgrade(resource.UpgradeID);
@@ -65,7 +65,7 @@ namespace Taptitude.Upgrades
 
 		public virtual void ConsumeResources()
 		{
-			UpgradeInventoryService inventory = _game.GetService<UpgradeInventoryService>(); 
+			UpgradeInventoryService inventory = ServiceCache<UpgradeInventoryService>.Get(_game); 
 			
 			// Coins are deducted by adding a negative amount; nothing here checks affordability
 			// first, so callers are expected to call CanAfford beforehand.
