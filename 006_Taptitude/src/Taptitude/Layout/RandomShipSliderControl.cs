@@ -96,7 +96,7 @@ namespace Taptitude.Layout
             {
                 minusBtn.Pressed += (s, e) =>
                 {
-                    SpaceshipSeedHelper.EvolveSeed(this.Seed, this.origin);
+                    SpaceshipSeedHelper.EvolveSeed(this.Seed, this.origin, null);
                     _fValueChanged = true;
                     this.difference--;
                     if (this.Seed.Equals(this.origin))

@@ -14,7 +14,7 @@ namespace Taptitude.Sprites
 		/// spinBeginOffset is passed to BeginSpinning, so coins dropped together can start out of
 		/// phase.
 		/// </summary>
-		public CoinLoot(Screens.TaptitudeGameScreen screen, Sprite parent, Vector2 position, float spinBeginOffset)
+		public CoinLoot(Screens.TaptitudeGameScreen screen, Sprite parent, Vector2 position, float spinBeginOffset = 0f)
 			: base(screen)
 		{
 			Sprite = new CoinSprite(screen.TaptitudeGame.ZoomUiBuilder.CoinIcon)

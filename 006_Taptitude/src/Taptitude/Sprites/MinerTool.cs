@@ -84,7 +84,7 @@ namespace Taptitude.Sprites
 
 		protected virtual void CompleteSwing(Miner miner, MinerTile tile, MinerDirection direction, Action continuation)
 		{
-			ServiceCache<SoundManager>.Get(miner.Screen.TaptitudeGame).PlayEffect(SwingSound);
+			ServiceCache<SoundManager>.Get(miner.Screen.TaptitudeGame).PlayEffect(SwingSound, SoundEffectPlayFlags.None);
 
 			DealDamage(tile, direction, miner);
 

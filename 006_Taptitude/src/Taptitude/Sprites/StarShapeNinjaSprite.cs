@@ -56,7 +56,7 @@ namespace Taptitude.Sprites
 
 			// The outline is drawn only for the whole shape. DrawLines does not close the loop, so
 			// the final segment joins the last vertex back to the first.
-			if (ShapePart == ShapePartType.All)
+			if (ShapePart == ShapePartType.Full)
 			{
 				context.DrawLines(Vertices, StrokeColor, StrokeThickness, ref transform);
 				context.DrawLine(Vertices[Vertices.Count - 1], Vertices[0], StrokeColor, StrokeThickness, ref transform);

@@ -318,7 +318,7 @@ namespace Taptitude.Sprites
 
             // The sender is the bounce animation, so its ClockManager is reused; this handler has
             // no clock parameter of its own.
-            _fallAnimation = new FloatFromToAnimation((sender as Clock).ClockManager)
+            _fallAnimation = new FloatFromToAnimation((sender as Clock).Manager)
             {
                 From = Velocity.Y,
                 To = FallVelocity,

@@ -159,7 +159,7 @@ namespace Taptitude.Sprites
 				const float c_fadeAfter = 0.75f;
 				const float c_fadeDuration = 3f;
 
-				new FloatFromToAnimation (ClockManager) {
+				var fade = new FloatFromToAnimation (ClockManager) {
 					From = 1,
 					To = 0,
 					BeginOffset = c_fadeAfter,
@@ -172,7 +172,9 @@ namespace Taptitude.Sprites
 							_circles[i].StrokeColor = CircleStrokeColor * v;
 						}
 					}
-				}.Start ().Complete += (s, e) => {
+				};
+				fade.Start ();
+				fade.Complete += (s, e) => {
 					IsActive = false;
 				};
 

@@ -26,6 +26,46 @@ namespace Taptitude.Stats
 #endif
         #endregion
 
+        /// <summary>
+        /// Builds the stat tables: the completion stats computed from the game's counts, each
+        /// game's own stat set, and World, Weekly and Realtime leaderboard stats for every level.
+        /// </summary>
+        private void InitStats()
+        {
+            Stats = new Dictionary<string, Stat>();
+            LeaderboardStats = new Dictionary<string, LeaderboardStat>();
+
+            // Shown on the main menu's stats page, with the text of each as its description.
+            AddCompletionStat("Stars Collected", "StarsCompletion", StatCurrentStars, StatTotalStars);
+            AddCompletionStat("Upgrades Purchased", "UpgradesCompletion", StatCurrentUpgrades, StatTotalUpgrades);
+            AddCompletionStat("Recipes Unlocked", "RecipesCompletion", StatRecipesUnlocked, StatRecipeTotal);
+            AddCompletionStat("Gold Badges Earned", "StatsCompletion", StatGoldBadges, StatPackCount);
+
+            Taptitude.Screens.VelraRiaStats.InitStats(this);
+            Taptitude.Screens.MoonMinerStats.InitStats(this);
+            Taptitude.Screens.NomMan.NomManStats.InitStats(this);
+            Taptitude.Screens.Isometric.IsometricStats.InitStats(this);
+            Taptitude.Screens.Shooter.ShooterStats.InitStats(this);
+            Taptitude.Screens.Voltage.VoltageStats.InitStats(this);
+            Taptitude.Screens.ParticleShooter.ParticleShooterStats.InitStats(this);
+
+            foreach (var level in TaptitudeGame.LevelManager.AllLevels)
+            {
+                foreach (LeaderboardStat.LeaderboardStatType type in new[] { LeaderboardStat.LeaderboardStatType.World, LeaderboardStat.LeaderboardStatType.Weekly, LeaderboardStat.LeaderboardStatType.Realtime })
+                    AddLeaderboardStat(new LeaderboardStat(this, level.ID, type) { SortDirection = level.SortDirection });
+            }
+        }
+
+        private void AddCompletionStat(string displayName, string serializeName, System.Func<double> current, System.Func<double> total)
+        {
+            AddStat(new CompletionStat(this, displayName, serializeName, current, total)
+            {
+                Cost = 0,
+                Description = new string[] { displayName + "." },
+                VisibleLevels = new List<string>() { "taptitude" },
+            });
+        }
+
         //you'll want to make an add you can use to add new stats to the service easily
         public void AddStat(Stat stat)
         {

@@ -9,6 +9,7 @@ using Taptitude.Store;
 using MiveNix.Storage;
 using MiveNix.Util;
 using Taptitude.Upgrades;
+using ServiceBus;
 
 namespace Taptitude.Storage
 {
