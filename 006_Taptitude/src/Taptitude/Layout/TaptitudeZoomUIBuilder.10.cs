@@ -118,10 +118,10 @@ namespace Taptitude.Layout
                         };
                     }
 
-                    TextFlowItem boostDescription = this.BuildDescription(layer,
+                    TextFlowItem boostDescription = this.BuildDescription(layer, new[] {
                         "Boost this craft to speed it up!",
                         "It will craft twice as fast and Catalyzing will be twice as effective."
-                    );
+                    });
 
                     boostGroup.AddItem(boostButton);
                     boostGroup.AddItem(boostDescription);
@@ -265,7 +265,7 @@ namespace Taptitude.Layout
             // Detail text.
             if (detailText != null)
             {
-                TextFlowItem detailTextItem = this.BuildDescription(layer, detailText);
+                TextFlowItem detailTextItem = this.BuildDescription(layer, new[] { detailText });
                 confirmGroup.AddItem(detailTextItem);
             }
                 

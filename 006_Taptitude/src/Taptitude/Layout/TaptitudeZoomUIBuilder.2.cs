@@ -14,6 +14,7 @@ using Newtonsoft.Json.Linq;
 using Microsoft.Xna.Framework.Content;
 using Taptitude.Screens;
 using Microsoft.Xna.Framework.Graphics;
+using ServiceBus;
 
 namespace Taptitude.Layout
 {

@@ -430,7 +430,7 @@ namespace Taptitude.Layout
                         }
                         else
                             rewardLevel = 0;
-                        RewardList rewardList;
+                        List<RedeemAsset> rewardList;
 
                         var bronze = Microsoft.Xna.Framework.Color.SaddleBrown;
                         var silver = Microsoft.Xna.Framework.Color.Silver;
@@ -482,7 +482,7 @@ namespace Taptitude.Layout
                         {
                             // Focus is released and the collect page popped before the reward is
                             // stored and granted.
-                            dailyRewardDescription.Group.LooseLastFocusItem();
+                            dailyRewardDescription.Group.Page.LastFocusItem = null;
                             collectRewardsPage.ZoomUI.PopPage();
                             var storageInternal = ServiceCache<TaptitudeGameStorage>.Get(TaptitudeGame);
                             // The claim time is stored as the server time from the fetched
@@ -492,6 +492,9 @@ namespace Taptitude.Layout
                             // rewardLevel was computed when the page was built, so the level saved
                             // is the one whose reward the player was shown.
                             storageInternal.RewardLevel = rewardLevel;
+#if NOT_IN_THIS_GAME_DailyRewardSummary // XP, revive uses, slot tokens, designs, powerups, store bucks and trophies, the gesture
+                            // reset and the game's grant/complete events exist in no part of this game; the reward
+                            // list is granted below as the redeem path grants it.
                             rewardsGroup.UpdateGesture(GestureType.Empty);
 
                             //Give the player their reward
@@ -647,6 +650,9 @@ namespace Taptitude.Layout
                             };
 
                             TaptitudeGame.DailyRewardGranted(xp, coins, reviveUses, refillTokens, items);
+#else
+                            AwardAssets(TaptitudeGame, rewardList);
+#endif
                         };
                         claimButton.Height *= 1.75f;
                         claimButton.TextScale *= 1.75f;

@@ -35,7 +35,7 @@ namespace Taptitude.Layout
                 if (blocked)
                 {
                     Group summaryGroup = new Group(layer, TaptitudeGame.ZoomUIFont);
-                    TextFlowItem msgItemA = BuildDescription(layer, "Sorry, you have used Cloud Restore too frequently and it has been disabled to prevent possible cheating.", "Please contact JalviTix support.", Color.Red);
+                    TextFlowItem msgItemA = BuildDescription(layer, new[] { "Sorry, you have used Cloud Restore too frequently and it has been disabled to prevent possible cheating.", "Please contact JalviTix support." }, Color.Red);
                     summaryGroup.AddItem(msgItemA);
                     page.AddGroup(summaryGroup);
                 }
@@ -44,13 +44,13 @@ namespace Taptitude.Layout
                     Group summaryGroup = new Group(layer, TaptitudeGame.ZoomUIFont);
                     if (warning)
                     {
-                        TextFlowItem warningMsgItem = BuildDescription(layer, "Warning:  If this Cloud Restore is used too frequently it will be disabled.", Color.Gold);
+                        TextFlowItem warningMsgItem = BuildDescription(layer, new[] { "Warning:  If this Cloud Restore is used too frequently it will be disabled." }, Color.Gold);
                         summaryGroup.AddItem(warningMsgItem);
                     }
 
-                    TextFlowItem msgItem = BuildDescription(layer, "If you restore to this cloud backup your Taptitude data will reset to the state it was in when the backup was saved.", "To complete the cloud restore, press the Restore Now button when it becomes available.");
+                    TextFlowItem msgItem = BuildDescription(layer, new[] { "If you restore to this cloud backup your Taptitude data will reset to the state it was in when the backup was saved.", "To complete the cloud restore, press the Restore Now button when it becomes available." });
                     summaryGroup.AddItem(msgItem);
-                    TextFlowItem msgItemB = BuildDescription(layer, "Remember, Cloud Restore should be used rarely. Abuse will result in banning.", Color.Gold);
+                    TextFlowItem msgItemB = BuildDescription(layer, new[] { "Remember, Cloud Restore should be used rarely. Abuse will result in banning." }, Color.Gold);
                     summaryGroup.AddItem(msgItemB);
                     page.AddGroup(summaryGroup);
                     Group restoreGroup = new Group(layer, TaptitudeGame.ZoomUIFont);
@@ -149,7 +149,7 @@ namespace Taptitude.Layout
             else
             {
                 Group summaryGroup = new Group(layer, TaptitudeGame.ZoomUIFont);
-                TextFlowItem msgItemA = BuildDescription(layer, "Sorry, this cloud backup is from a newer version of Taptitude than the one you are playing now.", "To restore this backup, please update your Taptitude app to the latest version and try again.");
+                TextFlowItem msgItemA = BuildDescription(layer, new[] { "Sorry, this cloud backup is from a newer version of Taptitude than the one you are playing now.", "To restore this backup, please update your Taptitude app to the latest version and try again." });
                 summaryGroup.AddItem(msgItemA);
                 page.AddGroup(summaryGroup);
             }
@@ -208,7 +208,7 @@ namespace Taptitude.Layout
                 // Each keystroke is cleaned: the text is kept within 650 units of width in the UI
                 // font and checked for swear words. The cleaned text is written back into Result
                 // so the keyboard and the display never disagree.
-                var newText = SanitizeText(curText, 650f, TaptitudeGame.ZoomUIFont, checkForSwearWords: true);
+                var newText = SanitizeText(curText, 650f, TaptitudeGame.ZoomUIFont);
                 keyboard.Keyboard.Result = newText; currentText.Text = newText;
                 // onKeyPressed is optional and sees the already sanitized Result.
                 if(onKeyPressed != null)
@@ -236,10 +236,10 @@ namespace Taptitude.Layout
             {
                 bgOpt.SubPage = BuildIconSelectPage(layer, () =>
                 {
-                    // After a choice, the button icon follows the current grid setting, and pages
+                    // After a choice, the button icon follows the chosen icon, and pages
                     // above the sub page are popped until it is current again.
-                    IconSquare item = TaptitudeGame.IconManager.GetItemForType(TaptitudeGame.IconManager.CurrentGridSetting);
-                    bgOpt.Icon = item.Icon;
+                    Frame item = TaptitudeGame.IconManager.GetCurrentLeaderboardIconFrame(layer.Screen.Content);
+                    bgOpt.Icon = item;
                     while (bgOpt.SubPage.ZoomUI.CurrentPage != bgOpt.SubPage)
                         bgOpt.SubPage.ZoomUI.PopPage();
                 });

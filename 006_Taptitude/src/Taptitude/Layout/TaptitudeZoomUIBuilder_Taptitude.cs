@@ -284,12 +284,11 @@ namespace Taptitude.Layout
 			spendCreditsText = (canAffordCredits ? spendCreditsText : ("Need " + string.Format("{0:n0}", diffCredits) + " More " + ((diffCredits > 1) ? "Credits" : "Credit")));
 			UpgradeStoreZoomUIButton purchaseCredits = new UpgradeStoreZoomUIButton(layer, spendCreditsText, 0, true, icon, this.TaptitudeGame.ZoomUIFont)
 			{
-				IconythingyShow = false,
-				Image = null,
 				HideArrow = canAffordCredits
 			};
-			purchaseCredits.IconColor = (Element.Clear);
-			this.CreditIcon.ApplyToImage((Image)purchaseCredits);
+			// The button's icon is the credit icon (IconythingyShow, Image = null, Element.Clear and
+			// Frame.ApplyToImage exist nowhere; setting Icon is what they came to).
+			purchaseCredits.Icon = this.CreditIcon;
 			purchaseCredits.BindCreditValue(creditCost);
 			bool hasPurchased = false;
 			((ZoomUIButton)purchaseCredits).Pressed += delegate
@@ -358,6 +357,7 @@ namespace Taptitude.Layout
 			return purchaseCredits;
 		}
 
+#if REPEAT_OF_TaptitudeZoomUIBuilder_8 // no caller: .8.cs builds the requirement rows and the unlock button inline; BuildIconUnlockButton, Requirement.IsRequirementMet/DisplayName and a five-argument SuperSubpageButton exist nowhere
 		public SuperSubpageButton BuildRequirementPage(ScreenLayer layer, IconDescriptor icon, Requirement r, Action onUnlocked)
 		{
 			ZoomUIButton unlockButton = BuildIconUnlockButton(layer, icon);
@@ -387,10 +387,11 @@ namespace Taptitude.Layout
 			return button;
 		}
 
+#endif
 		private void ShowBgOptions(ScreenLayer layer, SubPageButton bgOpt)
 		{
 			// The options page is rebuilt on every press so the toggle shows the stored mode.
-			bgOpt.PrePressed += delegate
+			bgOpt.Pressed += delegate
 			{
 				TaptitudeGameStorage storage = ServiceCache<TaptitudeGameStorage>.Get(this.TaptitudeGame);
 				Page page = new Page(layer, ((ButtonBase)bgOpt).Text);

@@ -35,6 +35,15 @@ namespace Taptitude.Layout
             }
         }
 
+        /// <summary>
+        /// Gives a two-row button back the single-row height, for buttons with nothing below the
+        /// title.
+        /// </summary>
+        public void ShrinkToNormalHeight()
+        {
+            Height = c_buttonHeight;
+        }
+
         public virtual bool HideArrow
         {
             get { return _hideArrow; }
