@@ -323,6 +323,7 @@ namespace Taptitude.Layout
                 upgradeSubpageButton.SetQuantity(!upgrade.IsConsumable ? -1 : upgradeState.Quantity);
             }
             
+#if REPEAT_OF_TaptitudeZoomUIBuilder_Taptitude // BuildUpgradeInfoPage in TaptitudeZoomUIBuilder_Taptitude.cs builds this page with members that exist; this form reads GameUtils, IConsumableUpgrade, TrophyMedal, Graphics, LevelManager.CurrentLevelIndex, Upgrade.ID/BuyCreditsRule/PurchaseMax, which exist in no part of this game
             upgradeSubpageButton.Pressed += delegate
             {
                 // Presses during a page transition are ignored, so a purchase page is not pushed
@@ -434,6 +435,13 @@ namespace Taptitude.Layout
                 purchasePage.LastFocusItem = purchaseButton;
 
             };
+#else
+            // The upgrade's page is built on each press, before the button pushes it.
+            upgradeSubpageButton.Pressed += delegate
+            {
+                BuildUpgradeInfoPage(layer, lvl, inventory, upgradeSubpageButton, cost, forSale, upgrade, upgradeIcon, parser, parsingContext);
+            };
+#endif
             upgradeSubpageButton.Tag = upgrade;
             
             return upgradeSubpageButton;
