@@ -14,7 +14,7 @@ namespace Taptitude.Sprites
 		/// spinBeginOffset is passed to BeginSpinning, so coins dropped together can start out of
 		/// phase.
 		/// </summary>
-		public CoinLoot(Screens.TaptitudeGameScreen screen, Sprite parent, Vector2 position, float spinBeginOffset)
+		public CoinLoot(Screens.TaptitudeGameScreen screen, Sprite parent, Vector2 position, float spinBeginOffset = 0f)
 			: base(screen)
 		{
 			Sprite = new CoinSprite(screen.TaptitudeGame.ZoomUiBuilder.CoinIcon)
@@ -58,7 +58,7 @@ namespace Taptitude.Sprites
             // The sound is optional, and collection goes ahead without a SoundManager.
             if (soundManager != null)
             {
-                soundManager.PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.Once, 0.6f);
+                soundManager.PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.None, 0.6f);
             }
 
             // The coin flies to the coin counter. Removal and the collected callback run only when
