@@ -323,7 +323,7 @@ namespace Taptitude.Screens
 
 			// The hit sounds climb through the eight beeps and then walk back down, so the pitch
 			// ping-pongs as the path grows: indexes 0..7, then 7..0, and so on.
-			ScreenManager.Game.GetService<SoundManager>().PlayEffect(_sounds[_soundCountDown ? _soundIdx-- : _soundIdx++], SoundEffectPlayFlags.Concurrent, 0.7f);
+			ScreenManager.Game.GetService<SoundManager>().PlayEffect(_sounds[_soundCountDown ? _soundIdx-- : _soundIdx++], SoundEffectPlayFlags.None, 0.7f);
 		}
 
 		void AnimateEquation(PathData data)
@@ -486,7 +486,7 @@ namespace Taptitude.Screens
 
 					if (_touchedSquares.Count > 6)
 					{
-						TaptitudeGame.GetService<SoundManager>().PlayEffect("Sounds\\applause", SoundEffectPlayFlags.Concurrent);
+						TaptitudeGame.GetService<SoundManager>().PlayEffect("Sounds\\applause", SoundEffectPlayFlags.None);
 					}
 
 					_score += score;
@@ -565,7 +565,7 @@ namespace Taptitude.Screens
 					};
 					loot.Collect();
 
-					TaptitudeGame.GetService<SoundManager>().PlayEffect(SoundEffectPlayFlags.Concurrent, "Sounds\\Explosion1", "Sounds\\Explosion2");
+					TaptitudeGame.GetService<SoundManager>().PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
 				}
 			}
 

@@ -424,7 +424,7 @@ namespace Taptitude.Screens
                         TryProTap(_hitCol, _hitRow);
                         if (IsGameWon())
                         {
-                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\applause", SoundEffectPlayFlags.General);
+                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\applause", SoundEffectPlayFlags.None);
 
                             OnLevelComplete();
                         }
@@ -436,7 +436,7 @@ namespace Taptitude.Screens
                     // revealed.
                     if (_isFlagMode)
                     {
-                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.General, "Sounds\\pop1", "Sounds\\pop2");
+                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\pop1", "Sounds\\pop2");
 
                         ToggleFlagSquare(_hitCol, _hitRow);
                     }
@@ -454,7 +454,7 @@ namespace Taptitude.Screens
                         RevealSquare(_hitCol, _hitRow, true);
                         if (IsGameWon())
                         {
-                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\applause", SoundEffectPlayFlags.General);
+                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\applause", SoundEffectPlayFlags.None);
 
                             OnLevelComplete();
                         }
@@ -480,7 +480,7 @@ namespace Taptitude.Screens
                         // zero-count cells never border a bomb anyway.
                         if (loseOnBomb)
                         {
-                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.General, "Sounds\\Explosion1", "Sounds\\Explosion2");
+                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
 
                             _lost = true;
 

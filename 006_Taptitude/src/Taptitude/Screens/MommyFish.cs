@@ -194,7 +194,7 @@ namespace Taptitude.Screens
 		protected virtual void GiveBirth(Loot loot)
 		{
 			// Sound effect.
-			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect("Sounds\\Fish", SoundEffectPlayFlags.Spatial);
+			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect("Sounds\\Fish", SoundEffectPlayFlags.None);
 
 			// Create the child.
 			var child = CreateChildFish(loot);

@@ -140,7 +140,7 @@ namespace Taptitude.Screens
                         card.Explode(TaptitudeGame.Content, ClockManager);
                         card.DoGleam(ClockManager, 0);
                         card.Flip(ClockManager);
-                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Default);
+                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
                         _currentGuessedCards.Add(card);
 
                         // The final correct pick completes the round. The sequence waiting on this
@@ -181,12 +181,12 @@ namespace Taptitude.Screens
                         // used, every later miss ends the game.
                         if (EnabledUpgrades.ContainsKey("Oopsie") && !_usedOopsie)
                         {
-                            ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.Default);
+                            ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.None);
                             _usedOopsie = true;
                         }
                         else
                         {
-                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.Default, "Sounds\\Explosion1", "Sounds\\Explosion2");
+                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
                             _isGameOver = true;
                             _canPlay = false;
                             ReasonText.Text = "Incorrect!";
@@ -295,7 +295,7 @@ namespace Taptitude.Screens
             // start offset (0.3 s) in its row.
             yield return BasicOps.WaitUntil(v => _animationTimeOver);
 
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Default);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
             _animationTimeOver = false;
             FlipCards(_rememberCards, () => _animationTimeOver = true);
             yield return BasicOps.WaitUntil(v => _animationTimeOver);
@@ -304,7 +304,7 @@ namespace Taptitude.Screens
             Sleep(2, () => _sleepOver = true);
             yield return BasicOps.WaitUntil(v => _sleepOver);
 
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Default);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
             _animationTimeOver = false;
             FlipCards(_rememberCards, () => _animationTimeOver = true);
             yield return BasicOps.WaitUntil(v => _animationTimeOver);
@@ -325,7 +325,7 @@ namespace Taptitude.Screens
             MoveCardsIn(_gameCards, 1, () => _animationTimeOver = true);
             yield return BasicOps.WaitUntil(v => _animationTimeOver);
 
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Default);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
             _animationTimeOver = false;
             FlipCards(_gameCards, () => _animationTimeOver = true);
             yield return BasicOps.WaitUntil(v => _animationTimeOver);
@@ -359,7 +359,7 @@ namespace Taptitude.Screens
             Sleep(1, () => _sleepOver = true);
             yield return BasicOps.WaitUntil(v => _sleepOver);
 
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\Shuffle", SoundEffectPlayFlags.Default);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\Shuffle", SoundEffectPlayFlags.None);
             _animationTimeOver = false;
             MoveCardsOut(_gameCards, 1, () => _animationTimeOver = true);
             yield return BasicOps.WaitUntil(v => _animationTimeOver);

@@ -265,7 +265,7 @@ namespace Taptitude.Screens
 		{	
 			var totalPerSound = 10;			
 			ServiceCache<SoundManager>.Get(TaptitudeGame)
-							.PlayEffect(SoundEffectPlayFlags.AllowOverlappingPlay, "Sounds\\Explosion1", "Sounds\\Explosion2");			
+							.PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");			
 			var startTime = 0f;
 			for(var i = 0; i < totalPerSound; i++)
 			{
@@ -340,7 +340,7 @@ namespace Taptitude.Screens
 						}
 						// Post-increment or decrement plays the current index and then moves it.
 						// The checks above clamp it back into range on the next cut.
-						ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect(_sounds[_soundCountDown ? _soundIdx-- : _soundIdx++], SoundEffectPlayFlags.AllowOverlappingPlay, .7f);
+						ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect(_sounds[_soundCountDown ? _soundIdx-- : _soundIdx++], SoundEffectPlayFlags.None, .7f);
 						SplitShape(shape, result);
 						RemoveShape(idx, true);
 					}
@@ -519,12 +519,12 @@ namespace Taptitude.Screens
 			if(!_oopsieUsed && EnabledUpgrades.ContainsKey("Oopsie"))
 			{
 				_oopsieUsed = true;
-				ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.AllowOverlappingPlay);
+				ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.None);
 			} 
 			else
 			{
 				if(playmissSound)		
-                	ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\Beep7", SoundEffectPlayFlags.AllowOverlappingPlay);
+                	ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\Beep7", SoundEffectPlayFlags.None);
 				_numMisses++;
 			}
 			if(_numMisses <= _maxDeaths)

@@ -601,7 +601,7 @@ namespace Taptitude.Screens
                 if (position.Y > 700)
                 {
                     DoReload();
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.Background);
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.None);
                 }
                 else
                 {
@@ -686,7 +686,7 @@ namespace Taptitude.Screens
             else if (_fReloading && _clickBlockedRemaining <= TimeSpan.Zero)
             {
                 _clickBlockedRemaining = _clickSoundDelay;
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.Background);
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.None);
             }
         }
 
@@ -745,9 +745,9 @@ namespace Taptitude.Screens
             bool fPlayWhiz = MathUtil.RandomBool(0.2f);
             if (fPlayWhiz)
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_whiz", SoundEffectPlayFlags.Background);
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_whiz", SoundEffectPlayFlags.None);
             }
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_shot", SoundEffectPlayFlags.Background);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_shot", SoundEffectPlayFlags.None);
 
             DoExplosion(position);
 

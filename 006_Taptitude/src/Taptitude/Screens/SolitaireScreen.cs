@@ -261,7 +261,7 @@ namespace Taptitude.Screens
 				}
 				else
 				{
-					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\Shuffle", SoundEffectPlayFlags.Restartable);
+					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\Shuffle", SoundEffectPlayFlags.None);
 
 					// An empty stock gets the whole waste pile back, one card at a time from the
 					// top. Each card is flipped face down, so the order reverses.
@@ -325,7 +325,7 @@ namespace Taptitude.Screens
 					};
 					anim.Start();
 
-					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 				};
 
 				timer.Start();
@@ -359,7 +359,7 @@ namespace Taptitude.Screens
 				container.RemoveCard(card);
 				_dragLayer.SpriteManager.Root.Children.Add(card);
 
-				ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+				ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 
 				// We will hit test against our sprites on release. If we found a target we can compatibly cast to,
 				// we want to move this card to its sprite. Otherwise we want it to animate back to our position.
@@ -390,13 +390,13 @@ namespace Taptitude.Screens
 							this._dragLayer.SpriteManager.Root.Children.Remove(card);
 							this._fAnimationPending = false;
 						    container.AddCard(card);
-							ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+							ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 						};
 					}
 					else
 					{
 						ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip",
-							SoundEffectPlayFlags.Restartable);
+							SoundEffectPlayFlags.None);
 					}
 
 				};
@@ -418,7 +418,7 @@ namespace Taptitude.Screens
 				if (bottom.IsFacingDown)
 				{
 					bottom.Flip(ClockManager);
-					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 					ServiceCache<StatsService>.Get(this.TaptitudeGame).AddStatValue("CardsRevealed", 1);
 				}
 				else
@@ -441,7 +441,7 @@ namespace Taptitude.Screens
 
 				
 
-				ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+				ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 
 				// We will hit test against our sprites on release. If we found a target we can compatibly cast to,
 				// we want to move this card to its sprite. Otherwise we want it to animate back to our position.
@@ -471,12 +471,12 @@ namespace Taptitude.Screens
 							// After the delay the remaining floater cards are reattached to the
 							// column they came from, forced past the usual placement rules.
 							stack.TryAttach(floater, true);
-							ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+							ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 						};
 					}
 					else
 					{
-						ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+						ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 						_dragLayer.SpriteManager.Root.Children.Remove(floater);
 					}
 
@@ -517,7 +517,7 @@ namespace Taptitude.Screens
 				if(canFinish)
 				{
 					_fAnimationPending = true;
-					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\applause", SoundEffectPlayFlags.Restartable);
+					ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\applause", SoundEffectPlayFlags.None);
 					new MiveNix.Animation.Timer(ClockManager, .5f, true, (object s,EventArgs ev) =>
 				    {
                         this.DoFinishAnimationForNextCard();
@@ -554,7 +554,7 @@ namespace Taptitude.Screens
 						{
 							stack.RemoveCard(bottom);
 
-                            ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+                            ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 
 							_dragLayer.SpriteManager.Root.Children.Add(bottom);
 							// The card's position is reset to where it sat in its column before
@@ -571,7 +571,7 @@ namespace Taptitude.Screens
 							a.Complete += (object s, EventArgs e) =>
 							{
 								this._dragLayer.SpriteManager.Root.Children.Remove(bottom);
-                                ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.Restartable);
+                                ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
 								homeBase.TryAttach(bottom, true);
 								DoFinishAnimationForNextCard();
 							};
@@ -689,7 +689,7 @@ namespace Taptitude.Screens
 		{
 			base.OnActivated();
 			
-			ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\Shuffle", SoundEffectPlayFlags.Restartable);
+			ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\Shuffle", SoundEffectPlayFlags.None);
 		}
 
 		public override void UpdateScore()

@@ -646,7 +646,7 @@ namespace Taptitude.Screens
 			_tracks.Remove(track);
 
 			SendNotification("-1", CellToWorld(new Vector2(cell._x, cell._y)), LivesText.Position + new Vector2(-30f, 30f), Color.IndianRed);
-			ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect(SoundEffectPlayFlags.RandomSequential, "Sounds\\Explosion1", "Sounds\\Explosion2");
+			ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
 			Lives -= 1;
 
 			// Zero lives ends the level.

@@ -778,7 +778,7 @@ namespace Taptitude.Screens
             shoot.Complete += delegate(Object e, EventArgs v)
             {
                 //make a big 'ol noise, 'cause we explode!
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.RandomPitch, "Sounds\\Explosion1", "Sounds\\Explosion2");
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
 
                 //what to do when the missle gets there and needs to explode
                 _explosions.Add(missle);
@@ -1029,7 +1029,7 @@ namespace Taptitude.Screens
                         {
                             if ((_missles[i].Position - Bases[j].Position).Length() < _missles[i].Radius + Bases[j].Ball.Radius)
                             {
-                                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.RandomPitch, "Sounds\\Explosion1", "Sounds\\Explosion2");
+                                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
 
                                 _missles[i].OnDestroyed();
                                 checkForResult = false;

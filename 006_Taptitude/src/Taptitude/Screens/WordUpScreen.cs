@@ -486,7 +486,7 @@ namespace Taptitude.Screens
                 // was selected before, such as on the first frame.
                 if (sel != nextSel && sel != null)
                 {
-                    ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.Throttle);
+                    ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.None);
                 }
 
                 this.ResetButtonEnabled();
@@ -500,7 +500,7 @@ namespace Taptitude.Screens
 
                 if (sel != nextSel && sel != null)
                 {
-                    ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.Throttle);
+                    ServiceCache<SoundManager>.Get(this.TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.None);
                 }
             }
         }
