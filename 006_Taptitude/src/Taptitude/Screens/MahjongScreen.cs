@@ -51,8 +51,8 @@ namespace Taptitude.Screens
 			: base(manager, level)
 		{
 			UpgradeHud.IsInventoryEnabled = true;
-            UpgradeHud.Orientation = Orientation.Right;
-			UpgradeHud.VerticalAlignment = VerticalAlignment.Middle;
+            UpgradeHud.Orientation = Orientation.Vertical;
+			UpgradeHud.VerticalAlignment = VerticalAlignment.Center;
 		}
 
 		public override void LoadLevel()

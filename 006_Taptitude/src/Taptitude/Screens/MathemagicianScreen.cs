@@ -101,7 +101,7 @@ namespace Taptitude.Screens
 			Width = 4;
 			Height = 4;
 
-			UpgradeInventoryService upgrades = TaptitudeGame.GetService<UpgradeInventoryService>();
+			UpgradeInventoryService upgrades = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
 			ResetUpgrades(upgrades);
 		}
 
@@ -217,7 +217,7 @@ namespace Taptitude.Screens
 			// A perfect game needs no wrong equation and a score of at least 1000.
 			if(_hasMistake == false && Score >= 1000f)
 			{
-				TaptitudeGame.GetService<StatsService>().AddStatValue("PerfectGames", 1);
+				ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue("PerfectGames", 1);
 			}
 
 			foreach (KeyValuePair<int, List<TaptitudeRectangleSprite>> kvp in _blocks)
@@ -323,7 +323,7 @@ namespace Taptitude.Screens
 
 			// The hit sounds climb through the eight beeps and then walk back down, so the pitch
 			// ping-pongs as the path grows: indexes 0..7, then 7..0, and so on.
-			ScreenManager.Game.GetService<SoundManager>().PlayEffect(_sounds[_soundCountDown ? _soundIdx-- : _soundIdx++], SoundEffectPlayFlags.None, 0.7f);
+			ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect(_sounds[_soundCountDown ? _soundIdx-- : _soundIdx++], SoundEffectPlayFlags.None, 0.7f);
 		}
 
 		void AnimateEquation(PathData data)
@@ -473,10 +473,10 @@ namespace Taptitude.Screens
 						// four-square path, 4^2 = 16 points with no upgrade and 4^2.64 ≈ 38 with
 						// UltraCombos.
 						score = (int)(float)Math.Pow(data.Length, exponent);
-						TaptitudeGame.GetService<StatsService>().AddStatValue("TotalEquations", 1);
+						ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue("TotalEquations", 1);
 						if(data.Length >= 5)
 						{
-							TaptitudeGame.GetService<StatsService>().AddStatValue("ComboMaster", 1);
+							ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue("ComboMaster", 1);
 						}
 						AnimateEquation(data);
 						// Only the first matching combination is scored and animated. Other
@@ -486,7 +486,7 @@ namespace Taptitude.Screens
 
 					if (_touchedSquares.Count > 6)
 					{
-						TaptitudeGame.GetService<SoundManager>().PlayEffect("Sounds\\applause", SoundEffectPlayFlags.None);
+						ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\applause", SoundEffectPlayFlags.None);
 					}
 
 					_score += score;
@@ -565,7 +565,7 @@ namespace Taptitude.Screens
 					};
 					loot.Collect();
 
-					TaptitudeGame.GetService<SoundManager>().PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
+					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
 				}
 			}
 

@@ -141,7 +141,7 @@ namespace Taptitude.Screens
 
 				// Add card to the card layer and set its position in the grid
 				_cardLayer.SpriteManager.Root.Children.Add(card);
-				BoundingRect bounds = card.BoundingRectangle();
+				BoundingRect bounds = card.BoundingRectangle(1);
 				// The grid is four columns, row-major. For example, i = 5 gives column 1 and row
 				// 1, so the card is centred one card width plus 25 right of left = 57 and one card
 				// height plus 25 below top = 160.

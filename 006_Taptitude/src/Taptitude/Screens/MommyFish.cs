@@ -108,7 +108,7 @@ namespace Taptitude.Screens
 
 			// Enforce wandering patterns.
 			if (!IsMoving)
-				MoveTo(MathUtil.RandomPointInRect(Screen.TankArea), useBurstSpeed: false);
+				MoveTo(MathUtil.RandomPointInRect(Screen.TankArea), burst: false);
 		}
 
 		private void UpdateLabor(float elapsed, DateTime realTime)
@@ -161,7 +161,7 @@ namespace Taptitude.Screens
 						var direction = _trackingFood.Sprite.Position - MouthPosition;
 						direction.Normalize();
 						direction *= 20f;
-						MoveTo(MouthPosition + direction, useBurstSpeed: true);
+						MoveTo(MouthPosition + direction, burst: true);
 					}
 				}
 			}

@@ -24,7 +24,7 @@ namespace Taptitude.Screens
         bool tapControls = true;
         bool resetPositionIfMoved;
 
-        Frame joyCenterFrame = null, joyArrowFrame, joyStickFrame;
+        Frame joyCenterFrame = default(Frame), joyArrowFrame, joyStickFrame;
         SwipeData swipe;
 
         Vector2 inputVector = Vector2.Zero;

@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using XNAEngine.PixelArt;
 using PixelArt;
+using PixelShip = PixelArt.PixelShip;
 using MiveNix.Core;
 using MiveNix.Graphics;
 using MiveNix.Screens;
@@ -162,7 +163,7 @@ namespace Taptitude.Screens
             : base(manager, level)
         {
             UpgradeHud.IsInventoryEnabled = true;
-            UpgradeHud.Orientation = MiveNix.Layout.Orientation.Landscape;
+            UpgradeHud.Orientation = MiveNix.Layout.Orientation.Horizontal;
             UpgradeHud.VerticalAlignment = MiveNix.Layout.VerticalAlignment.Bottom;
 
             Score = 0;
@@ -213,7 +214,7 @@ namespace Taptitude.Screens
             {
                 Position = new Vector2(0, 80),
                 Text = "0 FPS",
-                VerticalAlignment = TextVerticalAlignment.Middle,
+                VerticalAlignment = TextVerticalAlignment.Center,
                 HorizontalAlignment = TextHorizontalAlignment.Center,
             };
 

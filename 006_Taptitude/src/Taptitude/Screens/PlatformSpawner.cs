@@ -79,14 +79,14 @@ namespace Taptitude.Screens
         {
             float lastPlatformY = lastPlatform.Position.Y;
             VelranexBouncePlatform platform = GetPlatform(content, clockManager);
-            BoundingRect boundingRect = platform.BoundingRectangle();
+            BoundingRect boundingRect = platform.BoundingRectangle(1);
 
             // The spawn distance is measured from the last platform's Y only; its X is not used.
             var spawnDistance = MathUtil.RandomFloat(PlatformSpawner._minSpawnDist, PlatformSpawner._maxSpawnDist);
 
             // X is drawn so that it stays at least half the platform's width from each screen
             // edge.
-            platform.Position = new Vector2(MathUtil.RandomFloat(boundingRect.Width / 2, GameBase.ScreenWidth - boundingRect.Width / 2),
+            platform.Position = new Vector2(MathUtil.RandomFloat(boundingRect.Width / 2, TaptitudeConstants.ScreenWidth - boundingRect.Width / 2),
                 ShouldSpawnDown ? lastPlatformY + spawnDistance : lastPlatformY - spawnDistance
             );
 
@@ -184,13 +184,13 @@ namespace Taptitude.Screens
             float yPos1 = ShouldSpawnDown ? lastPlatform.Position.Y + minDist : lastPlatform.Position.Y - minDist;
             float yPos2 = ShouldSpawnDown ? yPos1 + _maxSpawnDist * _separation : yPos1 - _maxSpawnDist * _separation;
 
-            var rect = p1.BoundingRectangle();
+            var rect = p1.BoundingRectangle(1);
             // The first platform is set one width in from the left edge and the second one width
             // in from the right, so the two sit on opposite sides.
             p1.Position = new Vector2(rect.Width, yPos1);
 
-            var rect2 = p2.BoundingRectangle();
-            p2.Position = new Vector2(GameBase.ScreenWidth - rect2.Width, yPos2);
+            var rect2 = p2.BoundingRectangle(1);
+            p2.Position = new Vector2(TaptitudeConstants.ScreenWidth - rect2.Width, yPos2);
             
             yield return p1;
             yield return p2;
@@ -209,24 +209,24 @@ namespace Taptitude.Screens
             VelranexBouncePlatform lastPlatform, ContentManager content, ClockManager clockManager)
         {
             StaticPlatform safePlatform = new StaticPlatform(content, clockManager);
-            var safeRect = safePlatform.BoundingRectangle();
+            var safeRect = safePlatform.BoundingRectangle(1);
             // The safe platform is always 250 units from the last one. The death platform, at 125
             // to 175, always falls between them.
             safePlatform.Position = new Vector2(
                 MathUtil.RandomFloat(
                     safeRect.Width / 2,
-                    GameBase.ScreenWidth - safeRect.Width / 2),
+                    TaptitudeConstants.ScreenWidth - safeRect.Width / 2),
                 ShouldSpawnDown ? lastPlatform.Position.Y + 250 : lastPlatform.Position.Y - 250);
 
             DeathPlatform deathPlatform = new DeathPlatform(content, clockManager);
-            var deathRect = deathPlatform.BoundingRectangle();
+            var deathRect = deathPlatform.BoundingRectangle(1);
             
 
             float spawnDistance = MathUtil.RandomFloat(125, 175);
             deathPlatform.Position = new Vector2(
                 MathUtil.RandomFloat(
                     deathRect.Width / 2,
-                    GameBase.ScreenWidth - deathRect.Width / 2),
+                    TaptitudeConstants.ScreenWidth - deathRect.Width / 2),
                 ShouldSpawnDown ? lastPlatform.Position.Y + spawnDistance : lastPlatform.Position.Y - spawnDistance);
 
             // The death platform, the nearer one, is yielded first, and the safe platform, the
@@ -247,9 +247,9 @@ namespace Taptitude.Screens
             DeathPlatform death = new DeathPlatform(content, clockManager);
             DinkyPlatform safePlatform2 = new DinkyPlatform(content, clockManager);
 
-            var safeRect1 = safePlatform1.BoundingRectangle();
+            var safeRect1 = safePlatform1.BoundingRectangle(1);
             float safeW2 = safeRect1.Width / 2;
-            var deathRect = death.BoundingRectangle();
+            var deathRect = death.BoundingRectangle(1);
             float deathW2 = deathRect.Width / 2;
             // The layout is dinky, gap, death, gap, dinky, with each gap half a dinky width. This
             // margin is the half-span of that row plus another half dinky width, which keeps the
@@ -260,7 +260,7 @@ namespace Taptitude.Screens
             var pos = new Vector2(
                     MathUtil.RandomFloat(
                         width,
-                        GameBase.ScreenWidth - width),
+                        TaptitudeConstants.ScreenWidth - width),
                     ShouldSpawnDown ? lastPlatform.Position.Y + spawnDistance : lastPlatform.Position.Y - spawnDistance);
 
             // The offset runs from the death centre to a dinky centre. For example, a dinky 40
@@ -289,7 +289,7 @@ namespace Taptitude.Screens
             VelranexBouncePlatform lastPlatform, ContentManager content, ClockManager clockManager)
         {
             var platform = _spawner.GetPlatform(content, clockManager);
-            var rect = platform.BoundingRectangle();
+            var rect = platform.BoundingRectangle(1);
             // x is the centre of the current slot. The slots are laid side by side, starting flush
             // with the left edge.
             float x = rect.Width / 2;
@@ -298,7 +298,7 @@ namespace Taptitude.Screens
             // The count rounds down, so any leftover width stays empty at the right. For example,
             // a screen 480 wide and platforms 100 wide give 4 slots centred at 50, 150, 250 and
             // 350.
-            int numPlatforms = (int)(GameBase.ScreenWidth / rect.Width);
+            int numPlatforms = (int)(TaptitudeConstants.ScreenWidth / rect.Width);
             int safePlatform = MathUtil.RandomInt(0, numPlatforms);
 
             for (int i = 0; i < numPlatforms; ++i)

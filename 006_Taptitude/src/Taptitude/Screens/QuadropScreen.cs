@@ -120,12 +120,12 @@ namespace Taptitude.Screens
             BackgroundTileLayer.SpriteManager.Root.Children.Add(_blastBorder);
 
             var smallFont = Content.Load<SpriteFont>("Fonts/nes_small");
-            var holdText = new TextSprite(smallFont) { Position = new Vector2(15, 154), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Middle, Text = "Hold" };
+            var holdText = new TextSprite(smallFont) { Position = new Vector2(15, 154), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Center, Text = "Hold" };
 			BackgroundTileLayer.SpriteManager.Root.Children.Add(holdText);
-			var nextText = new TextSprite(smallFont) { Position = new Vector2(425, 154), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Middle, Text = "Next" };
+			var nextText = new TextSprite(smallFont) { Position = new Vector2(425, 154), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Center, Text = "Next" };
 			BackgroundTileLayer.SpriteManager.Root.Children.Add(nextText);
 
-			var levelText = new TextSprite(smallFont) { Position = new Vector2(12, 254), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Middle, Text = "Level" };
+			var levelText = new TextSprite(smallFont) { Position = new Vector2(12, 254), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Center, Text = "Level" };
 			BackgroundTileLayer.SpriteManager.Root.Children.Add(levelText);
 			_levelText = new TextSprite(Content.Load<SpriteFont>("Fonts/nes_large")) { Position = new Vector2(35, 295), HorizontalAlignment = TextHorizontalAlignment.Left, VerticalAlignment = TextVerticalAlignment.Top, Text = "1" };
 			BackgroundTileLayer.SpriteManager.Root.Children.Add(_levelText);
@@ -133,7 +133,7 @@ namespace Taptitude.Screens
 			var backgroundLeft4 = new NineGridSprite(frameTexture, groupFrameBorders) { Position = new Vector2(0, 350), Width = 70, Height = 90 };
             BackgroundTileLayer.SpriteManager.Root.Children.Add(backgroundLeft4);
 
-			var lineText = new TextSprite(smallFont) { Position = new Vector2(12, 354), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Middle, Text = "Lines" };
+			var lineText = new TextSprite(smallFont) { Position = new Vector2(12, 354), HorizontalAlignment = TextHorizontalAlignment.Center, VerticalAlignment = TextVerticalAlignment.Center, Text = "Lines" };
 			BackgroundTileLayer.SpriteManager.Root.Children.Add(lineText);
 			_lineText = new TextSprite(Content.Load<SpriteFont>("Fonts/nes_large")) { Position = new Vector2(35, 395), HorizontalAlignment = TextHorizontalAlignment.Left, VerticalAlignment = TextVerticalAlignment.Top, Text = "0" };
 			BackgroundTileLayer.SpriteManager.Root.Children.Add(_lineText);
@@ -631,8 +631,8 @@ namespace Taptitude.Screens
 
             var confirmGroup = new Group(layer, TaptitudeGame.ZoomUIFont);
 
-            var levelDescription = TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, "Would you like to use a blast?",
-                "This will clear the locked blocks off the screen.");
+            var levelDescription = TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, new[] { "Would you like to use a blast?",
+                "This will clear the locked blocks off the screen." });
 
             confirmGroup.AddItem(levelDescription);
 

@@ -47,7 +47,7 @@ namespace Taptitude.Screens
                                     StrokeColor = Theme.CircleColor * 0.1f,
                                     StrokeThickness = 4,
                                     Radius = radius,
-                                    Position = new Vector2(Theme.Game.Width/2, Theme.Game.Height/2)
+                                    Position = new Vector2(TaptitudeConstants.ScreenWidth/2, TaptitudeConstants.ScreenHeight/2)
                                 };
             _circleLayer.SpriteManager.Root.Children.Add(_circleSprite);
         }
@@ -65,7 +65,7 @@ namespace Taptitude.Screens
             if (IsComplete)
             {
                 // Add confetti.
-                AddParticle(_circleLayer, MathUtil.RandomVector2(Vector2.Zero, new Vector2(Theme.Game.Width, Theme.Game.Height)), Theme.ParticleColor);
+                AddParticle(_circleLayer, MathUtil.RandomVector2(Vector2.Zero, new Vector2(TaptitudeConstants.ScreenWidth, TaptitudeConstants.ScreenHeight)), Theme.ParticleColor);
             }
 
             if (!IsComplete)

@@ -84,19 +84,19 @@ namespace Taptitude.Screens
             {
                 if (loot is CoinLoot)
                 {
-                    this.BonusCoins += 1L;
+                    this.BonusCoins += 1;
                 }
                 else if (loot is DollarLoot)
                 {
-                    this.BonusCoins += 5L;
+                    this.BonusCoins += 5;
                 }
                 else if (loot is DollarStackLoot)
                 {
-                    this.BonusCoins += 25L;
+                    this.BonusCoins += 25;
                 }
                 else if (loot is DiamondLoot)
                 {
-                    this.BonusCoins += 100L;
+                    this.BonusCoins += 100;
                 }
                 else if (loot is UpgradeLoot)
                 {

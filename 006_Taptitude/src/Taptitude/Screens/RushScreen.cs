@@ -144,7 +144,7 @@ namespace Taptitude.Screens
         {
             base.LoadLevel();
 
-            bool hasHackSpeed = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.DeviceLevelBreakdown);
+            bool hasHackSpeed = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.SixtyFPS);
             // With the feature flag on, each physics step covers half of 1/60 s, so the simulation
             // runs at half speed for the same frame count.
             PhysicsManager.TimeStep = hasHackSpeed ? (1f / 60f) * 0.5f : (1f / 60f);

@@ -210,7 +210,7 @@ namespace Taptitude.Screens
 		{
 			for(var idx = _shapes.Count - 1; idx >= 0; idx--)
 			{
-				SplitShape(_shapes[idx], MathUtil.RandomBool() ? HitTestResult.Left : HitTestResult.Right);
+				SplitShape(_shapes[idx], MathUtil.RandomBool() ? HitTestResult.Horizontal : HitTestResult.Vertical);
 				// Loot is removed rather than collected, so a bomb or the game ending never pays
 				// out the shapes on screen.
 				RemoveShape(idx, false);
@@ -592,7 +592,7 @@ namespace Taptitude.Screens
 			yield return MiveNix.BasicOps.SubSequence(SpawnMilestone10());
 			while(true)
 			{
-				yield return MiveNix.BasicOps.Random(
+				yield return MiveNix.BasicOps.Random(new IOperation[] {
 						MiveNix.BasicOps.SubSequence(SpawnMilestone1()),
 						MiveNix.BasicOps.SubSequence(SpawnMilestone2()),
 						MiveNix.BasicOps.SubSequence(SpawnMilestone3()),
@@ -603,7 +603,7 @@ namespace Taptitude.Screens
 						MiveNix.BasicOps.SubSequence(SpawnMilestone8()),
 						MiveNix.BasicOps.SubSequence(SpawnMilestone9()),
 						MiveNix.BasicOps.SubSequence(SpawnMilestone10())
-				);
+				});
 			}
 		}		
 		

@@ -649,9 +649,9 @@ namespace Taptitude.Screens
 
                 // Mobiles move first. The index is then rebuilt so that bullets and explosions
                 // test against this frame's positions.
-                Allies.Update(time);
-                Loot.Update(time);
-                Enemies.Update(time);
+                Allies.Update(time, null);
+                Loot.Update(time, null);
+                Enemies.Update(time, null);
                 spatialIndex.Update();
                 Bullets.Update(time);
                 Explosions.Update(time);

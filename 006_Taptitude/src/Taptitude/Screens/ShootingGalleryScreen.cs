@@ -484,10 +484,10 @@ namespace Taptitude.Screens
             ani2.Duration = slideDuration;
             ani2.Apply = v => { target.Position = v; };
 
-            return BasicOps.SubSequence(
+            return BasicOps.SubSequence(new IOperation[] {
                 BasicOps.RunClock(ani1),
                 BasicOps.WaitUntil(f => { return f >= pauseDuration || !track.HasActiveTarget; }),
-                BasicOps.RunClock(ani2));
+                BasicOps.RunClock(ani2) });
         }
 
         /// <summary>
@@ -523,10 +523,10 @@ namespace Taptitude.Screens
             downanim.ProgressTransform = ProgressTransforms.Snake;
             downanim.Apply = v => { target.Scale = v; };
 
-            return BasicOps.SubSequence(
+            return BasicOps.SubSequence(new IOperation[] {
                 BasicOps.RunClock(upanim),
                 BasicOps.WaitUntil(f => { return f >= showDuration || !track.HasActiveTarget; }),
-                BasicOps.RunClock(downanim));
+                BasicOps.RunClock(downanim) });
         }
 
         protected override void OnUpdate(GameEngineTime time)

@@ -48,7 +48,7 @@ namespace Taptitude.Screens
         public override void LoadLevel()
         {
             base.LoadLevel();
-            _safezoneSprite = new StayInsideSprite(Game.Content, ClockManager)
+            _safezoneSprite = new StayInsideSprite(ScreenManager.Game.Content, ClockManager)
             {
                 Color = Color.White * 0.5f,
                 StrokeColor = Theme.SecondaryCircleColor * 0.2f,

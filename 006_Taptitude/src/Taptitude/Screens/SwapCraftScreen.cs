@@ -65,7 +65,7 @@ namespace Taptitude.Screens
 			base.UpgradeHud.IsInventoryEnabled = true;
 			base.UpgradeHud.Orientation = Orientation.Vertical;
 			base.UpgradeHud.VerticalAlignment = VerticalAlignment.Bottom;
-			UpgradeInventoryService upgradeInventory = base.TaptitudeGame.GetService<UpgradeInventoryService>();
+			UpgradeInventoryService upgradeInventory = ServiceCache<UpgradeInventoryService>.Get(base.TaptitudeGame);
 			ResetUpgrades( upgradeInventory );
 		}
 
@@ -118,7 +118,7 @@ namespace Taptitude.Screens
 			};
 			BackgroundLayer.SpriteManager.Root.Children.Add( _recipeBook );
 
-			_upgradeInventory = base.TaptitudeGame.GetService<UpgradeInventoryService>();
+			_upgradeInventory = ServiceCache<UpgradeInventoryService>.Get(base.TaptitudeGame);
 
 			_maxCraftableInputs = _upgradeInventory.GetMaximumCraftableInput();
 
@@ -367,17 +367,17 @@ namespace Taptitude.Screens
 								_notificationSprite.SetText( "Recipe Unlocked!", 1f, this.ClockManager );
 							}
 
-							TaptitudeGame.GetService<CraftingService>().RecipeBook.UnlockPipeline( craftPath.Recipe.ID );
+							ServiceCache<CraftingService>.Get(TaptitudeGame).RecipeBook.UnlockPipeline( craftPath.Recipe.ID );
 
 							sprite.SetContent( new List<SwapCraftSprite>{ new SwapCraftSprite( base.Content, craftPath.Upgrade ) } );
 
 							if( craftPath.Upgrade.SerializeName.Equals( "molecule", StringComparison.OrdinalIgnoreCase ) )
 							{
-								TaptitudeGame.GetService<StatsService>().AddStatValue( "SwapCraftMoleculesCrafted", 1 );
+								ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue( "SwapCraftMoleculesCrafted", 1 );
 							}
 							else if( craftPath.Upgrade.SerializeName.Equals( "city", StringComparison.OrdinalIgnoreCase ) )
 							{
-								TaptitudeGame.GetService<StatsService>().AddStatValue( "SwapCraftCitiesCrafted", 1 );
+								ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue( "SwapCraftCitiesCrafted", 1 );
 							}
 
 							// The combo bonus is truncated to an int before multiplying, so only
@@ -469,7 +469,7 @@ namespace Taptitude.Screens
 			{
 				_recipes = new Dictionary<int, List<Recipe>>();
 
-				RecipeBook book = game.GetService<CraftingService>().RecipeBook;
+				RecipeBook book = ServiceCache<CraftingService>.Get(game).RecipeBook;
 
 				foreach( var recipe in book.Recipes )
 				{
@@ -601,13 +601,13 @@ namespace Taptitude.Screens
 
 			if( !IsPaused && !this.IsComplete && !this._isFinished )
 			{
-				BoundingRect saveBounds = _save.BoundingRectangle();
+				BoundingRect saveBounds = _save.BoundingRectangle(1);
 				saveBounds.Translate( _save.Position );
 
-				BoundingRect cashBounds = _cashOut.BoundingRectangle();
+				BoundingRect cashBounds = _cashOut.BoundingRectangle(1);
 				cashBounds.Translate( _cashOut.Position );
 
-				BoundingRect recipeBounds = _recipeBook.BoundingRectangle();
+				BoundingRect recipeBounds = _recipeBook.BoundingRectangle(1);
 				recipeBounds.Translate( _recipeBook.Position );
 
 				if( BoundingRect.ContainsPoint( saveBounds, position ) )
@@ -868,17 +868,17 @@ namespace Taptitude.Screens
 				Color comboColor = Color.Yellow;
 				if( _comboBonus >= 4 )
 				{
-					TaptitudeGame.GetService<StatsService>().AddStatValue( "SwapCraftFourCombos", 1 );
+					ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue( "SwapCraftFourCombos", 1 );
 					comboColor = Color.Red;
 				}
 				else if( _comboBonus >= 3 )
 				{
-					TaptitudeGame.GetService<StatsService>().AddStatValue( "SwapCraftThreeCombos", 1 );
+					ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue( "SwapCraftThreeCombos", 1 );
 					comboColor = Color.Orange;
 				}
 				else if( _comboBonus >= 2 )
 				{
-					TaptitudeGame.GetService<StatsService>().AddStatValue( "SwapCraftTwoCombos", 1 );
+					ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue( "SwapCraftTwoCombos", 1 );
 					comboColor = Color.Yellow;
 				}
 				TextSprite comboText = new TextSprite( this.TaptitudeGame.ZoomUIFont ) {
@@ -1043,7 +1043,7 @@ namespace Taptitude.Screens
 					swap.Finish();
 					_needsSwapCheck = true;
 
-					TaptitudeGame.GetService<StatsService>().AddStatValue( "SwapCraftTotalSwaps", 1 );
+					ServiceCache<StatsService>.Get(TaptitudeGame).AddStatValue( "SwapCraftTotalSwaps", 1 );
 				};
 
 				animation.Start();
@@ -1189,7 +1189,7 @@ namespace Taptitude.Screens
 				// placeholder, so the count of hidden recipes is still visible.
 				for( int j = 0; j < (count - recipes.Count( r => r.Unlocked || this.TaptitudeGame.ForceRecipeUnlock )); j++ )
 				{
-					group.AddItem( this.TaptitudeGame.ZoomUiBuilder.BuildDescription( layer, "???" ) );
+					group.AddItem( this.TaptitudeGame.ZoomUiBuilder.BuildDescription( layer, new[] { "???" } ) );
 				}
 
 				page.AddGroup( group );
@@ -1197,7 +1197,7 @@ namespace Taptitude.Screens
 			else
 			{
 				group = new Group( layer, this.TaptitudeGame.ZoomUIFont );
-				group.AddItem( this.TaptitudeGame.ZoomUiBuilder.BuildDescription( layer, "No recipes use this" ) );
+				group.AddItem( this.TaptitudeGame.ZoomUiBuilder.BuildDescription( layer, new[] { "No recipes use this" } ) );
 				page.AddGroup( group );
 			}
 
@@ -1262,9 +1262,9 @@ namespace Taptitude.Screens
 			};
 			dropPage.AddGroup( mainGroup );
 
-			CraftingService crafting = TaptitudeGame.GetService<CraftingService>();
-			UpgradeInventoryService inventory = TaptitudeGame.GetService<UpgradeInventoryService>();
-			StoreService store = TaptitudeGame.GetService<StoreService>();
+			CraftingService crafting = ServiceCache<CraftingService>.Get(TaptitudeGame);
+			UpgradeInventoryService inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
+			StoreService store = ServiceCache<StoreService>.Get(TaptitudeGame);
 
 			bool addedOne = false;
 			foreach( var category in crafting.RecipeBook.IngredientCategories )
@@ -1360,7 +1360,7 @@ namespace Taptitude.Screens
 
 			if( !addedOne )
 			{
-				TextFlowItem noUpgrades = this.TaptitudeGame.ZoomUiBuilder.BuildDescription( layer, "No upgrades to drop" );
+				TextFlowItem noUpgrades = this.TaptitudeGame.ZoomUiBuilder.BuildDescription( layer, new[] { "No upgrades to drop" } );
 				mainGroup.AddItem( noUpgrades );
 			}
 

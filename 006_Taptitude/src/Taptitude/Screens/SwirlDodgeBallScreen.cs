@@ -70,7 +70,7 @@ namespace Taptitude.Screens
                 // Mirroring the spawn offset through the center and rotating it by up to Pi/4
                 // sends the ball across the middle, but not always straight through.
                 Vector2 end = -Vector2.Transform(spawnPosition, Matrix.CreateRotationZ(MathUtil.RandomFloat(0.0f, MathHelper.Pi / 4.0f))) + new Vector2(240.0f, 400.0f);
-                TaptitudeCircleSprite circleSprite = new TaptitudeCircleSprite(Game.Content)
+                TaptitudeCircleSprite circleSprite = new TaptitudeCircleSprite(ScreenManager.Game.Content)
                 {
                     Color = CircleColors[MathUtil.RandomInt(0, CircleColors.Count)],
                     StrokeColor = Theme.CircleStrokeColor,

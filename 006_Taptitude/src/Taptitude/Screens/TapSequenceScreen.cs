@@ -176,7 +176,7 @@ namespace Taptitude.Screens
 	    {
             if (_throbAnimation != null)
             {
-                if (_throbAnimation.State == ClockState.Active)
+                if (_throbAnimation.State == ClockState.Playing)
                     _throbAnimation.Stop();
                 _throbAnimation = null;
             }

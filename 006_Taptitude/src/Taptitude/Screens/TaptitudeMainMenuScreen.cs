@@ -247,10 +247,10 @@ namespace Taptitude.Screens
 		/// </summary>
 		public void OnExitPressed(object sender, EventArgs args)
 		{
-			if (ServiceCache<PlatformServices>.Get(ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.MainMenu)) {
+			if (ServiceCache<PlatformServices>.Get(ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.Quit) == false) {
 				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
 			} else {
-				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Exit));
+				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Dashboard));
 			}
 		}
 		/// <summary>
@@ -262,7 +262,7 @@ namespace Taptitude.Screens
 			game.TryUnlock();
 			
 			if (Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode) {
-				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Exit));
+				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Dashboard));
 			}
 		}
 		/// <summary>

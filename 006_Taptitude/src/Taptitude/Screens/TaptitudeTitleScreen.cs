@@ -45,9 +45,9 @@ namespace Taptitude.Screens
                 // passed only to base.OnTap when no launch level is set.
                 OnTap(Vector2.Zero, default(TimeSpan));
             }
-            else if (e.Action.Name == "Back" && ScreenManager.Game.Services.GetService<PlatformServices>().IsFeatureEnabled(PlatformFeatures.ExitButton))
+            else if (e.Action.Name == "Back" && ServiceCache<PlatformServices>.Get(ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.Quit))
             {
-                OnExitRequested(new ExitRequestEventArgs(ExitRequestType.DeviceBackButton));
+                OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Dashboard));
             }
         }
 
@@ -156,7 +156,7 @@ namespace Taptitude.Screens
                             fStartUp = false;
                             ShowRateUI(false);
                         }
-                        else if (storage.GameStartCount > 30 && !storage.IgnoreRatePrompt2 && ServiceCache<PlatformServices>.Get(ScreenManager.Game).Platform != Settings.RuntimePlatform.Android)
+                        else if (storage.GameStartCount > 30 && !storage.IgnoreRatePrompt2 && ServiceCache<PlatformServices>.Get(ScreenManager.Game).Platform != Settings.RuntimePlatform.ANDROID)
                         {
                             fStartUp = false;
                             ShowRateUI(true);
@@ -215,7 +215,7 @@ namespace Taptitude.Screens
         {
             get
             {
-                return ServiceCache<PlatformServices>.Get(ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.StoreButton);
+                return ServiceCache<PlatformServices>.Get(ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.Store);
             }
         }
 
@@ -415,7 +415,7 @@ namespace Taptitude.Screens
             }
             else
             {
-                OnExitRequested(new ExitRequestEventArgs(ExitRequestType.UserInitiated));
+                OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
             }
         }
         #endregion

@@ -21,7 +21,7 @@ namespace Taptitude.Screens
         /// <summary>
         /// The top 80 px are excluded from play, and circles are spawned and dragged only below it.
         /// </summary>
-        private BoundingRect _fullArea = new BoundingRect(new Vector2(0, 80), new Vector2(Theme.Game.Width, Theme.Game.Height));
+        private BoundingRect _fullArea = new BoundingRect(new Vector2(0, 80), new Vector2(TaptitudeConstants.ScreenWidth, TaptitudeConstants.ScreenHeight));
         private TimeSpan _time;
 
         public UntangleScreen(ScreenManager manager, LevelDescriptor level)
@@ -236,7 +236,7 @@ namespace Taptitude.Screens
                 // Add confetti.
                 for (int i = 0; i < 5; i++)
                 {
-                    AddParticle(_circleLayer, MathUtil.RandomVector2(Vector2.Zero, new Vector2(Theme.Game.Width, Theme.Game.Height)),
+                    AddParticle(_circleLayer, MathUtil.RandomVector2(Vector2.Zero, new Vector2(TaptitudeConstants.ScreenWidth, TaptitudeConstants.ScreenHeight)),
                                 Theme.ParticleColor);
                 }
             }

@@ -4,6 +4,7 @@ using System.Linq;
 using MiveNix;
 using Microsoft.Xna.Framework;
 using MiveNix.Screens;
+using MiveNix.Core;
 using Microsoft.Xna.Framework.Graphics;
 using MiveNix.Animation;
 using MiveNix.Graphics;
@@ -450,14 +451,14 @@ namespace Taptitude.Screens
         protected override bool NeedRemovePlatform(VelranexBouncePlatform plat, float topY, float bottomY)
         {
             // Removes a platform once its bottom edge has scrolled above the top of the view.
-            return plat.Position.Y + plat.BoundingRectangle().Height / 2 < topY;
+            return plat.Position.Y + plat.BoundingRectangle(1).Height / 2 < topY;
         }
 
         protected override bool NeedRemoveLoot(Loot loot, float topY, float bottomY)
         {
             // Uses the scaled sprite height, so scaled loot is removed only after it has fully
             // left the view.
-            return loot.Sprite.Position.Y + (loot.Sprite.BoundingRectangle().Height * loot.Sprite.Scale.Y) / 2 < topY;
+            return loot.Sprite.Position.Y + (loot.Sprite.BoundingRectangle(1).Height * loot.Sprite.Scale.Y) / 2 < topY;
         }
 
         protected override int GetNumCoinsToSpawn(VelranexBouncePlatform plat)

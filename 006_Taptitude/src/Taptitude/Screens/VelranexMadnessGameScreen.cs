@@ -140,7 +140,7 @@ namespace Taptitude.Screens
         public override void LoadLevel()
         {
             base.LoadLevel();
-            _is60Hz = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.AllowsRender60Hz);
+            _is60Hz = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.SixtyFPS);
             PhysicsManager.Reset(_gravity);
 
             var mainCameraManager = CameraManager.CreateBasic(ScreenManager.Game.GraphicsDevice.PresentationParameters);
@@ -339,7 +339,7 @@ namespace Taptitude.Screens
                                                                           _stageScore += 5000;
                                                                           ShowBonus("+5000", Color.Lime, new Vector2(240 / _scale, _freeBallCatcher.Position.Y - 70 / _scale), 1);
                                                                       }
-                                                                      ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\slotjackpot", SoundEffectPlayFlags.Overlap);
+                                                                      ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\slotjackpot", SoundEffectPlayFlags.None);
                                                                       ShowBonus("Free Ball!", Color.Lime, new Vector2(240 / _scale, _freeBallCatcher.Position.Y - 30 / _scale), 1);
 
                                                                       var clock = new ColorFromToAnimation(ClockManager);
@@ -741,7 +741,7 @@ namespace Taptitude.Screens
             var pinData = GetPinData(pinEntity);
             if (pinData.FirstTouch == null)
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.Overlap, "Sounds\\pop1", "Sounds\\pop2");
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\pop1", "Sounds\\pop2");
                 if (pinData.Color == _colors[2])
                     OnGreenPinHit(pinEntity);
 
@@ -788,7 +788,7 @@ namespace Taptitude.Screens
             }
             else if (_currentUpgrade == UpgradeOption.Explosion)
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.Overlap, "Sounds\\Explosion1", "Sounds\\Explosion2");
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
                 CreateExplosion(pinEntity.Position);
             }
         }
@@ -1619,7 +1619,7 @@ namespace Taptitude.Screens
                     _activeUIBall.Parent.Children.Remove(_activeUIBall);
                     _activeUIBall = null;
 
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\gun_shot", SoundEffectPlayFlags.Overlap);
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\gun_shot", SoundEffectPlayFlags.None);
 
                     // The ball appears 75 px along the aim, matching the AimLine offset, so it
                     // doesn't spawn under the arrow.

@@ -120,7 +120,7 @@ namespace Taptitude.Screens
                 _platformLayer.SpriteManager.Root.Children.Add(prevHighScoreSprite);
             }
 
-            if (ServiceCache<PlatformServices>.Get(this.TaptitudeGame).IsFeatureEnabled(PlatformFeatures.AccelerometerInput))
+            if (ServiceCache<PlatformServices>.Get(this.TaptitudeGame).IsFeatureEnabled(PlatformFeatures.Accelerometer))
             {
                 _slider = new SliderControl(OverlayLayer, "", TaptitudeGame.ZoomUIFont, 1, 101)
                 {
@@ -650,7 +650,7 @@ namespace Taptitude.Screens
                 gravity = input.Accelerometer.Gravity;
             }
 
-            if (ServiceCache<PlatformServices>.Get(this.TaptitudeGame).IsFeatureEnabled(PlatformFeatures.AccelerometerInput))
+            if (ServiceCache<PlatformServices>.Get(this.TaptitudeGame).IsFeatureEnabled(PlatformFeatures.Accelerometer))
             {
                 // The D-pad moves the slider one step per frame while held, so it steers through
                 // the same tilt path as a touch.

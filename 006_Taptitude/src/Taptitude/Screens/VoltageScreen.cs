@@ -293,7 +293,7 @@ namespace Taptitude.Screens
                 storage.SaveState();
                 storage.FlushStorage();
                 ZoomUI.Close();
-                OnExitRequested(new MiveNix.Screens.ExitRequestEventArgs(ExitRequestType.Menu));
+                OnExitRequested(new MiveNix.Screens.ExitRequestEventArgs(ExitRequestType.MainMenu));
             };
             saveGroup.AddItem(saveGameButton);
             var resetGameButton = new SuperSubpageButton(screenLayer, "End Current Game", font) { HideArrow = true };

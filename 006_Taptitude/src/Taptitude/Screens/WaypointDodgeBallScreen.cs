@@ -40,7 +40,7 @@ namespace Taptitude.Screens
         {
             // The waypoint is inset by its radius so it lies fully inside the play area.
             Vector2 wpPos = MathUtil.RandomVector2(_fullArea.Min + new Vector2(_waypointRadius), _fullArea.Max - new Vector2(_waypointRadius));
-            TaptitudeCircleSprite waypointSprite = new TaptitudeCircleSprite(Game.Content)
+            TaptitudeCircleSprite waypointSprite = new TaptitudeCircleSprite(ScreenManager.Game.Content)
             {
                 Color = Color.Green,
                 StrokeColor = Color.Yellow,
