@@ -8,7 +8,6 @@ using System.IO;
 using SelsaVik;
 using SelsaVik.Actions;
 using Taptitude.Sprites;
-using SelsaVik.Score;
 using Taptitude.Stats;
 using Taptitude.Upgrades;
 using MiveNix.Audio;
@@ -40,7 +39,7 @@ namespace Taptitude.Screens
 			UpgradeHud.IsInventoryEnabled = false;
 
 			UpgradeHud.Orientation = Orientation.Horizontal;
-			UpgradeHud.VerticalAlignment = VerticalAlignment.Middle;
+			UpgradeHud.VerticalAlignment = VerticalAlignment.Center;
 			UpgradeHud.Margin = new Thickness(58, 716, 0, 0);
 
 			summonMonsterSelector = new SummonMonsterSelector(this);
@@ -77,7 +76,7 @@ namespace Taptitude.Screens
 			gameEngine.UpdateInventory(gameInventory);
 
 			// Tapping the engine's inventory opens the shared inventory page of the host screen.
-			gameEngine.InventorySelected += () => OnInventorySelected(true);
+			gameEngine.InventorySelected += () => OnInventorySelected();
 			gameEngine.UpgradeHandler = this;
 			gameEngine.Scoreboard = this;
 			LoadData();
@@ -90,7 +89,7 @@ namespace Taptitude.Screens
 
 		public void PlaySound(string effect, float volume)
 		{
-			ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(effect, SoundEffectPlayFlags.AllowOverlap, volume);
+			ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(effect, SoundEffectPlayFlags.None, volume);
 		}
 
 		private void LoadData()
@@ -444,7 +443,7 @@ namespace Taptitude.Screens
 				Texture2D iconTex = Content.Load<Texture2D>(upgrade.IconPath);
 				Sprite icon = new Sprite(iconTex, new Rectangle(0, 0, iconTex.Width, iconTex.Height));
 				gameEngine.SetAction(1, new SpellActionHandler("I.Bolt", icon, 3,
-					new SpellAttackFactory(SelsaVik.Damage.DamageType.Cold)));
+					new SpellAttackFactory(SelsaVik.Damage.DamageType.Ice)));
 			}
 			else if (EnabledUpgrades.ContainsKey("SpellLightningBolt"))
 			{
@@ -532,7 +531,7 @@ namespace Taptitude.Screens
 				Texture2D iconTex = Content.Load<Texture2D>(upgrade.IconPath);
 				Sprite icon = new Sprite(iconTex, new Rectangle(0, 0, iconTex.Width, iconTex.Height));
 				gameEngine.SetAction(2, new ScrollActionHandler("I.Bolt", icon, "ItemIceBoltScroll", upgrade.GetUpgradeState("velraria").Quantity, consumeItem,
-					new SpellAttackFactory(SelsaVik.Damage.DamageType.Cold)));
+					new SpellAttackFactory(SelsaVik.Damage.DamageType.Ice)));
 			}
 			else if (EnabledUpgrades.ContainsKey("ItemLightningBoltScroll"))
 			{
@@ -629,19 +628,19 @@ namespace Taptitude.Screens
 						gameInventory.Add("hair", new Item(Item.ItemType.HairFull, gameEngine));
 						break;
 					case "HairDyeBlack":
-						gameInventory.Add("hairDye", new Item(Item.ItemType.HairDyeBlack, gameEngine));
+						gameInventory.Add("hairDye", new Item(Item.ItemType.DyeBlack, gameEngine));
 						break;
 					case "HairDyeWhite":
-						gameInventory.Add("hairDye", new Item(Item.ItemType.HairDyeWhite, gameEngine));
+						gameInventory.Add("hairDye", new Item(Item.ItemType.DyeWhite, gameEngine));
 						break;
 					case "HairDyeBrown":
-						gameInventory.Add("hairDye", new Item(Item.ItemType.HairDyeBrown, gameEngine));
+						gameInventory.Add("hairDye", new Item(Item.ItemType.DyeBrown, gameEngine));
 						break;
 					case "HairDyeDarkRed":
-						gameInventory.Add("hairDye", new Item(Item.ItemType.HairDyeDarkRed, gameEngine));
+						gameInventory.Add("hairDye", new Item(Item.ItemType.DyeDarkRed, gameEngine));
 						break;
 					case "HairDyePurple":
-						gameInventory.Add("hairDye", new Item(Item.ItemType.HairDyePurple, gameEngine));
+						gameInventory.Add("hairDye", new Item(Item.ItemType.DyePurple, gameEngine));
 						break;
 					case "FaceSkullMask":
 						gameInventory.Add("face", new Item(Item.ItemType.FaceSkullMask, gameEngine));
@@ -668,24 +667,24 @@ namespace Taptitude.Screens
 						gameInventory.Add("neck", new Item(Item.ItemType.NeckCapeProtection, gameEngine));
 						break;
 					case "RHandSword":
-						gameInventory.Add("rightHand", new Item(Item.ItemType.HandSword, gameEngine));
+						gameInventory.Add("rightHand", new Item(Item.ItemType.ItemSword, gameEngine));
 						break;
 					case "RHandDagger":
-						gameInventory.Add("rightHand", new Item(Item.ItemType.HandDagger, gameEngine));
+						gameInventory.Add("rightHand", new Item(Item.ItemType.ItemDagger, gameEngine));
 						break;
 					case "RHandStaff":
-						gameInventory.Add("rightHand", new Item(Item.ItemType.HandStaff, gameEngine));
+						gameInventory.Add("rightHand", new Item(Item.ItemType.ItemStaff, gameEngine));
 						break;
 					case "LHandShield":
-						gameInventory.Add("leftHand", new Item(Item.ItemType.HandShield, gameEngine));
+						gameInventory.Add("leftHand", new Item(Item.ItemType.ItemShield, gameEngine));
 						break;
-					// The left-hand dagger uses the same HandDagger item type as the right-hand
+					// The left-hand dagger uses the same ItemDagger item type as the right-hand
 					// one. Only the slot key tells them apart.
 					case "LHandDagger":
-						gameInventory.Add("leftHand", new Item(Item.ItemType.HandDagger, gameEngine));
+						gameInventory.Add("leftHand", new Item(Item.ItemType.ItemDagger, gameEngine));
 						break;
 					case "LHandOrb":
-						gameInventory.Add("leftHand", new Item(Item.ItemType.HandOrb, gameEngine));
+						gameInventory.Add("leftHand", new Item(Item.ItemType.ItemOrb, gameEngine));
 						break;
 				}
 			}
@@ -714,7 +713,7 @@ namespace Taptitude.Screens
 
 			CollectUpgradeReward(upgrade, 1);
 
-			return new SelsaVik.Objects.Item(SelsaVik.Objects.Item.ItemType.None, Content.Load<Texture2D>(upgrade.IconPath), 
+			return new SelsaVik.Objects.Item(SelsaVik.Objects.Item.ItemType.Unknown, Content.Load<Texture2D>(upgrade.IconPath), 
 				1, gameEngine);
 		}
 
@@ -763,11 +762,11 @@ namespace Taptitude.Screens
 			switch (upgrade.SerializeName)
 			{
 				case "ItemHealthElixir":
-					return SelsaVik.Objects.Item.ItemType.ConsumableHealthPotion;
+					return SelsaVik.Objects.Item.ItemType.PotionHealth;
 				case "ItemManaElixir":
-					return SelsaVik.Objects.Item.ItemType.ConsumableManaPotion;
+					return SelsaVik.Objects.Item.ItemType.PotionMana;
 				default:
-					return SelsaVik.Objects.Item.ItemType.None;
+					return SelsaVik.Objects.Item.ItemType.Unknown;
 			}
 		}
 

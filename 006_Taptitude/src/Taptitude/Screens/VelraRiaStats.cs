@@ -16,7 +16,7 @@ namespace Taptitude.Screens
         {
             // Stats with Cost 0 have no EASY_COST price, while the others are priced as a multiple
             // of it.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Hero Level", Score.Type.HERO_LEVEL.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Hero Level", Score.Type.HeroLevels.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -26,7 +26,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The highest level the hero has attained." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Hero Deaths", Score.Type.HERO_DEATHS.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Hero Deaths", Score.Type.HeroDeaths.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -37,7 +37,7 @@ namespace Taptitude.Screens
                 VisibleLevels = new List<string> { "velraria" },
             });
 
-            service.AddStat(new Taptitude.Stats.Stat(service, "Monsters Killed", Score.Type.MONSTERS_KILLED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Monsters Killed", Score.Type.MonstersKilled.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -50,7 +50,7 @@ namespace Taptitude.Screens
             // The costs of the ordinary monster stats go up in steps of EASY_COST, from 1x for
             // slimes to 4x for skeletons, and all four share the same 5/50/500 goals. Keep these
             // in step when adding a monster type.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Slimes Killed", Score.Type.SLIMES_KILLED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Slimes Killed", Score.Type.SlimesKilled.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -60,7 +60,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The total number of slimes killed by the hero." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Bats Killed", Score.Type.BATS_KILLED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Bats Killed", Score.Type.BatsKilled.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 2,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -70,7 +70,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The total number of bats killed by the hero." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Zombies Killed", Score.Type.ZOMBIES_KILLED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Zombies Killed", Score.Type.ZombiesKilled.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 3,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -80,7 +80,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The total number of zombies killed by the hero." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Skeletons Killed", Score.Type.SKELETONS_KILLED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Skeletons Killed", Score.Type.SkeletonsKilled.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 4,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -92,7 +92,7 @@ namespace Taptitude.Screens
             });
             // Minotaurs and dragons cost nothing and have small goals of 1, 3 and 9, unlike the
             // ordinary monsters.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Minotaurs Killed", Score.Type.MINOTAURS_KILLED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Minotaurs Killed", Score.Type.MinotaursKilled.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -102,7 +102,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The total number of minotaurs killed by the hero." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Dragons Killed", Score.Type.DRAGONS_KILLED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Dragons Killed", Score.Type.DragonsKilled.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -113,7 +113,7 @@ namespace Taptitude.Screens
                 VisibleLevels = new List<string> { "velraria" },
             });
 
-            service.AddStat(new Taptitude.Stats.Stat(service, "Chests Opened", Score.Type.CHESTS_OPENED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Chests Opened", Score.Type.VelraRiaChestsOpened.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 5,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -125,7 +125,7 @@ namespace Taptitude.Screens
             });
             // Large chests cost twice as much as ordinary chests (10x against 5x EASY_COST), and
             // their goals grow threefold per tier, 2, 6 and 18, not tenfold.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Large Chests Opened", Score.Type.LARGE_CHESTS_OPENED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Large Chests Opened", Score.Type.LargeChestsOpened.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 10,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -137,8 +137,8 @@ namespace Taptitude.Screens
             });
 
             // The shown name and description say elixirs, but the value comes from
-            // Score.Type.HP_TICKS. Renaming the text does not change which score is tracked.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Elixirs Quaffed", Score.Type.HP_TICKS.ToString())
+            // Score.Type.ElixirsQuaffed. Renaming the text does not change which score is tracked.
+            service.AddStat(new Taptitude.Stats.Stat(service, "Elixirs Quaffed", Score.Type.ElixirsQuaffed.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 1,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -148,8 +148,8 @@ namespace Taptitude.Screens
                 Description = new string[] { "The total number of elixirs quaffed by the hero." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            // As with elixirs, "Scrolls Read" reads from Score.Type.MANA_TICKS.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Scrolls Read", Score.Type.MANA_TICKS.ToString())
+            // As with elixirs, "Scrolls Read" reads from Score.Type.ScrollsRead.
+            service.AddStat(new Taptitude.Stats.Stat(service, "Scrolls Read", Score.Type.ScrollsRead.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 2,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -160,7 +160,7 @@ namespace Taptitude.Screens
                 VisibleLevels = new List<string> { "velraria" },
             });
 
-            service.AddStat(new Taptitude.Stats.Stat(service, "Dungeon Floors Explored", Score.Type.DUNGEONS_EXPLORED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Dungeon Floors Explored", Score.Type.DungeonFloorsExplored.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -170,7 +170,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The total number of dungeon floors explored by the hero." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Dungeon Floors Cleared", Score.Type.DUNGEONS_CLEARED.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Dungeon Floors Cleared", Score.Type.DungeonFloorsCleared.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 5,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -182,7 +182,7 @@ namespace Taptitude.Screens
             });
             // This uses DUNGEONS_CLEARED_X5, a different score from DUNGEONS_CLEARED above. The
             // goals here count whole dungeons, so they are far lower than the floor goals.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Dungeons Cleared", Score.Type.DUNGEONS_CLEARED_X5.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Dungeons Cleared", Score.Type.DungeonsCleared.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -195,7 +195,7 @@ namespace Taptitude.Screens
             // The goals are raw floor indexes, not dungeon-floor pairs. If MaxFloors were 6, then
             // 6, 18 and 36 would be the first floor of dungeons 2, 4 and 7. Changing MaxFloors
             // changes what these goals mean.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Deepest Dungeon Floor", Score.Type.DEEPEST_FLOOR.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Deepest Dungeon Floor", Score.Type.DeepestDungeonFloorExplored.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = DungeonFloorToString,
@@ -209,7 +209,7 @@ namespace Taptitude.Screens
 
             // This is the overall summoning count. The gold elemental and adult dragon stats below
             // read their own Score.Type values.
-            service.AddStat(new Taptitude.Stats.Stat(service, "Creatures Summoned", Score.Type.SUMMONINGS.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Creatures Summoned", Score.Type.CreaturesSummoned.ToString())
             {
                 Cost = 0,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -219,7 +219,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The number of creatures the hero has summoned to assist him." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Gold Elementals Summoned", Score.Type.GOLD_SUMMONINGS.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Gold Elementals Summoned", Score.Type.GoldElementalsSummoned.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 2,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
@@ -229,7 +229,7 @@ namespace Taptitude.Screens
                 Description = new string[] { "The number of gold elementals the hero has summoned to assist him." },
                 VisibleLevels = new List<string> { "velraria" },
             });
-            service.AddStat(new Taptitude.Stats.Stat(service, "Adult Dragons Summoned", Score.Type.DRAGON_SUMMONINGS.ToString())
+            service.AddStat(new Taptitude.Stats.Stat(service, "Adult Dragons Summoned", Score.Type.DragonsSummoned.ToString())
             {
                 Cost = Taptitude.Stats.Stat.EASY_COST * 5,
                 ValueToTextConverter = Taptitude.Stats.Stat.CountConverter,
