@@ -15,6 +15,8 @@ using MiveNix.Screens;
 using MiveNix.Util;
 
 using XnaEngine.Components;
+using MoonMiner.Components;
+using MoonMiner.Entities;
 
 using SelsaVik;
 
@@ -29,7 +31,8 @@ using Taptitude.Upgrades;
 
 namespace Taptitude.Screens
 {
-	using Animation = MiveNix.Animation.Animation;
+	using Camera = MoonMiner.Components.Camera;
+	using Gem = MoonMiner.Entities.Gem;
 	using Font = Microsoft.Xna.Framework.Graphics.SpriteFont;
 	using Sprite = MiveNix.Graphics.Sprite;
 	using Texture = Microsoft.Xna.Framework.Graphics.Texture2D;
@@ -90,11 +93,11 @@ namespace Taptitude.Screens
 			
 			this. UpgradeHud.IsInventoryEnabled = true;
 			this.UpgradeHud.Orientation = Orientation.Vertical;
-			this.UpgradeHud.VerticalAlignment = VerticalAlignment.Middle;
+			this.UpgradeHud.VerticalAlignment = VerticalAlignment.Center;
 			
 			this.Score = 0;
 			
-			UpgradeInventoryService uis = TaptitudeGame.Service<UpgradeInventoryService>();
+			UpgradeInventoryService uis = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
 
 			UpgradeHUDOverrides = new Dictionary<Upgrade, bool>();
 			Upgrade up = uis.GetUpgrade("HealthPotion");
@@ -317,7 +320,7 @@ namespace Taptitude.Screens
 		
 		public void PlaySoundEffect(string effect, float volume)
 		{
-			TaptitudeGame.Service<SoundManager>().PlayEffect( effect, SoundEffectPlayFlags.Interrupt, volume);
+			ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect( effect, SoundEffectPlayFlags.None, volume);
 		}
 		
 		/// <summary>
@@ -565,7 +568,7 @@ namespace Taptitude.Screens
 		
 		private IEnumerable<IOperation> MainGameSequence()
 		{
-			TutorialService ts = TaptitudeGame.Service<TutorialService>();
+			TutorialService ts = ServiceCache<TutorialService>.Get(TaptitudeGame);
 			// A fresh save with no tutorial state starts play directly. Otherwise the game pauses
 			// behind the main menu.
 			if (this.storage.New && ts.DesiredGameState == null)
@@ -579,7 +582,7 @@ namespace Taptitude.Screens
 				OnPaused();
 				
 				BeginShowZoomUI();
-				Taptitude.Source.Screens.Games.MoonMiner.UserInterface.Menu menu = new Taptitude.Source.Screens.Games.MoonMiner.UserInterface.Menu( this );
+				MoonMiner.UserInterface.Menu menu = new MoonMiner.UserInterface.Menu( this );
 				menu.ShowMainMenu();
 				FinishShowZoomUI();
 			}
@@ -632,7 +635,7 @@ namespace Taptitude.Screens
 			Upgrade upgrade;
 			switch (i) {
 				case 0:
-					upgrade = TaptitudeGame.Service<UpgradeInventoryService>().GetUpgrade("HealthPotion");
+					upgrade = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetUpgrade("HealthPotion");
 					Health h = player.GetComponent<Health>();
 					// A refill is consumed only when the resource isn't already full, so tapping
 					// at full wastes nothing.
@@ -644,7 +647,7 @@ namespace Taptitude.Screens
 					}
 					break;
 				case 1:
-					upgrade = TaptitudeGame.Service<UpgradeInventoryService>().GetUpgrade("MoonMinerEnergyRefill");
+					upgrade = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetUpgrade("MoonMinerEnergyRefill");
 					Digging d = player.GetComponent<Digging>();
 					if (d.Percent < 1.0f) {
 						if (upgrade.TryConsume("moonminer", 1)) {
@@ -654,7 +657,7 @@ namespace Taptitude.Screens
 					}
 					break;
 				case 2:
-					upgrade = TaptitudeGame.Service<UpgradeInventoryService>().GetUpgrade("MoonMinerJetpackRefill");
+					upgrade = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetUpgrade("MoonMinerJetpackRefill");
 					Flying f = player.GetComponent<Flying>();
 					if (f.Percent < 1.0f) {
 						if (upgrade.TryConsume("moonminer", 1)) {
@@ -664,7 +667,7 @@ namespace Taptitude.Screens
 					}
 					break;
 				case 3:
-					upgrade = TaptitudeGame.Service<UpgradeInventoryService>().GetUpgrade("MoonMinerAirRefill");
+					upgrade = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetUpgrade("MoonMinerAirRefill");
 					Breathing b = player.GetComponent<Breathing>();
 					if (b.Percent < 1.0f) {
 						if (upgrade.TryConsume("moonminer", 1)) {
@@ -709,10 +712,10 @@ namespace Taptitude.Screens
 								PlaySoundEffect( "Sounds\\click" );
 								switch (i) {
 									case 0:
-										TaptitudeGame.Service<TutorialService>().NotifyEvent("DisintigrationMode");
+										ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent("DisintigrationMode");
 										break;
 									case 1:
-										TaptitudeGame.Service<TutorialService>().NotifyEvent("JetPackMode");
+										ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent("JetPackMode");
 										break;
 								}
 							}
@@ -813,7 +816,7 @@ namespace Taptitude.Screens
 					ForegroundLayer.SpriteManager.Root.Children.Remove(curtain);
 					curtain = null;
 					
-					TaptitudeGame.Service<TutorialService>().NotifyEvent("LevelStart");
+					ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent("LevelStart");
 				}
 				_elapsedTime += (float)time.ElapsedGameTime.TotalSeconds;
 				
@@ -906,16 +909,16 @@ namespace Taptitude.Screens
 				// count.
 				if (playerInDoor && !doorway.Contains( new Point((int)playerPos.X, (int)playerPos.Y ) )) {
 					playerInDoor = false;
-					TaptitudeGame.Service<TutorialService>().NotifyEvent("LeftShip");
+					ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent("LeftShip");
 				} else if (!playerInDoor && player.GetComponent<Mobile>().OnGround && doorway.Contains( new Point((int)playerPos.X, (int)playerPos.Y ) )) {
 					playerInDoor = true;
-					TaptitudeGame.Service<TutorialService>().NotifyEvent("AtShip");
+					ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent("AtShip");
 					// Icon timers are zeroed so the first "+" and "-" effects appear immediately
 					// on arrival.
 					for (int i = 0; i < 5; i++)
 						timeTillIcon[i] = 0;
 				} else if ((player.GetComponent<Physical>().Position - new Vector2(doorway.Center.X, doorway.Center.Y)).LengthSquared() > (128*128)) {
-					TaptitudeGame.Service<TutorialService>().NotifyEvent("AwayFromShip");
+					ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent("AwayFromShip");
 				}
 				
 				if (playerInDoor) {
@@ -960,7 +963,7 @@ namespace Taptitude.Screens
 							// The next reward is picked while a haul is being cashed in. Its
 							// target cost is a fifth of the load's value on a 20% roll, and a
 							// tenth otherwise. For example, value 100 targets 20 or 10.
-							pendingUpgrade = TaptitudeGame.Service<UpgradeInventoryService>().GetRandomUpgrade(
+							pendingUpgrade = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetRandomUpgrade(
 								MathUtil.RandomBool(0.2f) ? (int)(value/5) : (int)(value/10), 1);
 						}
 						payoff += el;
@@ -1063,7 +1066,7 @@ namespace Taptitude.Screens
 											l.Light = 0.2f;
 										
 										if (brightness > 0 && e.HasComponent<HasTreasure>()) {
-											TaptitudeGame.Service<TutorialService>().NotifyEvent("GemFound");
+											ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent("GemFound");
 										}
 									}
 								}
@@ -1131,7 +1134,7 @@ namespace Taptitude.Screens
 
 		
 		public void TutorialNotification(string notification) {
-			TaptitudeGame.Service<TutorialService>().NotifyEvent(notification);
+			ServiceCache<TutorialService>.Get(TaptitudeGame).NotifyEvent(notification);
 		}
 		
 		

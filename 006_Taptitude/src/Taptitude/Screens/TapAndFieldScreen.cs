@@ -82,7 +82,7 @@ namespace Taptitude.Screens
 
 			UpgradeHud.IsInventoryEnabled = true;
 			UpgradeHud.Orientation = Orientation.Vertical;
-			UpgradeHud.VerticalAlignment = VerticalAlignment.Middle;
+			UpgradeHud.VerticalAlignment = VerticalAlignment.Center;
 			UpgradeHud.ButtonMargin = 1;
 			UpgradeHud.MaxUpgradesPerRow += 1;
 
@@ -228,7 +228,7 @@ namespace Taptitude.Screens
 			{
 				Orientation = Orientation.Horizontal,
 				Margin = new Thickness(20, 150 - (TaptitudeGame.CanUseTop80Pixels() ? 80 : 0), 20, 0),
-				VerticalAlignment = VerticalAlignment.Middle,
+				VerticalAlignment = VerticalAlignment.Center,
 			};
 			
 			_staminaProgress = new ProgressElement(TaptitudeGame.Content)
@@ -1833,7 +1833,7 @@ namespace Taptitude.Screens
 
 			if (!_fRaceStarted)
 			{
-				OnExitRequested(new ExitRequestEventArgs (ExitRequestType.NavigateBack));
+				OnExitRequested(new ExitRequestEventArgs (ExitRequestType.MainMenu));
 			}
 		}
 		
