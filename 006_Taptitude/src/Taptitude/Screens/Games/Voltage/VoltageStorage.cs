@@ -150,7 +150,7 @@ namespace Taptitude.Screens.Games.Voltage
                                 // Cleared first so a tile reused from an older save cannot keep a
                                 // stale loot name.
                                 Data[x, y].LootName = null;
-                                if (tile.PowerUp.Type == PowerUp.PowerUpType.UPGRADE)
+                                if (tile.PowerUp.Type == PowerUp.PowerUpType.Loot)
                                 {
                                     if(tile.PowerUp.Loot is UpgradeLoot)
                                     {
