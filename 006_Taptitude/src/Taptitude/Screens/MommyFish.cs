@@ -108,7 +108,7 @@ namespace Taptitude.Screens
 
 			// Enforce wandering patterns.
 			if (!IsMoving)
-				MoveTo(MathUtil.RandomPointInRect(Screen.TankArea), useBurstSpeed: false);
+				MoveTo(MathUtil.RandomPointInRect(Screen.TankArea), burst: false);
 		}
 
 		private void UpdateLabor(float elapsed, DateTime realTime)
@@ -161,7 +161,7 @@ namespace Taptitude.Screens
 						var direction = _trackingFood.Sprite.Position - MouthPosition;
 						direction.Normalize();
 						direction *= 20f;
-						MoveTo(MouthPosition + direction, useBurstSpeed: true);
+						MoveTo(MouthPosition + direction, burst: true);
 					}
 				}
 			}
@@ -194,7 +194,7 @@ namespace Taptitude.Screens
 		protected virtual void GiveBirth(Loot loot)
 		{
 			// Sound effect.
-			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect("Sounds\\Fish", SoundEffectPlayFlags.Spatial);
+			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect("Sounds\\Fish", SoundEffectPlayFlags.None);
 
 			// Create the child.
 			var child = CreateChildFish(loot);
