@@ -131,6 +131,14 @@ namespace Box2D.XNA
 
         public object GetUserData() { return _userData; }
         public void SetUserData(object data) { _userData = data; }
+        public float GetDensity() { return _density; }
+
+        /// <summary>The body's mass follows the new density at once.</summary>
+        public void SetDensity(float density)
+        {
+            _density = density;
+            _body.ResetMassData();
+        }
 
         public Fixture GetFixtureList() { return _fixtureList; }
         public ContactEdge GetContactList() { return _contactList; }
@@ -169,7 +177,7 @@ namespace Box2D.XNA
         }
 
         /// <summary>Mass, centre and rotational inertia from the fixtures' densities.</summary>
-        private void ResetMassData()
+        internal void ResetMassData()
         {
             _mass = _invMass = _I = _invI = 0f;
             _localCenter = Vector2.Zero;
@@ -256,6 +264,14 @@ namespace Box2D.XNA
         public Shape GetShape() { return _shape; }
         public object GetUserData() { return _userData; }
         public void SetUserData(object data) { _userData = data; }
+        public float GetDensity() { return _density; }
+
+        /// <summary>The body's mass follows the new density at once.</summary>
+        public void SetDensity(float density)
+        {
+            _density = density;
+            _body.ResetMassData();
+        }
 
         internal void UpdateAABB()
         {

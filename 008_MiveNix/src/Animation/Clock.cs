@@ -28,14 +28,16 @@ namespace MiveNix.Animation
 
         /// <summary>
         /// A paused clock goes on from where it was; otherwise the clock starts from the beginning.
+        /// Returns the clock, so a handler can be attached in the same expression.
         /// </summary>
-        public void Start()
+        public Clock Start()
         {
             if (State != ClockState.Paused)
                 Reset();
             State = ClockState.Playing;
             if (Manager != null && !Manager.Clocks.Contains(this))
                 Manager.Clocks.Add(this);
+            return this;
         }
 
         /// <summary>

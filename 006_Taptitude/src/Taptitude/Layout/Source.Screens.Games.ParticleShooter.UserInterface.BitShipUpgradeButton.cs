@@ -327,7 +327,9 @@ namespace Taptitude.Layout
         /// </summary>
         protected override Vector2 MeasureCore(Vector2 availableSize)
         {
+#if BITSHIP_UPGRADE_NOT_IN_THIS_GAME // an unused local of a type that exists nowhere
             BitShipUpgrade upgrade = ServiceCache<UpgradeInventoryService>.Get(this.ScreenLayer.Screen.ScreenManager.Game).GetUpgrade(BitShipUpgrade.c_upgradeID);
+#endif
             if (this.CoinText != null)
             {
                 // Same sign rule as the constructor: a negative cost is shown as a gain.

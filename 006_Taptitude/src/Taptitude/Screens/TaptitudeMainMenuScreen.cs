@@ -177,7 +177,7 @@ namespace Taptitude.Screens
 		public void OnBackgroundModeChanged(object sender, EventArgs e)
 		{
 			var gameStorage =  ServiceCache<TaptitudeGameStorage>.Get(ScreenManager.Game);
-			var bGameAreaMode = gameStorage.BackgroundMode == TaptitudeGameStorage.GameBackgroundMode.GameAreaOnly;
+			var bGameAreaMode = gameStorage.BackgroundMode == 0;
 			var renderer = ScreenManager.Game.SpacialManager.FullScreenBackground as FullScreenBackgroundRenderer;
 			if (renderer != null)
 			{

@@ -86,7 +86,7 @@ namespace Taptitude.Sprites {
             }
         }
 
-        public void Explode(ClockManager cm, int numParticles, float duration, float radius) {
+        public void Explode(ClockManager cm, int numParticles, float duration = 1.0f, float radius = 100f) {
             // The parent is captured before this sprite removes itself, because the particles are
             // added to that same parent. A sprite with no parent does nothing.
             Sprite parent = Parent;

@@ -153,6 +153,9 @@ namespace Taptitude.Stats
 			_statsService.OnStatStateChanged(this);
 		}
 
+		/// <summary>The cost of the cheapest stats; dearer ones are priced in multiples of it.</summary>
+		public const int EASY_COST = 5000;
+
 		public int Cost { get; set; }
 
 		/// <summary>
