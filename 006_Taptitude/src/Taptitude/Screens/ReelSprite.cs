@@ -58,13 +58,13 @@ namespace Taptitude.Screens
 			{
 				var globalTransform = Matrix.CreateTranslation(position.X, position.Y, 0) * global;
 
-				context.Draw(_symbolBackground, Color.White, globalTransform);
+				context.Draw(ref _symbolBackground, Color.White, ref globalTransform);
 
 				// Adding Count before the modulo keeps the index non-negative when r is -1 and
 				// symbol is 0; it assumes ReelOffset is not negative and every reel entry is 0..4.
 				var symbolFrame = _symbols[_reel[(symbol + r + _reel.Count) % _reel.Count]];
 
-				context.Draw(symbolFrame, Color.White, globalTransform);
+				context.Draw(ref symbolFrame, Color.White, ref globalTransform);
 
 				// Drawing moves upward, so higher reel indices appear above lower ones.
 				position.Y -= symbolHeight;
