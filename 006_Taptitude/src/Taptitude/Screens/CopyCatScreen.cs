@@ -146,6 +146,7 @@ namespace Taptitude.Screens
 			if (_state == CopyState.Copying && !IsComplete && upgrade.SerializeName == "Hint" && upgrade.TryConsume(LevelDescriptor.ID, 1))
 			{
 				OnUpgradeStateChanged(this, EventArgs.Empty);
+				_state = CopyState.Showing;
 				ExecuteSequence(ShowSequence(0.3f));
 			}
 		}
