@@ -131,14 +131,6 @@ namespace Box2D.XNA
 
         public object GetUserData() { return _userData; }
         public void SetUserData(object data) { _userData = data; }
-        public float GetDensity() { return _density; }
-
-        /// <summary>The body's mass follows the new density at once.</summary>
-        public void SetDensity(float density)
-        {
-            _density = density;
-            _body.ResetMassData();
-        }
 
         public Fixture GetFixtureList() { return _fixtureList; }
         public ContactEdge GetContactList() { return _contactList; }
@@ -264,6 +256,14 @@ namespace Box2D.XNA
         public Shape GetShape() { return _shape; }
         public object GetUserData() { return _userData; }
         public void SetUserData(object data) { _userData = data; }
+        public float GetDensity() { return _density; }
+
+        /// <summary>The body's mass follows the new density at once.</summary>
+        public void SetDensity(float density)
+        {
+            _density = density;
+            _body.ResetMassData();
+        }
         public float GetDensity() { return _density; }
 
         /// <summary>The body's mass follows the new density at once.</summary>
