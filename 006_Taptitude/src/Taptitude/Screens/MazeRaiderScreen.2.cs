@@ -32,7 +32,7 @@ namespace Taptitude.Screens{
             _loadingSprite = new TextSprite (TaptitudeGame.ZoomUIFont){
                 Text = "...loading...",
                 Color = Color.White * 0.00f,
-                Position = new Vector2 (GameScreenUtil.GameScreenWidth/2f, GameScreenUtil.GameScreenHeight/2f)
+                Position = new Vector2 (TAPTITUDE_SCREEN_WIDTH/2f, TAPTITUDE_SCREEN_HEIGHT/2f)
             };
             OverlayLayer.SpriteManager.Root.Children.Add (_loadingSprite);
 
@@ -694,8 +694,8 @@ namespace Taptitude.Screens{
                             Icon = _crystalImage,
                             Color = Color.Gold.LerpToWhite(0.5f), 
                             Position = new Point(2,2), 
-                            Points = ()=>(int)(TimeLeft * 1000),
-                            OnCollected = ()=>Complete(true) },false},
+                            Points = ()=>(int)(_timeLeft.TotalSeconds * 1000),
+                            OnCollected = ()=>LevelFinished() },false},
                 };
                 // Skeletons start at (2,0) and (0,2), the two corners beside the goal (2,2) in the
                 // 3 by 3 grid.

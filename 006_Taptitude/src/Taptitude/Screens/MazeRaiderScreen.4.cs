@@ -727,7 +727,7 @@ namespace Taptitude.Screens
         protected override void OnActivated()
         {
             base.OnActivated();
-            ExecuteSequence(DoGame());
+            ExecuteSequence(MainOperationSequence());
         }
 
         /// <summary>

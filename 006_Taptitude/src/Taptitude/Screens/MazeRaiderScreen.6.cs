@@ -42,7 +42,7 @@ namespace Taptitude.Screens
 					action = delegate()
 					{
 						// When we're all done, load the maze setup thus allowing the game to resume
-						LoadMazeSetup();
+						LoadCurrentMaze();
 						_isCurrentMazeLoaded = true;
 					};
 				}
@@ -182,7 +182,9 @@ namespace Taptitude.Screens
 				{
 					if (_currentHole == null)
 					{
+#if VELRARIA_AUDIO
 						ServiceCache<AudioService>.Get(VelraRiaGame).FinishCheerSounds();
+#endif
 						return false;
 					}
 					return _currentHole != null;
@@ -254,7 +256,7 @@ namespace Taptitude.Screens
 		{
 			while (!IsPaused && !IsComplete)
 			{
-				yield return BasicOps.WaitUntil(SlideDataAvailable);
+				yield return BasicOps.WaitUntil(HasSlidingText);
 				yield return BasicOps.Parallel(SlideAvailableText());
 			}
 		}
@@ -283,7 +285,7 @@ namespace Taptitude.Screens
 		{
 			while (!IsPaused && !IsComplete)
 			{
-				yield return BasicOps.WaitUntil(CanRotateHoles);
+				yield return BasicOps.WaitUntil(AreHoleSpritesUsed);
 				// The hole count is read once per one-second turn, so holes added during the
 				// animation are not rotated until the next turn.
 				int holesUsed = GetHoleSpritesUsed();
@@ -296,7 +298,7 @@ namespace Taptitude.Screens
 				                    	{
 				                    		for (int i = 0; i < holesUsed; i++)
 				                    		{
-				                    			((Sprite) _cachedSprites[_holeImage][i]).Rotation = MathHelper.TwoPi * f;
+				                    			((MiveNix.Graphics.Sprite) _cachedSprites[_holeImage][i]).Rotation = MathHelper.TwoPi * f;
 				                    		}
 				                    	}
 				                    };

@@ -34,7 +34,7 @@ namespace Taptitude.Screens {
 					// Apply target.
 					if (this.hkq == null)
 					{
-						this.hkq = new System.Action<Microsoft.Xna.Framework.Color>(this.hkm.cfd);
+						this.hkq = new System.Action<Microsoft.Xna.Framework.Color>(this.hkm.SetLoadingSpriteFadeColor);
 					}
 					this.hko.Apply = this.hkq;
 					this.hkj = MiveNix.BasicOps.RunClock(this.hko);
@@ -58,7 +58,7 @@ namespace Taptitude.Screens {
 				this.hkn.To = Microsoft.Xna.Framework.Color.White;
 				if (this.hkp == null)
 				{
-					this.hkp = new System.Action<Microsoft.Xna.Framework.Color>(this.hkm.cfc);
+					this.hkp = new System.Action<Microsoft.Xna.Framework.Color>(this.hkm.SetLoadingSpriteColor);
 				}
 				this.hkn.Apply = this.hkp;
 				this.hkj = MiveNix.BasicOps.RunClock(this.hkn);
@@ -156,19 +156,19 @@ namespace Taptitude.Screens {
 					MiveNix.Graphics.CircleSprite[] bullets = new MiveNix.Graphics.CircleSprite[] { this.hku._bullet };
 					if (this.getMoveTo == null)
 					{
-						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hku.cff);
+						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hku.GetMovePosition);
 					}
 					if (MazeRaiderScreen.cef == null)
 					{
-						MazeRaiderScreen.cef = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(MazeRaiderScreen.cfg);
+						MazeRaiderScreen.cef = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(MazeRaiderScreen.NotifyBulletMove);
 					}
 					if (this.onMoved == null)
 					{
-						this.onMoved = new System.Action<MiveNix.Graphics.Sprite, bool>(this.hku.cfh);
+						this.onMoved = new System.Action<MiveNix.Graphics.Sprite, bool>(this.hku.NotifyBulletMoved);
 					}
 					// The bullet steps every 0.1 s, five times faster than skeletons. This call
 					// passes no direction callback of its own but the shared static cfg instead.
-					this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(bullets, this.getMoveTo, MazeRaiderScreen.cef, this.onMoved, 0.1f), new MiveNix.IOperation[0]);
+					this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(bullets, this.getMoveTo, MazeRaiderScreen.cef, this.onMoved, 0.1f));
 					this.state = 2;
 					return true;
 				}
@@ -180,7 +180,7 @@ namespace Taptitude.Screens {
 				}
 				if (this.waitCondition == null)
 				{
-					this.waitCondition = new System.Func<float, bool>(this.hku.cfe);
+					this.waitCondition = new System.Func<float, bool>(this.hku.IsBulletActive);
 				}
 				// Each loop first waits until cfe reports true, then moves the bullet one cell.
 				// The sequence never ends by itself, because state 2 always falls through to
@@ -281,20 +281,20 @@ namespace Taptitude.Screens {
 						MiveNix.Graphics.FrameSprite[] skeletons = this.hlb._currentMazeData.Skeletons;
 						if (this.getMoveTo == null)
 						{
-							this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hlb.cfi);
+							this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hlb.MoveSkeleton);
 						}
 						if (this.onChangeDirection == null)
 						{
-							this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.hlb.cfj);
+							this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.hlb.NotifySkeletonMove);
 						}
 						if (MazeRaiderScreen.ceg == null)
 						{
-							MazeRaiderScreen.ceg = new System.Action<MiveNix.Graphics.Sprite, bool>(MazeRaiderScreen.cfk);
+							MazeRaiderScreen.ceg = new System.Action<MiveNix.Graphics.Sprite, bool>(MazeRaiderScreen.NotifySkeletonMoved);
 						}
 						// Skeleton steps take 0.5 s each. Because MoveSprites moves the sprites
 						// one at a time, every skeleton finishes its step before the next one
 						// starts.
-						this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(skeletons, this.getMoveTo, this.onChangeDirection, MazeRaiderScreen.ceg, 0.5f), new MiveNix.IOperation[0]);
+						this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(skeletons, this.getMoveTo, this.onChangeDirection, MazeRaiderScreen.ceg, 0.5f));
 						this.state = 2;
 						return true;
 					}
@@ -435,17 +435,17 @@ namespace Taptitude.Screens {
 					MiveNix.Graphics.FrameSprite[] players = new MiveNix.Graphics.FrameSprite[] { this.hlj._currentMazeData.Player };
 					if (this.getMoveTo == null)
 					{
-						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hlj.cfm);
+						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hlj.GetPlayerMoveTarget);
 					}
 					if (this.onChangeDirection == null)
 					{
-						this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.hlj.cfn);
+						this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.hlj.NotifyMoveMaze);
 					}
 					if (this.onMoved == null)
 					{
 						this.onMoved = new System.Action<MiveNix.Graphics.Sprite, bool>(this.moveTracker.OnPlayerMoved);
 					}
-					this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(players, this.getMoveTo, this.onChangeDirection, this.onMoved, 0.1f), new MiveNix.IOperation[0]);
+					this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(players, this.getMoveTo, this.onChangeDirection, this.onMoved, 0.1f));
 					this.state = 2;
 					return true;
 				}
@@ -457,7 +457,7 @@ namespace Taptitude.Screens {
 				}
 				if (this.waitCondition == null)
 				{
-					this.waitCondition = new System.Func<float, bool>(this.hlj.cfl);
+					this.waitCondition = new System.Func<float, bool>(this.hlj.ShouldPlayerMove);
 				}
 				// The player loop waits for cfl before each one-cell step of 0.1 s.
 				this.current = MiveNix.BasicOps.WaitUntil(this.waitCondition);
