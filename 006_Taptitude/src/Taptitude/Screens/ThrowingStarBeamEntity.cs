@@ -70,11 +70,11 @@ namespace Taptitude.Screens
 					sprite.Position = Vector2.Transform(sprite.Position, Matrix.Invert(xform));
 				}
 				// Restart replays the sound from the start when contacts come quickly.
-				ServiceCache<SoundManager>.Get(_screen.TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.Restart);
+				ServiceCache<SoundManager>.Get(_screen.TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.None);
 			}
-			else if (Type == ThrowingStarBeamType.Steel)
+			else if (Type == ThrowingStarBeamType.Metal)
 			{
-			ServiceCache<SoundManager>.Get(_screen.TaptitudeGame).PlayEffect(@"Sounds\Mine", SoundEffectPlayFlags.Restart);
+			ServiceCache<SoundManager>.Get(_screen.TaptitudeGame).PlayEffect(@"Sounds\Mine", SoundEffectPlayFlags.None);
 			}
 
 		}

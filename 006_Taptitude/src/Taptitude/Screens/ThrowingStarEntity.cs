@@ -72,7 +72,7 @@ namespace Taptitude.Screens
 			{
 				if (speed == 0)
 				{
-					v = MathUtil.RotationToUnitVector(MathUtil.RandomFloat(0, MathUtil.TWO_PI));
+					v = MathUtil.RotationToUnitVector(MathUtil.RandomFloat(0, MathHelper.TwoPi));
 				}
 				Body.SetLinearVelocity(v * Speed);
 			}

@@ -64,8 +64,8 @@ namespace Taptitude.Screens
                 Parallel(FlyInOutObjects(new Entity[] {
                     top, lb, rb, fr, fl,
                     a, b, target1, target2
-                }));
-            CreateFlyByTargets(2);
+                }, true));
+            CreateFlyByTargets(2, 0f);
             // Only target1 gates this wave; target2 and the fly-by targets do not need to be hit
             // to move on.
             yield return WaitUntil(f => IsTargetHit(target1));
@@ -79,9 +79,9 @@ namespace Taptitude.Screens
             yield return Parallel(FlyInOutObjects(new Entity[] {
                 target3,
                 time
-            }));
+            }, true));
 
-            var movingTargets2 = CreateFlyByTargets(3);
+            var movingTargets2 = CreateFlyByTargets(3, 0f);
             // Progression waits on the fly-by targets created here, not on target3.
             yield return WaitUntil(f => IsTargetHit(movingTargets2));
 
@@ -106,8 +106,8 @@ namespace Taptitude.Screens
             yield return
                 Parallel(FlyInOutObjects(new Entity[] {
                     beam2, beam3, target4
-                }));
-            var movingTargets3 = CreateFlyByTargets(3);
+                }, true));
+            var movingTargets3 = CreateFlyByTargets(3, 0f);
             yield return WaitUntil(f => IsTargetHit(movingTargets3));
 
             var targetA = CreateTarget(true);
@@ -123,12 +123,12 @@ namespace Taptitude.Screens
                 targetA,
                 targetB,
                 targetC
-            }));
+            }, true));
 
             // Each side target slides 100 design units down after arriving, over a duration of 1.
             StartMoveToAnimation(targetA, new Vector2(90, 350)/_scale, 1);
             StartMoveToAnimation(targetB, new Vector2(390, 350)/_scale, 1);
-            var movingTargets4 = CreateFlyByTargets(3);
+            var movingTargets4 = CreateFlyByTargets(3, 0f);
 
             yield return WaitUntil(f => IsTargetHit(movingTargets4));
         }
@@ -151,7 +151,7 @@ namespace Taptitude.Screens
             right.Position = new Vector2(470, 400)/_scale;
             yield return Parallel(FlyInOutObjects(new Entity[] {
                 bottom, top, left, right
-            }));
+            }, true));
 
             // 10 batches of random targets
             for (int i = 0; i < 10; i++)
@@ -204,7 +204,7 @@ namespace Taptitude.Screens
                 all.AddRange(loots);
 
                 // Targets and loot fly in together as one parallel group.
-                yield return Parallel(FlyInOutObjects(all));
+                yield return Parallel(FlyInOutObjects(all, true));
 
                 // Only the batch's targets are waited on; loot in the same fly-in never holds up
                 // the next batch.
@@ -218,7 +218,7 @@ namespace Taptitude.Screens
             var bottom = CreateBeam(480/_scale, 20/_scale, ThrowingStarBeamType.Metal);
             bottom.Position = new Vector2(240, 790)/_scale;
             _velranex.Position = bottom.Position + new Vector2(0, -_velranex.Radius - 10/_scale);
-            yield return Parallel(FlyInOutObjects(new[] {bottom}));
+            yield return Parallel(FlyInOutObjects(new[] {bottom}, true));
 
             var radiusMin = 10f;
             var radiusMax = 70f;
@@ -243,7 +243,7 @@ namespace Taptitude.Screens
                 yield return Parallel(FlyInOutObjects(new Entity[] {
                     blackHole,
                     target1
-                }));
+                }, true));
                 // The single target must be hit before the ring of ten appears.
                 yield return WaitUntil(f => IsTargetHit(target1));
 
@@ -271,7 +271,7 @@ namespace Taptitude.Screens
                     ctx.targets.Add(newTarget);
                 }
 
-                yield return Parallel(FlyInOutObjects(ctx.targets.ToArray()));
+                yield return Parallel(FlyInOutObjects(ctx.targets.ToArray(), true));
                 yield return WaitUntil(f => IsTargetHit(ctx.targets));
                 // The black hole flies out first and is destroyed only after that operation
                 // finishes.
@@ -302,7 +302,7 @@ namespace Taptitude.Screens
             hole.Position = new Vector2(300, 250)/_scale;
             yield return Parallel(FlyInOutObjects(new Entity[] {
                 top, wall, hole, target
-            }));
+            }, true));
 
             yield return WaitUntil(f => IsTargetHit(target));
 
@@ -323,7 +323,7 @@ namespace Taptitude.Screens
 
             yield return Parallel(FlyInOutObjects(new Entity[] {
                 hole2, target2, target3, target4, target5
-            }));
+            }, true));
 
             // All four targets must be hit before the level ends.
             yield return WaitUntil(f => IsTargetHit(target2, target3, target4, target5));

@@ -115,7 +115,7 @@ namespace Taptitude.Screens
         {
             // The stage body runs through TraceWrap before Wrap turns it into a single operation
             // for the sequencer.
-            return Wrap(this.TraceWrap(() => _StageVariableHeight())());
+            return SubSequence(_StageVariableHeight());
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Taptitude.Screens
         /// <returns>The rotating bars.</returns>
         private IOperation StageRotatingBars()
         {
-            return Wrap(this.TraceWrap(() => _StageRotatingBars())());
+            return SubSequence(_StageRotatingBars());
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace Taptitude.Screens
         /// <returns>The random targets.</returns>
         private IOperation StageRandomTargets()
         {
-            return Wrap(this.TraceWrap(() => _StageRandomTargets())());
+            return SubSequence(_StageRandomTargets());
         }
 
         /// <summary>

@@ -93,6 +93,7 @@ namespace Taptitude.Screens
 		/// The target exists from the moment this runs, even while the delay is pending. It is
 		/// destroyed once its waypoint loop returns to the start.
 		/// </summary>
+#if REPEAT_OF_ThrowingStarScreen_3
 		IEnumerable<IOperation> SpawnStream( string def, float delay, float speed, params Vector2[] waypoints )
 		{
 			var spawn = CreateTarget( def );
@@ -100,6 +101,7 @@ namespace Taptitude.Screens
 			
 			yield return FollowWaypoints( spawn, speed, waypoints, true );
 		}
+#endif
 		
 		IEnumerable<IOperation> FollowWaypoints( Entity spawn, float speed, Vector2[] waypoints, bool destroyAtEnd )
 		{
@@ -112,7 +114,7 @@ namespace Taptitude.Screens
 				
 				// The velocity is the full remaining offset times speed. A leg twice as long is
 				// therefore flown twice as fast, and each leg takes roughly 1/speed seconds.
-				spawn.Velocity = delta * speed;
+				SetVelocity( spawn, delta * speed );
 				
 				// The lambda reads i and next while this wait is pending. The loop does not
 				// advance until the wait completes, so it sees this leg's values.
@@ -128,12 +130,12 @@ namespace Taptitude.Screens
 				
 				// The entity is snapped onto the waypoint and stopped. Overshoot from the last
 				// physics step then never carries into the next leg.
-				spawn.Velocity = Vector2.Zero;
+				SetVelocity( spawn, Vector2.Zero );
 				spawn.Position = next;
 			}
 			
 			if ( destroyAtEnd )
-				spawn.Destroy();
+				Destroy( spawn );
 		}
 		
 		float PathLength( Vector2[] waypoints )
@@ -167,15 +169,15 @@ namespace Taptitude.Screens
 		
 		IEnumerable<IOperation> LevelMoreCorners()
 		{
-			yield return FlyInOutObjects( CreateFlyByTargets( 5, 0f ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( CreateFlyByTargets( 5, 0f ), true ) );
 			
 			yield return OperationHelper.WaitSeconds( 3 );
 			
-			yield return FlyInOutObjects( CreateFlyByTargets( 7, 0f ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( CreateFlyByTargets( 7, 0f ), true ) );
 			
 			yield return OperationHelper.WaitSeconds( 5 );
 			
-			yield return FlyInOutObjects( CreateFlyByTargets( 12, 0f ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( CreateFlyByTargets( 12, 0f ), true ) );
 			
 			yield return OperationHelper.WaitSeconds( 5 );
 		}
@@ -189,7 +191,7 @@ namespace Taptitude.Screens
 			yield return ThrowReadyStar(
 				OperationHelper.CallWhenComplete(
 					StartMoveToAnimation( t, new Vector2( 240, 160 ) / _scale, 50, 1 ),
-					() => Position = t.Position ),
+					() => t.Position = t.Position ),
 				new Vector2( 480, 300 ) / _scale );
 
 			t = CreateTarget( false );
@@ -197,7 +199,7 @@ namespace Taptitude.Screens
 			yield return ThrowReadyStar(
 				OperationHelper.CallWhenComplete(
 					StartMoveToAnimation( t, new Vector2( 200, 400 ) / _scale, 50, 1 ),
-					() => Position = t.Position ),
+					() => t.Position = t.Position ),
 				new Vector2( 480, 600 ) / _scale );
 			
 			t = CreateTarget( false );
@@ -205,7 +207,7 @@ namespace Taptitude.Screens
 			yield return ThrowReadyStar(
 				OperationHelper.CallWhenComplete(
 					StartMoveToAnimation( t, new Vector2( 380, 400 ) / _scale, 50, 1 ),
-					() => Position = t.Position ),
+					() => t.Position = t.Position ),
 				new Vector2( 480, 500 ) / _scale );
 		}
 		
@@ -222,14 +224,14 @@ namespace Taptitude.Screens
 			yield return ThrowReadyStar(
 				OperationHelper.CallWhenComplete(
 					StartMoveToAnimation( t1, new Vector2( 240, 400 ) / _scale, 50, 0 ),
-					() => Position = t1.Position ),
+					() => t1.Position = t1.Position ),
 				new Vector2( 480, 600 ) / _scale );
 			
 			t2.Position = new Vector2( 20, 300 ) / _scale;
 			yield return ThrowReadyStar(
 				OperationHelper.CallWhenComplete(
 					StartMoveToAnimation( t2, new Vector2( 60, 100 ) / _scale, 50, 1 ),
-					() => Position = t2.Position ),
+					() => t2.Position = t2.Position ),
 				new Vector2( 480, 300 ) / _scale );
 		}
 		
@@ -247,14 +249,14 @@ namespace Taptitude.Screens
 			yield return ThrowReadyStar(
 				OperationHelper.CallWhenComplete(
 					StartMoveToAnimation( t1, new Vector2( 250, 0 ) / _scale, 50, 0 ),
-					() => Position = t1.Position ),
+					() => t1.Position = t1.Position ),
 				new Vector2( 480, 300 ) / _scale );
 			
 			t2.Position = new Vector2( 0, 230 ) / _scale;
 			yield return ThrowReadyStar(
 				OperationHelper.CallWhenComplete(
 					StartMoveToAnimation( t2, new Vector2( 100, 220 ) / _scale, 50, 1 ),
-					() => Position = t2.Position ),
+					() => t2.Position = t2.Position ),
 				new Vector2( 480, 300 ) / _scale );
 		}
 		
@@ -268,15 +270,15 @@ namespace Taptitude.Screens
 				.ToString(), new Vector2( 0, 210 ), 30 );
 			
 			
-			yield return FlyInOutObjects( stripes, true );
+			yield return BasicOps.Parallel( FlyInOutObjects( stripes, true ) );
 						
 			yield return OperationHelper.WaitSeconds( 8 );
 		}
 		
 		IEnumerable<IOperation> LevelOpenSpace()
 		{
-			yield return SpawnStream( "Primary", 0.0f, 300, new Vector2( 200, 600 ) / _scale, new Vector2( 300, 200 ) / _scale, new Vector2( 200, 100 ) / _scale, new Vector2( 0, 300 ) / _scale, new Vector2( 200, 500 ) / _scale );
-			yield return SpawnStream( "Secondary", 2f, 300, new Vector2( 0, 200 ) / _scale, new Vector2( 480, 200 ) / _scale, new Vector2( 280, 600 ) / _scale );
+			yield return BasicOps.SubSequence( SpawnStream( "Primary", 0.0f, 300, new Vector2( 200, 600 ) / _scale, new Vector2( 300, 200 ) / _scale, new Vector2( 200, 100 ) / _scale, new Vector2( 0, 300 ) / _scale, new Vector2( 200, 500 ) / _scale ) );
+			yield return BasicOps.SubSequence( SpawnStream( "Secondary", 2f, 300, new Vector2( 0, 200 ) / _scale, new Vector2( 480, 200 ) / _scale, new Vector2( 280, 600 ) / _scale ) );
 		}
 		
 		IEnumerable<IOperation> LevelPinball()
@@ -293,7 +295,7 @@ namespace Taptitude.Screens
 				.AppendLine(" T   T    ")
 				.ToString(), new Vector2( 0, 400 ), 30 );
 			
-			yield return FlyInOutObjects( bumpers.Concat( stripes ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( bumpers.Concat( stripes ), true ) );
 			
 			yield return OperationHelper.WaitSeconds( 2 );
 			
@@ -386,7 +388,7 @@ BTTTB
 						target.Breakable = false;
 						target.HighlightTransition = true;
 				}
-				yield return FlyInOutObjects( targets.Cast<Entity>().Where( e => e != null ), true );
+				yield return BasicOps.Parallel( FlyInOutObjects( targets.Cast<Entity>().Where( e => e != null ), true ) );
 					
 				yield return OperationHelper.WaitSecondsOrPredicate( 15, () => !targets.Cast<ThrowingStarTarget>().Any( e=> e != null ) );
 			}
@@ -471,7 +473,7 @@ BBTBB
 					target.Breakable = false;
 					target.HighlightTransition = true;
 			}
-			yield return FlyInOutObjects( targets.Cast<Entity>().Where( e => e != null ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( targets.Cast<Entity>().Where( e => e != null ), true ) );
 				
 			yield return OperationHelper.WaitSecondsOrPredicate( 15, () => !targets.Cast<ThrowingStarTarget>().Any( e=> e != null ) );
 		}
@@ -489,10 +491,10 @@ BBTBB
 				t[ 5 ].ForceBreak( b );
 				
 				yield return
-					FlyInOutObjects(
+					BasicOps.Parallel( FlyInOutObjects(
 						t.Concat( b ),
 						true
-					);
+					) );
 		
 
 				yield return OperationHelper.WaitSecondsOrPredicate( 10, () => !t.Any( e => e != null ) );
@@ -518,9 +520,9 @@ BBTBB
 				
 				
 				yield return 
-					FlyInOutObjects(
+					BasicOps.Parallel( FlyInOutObjects(
 						b.Concat( t ),
-						true );
+						true ) );
 			}
 		}
 		
@@ -536,7 +538,7 @@ BBTBB
 			blueTargets[ 0 ].TargetsToClear.AddRange( targets.Take( 6 ) );
 			blueTargets[ 1 ].TargetsToClear.AddRange( targets.Skip( 6 ) );
 			
-			yield return FlyInOutObjects( all, true );
+			yield return BasicOps.Parallel( FlyInOutObjects( all, true ) );
 			
 			yield return OperationHelper.WaitSecondsOrPredicate( 10, () => targets.All( t => t.TargetsToClear.Count == 0 ) );
 		}
@@ -580,7 +582,7 @@ BBTBB
 					t[ 8 ].HighlightTransition =
 					t[ 9 ].HighlightTransition = true;
 				
-				yield return FlyInOutObjects( t, true );
+				yield return BasicOps.Parallel( FlyInOutObjects( t, true ) );
 			}
 			
 			yield return WaitSecondsOrUntilNoTargetsLeft( 10 );
@@ -611,10 +613,10 @@ B   T
 			}
 			
 			yield return 
-				FlyInOutObjects(
+				BasicOps.Parallel( FlyInOutObjects(
 					b.Concat( t ),
 					true
-				);
+				) );
 			
 			yield return OperationHelper.WaitSecondsOrPredicate( 15, () => !t.Any() );
 		}
@@ -766,11 +768,11 @@ B   T
 			
 			t[ 0 ].ForceBreak( b [ 0 ] );
 			
-			yield return FlyInOutObjects( t.Concat( b ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( t.Concat( b ), true ) );
 			
 			yield return OperationHelper.WaitSecondsOrPredicate( 10, () => b.All( e => e.BreakReported ) );
 			
-			yield return FlyInOutObjects( t, false );
+			yield return BasicOps.Parallel( FlyInOutObjects( t, false ) );
 		}
 		
 		IEnumerable<IOperation> LevelBonusStage4()
@@ -782,15 +784,15 @@ B   T
 			t[ 0 ].HighlightTransition = true;
 			t2[ 0 ].HighlightTransition = true;
 			
-			yield return FlyInOutObjects( t.Concat( b ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( t.Concat( b ), true ) );
 			
 			yield return OperationHelper.WaitSecondsOrPredicate( 10, () => b.All( e => e.BreakReported ) );
 
-			yield return FlyInOutObjects( t.Concat( t2 ), true );
+			yield return BasicOps.Parallel( FlyInOutObjects( t.Concat( t2 ), true ) );
 			
 			yield return OperationHelper.WaitForSeconds( 10 );
 			
-			yield return FlyInOutObjects( t.Concat( t2 ), false );
+			yield return BasicOps.Parallel( FlyInOutObjects( t.Concat( t2 ), false ) );
 		}
 		
 		IEnumerable<IOperation> LevelCurveTheStar()
@@ -807,7 +809,7 @@ B   T
 			foreach ( var target in new int[]{ 0, 1, 2, 3, 4, 5, 6, 10, 11, 12, 13, 14 } )
 				t[ target ].HighlightTransition = true;
 
-			yield return FlyInOutObjects( t, true );
+			yield return BasicOps.Parallel( FlyInOutObjects( t, true ) );
 			
 			yield return OperationHelper.WaitSecondsOrPredicate( 15, () => t.All( e => e.BreakReported ) || !t.Any() );
 		}
@@ -945,7 +947,7 @@ BBBBB
 				new Vector2( 240, 210 ),
 				48f );
 			
-			yield return FlyInOutObjects( targets, true );
+			yield return BasicOps.Parallel( FlyInOutObjects( targets, true ) );
 			yield return OperationHelper.WaitSecondsOrPredicate( 15, () => !targets.Where(e => e != null).SelectMany( e => e.TargetsToClear ).Any(t => t.Breakable) );
 		}
 		
@@ -1004,7 +1006,7 @@ BBBBB
 		IEnumerable<IOperation> LevelFinale()
 		{
 			// The finale animation gets one second before the level is asked to end.
-			_velranex.StartFinale();
+			StartFinale();
 			yield return OperationHelper.WaitSeconds( 1 );
 			DemandLevelEnd = true;
 		}
@@ -1044,7 +1046,7 @@ BBBBB
 		{
 			foreach ( var stageDef in _stages )
 			{
-				yield return RunStageSequence( stageDef );
+				yield return BasicOps.SubSequence( RunStageSequence( stageDef ) );
 				
 				// There is a fixed 0.75 s pause after every stage, on top of the stage's own
 				// PostDelay.
@@ -1054,7 +1056,7 @@ BBBBB
 		
 		IEnumerable<IOperation> RunStageSequence( ThrowingStarStage stageDef )
 		{
-			yield return InitializeStage( stageDef );
+			yield return BasicOps.SubSequence( InitializeStage( stageDef ) );
 			
 			// The stage ends on whichever comes first: the stage script finishing, FinishTime
 			// elapsing, or FinishPredicate. When the race ends, every clock in _animations is
@@ -1066,7 +1068,7 @@ BBBBB
 			
 			// Cleanup runs only after the race. A stage's own trailing fly-outs may therefore be
 			// cut short by the timeout.
-			yield return EndStage( stageDef );
+			yield return BasicOps.SubSequence( EndStage( stageDef ) );
 			
 			yield return OperationHelper.WaitSeconds( stageDef.PostDelay );
 		}
@@ -1082,10 +1084,10 @@ BBBBB
 				
 				if ( !string.IsNullOrEmpty( stage.Name ) )
 		        {
-	       			_notify.Notify( stage.Name );
+	       			_notify.SetText( stage.Name, 2f, ClockManager );
 		        }
 				
-				_velranex.ReadyThrow();
+				ReadyThrow();
 			});
 		}
 		
@@ -1098,10 +1100,10 @@ BBBBB
 			);
 			
 			foreach ( var target in _targets )
-				target.Destroy();
+				Destroy( target );
 			
 			foreach ( var beam in _beams )
-				beam.Destroy();
+				Destroy( beam );
 
 			// The lists are cleared only after every entry has been destroyed. The next stage then
 			// starts with empty lists.
@@ -1113,12 +1115,12 @@ BBBBB
 			
 			// This sweeps anything left on the main layer, such as loot and other unlisted
 			// entities. Velranex is the only thing that survives between stages.
-			foreach ( var entity in _mainLayer.SpriteManager.Root.Children
+			foreach ( var entity in EntityManager.Entities.Where( e => e.Layer == _mainLayer ).ToList()
 				.OfType<Entity>()
-				.Where( e => e != _velranex )
+				.Where( e => e.Sprite != _velranex )
 			)
 			{
-				entity.Destroy();
+				Destroy( entity );
 			}
 		}
 		
@@ -1246,7 +1248,7 @@ BBBBB
 			base.LoadLevel();
 			
 			//slow the game for android so the targets fit perfectly
-			bool isTouchDevice = ServiceCache<PlatformServices>.Get( TaptitudeGame ).IsFeatureEnabled( PlatformFeatures.TouchInput );
+			bool isTouchDevice = ServiceCache<PlatformServices>.Get( TaptitudeGame ).IsFeatureEnabled( PlatformFeatures.Touch );
 			// A smaller physics step on touch devices slows the simulation relative to frame time.
 			// This is the adjustment the comment above refers to.
 			base.PhysicsManager.TimeStep = isTouchDevice ? 1 / 120f : 1 / 60f;
