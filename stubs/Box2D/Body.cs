@@ -264,14 +264,6 @@ namespace Box2D.XNA
             _density = density;
             _body.ResetMassData();
         }
-        public float GetDensity() { return _density; }
-
-        /// <summary>The body's mass follows the new density at once.</summary>
-        public void SetDensity(float density)
-        {
-            _density = density;
-            _body.ResetMassData();
-        }
 
         internal void UpdateAABB()
         {
