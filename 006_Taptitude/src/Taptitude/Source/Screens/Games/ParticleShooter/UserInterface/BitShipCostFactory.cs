@@ -50,7 +50,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter.UserInterface
             
             if (cost.ConsumableResources != null)
             {
-                var inventory = game.GetService<UpgradeInventoryService>(); 
+                var inventory = ServiceCache<UpgradeInventoryService>.Get(game); 
                 foreach (ConsumableResource res in cost.ConsumableResources)
                 {
                     Upgrade consumable = inventory.GetUpgrade(res.UpgradeID);
@@ -58,7 +58,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter.UserInterface
                 }
             }
 
-            var storeService = game.GetService<StoreService>();
+            var storeService = ServiceCache<StoreService>.Get(game);
 
             if (coinValue > 0 && storeService.Enabled)
             {
