@@ -17,8 +17,8 @@ namespace Taptitude.Screens
         /// The two sliders share one label and one start time, and scoring waits until both are
         /// complete, so finishing one early only holds it until the other is done.
         /// </summary>
-        private IEnumerable<IOperation> SpawnDoubleTouchDrag(int index, Vector2 start1, Vector2 start2,
-            Vector2 end1, Vector2 end2)
+        private IEnumerable<IOperation> DualSlide(int index, Vector2 start1, Vector2 end1,
+            Vector2 start2, Vector2 end2)
         {
             float startTime = _elapsedTime;
             var slider1 = new Slider(this, "" + index, start1, end1);
@@ -36,8 +36,8 @@ namespace Taptitude.Screens
             slider2.Remove();
         }
 
-        private IEnumerable<IOperation> SpawnSimultaneousTapCircle(int index, Vector2 position1, Vector2 position2,
-            float radius, Func<bool> isExternalConditionMet = null, Action onFinished = null)
+        private IEnumerable<IOperation> DualTap(int index, Vector2 position1, Vector2 position2,
+            float radius = 40, Func<bool> isExternalConditionMet = null, Action onFinished = null)
         {
             float startTime = _elapsedTime;
             var circle1 = new TaptitudeCircleSprite(Content);
@@ -131,7 +131,7 @@ namespace Taptitude.Screens
             }
         }
 
-        private IEnumerable<IOperation> SpawnTapCircle(int index, Vector2 position, Vector2 bangPosition, float radius)
+        private IEnumerable<IOperation> BangTap(int index, Vector2 position, Vector2 bangPosition, float radius = 40)
         {
             float startTime = _elapsedTime;
             var circle = new TaptitudeCircleSprite(Content);

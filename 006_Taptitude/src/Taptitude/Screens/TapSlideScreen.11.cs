@@ -22,8 +22,14 @@ namespace Taptitude.Screens
 		{
 			public Func<IEnumerable<IOperation>> Operation;
 			public string Description;
+			// DoGame's rounds: a name, a time limit and the sliders' tracks.
+			public string Name;
+			public int Seconds;
+			public SliderInfo[] Sliders;
+			public class SliderInfo { public string Desc; public Vector2 Start, End; }
 		}
 
+#if NOT_BUILT_TapSlide // uncalled; waits on IsNowLevelComplete, which exists nowhere, and runs MainGameSequence (kept out with it)
 		/// <summary>
 		/// Runs the round sequence until the level is flagged complete; whichever finishes first
 		/// ends the race, then OnLevelComplete always runs once.
@@ -35,12 +41,13 @@ namespace Taptitude.Screens
 				BasicOps.WaitUntil(elapsed => { return IsNowLevelComplete; }));
 			OnLevelComplete();
 		}
+#endif
 				
 		/// <summary>
 		/// Creates one numbered circle per position, labelled from startIndex upward, then waits
-		/// for them to be tapped strictly in that order. maxPositions is not read here.
+		/// for them to be tapped strictly in that order.
 		/// </summary>
-		IEnumerable<IOperation> AddCircles(int startIndex, List<Vector2> positions, List<Vector2> maxPositions, float radius, bool randomlyMove)
+		IEnumerable<IOperation> TapSequence(int startIndex, List<Vector2> positions, float radius = 40, bool randomlyMove = false)
 		{
 			List<Sprite> circles = new List<Sprite>();
 			for (int i = 0; i < positions.Count; ++i)
@@ -70,7 +77,7 @@ namespace Taptitude.Screens
 				// Copied into a local so each wait lambda captures its own circle.
 				Sprite mark = circle;
 				yield return BasicOps.WaitUntil(elapsed => { 
-					return mark.IsTouchedBeganThisFrame(); });
+					return IsTouchedBeganThisFrame(mark); });
 				HandleTappedCircle(mark);
 				// A circle may carry a Clock in its Tag; it is stopped once the circle is tapped.
 				if(mark.Tag is Clock) 

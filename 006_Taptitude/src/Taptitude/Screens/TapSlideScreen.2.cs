@@ -261,7 +261,7 @@ namespace Taptitude.Screens {
                 RoundInfo info = rounds[i];
                 
                 this.ReasonText.Text = info.Name;
-                var slideInText = new TaptitudeTextSprite(this.Content, "fonts\\TaptitudeMedium") {
+                var slideInText = new TextSprite(this.Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("fonts\\TaptitudeMedium")) {
                     Color = Color.White,
                     Text = "Slide the circles!"
                 };
@@ -269,13 +269,13 @@ namespace Taptitude.Screens {
                 this.MainLayer.SpriteManager.Root.Children.Add(slideInText);
 
                 DoAddCircleStartup(info.Name);
-                yield return this.Wait(2d);
+                yield return this.Wait(2f);
 
                 slideInText.Text = "GO!";
                 // The "GO!" text is removed half a second later, without blocking the sequence.
-                this.Wait(0.5d).Complete += (s, e) => {
+                this.ExecuteSequence(new[] { this.Wait(0.5f), BasicOps.Action(() => {
                     this.MainLayer.SpriteManager.Root.Children.Remove(slideInText);
-                };
+                }) });
 
                 // Sliders from the previous round are dropped from the list before new ones are
                 // built. Each Slider adds itself to _sliders in its own constructor, so the result
@@ -290,11 +290,11 @@ namespace Taptitude.Screens {
                 // Turns on the countdown and waits until the time runs out. countingTime is never
                 // set back to false here, so the clock keeps counting during later rounds and
                 // windows.
-                yield return this.PlayWhile(
-                    () => countingTime = true,
-                    this.Operations.All(new ConditionalOperation(
+                yield return BasicOps.SubSequence(new[] {
+                    BasicOps.Action(() => countingTime = true),
+                    BasicOps.WaitUntil(
                         this.IsTimeUp
-                    ))
+                    )}
                 );
                 // Locking freezes each circle's progress, so the completion count below reflects
                 // where the circles stood when time expired.
@@ -311,6 +311,7 @@ namespace Taptitude.Screens {
                     // player is done
                     break;
                 } else {
+#if NOT_BUILT_TapSlide // the fail/win windows of another framework (ResultIcon, HasAnyCoins, DoHasCompleteActivityAchievement, ActivityAchievement, TaptitudeMinigameWinType, TaptitudeResultsWindow, DoShowWindow, DoShowWinWindow) exist nowhere; the level ends through OnLevelComplete below
                     ResultIcon.Cell = 0;
                     if(i + 1 == rounds.Length) {
                         // failed
@@ -329,8 +330,11 @@ namespace Taptitude.Screens {
                             break;
                         }
                     }
+#endif
                 }
             }
+            // The level ends (score, rewards, results) once every round has run or a round is done.
+            this.OnLevelComplete();
         }
 
         public override void UpdateScore() {
@@ -498,6 +502,13 @@ namespace Taptitude.Screens {
 
             public bool IsComplete { get; private set; }
 
+            public Vector2 Position { get { return _circle.Position; } }
+
+            /// <summary>Moves the circle to the track point nearest to point.</summary>
+            public void SnapTo(Vector2 point) {
+                Progress = GetProgressFromPoint(point);
+            }
+
             public float Progress {
                 get {
                     return GetProgressFromPoint(_circle.Position);
@@ -595,7 +606,7 @@ namespace Taptitude.Screens {
             /// or update calls while its removal animations play.
             /// </summary>
             internal void Remove() {
-                ServiceCache<SoundManager>.Get(_screen.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.WaitForComplete);
+                ServiceCache<SoundManager>.Get(_screen.TaptitudeGame).PlayEffect("Sounds\\CardFlip", SoundEffectPlayFlags.None);
                 _screen._sliders.Remove(this);
                 _screen.DoRemoveAnimation(_circle);
                 DoRemoveTrack();

@@ -17,7 +17,7 @@ namespace Taptitude.Screens
 				{
 					new RoundInfo
 					{
-						Operation = Intro_Tap,
+						Operation = () => TapIntroSeq,
 #if WINDOWS
 						Description = "Click the circles as fast as you can.",
 #else
@@ -35,7 +35,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = Intro_Slide,
+						Operation = () => OrderedSlideIntroSeq,
 #if WINDOWS
 						Description = "Find the targets and click them.",
 #else
@@ -53,7 +53,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = Random_Slide20,
+						Operation = () => RandomSlideSeq,
 #if WINDOWS
 						Description = "We've hidden some more targets.",
 #else
@@ -71,7 +71,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = DualWaves_Tap,
+						Operation = SpawnSpeeder,
 #if WINDOWS
 						Description = "Click both at once.",
 #else
@@ -89,7 +89,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = OneTwo_Tap,
+						Operation = SpawnArcs,
 #if WINDOWS
 						Description = "Watch out for bang-up action!",
 #else
@@ -98,7 +98,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = ClockCircle_TapSlide,
+						Operation = DoFunCircleTaps,
 #if WINDOWS
 						Description = "Click, or get clocked.",
 #else
@@ -107,7 +107,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = Bonus_Round1,
+						Operation = DoInverseRandomTaps,
 #if WINDOWS
 						Description = "Recharge your click badge.",
 #else
@@ -116,7 +116,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = DualSpiral_Tap,
+						Operation = DoOrbitTaps,
 #if WINDOWS
 						Description = "Back up with your fingers, don't turn around.",
 #else
@@ -134,7 +134,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = CirclePingPong_Tap,
+						Operation = DoCircleTaps,
 #if WINDOWS
 						Description = "Get into a clicking rhythm.",
 #else
@@ -152,7 +152,7 @@ namespace Taptitude.Screens
 					},
 					new RoundInfo
 					{
-						Operation = DualSpiralBang_Tap,
+						Operation = DoRandomBang,
 #if WINDOWS
 						Description = "Copy that, rogger.",
 #else
@@ -270,30 +270,30 @@ namespace Taptitude.Screens
 				};
 			for (var i = 0; i < rounds.Length; i++)
 			{
-				yield return RoundIntroSequence(i + 1, rounds[i].Description).SubSequence();
+				yield return SubSequence(RoundIntroSequence(i + 1, rounds[i].Description));
 
 				countingTime = true;
 				_roundScore = 0;
 				_roundTime = TimeSpan.Zero;
 
-				yield return rounds[i].Operation().SubSequence();
+				yield return SubSequence(rounds[i].Operation());
 
 				countingTime = false;
-				yield return RoundCompleteSequence().SubSequence();
+				yield return SubSequence(RoundCompleteSequence());
 			}
-			yield return TheEndSequence().SubSequence();
+			yield return SubSequence(TheEndSequence());
 		}
 
 		public IEnumerable<IOperation> RoundIntroSequence(int round, string description)
 		{
 			yield return BasicOps.Parallel(new IOperation[]
 				{
-					SlideText("Round " + round, true, 1.25f, 60, 250).SubSequence(),
-					new IOperation[]
+					SubSequence(SlideText("Round " + round, true, 1.25f, 60, 250)),
+					SubSequence(new IOperation[]
 						{
 							BasicOps.Wait(0.75f),
-							SlideText(description, false, 0.65f, 510, 650).SubSequence()
-						}.SubSequence()
+							SubSequence(SlideText(description, false, 0.65f, 510, 650))
+						})
 				});
 		}
 
@@ -301,20 +301,20 @@ namespace Taptitude.Screens
 		{
 			yield return BasicOps.Parallel(new IOperation[]
 				{
-					SlideText("Round Complete", false, 1.25f, 490, 250).SubSequence(),
-					new IOperation[]
+					SubSequence(SlideText("Round Complete", false, 1.25f, 490, 250)),
+					SubSequence(new IOperation[]
 						{
 							BasicOps.Wait(0.75f),
 							BasicOps.Parallel(new IOperation[]
 								{
-									SlideText("Round Score: " + _roundScore, true, 0.75f, 60, 650).SubSequence(),
-									new IOperation[]
+									SubSequence(SlideText("Round Score: " + _roundScore, true, 0.75f, 60, 650)),
+									SubSequence(new IOperation[]
 									{
 										BasicOps.Wait(0.25f),
-										SlideText("Round Time: " + LevelManager.TimeConverter((float) Math.Max(0, _roundTime.TotalMilliseconds)), true, 0.75f,  70, 700).SubSequence()
-									}.SubSequence()
+										SubSequence(SlideText("Round Time: " + LevelManager.TimeConverter((float) Math.Max(0, _roundTime.TotalMilliseconds)), true, 0.75f,  70, 700))
+									})
 								})
-						}.SubSequence()
+						})
 				});
 		}
 
@@ -322,20 +322,20 @@ namespace Taptitude.Screens
 		{
 			yield return BasicOps.Parallel(new IOperation[]
 				{
-					SlideText("You Win!", true, 1.25f, 60, 250).SubSequence(),
-					new IOperation[]
+					SubSequence(SlideText("You Win!", true, 1.25f, 60, 250)),
+					SubSequence(new IOperation[]
 						{
 							BasicOps.Wait(0.75f),
 							BasicOps.Parallel(new IOperation[]
 								{
-									SlideText("To be continued...", false, 0.65f, 510, 650).SubSequence(),
-									new IOperation[]
+									SubSequence(SlideText("To be continued...", false, 0.65f, 510, 650)),
+									SubSequence(new IOperation[]
 									{
 										BasicOps.Wait(0.25f),
-										SlideText("...more rounds coming soon.", false, 0.65f, 510, 700).SubSequence()
-									}.SubSequence()
+										SubSequence(SlideText("...more rounds coming soon.", false, 0.65f, 510, 700))
+									})
 								})
-						}.SubSequence()
+						})
 				});
 		}
 
@@ -357,34 +357,34 @@ namespace Taptitude.Screens
 				var xEnd = (-600)*(leftAlign ? -1 : 1);
 				{
 					yield return
-						new Vector2FromToAnimation(ClockManager)
+						RunClock(new Vector2FromToAnimation(ClockManager)
 							{
 								From = textSprite.Position,
 								To = new Vector2(x, y),
 								Duration = 0.5f,
 								ProgressTransform = ProgressTransforms.Accelerate(2),
 								Apply = v => textSprite.Position = v
-							}.RunClock();
+							});
 					{
 						yield return
-							new Vector2FromToAnimation(ClockManager)
+							RunClock(new Vector2FromToAnimation(ClockManager)
 								{
 									From = textSprite.Position,
 									To = new Vector2(x+xMid, y),
 									Duration = 1.5f,
 									Apply = v => textSprite.Position = v
-								}.RunClock();
+								});
 										
 										
 						yield return
-							new Vector2FromToAnimation(ClockManager)
+							RunClock(new Vector2FromToAnimation(ClockManager)
 								{
 									From = textSprite.Position,
 									To = new Vector2(x+xEnd, y),
 									Duration = 0.5f,
 									ProgressTransform = ProgressTransforms.Decelerate(2),
 									Apply = v => textSprite.Position = v
-								}.RunClock();
+								});
 						if (textSprite.Parent != null)
 						{
 							textSprite.Parent.Children.Remove(textSprite);

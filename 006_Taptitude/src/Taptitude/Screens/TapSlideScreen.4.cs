@@ -88,7 +88,7 @@ namespace Taptitude.Screens
 					Vector2 lEnd = new Vector2(area.Left, area.Top + area.Height / 5.0f * (i + 2));
 					Vector2 rEnd = new Vector2(area.Right, area.Top + area.Height / 5.0f * (i + 2));
 					
-					yield return BasicOps.SubSequence(DualSlide(index++, lStart, rStart, lEnd, rEnd));
+					yield return BasicOps.SubSequence(DualSlide(index++, lStart, lEnd, rStart, rEnd));
 				}
 				
 				// This walks back up the rows 3 to 0 that the first loop walked down.
@@ -102,9 +102,9 @@ namespace Taptitude.Screens
 					// In both branches each start is paired with the opposite side's end, so the
 					// two slides cross. The branch only changes which finger is listed first.
 					if (i % 2 == 0) {
-						yield return BasicOps.SubSequence(DualSlide(index++, lStart, rStart, rEnd, lEnd));
+						yield return BasicOps.SubSequence(DualSlide(index++, lStart, rEnd, rStart, lEnd));
 					} else {
-						yield return BasicOps.SubSequence(DualSlide(index++, rStart, lStart, lEnd, rEnd));
+						yield return BasicOps.SubSequence(DualSlide(index++, rStart, lEnd, lStart, rEnd));
 					}
 				}
 			}

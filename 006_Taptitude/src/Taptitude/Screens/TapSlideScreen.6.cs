@@ -11,12 +11,13 @@ namespace Taptitude.Screens
 		public IEnumerable<IOperation> InGameSteps {
 			get {
 				// The loot spawner and the crossing pattern run as a race against each other.
-				yield return BasicOps.Race(
+				yield return BasicOps.Race(new[] {
 					BasicOps.SubSequence (CreateRandomLoot ()),
-					BasicOps.SubSequence (CrissCross (25)));
+					BasicOps.SubSequence (CrissCross (25)) });
 			}
 		}
 
+#if REPEAT_OF_TapSlideScreen_cs // TapSlideScreen.cs holds Pinch (a DualSlide between outer and inner points), which most callers match; this copy uses TapShot/TapShotDesc/m_tapShots/Dt, which exist nowhere
 		public IEnumerable<IOperation> Pinch( int id, Vector2 pos, bool inward, bool horiz, bool next )
 		{
 			float offset = 250;
@@ -67,7 +68,9 @@ namespace Taptitude.Screens
 			
 			yield return BasicOps.Wait (.5f);
 		}
+#endif
 
+#if REPEAT_OF_TapSlideScreen_10 // .10 holds DualSlide (start1, end1, start2, end2), which most callers match; this copy uses TapShot/TapShotDesc/m_tapShots/Dt, which exist nowhere
 		public IEnumerable<IOperation> DualSlide(int id, Vector2 source1, Vector2 source2,
 			Vector2 destination, Vector2 destination2)
 		{
@@ -93,6 +96,7 @@ namespace Taptitude.Screens
 			yield return BasicOps.Wait (2f);
 
 		}
+#endif
 
 		public IEnumerable<IOperation> GuidedTaps()
 		{
@@ -126,6 +130,7 @@ namespace Taptitude.Screens
 
 		}
 
+#if NOT_BUILT_TapSlide // uncalled; written against TapShot/TapShotDesc/m_tapShots and MathUtil.GetNormal, which exist nowhere
 		public IEnumerable<IOperation> Swarms()
 		{
 			int id = 0;
@@ -163,6 +168,7 @@ namespace Taptitude.Screens
 
 			yield return BasicOps.Wait (1);
 		}
+#endif
 
 		public IEnumerable<IOperation> SlidingAwayAndTowards( )
 		{
@@ -249,7 +255,7 @@ namespace Taptitude.Screens
 			for (int i = 0; i < 10; ++i) {
 				// Even rounds slide from Min to Max and from LowerLeft to UpperRight. Odd rounds
 				// swap the two start corners, so the paths cross the other way.
-				yield return BasicOps.SubSequence(DualSlide (count++, i % 2 == 0 ? rect.Min : rect.LowerLeft, i % 2 == 0 ? rect.LowerLeft : rect.Min, i % 2 == 0 ? rect.Max : rect.UpperRight, i % 2 == 0 ? rect.UpperRight : rect.Max));
+				yield return BasicOps.SubSequence(DualSlide (count++, i % 2 == 0 ? rect.Min : rect.LowerLeft, i % 2 == 0 ? rect.Max : rect.UpperRight, i % 2 == 0 ? rect.LowerLeft : rect.Min, i % 2 == 0 ? rect.UpperRight : rect.Max));
 			}
 			for (int i = 0; i < 10; ++i) {
 				foreach (var point in GetRandomPositions(5))
@@ -262,6 +268,7 @@ namespace Taptitude.Screens
 
 	
 
+#if REPEAT_OF_TapSlideScreen_cs // TapSlideScreen.cs holds CrissCross, which most callers match
 		public IEnumerable<IOperation> CrissCross( int intensity )
 		{
 			int count = 1;
@@ -290,6 +297,7 @@ namespace Taptitude.Screens
 			}
 			yield return BasicOps.Wait (2);
 		}
+#endif
 
 		public IEnumerable<IOperation> DoubleCross()
 		{

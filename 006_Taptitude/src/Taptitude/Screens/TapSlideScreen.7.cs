@@ -101,10 +101,10 @@ namespace Taptitude.Screens
 				                      	{
 				                      		SubSequence(
 				                      			DualTap(tapCount++, horInitPos, horEndPos, 40,
-				                      			        horizontalMoveFinishedAction: horMoveFinishedAction)),
+				                      			        onFinished: horMoveFinishedAction)),
 				                      		SubSequence(
 				                      			DualTap(tapCount++, vertInitPos, vertEndPos, 40,
-				                      			        canMoveContinue: canHorMoveContinue))
+				                      			        isExternalConditionMet: canHorMoveContinue))
 				                      	});
 			}
 		}
@@ -186,12 +186,12 @@ namespace Taptitude.Screens
 				RandomSwaps(positions);
 
 				List<IOperation> ops = new List<IOperation>();
-				ops.Add(SubSequence(CreateRandomClocks(positions)));
+				ops.Add(SubSequence(ProcessSpawning(positions)));
 				ops.Add(SubSequence(TapSequence(tapCount, positions, 40, false)));
 
 				// The clocks and the tap sequence race, so the letter ends as soon as either
 				// branch finishes.
-				yield return Race(ops);
+				yield return BasicOps.Race(ops);
 				// Numbering carries on across letters. A letter with 9 taps numbered 1–9 leaves
 				// the next letter starting at 10.
 				tapCount += positions.Count;

@@ -26,7 +26,7 @@ namespace Taptitude.Screens
 			yield return BasicOps.SubSequence(DualSlide(startIndex+1, start1, end1, start2, end2));
 		}
 		
-		public IEnumerable<IOperation> DoSliders(int startIndex, List<Vector2> starts, List<Vector2> ends)
+		public IEnumerable<IOperation> SlideSequence(int startIndex, List<Vector2> starts, List<Vector2> ends)
 		{
 			var sliders = new List<Slider>();
 			for(var i = 0; i < starts.Count; ++i)
@@ -186,6 +186,7 @@ namespace Taptitude.Screens
 			}
 		}
 		
+#if REPEAT_OF_TapSlideScreen_9 // .9 holds SpawnBang (a bang sprite handled by HandleTappedBang); this copy spawns an upgrade loot and hands it to HandleTappedLoot, which exists nowhere
 		public IEnumerable<IOperation> SpawnBang(Vector2 position, float duration)
 		{
 			int radius = 40;
@@ -212,5 +213,6 @@ namespace Taptitude.Screens
 				DoRemoveAnimation(loot);
 			}
 		}
+#endif
 	}
 }

@@ -93,7 +93,7 @@ namespace Taptitude.Screens
 		}
 			
 		
-		protected IEnumerable<IOperation> SpawnCircle(int index, Vector2 position, float radius)
+		protected IEnumerable<IOperation> Tap(int index, Vector2 position, float radius = 40)
 		{
 			
 			float startTime = _elapsedTime;

@@ -46,6 +46,7 @@ namespace Taptitude.Screens
             UpgradeHud.IsInventoryEnabled = true;
         }
 
+#if NOT_BUILT_TapSlide // uncalled (its one caller MainGame in .11 is kept out); its rounds Tutorial_DualWayTap, Single_Slide, VariedSlides, Single_Tap, VariedTaps, VariedMixed, VariedMixed2 and IsDemo exist nowhere
         /// <summary>
         /// Rounds run in order. Each round runs an intro, its text and pattern, then a completion
         /// summary.
@@ -101,8 +102,10 @@ namespace Taptitude.Screens
 
             yield return TheEndSequence();
         }
+#endif
 
 
+#if REPEAT_OF_TapSlideScreen_3 // .3 holds RoundIntroSequence, RoundCompleteSequence, TheEndSequence and SlideText in the forms its callers use; these use TinyTownText/Delay, which exist nowhere
         private IEnumerable<IOperation> RoundIntroSequence(int round, string description)
         {
             yield return TinyTownText("ROUND " + round).NumClicks(1).ShowRevealAll().Atop(this);
@@ -160,6 +163,7 @@ namespace Taptitude.Screens
             yield return Delay(1.8);
             yield return Delay(1.8);
         }
+#endif
         private IEnumerable<IOperation> Dual_Slide()
         {
             {
@@ -167,7 +171,7 @@ namespace Taptitude.Screens
                 var end1 = new Vector2(120, 200);
                 var start2 = new Vector2(280, 200);
                 var end2 = new Vector2(280, 600);
-                yield return DualSlide(1, start1, end1, start2, end2);
+                yield return SubSequence(DualSlide(1, start1, end1, start2, end2));
             }
         }
         private IEnumerable<IOperation> RightLeft_Slide()
@@ -178,15 +182,15 @@ namespace Taptitude.Screens
                 var end1 = new Vector2(90, 400);
                 var start2 = new Vector2(220, 400);
                 var end2 = new Vector2(310, 400);
-                yield return DualSlide(1, start1, end1, start2, end2);
+                yield return SubSequence(DualSlide(1, start1, end1, start2, end2));
             }
         }
 
         private IEnumerable<IOperation> Lines_Tap()
         {
-            yield return TapLine(1, 4, new Vector2(80, 600), new Vector2(0, -40));
-            yield return TapLine(5, 3, new Vector2(50, 200), new Vector2(40, 0));
-            yield return TapLine(8, 4, new Vector2(80, 600), new Vector2(0, 40));
+            yield return SubSequence(TapLine(1, 4, new Vector2(80, 600), new Vector2(0, -40)));
+            yield return SubSequence(TapLine(5, 3, new Vector2(50, 200), new Vector2(40, 0)));
+            yield return SubSequence(TapLine(8, 4, new Vector2(80, 600), new Vector2(0, 40)));
         }
         private IEnumerable<IOperation> Random_Tap20()
         {
@@ -223,7 +227,7 @@ namespace Taptitude.Screens
         {
             {
                 var positions = GetRandomPositions(10);
-                yield return TapSequence(1, positions);
+                yield return SubSequence(TapSequence(1, positions));
             }
         }
         private IEnumerable<IOperation> Sequence_Slide28()
@@ -251,7 +255,7 @@ namespace Taptitude.Screens
                         new Vector2(170, 500),
                         new Vector2(320, 200)
                     };
-                yield return SlideSequence(1, start1, end1);
+                yield return SubSequence(SlideSequence(1, start1, end1));
                 // The second pass copies the first lists without their first entry, then removes
                 // index 6 of what remains, which was index 7 originally.
                 var start2 = new List<Vector2>(start1);
@@ -260,7 +264,7 @@ namespace Taptitude.Screens
                 var end2 = new List<Vector2>(end1);
                 end2.RemoveAt(0);
                 end2.RemoveAt(6);
-                yield return SlideSequence(20, start2, end2);
+                yield return SubSequence(SlideSequence(20, start2, end2));
             }
         }
 
@@ -280,6 +284,7 @@ namespace Taptitude.Screens
                 posiitons[b] = temp;
             }
         }
+#if REPEAT_OF_TapSlideScreen_8 // .8 holds DualTapSlide
         private IEnumerable<IOperation> DualTapSlide(int startIndex, Vector2 start1, Vector2 end1, Vector2 start2, Vector2 end2)
         {
             // The lock operation holds until DualTap's onFinished sets done.
@@ -294,6 +299,7 @@ namespace Taptitude.Screens
             yield return result;
             yield return result;
         }
+#endif
         private IEnumerable<IOperation> TwoFinger_TapSlide()
         {
             {
@@ -303,30 +309,30 @@ namespace Taptitude.Screens
                 // i is shared by the lambdas, so a choice made by UseRandom advances the labels
                 // for later steps.
                 int i = 1;
-                yield return DualSlide(i++, new Vector2(190, 594), new Vector2(30, 480), new Vector2(170, 580), new Vector2(60, 470));
+                yield return SubSequence(DualSlide(i++, new Vector2(190, 594), new Vector2(30, 480), new Vector2(170, 580), new Vector2(60, 470)));
                 yield return UseRandom(2,
-                    () => Swipe(i++, new Vector2(120, 400), new Vector2(300, 400)),
-                    () => Swipe(i++, new Vector2(120, 500), new Vector2(250, 200)));
+                    () => Slide(i++, new Vector2(120, 400), new Vector2(300, 400)),
+                    () => Slide(i++, new Vector2(120, 500), new Vector2(250, 200)));
                 {
-                    yield return DualSlide(i++, new Vector2(140, 610), new Vector2(150, 300), new Vector2(210, 590), new Vector2(300, 300));
+                    yield return SubSequence(DualSlide(i++, new Vector2(140, 610), new Vector2(150, 300), new Vector2(210, 590), new Vector2(300, 300)));
                 }
                 {
-                    yield return DualSlide(i++, new Vector2(50, 500), new Vector2(70, 400), new Vector2(320, 500), new Vector2(300, 400));
+                    yield return SubSequence(DualSlide(i++, new Vector2(50, 500), new Vector2(70, 400), new Vector2(320, 500), new Vector2(300, 400)));
                 }
                 // Two labels are skipped here.
                 i += 2;
                 yield return UseRandom(2,
-                    () => Swipe(i++, new Vector2(50, 170), new Vector2(130, 350)),
-                    () => Swipe(i++, new Vector2(170, 100), new Vector2(170, 460)));
+                    () => Slide(i++, new Vector2(50, 170), new Vector2(130, 350)),
+                    () => Slide(i++, new Vector2(170, 100), new Vector2(170, 460)));
                 {
-                    yield return DualSlide(i++, new Vector2(170, 450), new Vector2(20, 110), new Vector2(300, 180), new Vector2(290, 500));
+                    yield return SubSequence(DualSlide(i++, new Vector2(170, 450), new Vector2(20, 110), new Vector2(300, 180), new Vector2(290, 500)));
                 }
                 yield return UseRandom(2,
-                    () => Swipe(i++, new Vector2(170, 100), new Vector2(170, 460)),
-                    () => Swipe(i++, new Vector2(50, 170), new Vector2(130, 350)));
+                    () => Slide(i++, new Vector2(170, 100), new Vector2(170, 460)),
+                    () => Slide(i++, new Vector2(50, 170), new Vector2(130, 350)));
 
                 {
-                    yield return DualSlide(i++, new Vector2(150, 300), new Vector2(30, 130), new Vector2(180, 330), new Vector2(300, 150));
+                    yield return SubSequence(DualSlide(i++, new Vector2(150, 300), new Vector2(30, 130), new Vector2(180, 330), new Vector2(300, 150)));
                 }
             }
         }
@@ -341,7 +347,7 @@ namespace Taptitude.Screens
                 Tap(10, new Vector2(180, 656)),
                 Slide(11, new Vector2(120, 656), new Vector2(280, 656)),
                 DualTapSlide(12, new Vector2(60, 900), new Vector2(60, 600), new Vector2(340, 900), new Vector2(340, 600)),
-                Delay(0.5)
+                new[] { Wait(0.5f) }
             );
             yield return ParallelEnumerators(
                 DualTapSlide(1, new Vector2(180, 100), new Vector2(60, 600), new Vector2(180, 100), new Vector2(340, 600)),
@@ -350,7 +356,7 @@ namespace Taptitude.Screens
                 Slide(7, new Vector2(180, 600), new Vector2(180, 300)),
                 Tap(5, new Vector2(60, 656)),
                 Slide(6, new Vector2(120, 656), new Vector2(280, 656)),
-                Delay(0.5)
+                new[] { Wait(0.5f) }
             );
         }
 
@@ -428,8 +434,8 @@ namespace Taptitude.Screens
         private IEnumerable<IOperation> Pinch_Slide()
         {
             {
-                yield return Pinch(1, new Vector2(60, 450), false, true, false);
-                yield return Pinch(3, new Vector2(160, 150), true, true, true);
+                yield return SubSequence(Pinch(1, new Vector2(60, 450), false, true, false));
+                yield return SubSequence(Pinch(3, new Vector2(160, 150), true, true, true));
             }
             yield return UseRandom(3,
                 () => DoPinchSlide(5, new Vector2(300, 350), new Vector2(150, 150), true, true, false),
@@ -441,8 +447,8 @@ namespace Taptitude.Screens
                 () => DoPinchSlide(35, new Vector2(150, 300), new Vector2(280, 550), true, true, false),
                 () => DoPinchSlide(40, new Vector2(100, 600), new Vector2(170, 220), false, true, false));
             {
-                yield return Pinch(51, new Vector2(300, 250), false, true, true);
-                yield return Pinch(53, new Vector2(70, 600), true, false, true);
+                yield return SubSequence(Pinch(51, new Vector2(300, 250), false, true, true));
+                yield return SubSequence(Pinch(53, new Vector2(70, 600), true, false, true));
             }
         }
         /// <summary>
@@ -533,26 +539,26 @@ namespace Taptitude.Screens
                 {
                     case 0: 
                         // Index * 2 leaves room for the two labels each DualSlide uses.
-                        yield return DualSlide(index*2, pos, pos + new Vector2(0, 80),
-                            pos + new Vector2(44, 0), pos + new Vector2(44, 80));
+                        yield return SubSequence(DualSlide(index*2, pos, pos + new Vector2(0, 80),
+                            pos + new Vector2(44, 0), pos + new Vector2(44, 80)));
                         break;
                     case 1:
-                        yield return DualSlide(index * 2, pos + new Vector2(0, 80), pos,
-                            pos + new Vector2(44, 80), pos + new Vector2(44, 0));
+                        yield return SubSequence(DualSlide(index * 2, pos + new Vector2(0, 80), pos,
+                            pos + new Vector2(44, 80), pos + new Vector2(44, 0)));
                         break;
                     case 3:
                     case 5:
-                        yield return DualSlide(index * 2, pos + new Vector2(0, 0), pos + new Vector2(0, 80),
-                            pos + new Vector2(-44, 80), pos + new Vector2(-44, 0));
+                        yield return SubSequence(DualSlide(index * 2, pos + new Vector2(0, 0), pos + new Vector2(0, 80),
+                            pos + new Vector2(-44, 80), pos + new Vector2(-44, 0)));
                         break;
                     case 4:
                     case 2:
-                        yield return DualSlide(index * 2, pos + new Vector2(0, 80), pos,
-                            pos + new Vector2(-44, 0), pos + new Vector2(-44, 80));
+                        yield return SubSequence(DualSlide(index * 2, pos + new Vector2(0, 80), pos,
+                            pos + new Vector2(-44, 0), pos + new Vector2(-44, 80)));
                         break;
                     case 6:
-                        yield return DualSlide(index * 2, pos + new Vector2(-44, 80), pos - new Vector2(-44, 0),
-                            pos + new Vector2(44, 80), pos + new Vector2(44, 0));
+                        yield return SubSequence(DualSlide(index * 2, pos + new Vector2(-44, 80), pos - new Vector2(-44, 0),
+                            pos + new Vector2(44, 80), pos + new Vector2(44, 0)));
                         break;
                 }
             }
@@ -606,21 +612,21 @@ namespace Taptitude.Screens
                     new Vector2(248, 770),
                     new Vector2(292, 770),
                 };
-                yield return TapSequence(1, positions, 30);
+                yield return SubSequence(TapSequence(1, positions, 30));
             }
         }
 
         private IEnumerable<IOperation> RandomMoveSequence_Tap()
         {
-            yield return ClockCircle_TapSlide();
-            yield return TapSequence(1, GetRandomPositions(10), 30, true);
+            yield return SubSequence(DoFunCircleTaps());
+            yield return SubSequence(TapSequence(1, GetRandomPositions(10), 30, true));
         }
 
         private IEnumerable<IOperation> CrissCross_Slide()
         {
             {
-                yield return CrissCross(1);
-                yield return CrissCross(20);
+                yield return SubSequence(CrissCross(1));
+                yield return SubSequence(CrissCross(20));
             }
         }
         private IEnumerable<IOperation> HammerTime_TapSlide()
@@ -709,10 +715,10 @@ namespace Taptitude.Screens
                     Tap(23, new Vector2(140, 50)),
                     Tap(24, new Vector2(120, 40)),
                     Tap(25, new Vector2(100, 30)));
-                yield return DualTap(31, new Vector2(70, 210), new Vector2(90, 230));
-                yield return DualTap(33, new Vector2(110, 250), new Vector2(130, 270));
-                yield return DualTap(35, new Vector2(150, 290), new Vector2(170, 310));
-                yield return DualTap(37, new Vector2(190, 330), new Vector2(210, 350));
+                yield return SubSequence(DualTap(31, new Vector2(70, 210), new Vector2(90, 230)));
+                yield return SubSequence(DualTap(33, new Vector2(110, 250), new Vector2(130, 270)));
+                yield return SubSequence(DualTap(35, new Vector2(150, 290), new Vector2(170, 310)));
+                yield return SubSequence(DualTap(37, new Vector2(190, 330), new Vector2(210, 350)));
             }
         }
         private IEnumerable<IOperation> WordGrid_Tap()
@@ -794,10 +800,11 @@ namespace Taptitude.Screens
                 {
                     char3, char8, char6, char1, char5, char7, char2, char4
                 };
-                yield return CharacterGrid(chars);
-                yield return CreateRandomLoot();
+                yield return SubSequence(CharacterGrid(chars));
+                yield return SubSequence(CreateRandomLoot());
             }
         }
+#if REPEAT_OF_TapSlideScreen_7 // .7 holds CharacterGrid (taps the pattern, races clocks); this one uses TinyTownText, which exists nowhere
         private IEnumerable<IOperation> CharacterGrid(List<string[]> chars)
         {
             for (int c = 0; c < chars.Count; c++)
@@ -826,6 +833,7 @@ namespace Taptitude.Screens
                     }
             }
         }
+#endif
         private IEnumerable<IOperation> CreateRandomLoot()
         {
             for (int i = 1; i < 20; i += 5)
@@ -860,38 +868,38 @@ namespace Taptitude.Screens
                 }
                 do
                 {
-                    yield return Delay(0.5f);
+                    yield return Wait(0.5f);
                     yield return ParallelEnumerators(enumerators);
-                } while (!_sliders.All(s => s.IsEmpty));
-                yield return Delay(0.5f);
+                } while (!_sliders.All(s => s.IsComplete));
+                yield return Wait(0.5f);
             }
         }
         private IEnumerable<IOperation> CrissCross(int count)
         {
             var position = new Vector2(40, 180);
             var size = new Vector2(400, 600);
-            var circle1 = new TaptitudeCircleSprite();
+            var circle1 = new TaptitudeCircleSprite(Content);
             circle1.Position = new Vector2(150, 50);
-            circle1.Parent = this.TapArea;
+            MainLayer.SpriteManager.Root.Children.Add(circle1);
 
-            var circle2 = new TaptitudeCircleSprite();
+            var circle2 = new TaptitudeCircleSprite(Content);
             circle2.Position = new Vector2(150, 150);
-            circle2.Parent = this.TapArea;
+            MainLayer.SpriteManager.Root.Children.Add(circle2);
 
-            var circle3 = new TaptitudeCircleSprite();
+            var circle3 = new TaptitudeCircleSprite(Content);
             circle3.Position = new Vector2(50, 50);
-            circle3.Parent = this.TapArea;
+            MainLayer.SpriteManager.Root.Children.Add(circle3);
 
-            var circle4 = new TaptitudeCircleSprite();
+            var circle4 = new TaptitudeCircleSprite(Content);
             circle4.Position = new Vector2(50, 150);
-            circle4.Parent = this.TapArea;
+            MainLayer.SpriteManager.Root.Children.Add(circle4);
 
-            yield return DualTapSlide(count, new Vector2(30, 200), new Vector2(340, 510), new Vector2(300, 200), new Vector2(30, 510));
+            yield return SubSequence(DualTapSlide(count, new Vector2(30, 200), new Vector2(340, 510), new Vector2(300, 200), new Vector2(30, 510)));
 
-            yield return DualTapSlide(count, new Vector2(370, 200), new Vector2(360, 510), new Vector2(30, 200), new Vector2(40, 510));
+            yield return SubSequence(DualTapSlide(count, new Vector2(370, 200), new Vector2(360, 510), new Vector2(30, 200), new Vector2(40, 510)));
 
 
-            yield return DualTapSlide(count, new Vector2(30, 200), new Vector2(340, 510), new Vector2(300, 200), new Vector2(30, 510));
+            yield return SubSequence(DualTapSlide(count, new Vector2(30, 200), new Vector2(340, 510), new Vector2(300, 200), new Vector2(30, 510)));
         }
 
         /// <summary>
@@ -917,12 +925,12 @@ namespace Taptitude.Screens
 
         private void HandleTappedCircle(Sprite circle)
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.OneOption, "Sounds\\pop1", "Sounds\\pop2");
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\pop1", "Sounds\\pop2");
             DoRemoveAnimation(circle);
         }
         private void HandleTappedBang(Sprite bang)
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.OneOption, "Sounds\\Explosion1", "Sounds\\Explosion2");
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
             var animation = new Vector2FromToAnimation(ClockManager)
             {
                 From = bang.Position,
@@ -954,11 +962,11 @@ namespace Taptitude.Screens
         {
             if (MathUtil.RandomBool())
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\clockloot", SoundEffectPlayFlags.OneOption);
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\clockloot", SoundEffectPlayFlags.None);
             }
             else
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\clockloot2", SoundEffectPlayFlags.OneOption);
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\clockloot2", SoundEffectPlayFlags.None);
             }
             var animation = new Vector2FromToAnimation(ClockManager)
             {
@@ -1014,6 +1022,7 @@ namespace Taptitude.Screens
         }
 
 
+#if REPEAT_OF_TapSlideScreen_8 // a slide is built by SlideSequence (.8) with one start and end; this copy uses TapArea, SlideTo, OnClick, BeforeDraw and circle beacons, which exist nowhere
         private IEnumerable<IOperation> Slide(int index, Vector2 start, Vector2 end)
         {
             {
@@ -1044,7 +1053,9 @@ namespace Taptitude.Screens
                 yield return target.SlideTo(end, (float)(end - start).Length() / 200);
             }
         }
+#endif
 
+#if REPEAT_OF_TapSlideScreen_10 // .10 holds DualSlide (two touch-driven Sliders); this copy uses a Slider API (Start, Sprite, StoppedMoving, RemoveSprite), TapArea and SlideTo, which exist nowhere
         private IEnumerable<IOperation> DualSlide(int index, Vector2 start1, Vector2 end1, Vector2 start2,
                                                   Vector2 end2)
         {
@@ -1087,7 +1098,9 @@ namespace Taptitude.Screens
                 _sliders.Remove(slider2);
             }
         }
+#endif
 
+#if REPEAT_OF_TapSlideScreen_11 // .11 holds TapSequence (numbered circles tapped in order); this copy hands out to DoTap, which exists nowhere
         private IEnumerable<IOperation> TapSequence(int startIndex, List<Vector2> positions, float radius = 40, bool randomlyMove = false)
         {
             for (int i = 0; i < positions.Count; i++)
@@ -1120,14 +1133,16 @@ namespace Taptitude.Screens
             }
             yield break;
         }
+#endif
         private IEnumerable<IOperation> TapLine(int startIndex, int count, Vector2 startPos, Vector2 delta)
         {
             for (int i = 0; i < count; i++)
             {
-                yield return Tap(startIndex + i, startPos + (delta * i));
+                yield return SubSequence(Tap(startIndex + i, startPos + (delta * i)));
             }
         }
 
+#if REPEAT_OF_TapSlideScreen_9 // .9 holds Tap (a numbered circle scored when touched); this copy uses TapArea, ScaleTimed and circle beacons, which exist nowhere
         private IEnumerable<IOperation> Tap(int index, Vector2 position, float radius = 40)
         {
             var target = new TaptitudeCircleSprite
@@ -1151,6 +1166,7 @@ namespace Taptitude.Screens
             // and the bonus is 200.
             AddScore(position, _elapsedTime, 2f);
         }
+#endif
 
         private void AddScore(Vector2 position, float startTime, float bonusTime)
         {
