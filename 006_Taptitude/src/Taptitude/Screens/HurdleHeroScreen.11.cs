@@ -62,7 +62,7 @@ namespace Taptitude.Screens
                 yield return CombineTrackParts(CreateDirtTrack(), Concat(Concat(SpawnMany(CreateBombHurdle, 1), SpawnMany(CreateSuperBombHurdle, 1)), ApplyOscillation(Concat(SpawnMany(CreateSuperBombHurdle, 1), SpawnMany(CreateBombHurdle, 5)), 160, 2.5f, (float)0.5 * (i + 4))), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins)));
                 // SpawnMany is given a lambda because CreateLoot takes arguments; four separate
                 // medium coin sets come from the four calls.
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0.75f), 4));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0.75f), 4));
             }
 
             yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.MediumCoins));
@@ -71,7 +71,7 @@ namespace Taptitude.Screens
             {
                 yield return CombineTrackParts(CreateDirtTrack(), SpawnMany(CreateBombHurdle, 2), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins)));
                 yield return CombineTrackParts(CreateDirtTrack(), SpawnMany(CreateBombHurdle, 2), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins)));
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0.75f), 4));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0.75f), 4));
             }
         }
 

@@ -70,7 +70,7 @@ namespace Taptitude.Screens
             // neighbouring segments pass CreateLoot directly.
             yield return
                 CombineTrackParts(this.CreateBoostTrack(), this.SpawnMany(this.CreateSuperBoxHurdle, 2),
-                                  this.Concat(this.SpawnMany(() => this.CreateLoot(0, LootType.MediumCoins, 0.75f), 1),
+                                  this.Concat(this.SpawnMany(() => this.CreateLoot(LootType.MediumCoins, 0.75f), 1),
                                               this.CreateLoot(50, LootType.HighCoins, 0f)));
 
             yield return
@@ -93,14 +93,14 @@ namespace Taptitude.Screens
 
             yield return
                 CombineTrackParts(this.CreateBoostTrack(), this.SpawnMany(this.CreateBombHurdle, 2),
-                                  this.Concat(this.SpawnMany(() => this.CreateLoot(0, LootType.MediumCoins, 0.75f), 1),
+                                  this.Concat(this.SpawnMany(() => this.CreateLoot(LootType.MediumCoins, 0.75f), 1),
                                               this.CreateLoot(50, LootType.HighCoins, 0f)));
 
             // Super bomb hurdles first appear here, after plain box and bomb hurdles have both
             // been used.
             yield return
                 CombineTrackParts(this.CreateBoostTrack(), this.SpawnMany(this.CreateSuperBombHurdle, 2),
-                                  this.Concat(this.SpawnMany(() => this.CreateLoot(0, LootType.MediumCoins, 0.75f), 1),
+                                  this.Concat(this.SpawnMany(() => this.CreateLoot(LootType.MediumCoins, 0.75f), 1),
                                               this.CreateLoot(50, LootType.HighCoins, 0f)));
 
             yield return
@@ -194,7 +194,7 @@ namespace Taptitude.Screens
                 // 400 and distance 2f.
                 yield return CombineTrackParts(
                     this.CreateDirtTrack(),
-                    this.ApplyOscillation(this.SpawnMany(this.CreateSuperBombHurdle, 1), length: 400, distance: 2f, phaseOffset: k * 3.1415927f / 7),
+                    this.ApplyOscillation(this.SpawnMany(this.CreateSuperBombHurdle, 1), 400, 2f, k * 3.1415927f / 7),
                     this.Concat(this.CreateLoot(0, LootType.MediumCoins, 0.75f), this.CreateLoot(50, LootType.HighCoins, 0f)));
             }
 
@@ -217,7 +217,7 @@ namespace Taptitude.Screens
                         this.Concat(
                             this.Concat(this.SpawnMany(this.CreateBombHurdle, 2), this.SpawnMany(this.CreateSuperBombHurdle, 1)),
                             this.SpawnMany(this.CreateBombHurdle, 2)),
-                        length: 30, distance: 20f, phaseOffset: 0f),
+                        30, 20f, 0f),
                     this.CreateLoot(30, LootType.MediumCoins, 0.75f));
 
                 // The count is level + 1, so round 0 spawns 1 trials loot and round 5 spawns 6.
@@ -236,7 +236,7 @@ namespace Taptitude.Screens
             {
                 yield return CombineTrackParts(
                     this.CreateDirtTrack(),
-                    this.ApplyOscillation(this.SpawnMany(this.CreateSuperBombHurdle, 2), length: 400, distance: 2.2f, phaseOffset: k * 3.1415927f / 7),
+                    this.ApplyOscillation(this.SpawnMany(this.CreateSuperBombHurdle, 2), 400, 2.2f, k * 3.1415927f / 7),
                     this.Concat(this.CreateLoot(0, LootType.MediumCoins, 0.75f), this.CreateLoot(50, LootType.HighCoins, 0f)));
             }
         }

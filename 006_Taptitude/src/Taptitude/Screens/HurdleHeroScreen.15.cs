@@ -39,7 +39,7 @@ namespace Taptitude.Screens
             {
                 // SpawnMany gets i + 1 here, so the stretch carries 1, 2, 3, 4 and then 5 medium
                 // coin loots, which is 15 in total.
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), i + 1));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0f), i + 1));
             }
 
             //boost tracks
@@ -57,13 +57,13 @@ namespace Taptitude.Screens
                 // whether i is even: even i uses i*PI/3 and odd i uses i*PI/2. For example, i=2
                 // gives 2PI/3, i=3 gives 3PI/2 and i=4 gives 4PI/3, so neighbouring tracks start
                 // their swing at different points.
-                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(Concat(Concat(SpawnMany(CreateBombHurdle, 1), SpawnMany(CreateSuperBombHurdle, 2)), SpawnMany(CreateBombHurdle, 1)), amp: 300, freq: 1.5f, phaseAngle: i % 2 == 0 ? i * (float)Math.PI / 3 : i * (float)Math.PI / 2), Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), CreateLoot(50, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(Concat(Concat(SpawnMany(CreateBombHurdle, 1), SpawnMany(CreateSuperBombHurdle, 2)), SpawnMany(CreateBombHurdle, 1)), 300, 1.5f, i % 2 == 0 ? i * (float)Math.PI / 3 : i * (float)Math.PI / 2), Concat(CreateLoot(0, LootType.MediumCoins), CreateLoot(50, LootType.HighCoins, 0)));
             }
 
             //increasing number of loot tracks
             for (int i = 0; i < 5; i++)
             {
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), i + 1));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0f), i + 1));
             }
 
             //boost tracks
@@ -73,7 +73,7 @@ namespace Taptitude.Screens
             }
 
             //come back to dirt
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(loot: LootType.HighCoins, lootHeight: 0), 8));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.HighCoins, 0f), 8));
         }
 
         /// <summary>
@@ -99,29 +99,29 @@ namespace Taptitude.Screens
             //increasing number of loot tracks
             for (int i = 0; i < 5; i++)
             {
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), i + 1));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0f), i + 1));
             }
 
             //double hurdle track
             yield return CombineTrackParts(CreateDirtTrack(),
                 SpawnMany(CreateBombHurdle, 3),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), CreateLoot(50, LootType.HighCoins, 0)));
+                Concat(CreateLoot(0, LootType.MediumCoins), CreateLoot(50, LootType.HighCoins, 0)));
 
 
             // This track has four hurdles, where the tracks on either side of it have three.
             yield return CombineTrackParts(CreateDirtTrack(),
                 SpawnMany(CreateBombHurdle, 4),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), CreateLoot(50, LootType.HighCoins, 0)));
+                Concat(CreateLoot(0, LootType.MediumCoins), CreateLoot(50, LootType.HighCoins, 0)));
 
             //double hurdle track
             yield return CombineTrackParts(CreateDirtTrack(),
                 SpawnMany(CreateBombHurdle, 3),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), CreateLoot(50, LootType.HighCoins, 0)));
+                Concat(CreateLoot(0, LootType.MediumCoins), CreateLoot(50, LootType.HighCoins, 0)));
 
             //increasing number of loot tracks
             for (int i = 0; i < 5; i++)
             {
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), i + 1));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0f), i + 1));
             }
 
             //boost tracks
@@ -133,38 +133,38 @@ namespace Taptitude.Screens
             //expanding and contracting hurdle stream
             yield return CombineTrackParts(CreateDirtTrack(),
                 ApplyOscillation(SpawnMany(CreateSuperBombHurdle, 3),
-                amp: 30, freq: 3, phaseAngle: 30),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 30), CreateLoot(80, LootType.HighCoins, 0)));
+                30, 3, 30),
+                Concat(CreateLoot(30, LootType.MediumCoins), CreateLoot(80, LootType.HighCoins, 0)));
 
 
             // This is a fixed three hurdle track placed between the swinging streams.
             yield return CombineTrackParts(CreateDirtTrack(),
                 SpawnMany(CreateBombHurdle, 3),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 0), CreateLoot(50, LootType.HighCoins, 0)));
+                Concat(CreateLoot(0, LootType.MediumCoins), CreateLoot(50, LootType.HighCoins, 0)));
 
             //expanding and contracting hurdle stream
             yield return CombineTrackParts(CreateDirtTrack(),
                 ApplyOscillation(SpawnMany(CreateSuperBombHurdle, 3),
-                amp: 30, freq: 3, phaseAngle: 0),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 30), CreateLoot(80, LootType.HighCoins, 0)));
+                30, 3, 0),
+                Concat(CreateLoot(30, LootType.MediumCoins), CreateLoot(80, LootType.HighCoins, 0)));
 
             //expanding and contracting hurdle stream
             yield return CombineTrackParts(CreateDirtTrack(),
                 ApplyOscillation(SpawnMany(CreateSuperBombHurdle, 3),
-                amp: 30, freq: 3, phaseAngle: 30),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 30), CreateLoot(80, LootType.HighCoins, 0)));
+                30, 3, 30),
+                Concat(CreateLoot(30, LootType.MediumCoins), CreateLoot(80, LootType.HighCoins, 0)));
 
             //expanding and contracting hurdle stream
             yield return CombineTrackParts(CreateDirtTrack(),
                 ApplyOscillation(SpawnMany(CreateSuperBombHurdle, 3),
-                amp: 30, freq: 3, phaseAngle: 60),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 30), CreateLoot(80, LootType.HighCoins, 0)));
+                30, 3, 60),
+                Concat(CreateLoot(30, LootType.MediumCoins), CreateLoot(80, LootType.HighCoins, 0)));
 
             //expanding and contracting hurdle stream
             yield return CombineTrackParts(CreateDirtTrack(),
                 ApplyOscillation(SpawnMany(CreateSuperBombHurdle, 3),
-                amp: 30, freq: 3, phaseAngle: 90),
-                Concat(CreateLoot(loot: LootType.MediumCoins, lootHeight: 30), CreateLoot(80, LootType.HighCoins, 0)));
+                30, 3, 90),
+                Concat(CreateLoot(30, LootType.MediumCoins), CreateLoot(80, LootType.HighCoins, 0)));
 
             //boost tracks
             for (int i = 0; i < 4; i++)
@@ -173,7 +173,7 @@ namespace Taptitude.Screens
             }
 
             //come back to dirt and loot
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(loot: LootType.HighCoins, lootHeight: 0), 8));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.HighCoins, 0f), 8));
         }
 
 

@@ -181,7 +181,7 @@ namespace Taptitude.Screens
                             var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                             hurdle.Position = new Vector2(
                                 0,
-                                -GapLoot.Height - hurdle.Height / 2);
+                                -TrackSprite.BaseRadius - hurdle.Height / 2);
                             return hurdle;
                         }),
                     DefaultTrackSpawner(), 200)))
@@ -374,7 +374,7 @@ namespace Taptitude.Screens
             // SetLoot takes an index as its first argument where one is given. Several calls below
             // repeat the same index; what happens then is up to SetLoot.
             yield return StandardTrackSpawner(
-                ApplyOscillation(SpawnGapGroup(Enumerable.Range(1, 9).Select(i => CreateBoxHurdle()), DefaultTrackSpawner(), RunnerSprite.GapSize * 0.4f), RunnerSprite.JumpHeight / 2, 2, -1)).SetLoot(1, new CoinLoot());
+                ApplyOscillation(SpawnGapGroup(Enumerable.Range(1, 9).Select(i => CreateBoxHurdle()), DefaultTrackSpawner(), RunnerSprite.GapSize * 0.4f), RunnerSprite.JumpHeight / 2, 2, -1)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> Milestone2()
@@ -400,8 +400,8 @@ namespace Taptitude.Screens
         {
             yield return StandardTrackSpawner(CreateSuperBoxHurdle(), CreateGapHurdle(RunnerSprite.JumpHeight / 2.25f), 200);
             yield return StandardTrackSpawner(CreateHealthTrack());
-            yield return StandardTrackSpawner(Milestone4Helper(CreateBoxHurdle()), 100).SetLoot(3, new CoinLoot());
-            yield return StandardTrackSpawner(Milestone4Helper(CreateBoxHurdle()), 100).SetLoot(3, new HealthLoot());
+            yield return StandardTrackSpawner(Milestone4Helper(CreateBoxHurdle()), 100).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f));
+            yield return StandardTrackSpawner(Milestone4Helper(CreateBoxHurdle()), 100).SetLoot(3, new HealthLoot(this));
             yield return StandardTrackSpawner(CreateStaminaTrack());
         }
 
@@ -426,7 +426,7 @@ namespace Taptitude.Screens
                 CreateBoxHurdle(),
                 CreateBoxHurdle(),
                 CreateBoxHurdle())
-               .SetLoot(1, new MagicLoot());
+               .SetLoot(1, new MagicLoot(this));
             yield return StandardTrackSpawner(
                 CreateSuperBoxHurdle(),
                 CreateSuperBoxHurdle(),
@@ -441,10 +441,10 @@ namespace Taptitude.Screens
                         var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                         hurdle.Position = new Vector2(
                             0,
-                            -GapLoot.Height - hurdle.Height / 2);
+                            -TrackSprite.BaseRadius - hurdle.Height / 2);
                         return hurdle;
                     }),
-                DefaultTrackSpawner(), 200)).SetLoot(2, new CoinLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f));
 
             yield return StandardTrackSpawner(
                 CreateGapHurdle(RunnerSprite.JumpHeight / 2.1f),
@@ -460,7 +460,7 @@ namespace Taptitude.Screens
                         var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                         hurdle.Position = new Vector2(
                             0,
-                            -GapLoot.Height - hurdle.Height / 2);
+                            -TrackSprite.BaseRadius - hurdle.Height / 2);
                         return hurdle;
                     }),
                 DefaultTrackSpawner(), 200));
@@ -483,7 +483,7 @@ namespace Taptitude.Screens
             yield return StandardTrackSpawner(CreateGapHurdle(RunnerSprite.JumpHeight / 3.75f), CreateGapHurdle(RunnerSprite.JumpHeight / 3.75f), 200);
             yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200);
             yield return StandardTrackSpawner(
-                ApplyOscillation(SpawnGapGroup(Enumerable.Range(1, 9).Select(i => CreateBoxHurdle()), Enumerable.Range(1, 9).Select(i => CreateBoxHurdle()), RunnerSprite.GapSize * 0.4f), RunnerSprite.JumpHeight / 2, 2, -1f)).SetLoot(4, new CoinLoot());
+                ApplyOscillation(SpawnGapGroup(Enumerable.Range(1, 9).Select(i => CreateBoxHurdle()), Enumerable.Range(1, 9).Select(i => CreateBoxHurdle()), RunnerSprite.GapSize * 0.4f), RunnerSprite.JumpHeight / 2, 2, -1f)).SetLoot(4, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> Milestone9()
@@ -498,14 +498,14 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
                 DefaultTrackSpawner(), 200));
 
-            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot());
-            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200).SetLoot(0, new CoinLoot());
-            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200).SetLoot(1, new CoinLoot());
+            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
+            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f));
+            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200);
         }
 
@@ -517,10 +517,10 @@ namespace Taptitude.Screens
                         var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                         hurdle.Position = new Vector2(
                             0,
-                            -GapLoot.Height - hurdle.Height / 2);
+                            -TrackSprite.BaseRadius - hurdle.Height / 2);
                         return hurdle;
                     }),
-                DefaultTrackSpawner(), 200)).SetLoot(3, new CoinLoot()).SetLoot(4, new CoinLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(4, new CoinLoot(this, null, Vector2.Zero, 0f));
 
             yield return StandardTrackSpawner(SpawnGapGroup(
                 Enumerable.Range(0, 8).Select(i =>
@@ -528,7 +528,7 @@ namespace Taptitude.Screens
                         var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                         hurdle.Position = new Vector2(
                             0,
-                            -GapLoot.Height - hurdle.Height / 2);
+                            -TrackSprite.BaseRadius - hurdle.Height / 2);
                         return hurdle;
                     }),
                 DefaultTrackSpawner(), 200));
@@ -542,7 +542,7 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 1.8f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
                 DefaultTrackSpawner(), 200));
@@ -555,7 +555,7 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 1.8f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
                 DefaultTrackSpawner(), 225));
@@ -569,17 +569,17 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 2.1f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
-                })).SetLoot(new HealthLoot());
+                })).SetLoot(new HealthLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone11()
         {
-            yield return StandardTrackSpawner(CreateBombHurdle(), CreateBoxHurdle(), 200).SetLoot(1, new CoinLoot());
+            yield return StandardTrackSpawner(CreateBombHurdle(), CreateBoxHurdle(), 200).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(DefaultTrackSpawner(), CreateBoxHurdle(), 200);
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8)).SetLoot(2, new StarLoot());
-            yield return StandardTrackSpawner(WaveTrackSpawner(CreateBoxHurdle(), CreateGapHurdleRow(8), 200)).SetLoot(2, new MagicLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8)).SetLoot(2, new StarLoot(this));
+            yield return StandardTrackSpawner(WaveTrackSpawner(CreateBoxHurdle(), CreateGapHurdleRow(8), 200)).SetLoot(2, new MagicLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone12()
@@ -587,11 +587,11 @@ namespace Taptitude.Screens
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(4)
                 .CreateOffset(RunnerSprite.JumpHeight / 10.5f)
-                .CreateStudder(0.5f)).SetLoot(1, new CoinLoot()).SetLoot(1, new CoinLoot()).SetLoot(3, new CoinLoot()).SetLoot(5, new CoinLoot()).SetLoot(6, new CoinLoot());
+                .CreateStudder(0.5f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(5, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(6, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(4)
                 .CreateOffset(RunnerSprite.JumpHeight / 5.5f)
-                .CreateStudder(0.5f)).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot()).SetLoot(2, new CoinLoot()).SetLoot(3, new CoinLoot()).SetLoot(4, new CoinLoot()).SetLoot(5, new CoinLoot());
+                .CreateStudder(0.5f)).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(4, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(5, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> BigBooster2()
@@ -602,10 +602,10 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(3, new CoinLoot()).SetLoot(4, new StarLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(4, new StarLoot(this));
 
             yield return StandardTrackSpawner(SpawnGapGroup(
                 Enumerable.Range(0, 8).Select(i =>
@@ -613,7 +613,7 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
                 DefaultTrackSpawner(), 200));
@@ -621,12 +621,12 @@ namespace Taptitude.Screens
 
         IEnumerable<TrackSprite> Milestone13()
         {
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle().CreateAndOffset(), CreateBoxHurdle(), 200).SetLoot(2, new MagicLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle().CreateAndOffset(), CreateBoxHurdle(), 200).SetLoot(2, new MagicLoot(this));
             yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle(), 200);
             
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(8)
-                .CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(5, new CoinLoot());
+                .CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(5, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> EasyBooster3()
@@ -637,31 +637,31 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot()).SetLoot(6, new StarLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot(this)).SetLoot(6, new StarLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone14()
         {
             yield return StandardTrackSpawner(CreateGapHurdle(RunnerSprite.JumpHeight / 3.5f), CreateBuilderHurdle()
                 .CreateRow(4)
-                .CreateAndOffset(), 182).SetLoot(1, new CoinLoot());
+                .CreateAndOffset(), 182).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(4)
-                .CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot());
+                .CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(4)
                 .CreateOffset(RunnerSprite.JumpHeight / 3.5f)
-                .CreateMiddle(), CreateBoxHurdle(), 182).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot()).SetLoot(2, new CoinLoot()).SetLoot(3, new CoinLoot()).SetLoot(4,new CoinLoot());
+                .CreateMiddle(), CreateBoxHurdle(), 182).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(4,new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> Milestone15()
         {
             for (int i = 0; i < 5; i++)
             {
-                yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot()).SetLoot(2, new CoinLoot()).SetLoot(3, new CoinLoot()).SetLoot(4, new CoinLoot());
+                yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(4, new CoinLoot(this, null, Vector2.Zero, 0f));
             }
             for (int i = 0; i < 5; i++)
             {
@@ -677,10 +677,10 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot()).SetLoot(6, new MagicLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot(this)).SetLoot(6, new MagicLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone16()
@@ -688,7 +688,7 @@ namespace Taptitude.Screens
             for (int i = 0; i < 10; i++)
             {
                 yield return StandardTrackSpawner(
-                    CreateBoxHurdle()).SetLoot(new CoinLoot());
+                    CreateBoxHurdle()).SetLoot(new CoinLoot(this, null, Vector2.Zero, 0f));
             }
         }
 
@@ -700,20 +700,20 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot()).SetLoot(6, new StarLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot(this)).SetLoot(6, new StarLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone17()
         {
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(8)
-                .CreateMiddle().CreateAndOffset()).SetLoot(1, new CoinLoot()).SetLoot(2, new CoinLoot()).SetLoot(3, new CoinLoot());
+                .CreateMiddle().CreateAndOffset()).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(8)
-                .CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot());
+                .CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> Milestone18()
@@ -722,12 +722,12 @@ namespace Taptitude.Screens
             {
                 yield return StandardTrackSpawner(CreateBuilderHurdle()
                     .CreateRow(8)
-                    .CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(2, new CoinLoot()).SetLoot(4, new CoinLoot());
+                    .CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(4, new CoinLoot(this, null, Vector2.Zero, 0f));
                 // JumpHeight / JumpHeight is always 1, so this offset is the same constant
                 // whatever the jump height is. Two lines down, the expression is 1 - 0.8 = 0.2.
                 yield return StandardTrackSpawner(CreateBuilderHurdle()
                     .CreateRow(8)
-                    .CreateOffset(RunnerSprite.JumpHeight / RunnerSprite.JumpHeight).CreateMiddle().CreateAndOffset()).SetLoot(1, new CoinLoot()).SetLoot(3, new CoinLoot()).SetLoot(5, new CoinLoot());
+                    .CreateOffset(RunnerSprite.JumpHeight / RunnerSprite.JumpHeight).CreateMiddle().CreateAndOffset()).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(5, new CoinLoot(this, null, Vector2.Zero, 0f));
             }
 
             yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateOffset(RunnerSprite.JumpHeight / 3.0f).CreateStudder(0.6f));
@@ -737,17 +737,17 @@ namespace Taptitude.Screens
             for (int i = 0; i < 5; i++)
             {
                 yield return StandardTrackSpawner(CreateBuilderHurdle()
-                    .CreateRow(4).CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot());
+                    .CreateRow(4).CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
                 yield return StandardTrackSpawner(CreateBuilderHurdle()
                     .CreateRow(4)
                     .CreateOffset(RunnerSprite.JumpHeight / RunnerSprite.JumpHeight - 0.8f)
                     .CreateMiddle()
-                    .CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot());
+                    .CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
                 yield return StandardTrackSpawner(CreateBuilderHurdle()
                     .CreateRow(4)
                     .CreateOffset(RunnerSprite.JumpHeight / 80f)
                     .CreateHalf()
-                    .CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot());
+                    .CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f));
             }
         }
 
@@ -759,18 +759,18 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot()).SetLoot(6, new MagicLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot(this)).SetLoot(6, new MagicLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone19()
         {
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot());
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f));
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateButton());
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> EasyBooster5()
@@ -781,24 +781,24 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot()).SetLoot(6, new StarLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot(this)).SetLoot(6, new StarLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone20()
         {
             
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot()).SetLoot(1, new CoinLoot()).SetLoot(2, new CoinLoot()).SetLoot(3, new CoinLoot()).SetLoot(4, new CoinLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle().CreateAndOffset()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(4, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBuilderHurdle().CreateHalf().CreateBelow());
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new MagicLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new MagicLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone21()
         {
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(1, new CoinLoot()).SetLoot(2, new CoinLoot()).SetLoot(3, new CoinLoot());
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(1, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f));
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateRow(8).CreateMiddle().CreateAndOffset()).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> BigBooster5()
@@ -809,21 +809,21 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot()).SetLoot(6, new MagicLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot(this)).SetLoot(6, new MagicLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone22()
         {
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateHalf().CreateAbove()
-                ).SetLoot(0, new CoinLoot());
+                ).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(CreateBuilderHurdle()
                 .CreateRow(8)
                 .CreateAndOffset()
-                ).SetLoot(0, new CoinLoot());
+                ).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f));
             yield return StandardTrackSpawner(
                 CreateBuilderHurdle().CreateMiddle(),
                 CreateBuilderHurdle().CreateMiddle());
@@ -837,10 +837,10 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot()).SetLoot(6, new StarLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(2, new HealthLoot(this)).SetLoot(6, new StarLoot(this));
         }
 
         IEnumerable<TrackSprite> Milestone23()
@@ -862,8 +862,8 @@ namespace Taptitude.Screens
                 .CreateGammaAlpha()
                 .CreateGammaBeta(),
                 CreateBoxHurdle());
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle()).SetLoot(2, new CoinLoot()).SetLoot(3, new CoinLoot());
-            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateHalf().CreateInferiorAlpha().CreateInferiorBeta(), CreateBoxHurdle()).SetLoot(0, new CoinLoot());
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateMiddle()).SetLoot(2, new CoinLoot(this, null, Vector2.Zero, 0f)).SetLoot(3, new CoinLoot(this, null, Vector2.Zero, 0f));
+            yield return StandardTrackSpawner(CreateBuilderHurdle().CreateHalf().CreateInferiorAlpha().CreateInferiorBeta(), CreateBoxHurdle()).SetLoot(0, new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         IEnumerable<TrackSprite> BigBooster6()
@@ -874,16 +874,16 @@ namespace Taptitude.Screens
                     var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                     hurdle.Position = new Vector2(
                         0,
-                        -GapLoot.Height - hurdle.Height / 2);
+                        -TrackSprite.BaseRadius - hurdle.Height / 2);
                     return hurdle;
                 }),
-                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot()).SetLoot(6, new MagicLoot());
+                DefaultTrackSpawner(), 200)).SetLoot(1, new StarLoot(this)).SetLoot(6, new MagicLoot(this));
         }
 
         IEnumerable<TrackSprite> MilestoneFinished()
         {
             yield return StandardTrackSpawner(ApplyOscillation(SpawnGapGroup(Enumerable.Range(1, 9).Select(i => CreateBoxHurdle()), DefaultTrackSpawner(), RunnerSprite.GapSize * 0.4f), RunnerSprite.JumpHeight / 2, 2, -1));
-            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle()).SetLoot(new CoinLoot());
+            yield return StandardTrackSpawner(CreateBoxHurdle(), CreateBoxHurdle()).SetLoot(new CoinLoot(this, null, Vector2.Zero, 0f));
         }
 
         #endregion
@@ -891,6 +891,7 @@ namespace Taptitude.Screens
 
         #region Helpers
 
+#if REPEAT_OF_HurdleHeroScreen_28
         // assumes equal number of hurdles in each spawner
         IEnumerable<HurdleSprite> SpawnGapGroup(
             IEnumerable<HurdleSprite> bottom, IEnumerable<HurdleSprite> top, float gap)
@@ -917,22 +918,22 @@ namespace Taptitude.Screens
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Apply an oscillation to a hurdle spawner.
         /// y = hurdle.Position.Y + amplitude * sin(2 * pi * frequency * t + phase)
         /// </summary>
         IEnumerable<HurdleSprite> ApplyOscillation(
-            IEnumerable<HurdleSprite> spawner, float amplitude, float frequency, float phase)
+            IEnumerable<HurdleSprite> spawner, float amplitude, float frequency, float phase = 0)
         {
             // t goes up by 0.1 for each item taken from the spawner, nulls included. With
             // frequency 2, one full sine cycle covers 5 items.
             float t = 0;
 
-            // The outer loop never ends. Callers must stop enumerating, which track construction
-            // presumably does once it has enough hurdles. If the spawner yields nothing, or only
-            // nulls, enumeration never returns.
-            while (true)
+            // One pass over the spawner: CombineTrackParts and StandardTrackSpawner enumerate every
+            // hurdle, so an endless repeat here never returned (mended from while (true)).
+            for (int pass = 0; pass < 1; pass++)
             {
                 // Enumerating the spawner again after it finishes re-runs any lazy Select, which
                 // creates new hurdle objects instead of reusing the earlier ones.
@@ -1270,7 +1271,7 @@ namespace Taptitude.Screens
 
             // Leaving the menu before the race starts ends the screen as expired.
             if (!_fRaceStarted)
-                this.OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Expired));
+                this.OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Remove));
         }
         #endregion
 

@@ -24,24 +24,24 @@ namespace Taptitude.Screens
             // segments, giving 10 segments before the first bombs appear.
             for (int i = 0; i < 3; i++)
             {
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
             }
 
             for (int i = 0; i < 2; i++)
             {
-                yield return CombineTrackParts(floorTrack: CreateHealthTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                yield return CombineTrackParts(CreateHealthTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
             }
 
             for (int i = 0; i < 2; i++)
             {
                 // Stamina segments space their coins with a 0.25 gap, while the dirt and health
                 // segments around them pack coins with no gap.
-                yield return CombineTrackParts(floorTrack: CreateStaminaTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0.25f));
+                yield return CombineTrackParts(CreateStaminaTrack(), null, CreateLoot(0, LootType.HighCoins, 0.25f));
             }
 
             for (int i = 0; i < 3; i++)
             {
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
             }
 
             // Bomb tier 1: each pass yields 3 segments, each with 2 super bombs and 1 star, then 2
@@ -51,13 +51,13 @@ namespace Taptitude.Screens
                 // From here on, hurdle segments concatenate two loot layouts: medium coins with a
                 // 0.75 gap, then high coins with no gap. Plain rest segments carry only the
                 // high-coin layout.
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
 
                 for (int j = 0; j < 2; j++)
                 {
-                    yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                    yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
                 }
             }
 
@@ -65,22 +65,22 @@ namespace Taptitude.Screens
             // plain segment, giving 4 per pass and 12 in total.
             for (int i = 0; i < 3; i++)
             {
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
 
                 // This loop runs exactly once. It is kept as a loop so the rest length can be
                 // changed like the others.
                 for (int j = 0; j < 1; j++)
                 {
-                    yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                    yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
                 }
             }
 
             // Two plain segments separate the bomb tiers from the box-and-star section.
             for (int i = 0; i < 2; i++)
             {
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
             }
 
             for (int i = 0; i < 2; i++)
@@ -88,26 +88,26 @@ namespace Taptitude.Screens
                 // Each pass of this loop pairs ceiling and floor groups whose box counts add up to
                 // 6: 1+5, 2+4, 3+3. The groups then run back down in reverse, so the pattern stays
                 // symmetric. Changing one count shifts that balance.
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 1), SpawnMany(CreateStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 5))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 2), SpawnMany(CreateStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 4))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 1), SpawnMany(CreateStarHurdle, 1))), (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 5))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 2), SpawnMany(CreateStarHurdle, 1))), (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 4))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateStarHurdle, 1))), (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
                 // Only the 3+3 segments at the peak of the pattern use super stars instead of
                 // plain stars, on both ceiling and floor.
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateSuperStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1))), (Concat(SpawnMany(CreateSuperStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
 
                 for (int j = 0; j < 3; j++)
                 {
-                    yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                    yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
                 }
 
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateSuperStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 2), SpawnMany(CreateStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 4))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 1), SpawnMany(CreateStarHurdle, 1))), floorHurdles: (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 5))), 75), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1))), (Concat(SpawnMany(CreateSuperStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 3), SpawnMany(CreateStarHurdle, 1))), (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 3))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 2), SpawnMany(CreateStarHurdle, 1))), (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 4))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup((Concat(SpawnMany(CreateSuperBoxHurdle, 1), SpawnMany(CreateStarHurdle, 1))), (Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperBoxHurdle, 5))), 75), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
 
                 for (int j = 0; j < 3; j++)
                 {
-                    yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                    yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
                 }
 
                 // Only the first of the two passes inserts this run of 8 star segments and their 3
@@ -119,11 +119,11 @@ namespace Taptitude.Screens
                         // The first argument is null here, unlike every other SpawnGapGroup call
                         // in this method, and the 10 super stars go in the second position with 35
                         // instead of 75. Keep the argument order as written when editing.
-                        yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: SpawnGapGroup(null, SpawnMany(CreateSuperStarHurdle, 10), 35), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0.75f));
+                        yield return CombineTrackParts(CreateDirtTrack(), SpawnGapGroup(null, SpawnMany(CreateSuperStarHurdle, 10), 35), CreateLoot(0, LootType.HighCoins, 0.75f));
                     }
                     for (int j = 0; j < 3; j++)
                     {
-                        yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                        yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
                     }
                 }
             }
@@ -132,13 +132,13 @@ namespace Taptitude.Screens
             // rest segments, giving 15 segments.
             for (int i = 0; i < 3; i++)
             {
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateSuperStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateSuperStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateSuperStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 2), SpawnMany(CreateSuperStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
 
                 for (int j = 0; j < 2; j++)
                 {
-                    yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                    yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
                 }
             }
 
@@ -146,13 +146,13 @@ namespace Taptitude.Screens
             // segments. The sequence ends after this block.
             for (int i = 0; i < 3; i++)
             {
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 4), SpawnMany(CreateSuperStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
-                yield return CombineTrackParts(floorTrack: CreateDirtTrack(), ceilingHurdles: Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1)), loot: Concat(CreateLoot(lootType: LootType.MediumCoins, gapBetweenPercentage: 0.75f), CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 4), SpawnMany(CreateSuperStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany(CreateSuperBombHurdle, 3), SpawnMany(CreateSuperStarHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
 
                 for (int j = 0; j < 1; j++)
                 {
-                    yield return CombineTrackParts(floorTrack: CreateDirtTrack(), loot: CreateLoot(lootType: LootType.HighCoins, gapBetweenPercentage: 0));
+                    yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.HighCoins, 0));
                 }
             }
         }

@@ -25,7 +25,7 @@ namespace Taptitude.Screens
             // j=2 starts at 2Pi/3 and j=3 at 3Pi/2 and neighbouring pieces do not swing in step.
             // The 2*60 duration reads as frames.
             for (int j = 0; j < 24; j++)
-                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(Concat(Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperStarHurdle, 2)), SpawnMany(CreateStarHurdle, 1)), duration: 2*60, amplitude: 1.2f, initialAngle: j % 2 == 0 ? j * MathHelper.Pi/3 : j * MathHelper.Pi/2), 
+                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(Concat(Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperStarHurdle, 2)), SpawnMany(CreateStarHurdle, 1)), 2*60, 1.2f, j % 2 == 0 ? j * MathHelper.Pi/3 : j * MathHelper.Pi/2), 
                     Concat(CreateLoot(-90, LootType.HighCoins, .75f), CreateLoot(160,LootType.HighCoins,0)));
                 
             // This single plain piece separates the sway run from the gap waves that follow.
@@ -75,7 +75,7 @@ namespace Taptitude.Screens
             // Same pieces and angle rule as the first sway run; the two must be changed together
             // to keep the level's opening and closing alike.
             for (int j = 0; j < 24; j++)
-                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(Concat(Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperStarHurdle, 2)), SpawnMany(CreateStarHurdle, 1)), duration: 2 * 60, amplitude: 1.2f, initialAngle: j % 2 == 0 ? j * MathHelper.Pi / 3 : j * MathHelper.Pi / 2),
+                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(Concat(Concat(SpawnMany(CreateStarHurdle, 1), SpawnMany(CreateSuperStarHurdle, 2)), SpawnMany(CreateStarHurdle, 1)), 2 * 60, 1.2f, j % 2 == 0 ? j * MathHelper.Pi / 3 : j * MathHelper.Pi / 2),
                    Concat(CreateLoot(-90, LootType.HighCoins, .75f), CreateLoot(160, LootType.HighCoins, 0)));
         }
     }

@@ -15,21 +15,21 @@ namespace Taptitude.Screens
         {
             // A null hurdle argument gives a piece with no hurdles. These opening pieces hold only
             // ground and loot created with 0.
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
             
-            yield return CombineTrackParts( CreateHealthTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateHealthTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateHealthTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateHealthTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateHealthTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateHealthTrack(), null, CreateLoot(0, LootType.LowCoins) );
             
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
             
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
             
             // These seven pieces each hold three super boxes from SpawnMany, the only place that
             // asks for more than one hurdle. The oscillation value 0.5 here is the lowest one
@@ -56,8 +56,8 @@ namespace Taptitude.Screens
             );
             // Two or three plain pieces sit between hurdle stretches. Removing them puts one
             // hurdle kind straight after another.
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
             // The hurdle pieces all pair low coins at 0 with 0.75 and high coins at 50. Only the
             // hurdle kind and the oscillation values change from piece to piece.
             yield return CombineTrackParts( 
@@ -69,8 +69,8 @@ namespace Taptitude.Screens
                 ) 
             );
 
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
             // This is the first piece that uses a bomb hurdle instead of a box.
             yield return CombineTrackParts( 
                 CreateDirtTrack(), 
@@ -80,8 +80,8 @@ namespace Taptitude.Screens
                     CreateLoot( 50, LootType.HighCoins )
                 ) 
             );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
             yield return CombineTrackParts( 
                 CreateDirtTrack(), 
                 ApplyOscillation( SpawnMany( CreateSuperBombHurdle, 1 ), 300, 1.5f ), 
@@ -91,9 +91,9 @@ namespace Taptitude.Screens
                 ) 
             );
 
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
-            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot( 0 ) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
+            yield return CombineTrackParts( CreateDirtTrack(), null, CreateLoot(0, LootType.LowCoins) );
 
             // The fourth argument grows by 0.2 per piece, so the ten box pieces get 0, 0.2, 0.4
             // and so on up to 1.8. This gives each hurdle a different offset instead of all moving

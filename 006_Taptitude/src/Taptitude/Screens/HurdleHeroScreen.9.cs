@@ -42,16 +42,16 @@ namespace Taptitude.Screens
             // First wave block: two super boxes and a bomb, with a medium coin passed 0.75 and a
             // high coin. Each wave is followed by two three-coin breather parts.
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateSuperBoxHurdle, 2), SpawnMany<HurdleSprite>(CreateBombHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
 
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateSuperBoxHurdle, 2), SpawnMany<HurdleSprite>(CreateBombHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
 
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateSuperBoxHurdle, 2), SpawnMany<HurdleSprite>(CreateBombHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
 
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateSuperBoxHurdle, 2), SpawnMany<HurdleSprite>(CreateBombHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
             // Alternates a one-coin rest part with a swaying single bomb, 12 parts in all. The
@@ -62,7 +62,7 @@ namespace Taptitude.Screens
                 yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.MediumCoins, 0));
                 // The third ApplyOscillation argument steps up across these sway loops, from 0.6
                 // here to 0.8 and then 1 further on, while 300 stays fixed.
-                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(SpawnMany<HurdleSprite>(CreateBombHurdle, 1), 300, 0.6f, i % 2 == 0 ? 0 : MathHelper.PiOver2), Concat(SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 5), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(SpawnMany<HurdleSprite>(CreateBombHurdle, 1), 300, 0.6f, i % 2 == 0 ? 0 : MathHelper.PiOver2), Concat(SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 5), CreateLoot(0, LootType.HighCoins, 0)));
             }
 
             // Two plain parts separate each difficulty tier from the next.
@@ -72,16 +72,16 @@ namespace Taptitude.Screens
             // Second tier swaps to three bombs and two plain boxes per wave, keeping the same
             // wave-then-two-breathers rhythm.
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateBombHurdle, 3), SpawnMany<HurdleSprite>(CreateBoxHurdle, 2)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
 
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateBombHurdle, 3), SpawnMany<HurdleSprite>(CreateBoxHurdle, 2)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
 
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateBombHurdle, 3), SpawnMany<HurdleSprite>(CreateBoxHurdle, 2)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
-            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
+            yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
 
             yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateBombHurdle, 3), SpawnMany<HurdleSprite>(CreateBoxHurdle, 2)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
             // Ten sway pairs with two bombs each, 20 parts, using the same alternating phase as
@@ -89,7 +89,7 @@ namespace Taptitude.Screens
             for (int i = 0; i < 10; i++)
             {
                 yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.MediumCoins, 0));
-                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(SpawnMany<HurdleSprite>(CreateBombHurdle, 2), 300, 0.8f, i % 2 == 0 ? 0 : MathHelper.PiOver2), Concat(SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 5), CreateLoot(0, LootType.HighCoins, 0)));
+                yield return CombineTrackParts(CreateDirtTrack(), ApplyOscillation(SpawnMany<HurdleSprite>(CreateBombHurdle, 2), 300, 0.8f, i % 2 == 0 ? 0 : MathHelper.PiOver2), Concat(SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 5), CreateLoot(0, LootType.HighCoins, 0)));
             }
 
             yield return CombineTrackParts(CreateDirtTrack(), null, CreateLoot(0, LootType.MediumCoins, 0));
@@ -102,7 +102,7 @@ namespace Taptitude.Screens
             // Eight pairs of a three-coin part followed by a box-and-bomb wave, 16 parts.
             for (int i = 0; i < 8; i++)
             {
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
                 yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateBoxHurdle, 1), SpawnMany<HurdleSprite>(CreateBombHurdle, 1)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
             }
 
@@ -120,7 +120,7 @@ namespace Taptitude.Screens
             // each wave.
             for (int i = 0; i < 8; i++)
             {
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
                 yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateSuperBoxHurdle, 1), SpawnMany<HurdleSprite>(CreateBombHurdle, 2)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
             }
 
@@ -139,7 +139,7 @@ namespace Taptitude.Screens
             // is the last stretch before the sequence ends.
             for (int i = 0; i < 8; i++)
             {
-                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(0, LootType.MediumCoins, 0), 3));
+                yield return CombineTrackParts(CreateDirtTrack(), null, SpawnMany(() => CreateLoot(LootType.MediumCoins, 0), 3));
                 yield return CombineTrackParts(CreateDirtTrack(), Concat(SpawnMany<HurdleSprite>(CreateSuperBoxHurdle, 1), SpawnMany<HurdleSprite>(CreateBombHurdle, 3)), Concat(CreateLoot(0, LootType.MediumCoins, 0.75f), CreateLoot(0, LootType.HighCoins, 0)));
             }
         }

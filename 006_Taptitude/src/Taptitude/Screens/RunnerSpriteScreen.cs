@@ -153,7 +153,7 @@ namespace Taptitude.Screens
         /// The sequence is lazy: factory runs again each time it is enumerated, creating new
         /// objects each pass.
         /// </summary>
-        protected IEnumerable<T> SpawnMany<T>(Func<T> factory, int count)
+        protected IEnumerable<T> SpawnMany<T>(Func<T> factory, int count = 1)
         {
             for(int i = 0; i < count; ++i)
                 yield return factory();
@@ -170,7 +170,7 @@ namespace Taptitude.Screens
                 yield return item;
         }
 
-        protected IEnumerable<Loot> CreateLoot(float gap, LootType type, float chance)
+        protected IEnumerable<Loot> CreateLoot(float gap, LootType type, float chance = 0f)
         {
             // A zero gap means no spacer. Any non-zero value, negative included, yields a GapLoot
             // before the rolled loot.
