@@ -31,6 +31,19 @@ namespace Taptitude.Sprites
         /// <summary>Experience given to the runner when it jumps the hurdle.</summary>
         public int Experience { get; set; }
 
+        /// <summary>Shape drawn for the hurdle, a child of it; Burst takes it away.</summary>
+        protected Sprite Shape { get; set; }
+
+        /// <summary>Takes the shape away: a circle bursts into particles, other shapes go.</summary>
+        protected void Burst()
+        {
+            var circle = Shape as TaptitudeCircleSprite;
+            if (circle != null)
+                circle.Explode(Screen.ClockManager, 6, 0.4f, 30f);
+            else if (Shape != null && Shape.Parent != null)
+                Shape.Parent.Children.Remove(Shape);
+        }
+
         public bool Destroyed { get; protected set; }
         public bool Cleared { get; protected set; }
 
