@@ -177,7 +177,7 @@ namespace Taptitude.Screens
 		public void OnBackgroundModeChanged(object sender, EventArgs e)
 		{
 			var gameStorage =  ServiceCache<TaptitudeGameStorage>.Get(ScreenManager.Game);
-			var bGameAreaMode = gameStorage.BackgroundMode == TaptitudeGameStorage.GameBackgroundMode.GameAreaOnly;
+			var bGameAreaMode = gameStorage.BackgroundMode == 0;
 			var renderer = ScreenManager.Game.SpacialManager.FullScreenBackground as FullScreenBackgroundRenderer;
 			if (renderer != null)
 			{
@@ -247,10 +247,10 @@ namespace Taptitude.Screens
 		/// </summary>
 		public void OnExitPressed(object sender, EventArgs args)
 		{
-			if (ServiceCache<PlatformServices>.Get(ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.MainMenu)) {
+			if (ServiceCache<PlatformServices>.Get(ScreenManager.Game).IsFeatureEnabled(PlatformFeatures.Quit) == false) {
 				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
 			} else {
-				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Exit));
+				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Dashboard));
 			}
 		}
 		/// <summary>
@@ -262,7 +262,7 @@ namespace Taptitude.Screens
 			game.TryUnlock();
 			
 			if (Microsoft.Xna.Framework.GamerServices.Guide.SimulateTrialMode) {
-				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Exit));
+				OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Dashboard));
 			}
 		}
 		/// <summary>
