@@ -198,7 +198,7 @@ namespace Taptitude.Screens
 
             yield return new DefaultOperation()
             {
-                Work = (_, __) => AddTrack(CreateStageUnlockTrack(HurdleHeroStage.SpeedDemon))
+                Work = (_, __) => AddTrack(CreateStageUnlockTrack(_stages.First(s => s.Id == stageID)))
             };
             #endregion
         }
@@ -474,7 +474,7 @@ namespace Taptitude.Screens
 
         IEnumerable<TrackSprite> Milestone8()
         {
-            foreach (var track in Milestone4Helper(CreateBoxHurdle())) yield return track;
+            yield return StandardTrackSpawner(Milestone4Helper(CreateBoxHurdle()));
             yield return StandardTrackSpawner(CreateBoxHurdle(), CreateGapHurdle(RunnerSprite.JumpHeight / 3.25f), 200);
             yield return StandardTrackSpawner(CreateStaminaTrack());
             yield return StandardTrackSpawner(CreateGapHurdle(RunnerSprite.JumpHeight / 3.5f), CreateBoxHurdle(), 200);

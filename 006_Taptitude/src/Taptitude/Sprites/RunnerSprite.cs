@@ -983,6 +983,26 @@ namespace Taptitude.Sprites
             }
         }
 
+        /// <summary>
+        /// Rise of a fully held jump. ComputeVerticalVelocity eases the upward speed linearly from
+        /// its start value to 0 over the longest hold, so the rise is half that speed times the hold.
+        /// </summary>
+        public float JumpHeight
+        {
+            get
+            {
+                float ratio = this.GetAbilityRatio("Jump") * this.JumpPowerMultiplier;
+                float hold = (this.Equipment.Boots == HurdleHeroEquipment.BootsType.Jump ? 1.2f : 1.0f) * MathHelper.Lerp(0.25f, 1.0f, ratio);
+                return MathHelper.Lerp(200.0f, 400.0f, ratio) * hold / 2;
+            }
+        }
+
+        /// <summary>Height of the runner's hit box: the smallest opening the runner fits through.</summary>
+        public float GapSize
+        {
+            get { return this.BoundingRectHack.Height; }
+        }
+
         public List<string> CheckpointsUnlocked { get; protected set; }
 
         public int TotalHealthForCurrentLevel

@@ -52,6 +52,22 @@ namespace Taptitude.Sprites
             this.Children.Add(loot.Sprite);
         }
 
+        /// <summary>
+        /// Puts loot in a slot above the tile: slot 0 rests on the tile's top and each further slot
+        /// is one crate higher, the slots hurdles are stacked in. Returns the tile, so calls chain.
+        /// </summary>
+        public TrackSprite SetLoot(int slot, Loot loot)
+        {
+            loot.Sprite.Position = new Vector2(0, -Height / 2 - (slot + 0.5f) * BoxHurdleSprite.Size);
+            AddLoot(loot);
+            return this;
+        }
+
+        public TrackSprite SetLoot(Loot loot)
+        {
+            return SetLoot(0, loot);
+        }
+
         public void ClearLoots()
         {
             for (int i = 0; i < this.Loots.Count; i++)
