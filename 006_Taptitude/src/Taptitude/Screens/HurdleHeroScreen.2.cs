@@ -175,8 +175,8 @@ namespace Taptitude.Screens
                 Work = (_, __) => AddTrack(StandardTrackSpawner(SpawnGapGroup(
                     Enumerable.Range(0, 6).Select(i =>
                         {
-                            // Each gap hurdle is lifted so its bottom edge sits GapLoot.Height
-                            // above the track's centre line; the same placement is repeated in the
+                            // Each gap hurdle is lifted so its bottom edge sits TrackSprite.BaseRadius
+                            // above the track's centre line (its top edge); the same placement is repeated in the
                             // booster and milestone sequences below.
                             var hurdle = CreateGapHurdle(RunnerSprite.JumpHeight / 3.0f);
                             hurdle.Position = new Vector2(
@@ -200,6 +200,8 @@ namespace Taptitude.Screens
             {
                 Work = (_, __) => AddTrack(CreateStageUnlockTrack(_stages.First(s => s.Id == stageID)))
             };
+            // Then the stage's course, a track whenever one is needed (SpawnTracksWhenNeeded).
+            foreach (var op in SpawnTracksWhenNeeded(stageID)) yield return op;
             #endregion
         }
 
@@ -228,7 +230,7 @@ namespace Taptitude.Screens
             if (_trackSpawner == null ||
                 !_trackSpawner.MoveNext())
             {
-                _trackSpawner = GetNextTrackSpawner(stageIDStart).GetEnumerator();
+                _trackSpawner = GenerateStageUnlock(stageIDStart).GetEnumerator();
 
                 // The return value is not checked. If the stage ID matches no case, the new
                 // sequence is empty and Current is the default value, null, which AddTrack is then
