@@ -178,7 +178,7 @@ namespace Taptitude.Screens
             var xVelocity = 10f;
             var circle = new TaptitudeCircleSprite(ScreenManager.Game.Content)
                              {
-                                 Position = MathUtil.RandomVector2(new Vector2(size, Theme.Game.Height - size), new Vector2(Theme.Game.Width - size, Theme.Game.Height - size)),
+                                 Position = MathUtil.RandomVector2(new Vector2(size, TaptitudeConstants.ScreenHeight - size), new Vector2(TaptitudeConstants.ScreenWidth - size, TaptitudeConstants.ScreenHeight - size)),
                                  Velocity = MathUtil.RandomVector2(new Vector2(-xVelocity, yVelocity), new Vector2(xVelocity, yVelocity)),
                                  Color = Theme.CircleColor,
                                  StrokeColor = Theme.CircleStrokeColor,
@@ -276,7 +276,7 @@ namespace Taptitude.Screens
 
                 // A ball bounces only while it moves outward. This stops a ball past the wall from
                 // flipping back and forth every frame.
-                if ((ball.Velocity.X > 0 && ball.Position.X > Theme.Game.Width - ball.Radius) ||
+                if ((ball.Velocity.X > 0 && ball.Position.X > TaptitudeConstants.ScreenWidth - ball.Radius) ||
                     (ball.Velocity.X < 0 && ball.Position.X < 0 + ball.Radius))
                 {
                     ball.Velocity = new Vector2(-ball.Velocity.X, ball.Velocity.Y);
@@ -284,14 +284,14 @@ namespace Taptitude.Screens
 
                 // A ball is lost only once it is fully below the screen, a radius past the bottom
                 // edge.
-                if((ball.Velocity.Y > 0 && ball.Position.Y > Theme.Game.Height + ball.Radius))
+                if((ball.Velocity.Y > 0 && ball.Position.Y > TaptitudeConstants.ScreenHeight + ball.Radius))
                 {
                     // The Oopsie upgrade forgives one lost ball per game. Any later loss ends the
                     // game.
                     if (!_oopsieUsed && EnabledUpgrades.ContainsKey("Oopsie"))
                     {
                         _oopsieUsed = true;
-                        ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie");
+                        ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.None);
                         ball.Explode(ClockManager, 12, 2, 200);
                         _balls.RemoveAt(i);
                     }

@@ -760,7 +760,7 @@ namespace Taptitude.Screens
 
             new Timer(ClockManager, beginOffset, true, delegate
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\Deal", SoundEffectPlayFlags.Source);
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\Deal", SoundEffectPlayFlags.None);
             });
         }
 
@@ -978,7 +978,7 @@ namespace Taptitude.Screens
 
         private void DoPlayerBust(int playerHandIdx)
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.Source, new string[] {"Sounds\\Explosion1", "Sounds\\Explosion2"});
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, new string[] {"Sounds\\Explosion1", "Sounds\\Explosion2"});
             _playerHands[playerHandIdx].IsValid = false;
             _playerHands[playerHandIdx].SetStatusText("Bust", Color.Red*.75f, UILayer);
             DoDealerWin(playerHandIdx);
@@ -1108,8 +1108,8 @@ namespace Taptitude.Screens
 
         private void DoPlayerBlackJack()
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\slotbeep", SoundEffectPlayFlags.Source);
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\applause", SoundEffectPlayFlags.Source);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\slotbeep", SoundEffectPlayFlags.None);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\applause", SoundEffectPlayFlags.None);
             
             State = BlackJackState.PlayerBlackJack;
 
@@ -1141,7 +1141,7 @@ namespace Taptitude.Screens
 
         private void DoPlayerWin(int playerHandIdx)
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\slotbeep", SoundEffectPlayFlags.Source);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\slotbeep", SoundEffectPlayFlags.None);
 
             // The stake was already taken from the coins when dealt, so paying twice the bet
             // returns it plus an even-money win.
@@ -1213,7 +1213,7 @@ namespace Taptitude.Screens
                     {
                         if (State != BlackJackState.Betting)
                         {
-                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\Shuffle", SoundEffectPlayFlags.Source);
+                            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\Shuffle", SoundEffectPlayFlags.None);
                             State = BlackJackState.Betting;
                             _splitCount = 0;
                             _reasonOverride = null;

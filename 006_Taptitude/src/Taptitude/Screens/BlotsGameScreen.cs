@@ -958,14 +958,14 @@ namespace Taptitude.Screens
 
             while (_totalElapsedTime < end)
             {
-                yield return BasicOps.Random(
-                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.Deg2Rad(45), blotter)),
-                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.Deg2Rad(-45), blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(90), blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(-90), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(180), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(-180), blotter))
-                    ); 
+                yield return BasicOps.Random(new IOperation[] {
+                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.ToRadians(45), blotter)),
+                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.ToRadians(-45), blotter)),
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(90), blotter)),
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(-90), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(180), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(-180), blotter))
+                    }); 
             }
         }
 
@@ -985,15 +985,15 @@ namespace Taptitude.Screens
 
             while (_totalElapsedTime < end)
             {
-                yield return BasicOps.Random(
+                yield return BasicOps.Random(new IOperation[] {
                     BasicOps.SubSequence(CrossOver(2f, blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(45), blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(-45), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(90), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(-90), blotter)),
-                    BasicOps.SubSequence(Rotate(2, MathUtil.Deg2Rad(180), blotter)),
-                    BasicOps.SubSequence(Rotate(2, MathUtil.Deg2Rad(-180), blotter))
-                    ); 
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(45), blotter)),
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(-45), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(90), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(-90), blotter)),
+                    BasicOps.SubSequence(Rotate(2, MathUtil.ToRadians(180), blotter)),
+                    BasicOps.SubSequence(Rotate(2, MathUtil.ToRadians(-180), blotter))
+                    }); 
             }
         }
 
@@ -1013,15 +1013,15 @@ namespace Taptitude.Screens
 
             while (_totalElapsedTime < end)
             {
-                yield return BasicOps.Random(
+                yield return BasicOps.Random(new IOperation[] {
                     BasicOps.SubSequence(CrossOver(2f, blotter)),
-                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.Deg2Rad(45), blotter)),
-                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.Deg2Rad(-45), blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(90), blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(-90), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(180), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(-180), blotter))
-                    ); 
+                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.ToRadians(45), blotter)),
+                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.ToRadians(-45), blotter)),
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(90), blotter)),
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(-90), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(180), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(-180), blotter))
+                    }); 
             }
         }
 
@@ -1041,14 +1041,14 @@ namespace Taptitude.Screens
 
             while (_totalElapsedTime < end)
             {
-                yield return BasicOps.Random(
-                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.Deg2Rad(45), blotter)),
-                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.Deg2Rad(-45), blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(90), blotter)),
-                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.Deg2Rad(-90), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(180), blotter)),
-                    BasicOps.SubSequence(Rotate(1, MathUtil.Deg2Rad(-180), blotter))
-                    ); 
+                yield return BasicOps.Random(new IOperation[] {
+                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.ToRadians(45), blotter)),
+                    BasicOps.SubSequence(Rotate(0.25f, MathUtil.ToRadians(-45), blotter)),
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(90), blotter)),
+                    BasicOps.SubSequence(Rotate(0.5f, MathUtil.ToRadians(-90), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(180), blotter)),
+                    BasicOps.SubSequence(Rotate(1, MathUtil.ToRadians(-180), blotter))
+                    }); 
             }
         }
 
@@ -1143,9 +1143,9 @@ namespace Taptitude.Screens
 
             while (_totalElapsedTime < end)
             {
-                yield return BasicOps.Random(
+                yield return BasicOps.Random(new IOperation[] {
                     BasicOps.SubSequence(OppositeSide(10, blotter))
-                    ); 
+                    }); 
             }
         }
 
@@ -1165,14 +1165,14 @@ namespace Taptitude.Screens
 
             while (_totalElapsedTime < end)
             {
-                yield return BasicOps.Random(
+                yield return BasicOps.Random(new IOperation[] {
                     BasicOps.SubSequence(CrossOver(0.5f, blotter)),
                     BasicOps.SubSequence(CrossOver(0.25f, blotter)),
                     BasicOps.SubSequence(Rotate(0.5f, (float)Math.PI/2, blotter)),
                     BasicOps.SubSequence(Rotate(0.5f, (float)-Math.PI/2, blotter)),
                     BasicOps.SubSequence(Rotate(1, (float)Math.PI, blotter)),
                     BasicOps.SubSequence(Rotate(1, (float)-Math.PI, blotter))
-                    ); 
+                    }); 
             }
         }
 
@@ -1396,7 +1396,7 @@ namespace Taptitude.Screens
                                 ServiceCache<SoundManager>
                                 .Get(TaptitudeGame)
                                 .PlayEffect(
-                                SoundEffectPlayFlags.RandomPitch,
+                                SoundEffectPlayFlags.None,
                                 "Sounds\\Explosion1", 
                                 "Sounds\\Explosion2");
                             }

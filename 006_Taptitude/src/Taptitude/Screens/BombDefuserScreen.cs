@@ -99,7 +99,7 @@ namespace Taptitude.Screens
             {
                 if (!_oopsieUsed && EnabledUpgrades.ContainsKey("Oopsie"))
                 {
-                    ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.ForceStart);
+                    ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.None);
                     _oopsieUsed = true;
                 }
                 else

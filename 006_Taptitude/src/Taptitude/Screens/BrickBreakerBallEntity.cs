@@ -90,7 +90,7 @@ namespace Taptitude.Screens
 			Body.SetAngularVelocity (Speed);
 		}
 
-		protected override Sprite CreateSprite ()
+		protected override MiveNix.Graphics.Sprite CreateSprite ()
 		{
 			var sprite = base.CreateSprite () as TaptitudeCircleSprite;
 			sprite.StrokeThickness *= 2;

@@ -148,9 +148,9 @@ namespace Taptitude.Screens
 			// Every hit plays one of two sounds, chosen at random; the sound plays whether or not
 			// the brick was destroyed.
 			if (MathUtil.RandomBool ())
-				ServiceCache<SoundManager>.Get (_screen.TaptitudeGame).PlayEffect ("Sounds\\click", SoundEffectPlayFlags.AllowOverlap);
+				ServiceCache<SoundManager>.Get (_screen.TaptitudeGame).PlayEffect ("Sounds\\click", SoundEffectPlayFlags.None);
 			else
-				ServiceCache<SoundManager>.Get (_screen.TaptitudeGame).PlayEffect ("Sounds\\Mine", SoundEffectPlayFlags.AllowOverlap);
+				ServiceCache<SoundManager>.Get (_screen.TaptitudeGame).PlayEffect ("Sounds\\Mine", SoundEffectPlayFlags.None);
 		}
 		
 		public override void EndContact (Contact contact)
@@ -184,7 +184,7 @@ namespace Taptitude.Screens
 		/// Health is set by type, from 0.25 for Cyan to 1.5 for Red, which is one to six hits at
 		/// 0.25 each.
 		/// </summary>
-		protected override Sprite CreateSprite ()
+		protected override MiveNix.Graphics.Sprite CreateSprite ()
 		{
 			switch (Type)
 			{

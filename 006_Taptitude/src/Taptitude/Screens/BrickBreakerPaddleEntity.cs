@@ -38,7 +38,7 @@ namespace Taptitude.Screens
 			
 			ActiveContacts.Add (contact);
 			// Plays on any contact, not only contacts with a ball.
-			ServiceCache<SoundManager>.Get (_screen.TaptitudeGame).PlayEffect ("Sounds\\click", SoundEffectPlayFlags.AllowOverlap);
+			ServiceCache<SoundManager>.Get (_screen.TaptitudeGame).PlayEffect ("Sounds\\click", SoundEffectPlayFlags.None);
 		}
 		
 		/// <summary>
@@ -85,7 +85,7 @@ namespace Taptitude.Screens
 			return body;
 		}
 		
-		protected override Sprite CreateSprite ()
+		protected override MiveNix.Graphics.Sprite CreateSprite ()
 		{
 			RectangleSprite = new TaptitudeRectangleSprite
 				(_screen.TaptitudeGame.Content)

@@ -1531,7 +1531,7 @@ namespace Taptitude.Screens
             base.LoadLevel();
 
             var stats = ServiceCache<PlatformServices>.Get(TaptitudeGame);
-            bool topPixelOff = stats.IsFeatureEnabled(PlatformFeatures.ScreenHeight480Avail);
+            bool topPixelOff = stats.IsFeatureEnabled(PlatformFeatures.ClipTop80Pixels);
             // The physics step is halved when this feature is on. This gives finer collision steps
             // for fast balls.
             PhysicsManager.TimeStep = topPixelOff ? 1 / 120f : 1 / 60f;

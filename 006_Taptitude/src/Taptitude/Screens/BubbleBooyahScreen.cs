@@ -128,7 +128,7 @@ namespace Taptitude.Screens
         {
             base.LoadLevel();
 
-            bool fastGame = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.FasterGame);
+            bool fastGame = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.SixtyFPS);
             // With the faster-game feature the physics step halves to 1/120 s.
             PhysicsManager.TimeStep = fastGame
                 ? 0.5f / 60f
@@ -288,7 +288,7 @@ namespace Taptitude.Screens
                         PopBubble(hitEntity, 0, false);
                         hitEntity.Loot.Collect();
                         hitEntity.Loot = null;
-                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.AllowOverlap, new[] { "Sounds\\Explosion1", "Sounds\\Explosion2" });
+                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, new[] { "Sounds\\Explosion1", "Sounds\\Explosion2" });
                     }
                     else
                     {
@@ -434,7 +434,7 @@ namespace Taptitude.Screens
                 // The explosion runs only while the sprite is still attached to something.
                 if (parent != null)
                 {
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.AllowOverlap, new[] { "Sounds\\pop1", "Sounds\\pop2" });
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, new[] { "Sounds\\pop1", "Sounds\\pop2" });
                     // Re-parents the sprite after the entity is removed, so the burst effect can
                     // still draw.
                     parent.Children.Add(entity.TaptitudeSprite);

@@ -239,7 +239,7 @@ namespace Taptitude.Screens
 
 			private void playSoundEffect(string effect, float volume)
 			{
-				ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(effect, SoundEffectPlayFlags.Interrupt, volume);
+				ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(effect, SoundEffectPlayFlags.None, volume);
 			}
 
 			/// <summary>

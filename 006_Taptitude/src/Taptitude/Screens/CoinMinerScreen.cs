@@ -215,7 +215,7 @@ namespace Taptitude.Screens
         {
             if (_miner.Parent != null)
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.DontIncludeInIntensity,
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None,
                                                                          @"Sounds\Explosion1", @"Sounds\Explosion2");
                 // Runs the explosion at once at the miner's position as if collected, with armour
                 // ignored. Nothing happens if the miner is not attached.

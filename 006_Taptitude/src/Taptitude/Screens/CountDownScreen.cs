@@ -339,7 +339,7 @@ namespace Taptitude.Screens
             {
                 if (e.Action.Name == "Back")
                 {
-                    OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Game));
+                    OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
                     return;
                 }
             }

@@ -834,7 +834,7 @@ namespace Taptitude.Screens
 
         IEnumerable<IOperation> DoRoundExitCorrect(RecipePart rootPart)
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("menuButton", SoundEffectPlayFlags.Random, 0.5f);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("menuButton", SoundEffectPlayFlags.None, 0.5f);
 
             var pressedButton = _roundAnswer ? _correctButton : _incorrectButton;
             var otherButton = _roundAnswer ? _incorrectButton : _correctButton;
@@ -970,7 +970,7 @@ namespace Taptitude.Screens
 
         IEnumerable<IOperation> DoRoundExitIncorrect(RecipePart rootPart)
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.Random, "Sounds\\Explosion1", "Sounds\\Explosion2");
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
             yield return SubSequence(AddScore("Wrong Answer", 0));
 
             yield return SubSequence(ShowWhyTheyGuessedWrong(rootPart));

@@ -264,7 +264,7 @@ namespace Taptitude.Screens
 
         void OnCategoryChanged()
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.ForceReplay);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.None);
             ExecuteSequence(ShowIngredientSpinner());
             _categoryNotifier.SetText(_categorySpinner.SelectedSlice.Children[0].Tag as string, 0.75f, ClockManager);              
         }
@@ -272,7 +272,7 @@ namespace Taptitude.Screens
         void OnIngredientChanged()
         {
 
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.ForceReplay);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.None);
             _ingredientNotifier.SetText((_ingredientSpinner.SelectedSlice.Tag as Upgrade).DisplayName, 0.75f, ClockManager);
         }
 
@@ -922,7 +922,7 @@ namespace Taptitude.Screens
             {
                 if (_slot == null)
                 {
-                    OnExitRequested(new ExitRequestEventArgs(ExitRequestType.LoadMenu));
+                    OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
                 }
                 else
                 {

@@ -86,7 +86,7 @@ namespace Taptitude.Screens
                 if (!_playedSound)
                 {
                     // The sound plays once, looping, because _playedSound is never reset.
-                    ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.Looping);
+                    ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.Loop);
                     _playedSound = true;
                 }
             }

@@ -692,7 +692,7 @@ namespace Taptitude.Screens
 
         private void HandleManagementMenuExitRequested(object sender, EventArgs e)
         {
-            OnExitRequested(new ExitRequestEventArgs(ExitRequestType.UserRequested));
+            OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
         }
 
         /// <summary>

@@ -147,7 +147,7 @@ namespace Taptitude.Screens
                 // Add confetti.
                 for (int i = 0; i < 5; i++)
                 {
-                    AddParticle(_circleLayer, MathUtil.RandomVector2(Vector2.Zero, new Vector2(Theme.Game.Width, Theme.Game.Height)), Theme.ParticleColor);
+                    AddParticle(_circleLayer, MathUtil.RandomVector2(Vector2.Zero, new Vector2(TaptitudeConstants.ScreenWidth, TaptitudeConstants.ScreenHeight)), Theme.ParticleColor);
                 }
             }
             else
@@ -194,7 +194,7 @@ namespace Taptitude.Screens
             for (int i = 500; overlaps && i >= 0; i--)
             {
                 // The 80 px added to the top bound keeps circles off the top band of the screen.
-                position = MathUtil.RandomVector2(new Vector2(radius, radius + 80), new Vector2(Theme.Game.Width - radius, Theme.Game.Height - radius));
+                position = MathUtil.RandomVector2(new Vector2(radius, radius + 80), new Vector2(TaptitudeConstants.ScreenWidth - radius, TaptitudeConstants.ScreenHeight - radius));
                 overlaps = false;
 
                 foreach (var other in _circles)

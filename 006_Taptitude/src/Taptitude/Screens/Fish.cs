@@ -103,7 +103,7 @@ namespace Taptitude.Screens
 			_surgeRemaining = _surgeDuration;
 			ResetDropCountdown();
 
-			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect(@"Sounds\Fish");
+			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect(@"Sounds\Fish", SoundEffectPlayFlags.None);
 		}
 
 		private TimeSpan _surgeDuration = TimeSpan.FromSeconds(3);

@@ -216,7 +216,7 @@ namespace Taptitude.Screens
                     ReasonText.Text = "Correct!";
                     yield return AnimateBonus();
 
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.Solo);
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\Coin", SoundEffectPlayFlags.None);
                 }
                 else
                 {
@@ -224,11 +224,11 @@ namespace Taptitude.Screens
                     ReasonText.Text = "Fail";
                     yield return BasicOps.Wait(.75f);
 
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.Solo, "Sounds\\Explosion1", "Sounds\\Explosion2");
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
                 }
                 // Raises the two cups that were not picked. (s + 1) % 3 and (s + 2) % 3 always
                 // name the other two slots.
-                yield return BasicOps.Parallel(RaiseCup((selectedCup + 1) % 3), RaiseCup((selectedCup + 2) % 3));
+                yield return BasicOps.Parallel(new IOperation[] { RaiseCup((selectedCup + 1) % 3), RaiseCup((selectedCup + 2) % 3) });
                 HideBonus();
 
                 if (selectedCup == _winningLoot)
@@ -313,7 +313,7 @@ namespace Taptitude.Screens
             // All three loot pieces slide in together from 480 units to the left and stop 20 units
             // below their cup's resting slot. ExitLoot mirrors this by sliding them out to the
             // right.
-            yield return BasicOps.Parallel(
+            yield return BasicOps.Parallel(new IOperation[] {
                 BasicOps.RunClock(new Vector2FromToAnimation(ClockManager)
                 {
                     From = _cupPositions[0] + new Vector2(-480, 20),
@@ -338,12 +338,12 @@ namespace Taptitude.Screens
                     ProgressTransform = ProgressTransforms.Snake,
                     Apply = v => { _loot[2].Position = v; }
                 })
-            );
+            });
         }
         private IEnumerable<IOperation> ExitLoot()
         {
              float d = 1f;
-             yield return BasicOps.Parallel(
+             yield return BasicOps.Parallel(new IOperation[] {
                  BasicOps.RunClock(new Vector2FromToAnimation(ClockManager)
                  {
                      From = _cupPositions[0] + new Vector2(0, 20),
@@ -368,7 +368,7 @@ namespace Taptitude.Screens
                      ProgressTransform = ProgressTransforms.Snake,
                      Apply = v => { _loot[2].Position = v; }
                  })
-             );
+             });
         }
         private IOperation WaitForCupSelection()
         {
@@ -379,20 +379,20 @@ namespace Taptitude.Screens
         }
         private IOperation RaiseCups()
         {
-            return BasicOps.Parallel(RaiseCup(0), RaiseCup(1), RaiseCup(2));
+            return BasicOps.Parallel(new IOperation[] { RaiseCup(0), RaiseCup(1), RaiseCup(2) });
         }
         private IOperation LowerCups()
         {
             // The diamond's cup drops 0.5s after the other two. The loot is still visible at that
             // point, so the player can see which cup covers the diamond.
             return BasicOps.Parallel(
-                BasicOps.SubSequence(BasicOps.Wait(.5f), LowerCup(_winningLoot)),
+                BasicOps.SubSequence(new IOperation[] { BasicOps.Wait(.5f), LowerCup(_winningLoot) }),
                 LowerCup((_winningLoot + 1) % 3),
                 LowerCup((_winningLoot + 2) % 3));
         }
         private IOperation RaiseCup(int indexCup)
         {
-            return BasicOps.Parallel(
+            return BasicOps.Parallel(new IOperation[] {
                 BasicOps.RunClock(new Vector2FromToAnimation(ClockManager)
                 {
                     From = _cupPositions[indexCup],
@@ -409,11 +409,11 @@ namespace Taptitude.Screens
                     ProgressTransform = ProgressTransforms.Snake,
                     Apply = v => _cups[indexCup].Rotation = v
                 })
-                );
+                });
         }
         private IOperation LowerCup(int indexCup)
         {
-            return BasicOps.Parallel(
+            return BasicOps.Parallel(new IOperation[] {
                 BasicOps.RunClock(new Vector2FromToAnimation(ClockManager)
                 {
                     From = _cupPositions[indexCup] + new Vector2(0, -75),
@@ -430,7 +430,7 @@ namespace Taptitude.Screens
                     ProgressTransform = ProgressTransforms.Snake,
                     Apply = v => _cups[indexCup].Rotation = v
                 })
-                );
+                });
         }
 
         private readonly Vector2 _between0And1Above = new Vector2(160, 300), _between0And1Below = new Vector2(160, 500);
@@ -458,7 +458,7 @@ namespace Taptitude.Screens
             // Runs only after the Parallel completes, because this is an iterator and the caller
             // waits on each yielded operation before resuming.
             yield return BasicOps.Parallel(
-                BasicOps.SubSequence(
+                BasicOps.SubSequence(new IOperation[] {
                     BasicOps.RunClock(new Vector2Arc90Animation(ClockManager)
                     {
                         From = _cupPositions[indexFrom],
@@ -474,8 +474,8 @@ namespace Taptitude.Screens
                         Apply = v => _cups[indexFrom].Position = v,
                         IsBackwards = true
                     })
-                ),
-                BasicOps.SubSequence(
+                }),
+                BasicOps.SubSequence(new IOperation[] {
                     BasicOps.RunClock(new Vector2Arc90Animation(ClockManager)
                     {
                         From = _cupPositions[indexTo],
@@ -491,7 +491,7 @@ namespace Taptitude.Screens
                         Apply = v => _cups[indexTo].Position = v,
                         IsBackwards = true
                     })
-                )
+                })
             );
             // A fake swap returns both cups to where they started, so slots and _winningLoot stay
             // as they are.
@@ -516,7 +516,7 @@ namespace Taptitude.Screens
                 zFromIndex = 0; zToIndex = 1;
             }
             yield return BasicOps.Parallel(
-                BasicOps.SubSequence(
+                BasicOps.SubSequence(new IOperation[] {
                     BasicOps.RunClock(new Vector2Arc90Animation(ClockManager)
                     {
                         From = _cupPositions[xFromIndex],
@@ -532,7 +532,7 @@ namespace Taptitude.Screens
                         Apply = v => _cups[xFromIndex].Position = v,
                         IsBackwards = true
                     })
-                ),
+                }),
                 BasicOps.RunClock(new Vector2FromToAnimation(ClockManager)
                 {
                     From = _cupPositions[yFromIndex],
@@ -574,7 +574,7 @@ namespace Taptitude.Screens
             // cup, e.g. 3 - 2 - 0 = 1.
             MoveCupToFront(3 - indexTo - indexFrom);
             MoveCupToFront(indexFrom);
-            yield return BasicOps.Parallel(
+            yield return BasicOps.Parallel(new IOperation[] {
                 BasicOps.RunClock(new Vector2FromToAnimation(ClockManager)
                 {
                     From = _cupPositions[indexFrom],
@@ -609,7 +609,7 @@ namespace Taptitude.Screens
                     ProgressTransform = ProgressTransforms.Decelerate(2),
                     Apply = v => _cups[indexTo].Scale = v
                 })
-            );
+            });
             SwapCups(indexTo, indexFrom);
         }
         private void MoveCupToFront(int indexCup)

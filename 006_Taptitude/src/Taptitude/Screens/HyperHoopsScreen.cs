@@ -99,11 +99,11 @@ namespace Taptitude.Screens
                 {
                     if (MathUtil.RandomBool())
                     {
-                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\dribble1");
+                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\dribble1", SoundEffectPlayFlags.None);
                     }
                     else
                     {
-                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\click");
+                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\click", SoundEffectPlayFlags.None);
                     }
                     break;
                 }
@@ -111,37 +111,37 @@ namespace Taptitude.Screens
                 {
                     if (MathUtil.RandomBool())
                     {
-                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\dribble1");
+                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\dribble1", SoundEffectPlayFlags.None);
                     }
                     else
                     {
-                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\click");
+                        ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\click", SoundEffectPlayFlags.None);
                     }
                     break;
                 }
                 case HyperHoopSound.Backboard:
 				{
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\click");
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\click", SoundEffectPlayFlags.None);
                     break;
                 }
                 case HyperHoopSound.Rim:
 				{
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\dribble2");
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\dribble2", SoundEffectPlayFlags.None);
                     break;
                 }
                 case HyperHoopSound.MakeBasket:
                 {
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\swish1");
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\swish1", SoundEffectPlayFlags.None);
                     break;
                 }
                 case HyperHoopSound.TimerCountDown:
                 {
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\Beep4");
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\Beep4", SoundEffectPlayFlags.None);
                     break;
                 }
                 case HyperHoopSound.Buzzer:
                 {
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\buzzer");
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\buzzer", SoundEffectPlayFlags.None);
                     break;
                 }
             }

@@ -31,7 +31,7 @@ namespace Taptitude.Screens {
 
 		public JoinersGameScreen(ScreenManager manager, LevelDescriptor level) : base(manager, level) {
 			UpgradeHud.IsInventoryEnabled = true;
-			UpgradeHud.Orientation = Orientation.Bottom;
+			UpgradeHud.Orientation = Orientation.Horizontal;
 			UpgradeHud.VerticalAlignment = VerticalAlignment.Top;
 			UseEndGameInsteadOfRetry = true;
 		}
@@ -162,7 +162,7 @@ namespace Taptitude.Screens {
 			for (int level = 5; level < 12; level++) {
 				for (int i = 0; i < 1; i++) {
 					var newModel = GetRandomStartingModel(level, level);
-					viewModels.Add(new JoinersViewModel(newModel, ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.Multithreading)));
+					viewModels.Add(new JoinersViewModel(newModel, ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.SixtyFPS)));
 				}
 			}
 			UpdateViewModelProgressOrder();
@@ -319,8 +319,8 @@ namespace Taptitude.Screens {
 			var newModel = GetRandomStartingModel(viewModel.Width, viewModel.Height);
 			// The solved view model is replaced before any slide starts, so MainGameSequence no
 			// longer sees IsComplete and won't finish the same board twice.
-			viewModels[viewIndex] = new JoinersViewModel(newModel, ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.Multithreading));
-			ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\applause", SoundEffectPlayFlags.SoundEffect);
+			viewModels[viewIndex] = new JoinersViewModel(newModel, ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.SixtyFPS));
+			ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\applause", SoundEffectPlayFlags.None);
 
 			// After three wins on one size, move on to the next larger size; on the largest size
 			// (11×11) the board is always replaced in place instead.
@@ -376,7 +376,7 @@ namespace Taptitude.Screens {
 			// doesn't keep a half-made join.
 			if (_mainTouchId >= 0) {
 				if (view.OnTouchEnd(Vector2.Zero))
-					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.SoundEffect, "Sounds\\pop1", "Sounds\\pop2");
+					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\pop1", "Sounds\\pop2");
 				_mainTouchId = -1;
 			}
 			_touchCaptures.Clear();
@@ -394,7 +394,7 @@ namespace Taptitude.Screens {
 					_mainTouchId = id;
 				}
 				if (_mainTouchId == id && view.OnTouchBegin(position))
-					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.SoundEffect, "Sounds\\pop1", "Sounds\\pop2");
+					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\pop1", "Sounds\\pop2");
 			}
 			// The HUD flag applies to a single touch event only, so it is reset on every call
 			// whether or not the touch was used.
@@ -408,7 +408,7 @@ namespace Taptitude.Screens {
 					_touchLocations[id] = position;
 				}
 				if (_mainTouchId == id && view.OnTouchMove(position))
-					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.SoundEffect, "Sounds\\pop1", "Sounds\\pop2");
+					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\pop1", "Sounds\\pop2");
 			}
 			UpgradeHudHandledInput = false;
 		}
@@ -422,7 +422,7 @@ namespace Taptitude.Screens {
 			if (_mainTouchId == id) {
 				_mainTouchId = -1;
 				if (view.OnTouchEnd(position))
-					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.SoundEffect, "Sounds\\pop1", "Sounds\\pop2");
+					ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\pop1", "Sounds\\pop2");
 			}
 			if (!IsPaused && !IsComplete) {
 				_touchEnds.Add(id, position);

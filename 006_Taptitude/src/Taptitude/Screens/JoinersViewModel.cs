@@ -395,7 +395,7 @@ namespace Taptitude.Screens
             // Complete only when every committed chain reaches both of its endpoints and no cell
             // is left without a chain.
             var hasAllEndpoints = _lockedChains.All(c => c.Anchor1 != null && c.Anchor2 != null);
-            var isFull          = _lockedCells.Enumerate().All(c => c.Chain != null);
+            var isFull          = _lockedCells.Cast<JoinersCell>().All(c => c.Chain != null);
                 
             IsComplete          = hasAllEndpoints && isFull;
 
@@ -403,7 +403,7 @@ namespace Taptitude.Screens
             // some cells are still empty.
             if (hasAllEndpoints && !isFull)
             {
-                bool hasEmpties = _lockedCells.Enumerate().Any(c => (c.Endpoint != null && c.Chain == null));
+                bool hasEmpties = _lockedCells.Cast<JoinersCell>().Any(c => (c.Endpoint != null && c.Chain == null));
 
                 if(!hasEmpties)
                     NeedsFillRequirementToast = true;

@@ -362,7 +362,7 @@ namespace Taptitude.Screens
             // not change.
             if (startDeaths == _deaths)
             {
-                ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.Asynchronous);
+                ServiceCache<SoundManager>.Get(ScreenManager.Game).PlayEffect("Sounds\\oopsie", SoundEffectPlayFlags.None);
             }
         }
 

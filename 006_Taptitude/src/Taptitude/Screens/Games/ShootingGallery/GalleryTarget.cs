@@ -122,11 +122,11 @@ namespace Taptitude.Screens.Games.ShootingGallery
                 Loot.Sprite.Position += Position + Parent.Position;
                 Parent.Parent.Children.Add(Loot.Sprite);
                 if(Loot is ExplosionLoot)
-					ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect(SoundEffectPlayFlags.allowOverlaps, "Sounds\\Explosion1", "Sounds\\Explosion2");
+					ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect(SoundEffectPlayFlags.None, "Sounds\\Explosion1", "Sounds\\Explosion2");
                 Loot.Collect();
             }
 
-			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect("Sounds\\Mine", SoundEffectPlayFlags.allowOverlaps);
+			ServiceCache<SoundManager>.Get(Screen.TaptitudeGame).PlayEffect("Sounds\\Mine", SoundEffectPlayFlags.None);
 		}
 
 		public void SetLoot(Loot loot)
