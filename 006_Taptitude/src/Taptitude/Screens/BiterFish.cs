@@ -59,7 +59,7 @@ namespace Taptitude.Screens
 		{
 			// Enforce wandering patterns.
 			if (!IsMoving)
-				MoveTo(MathUtil.RandomPointInRect(Screen.TankArea), useBurstSpeed: false);
+				MoveTo(MathUtil.RandomPointInRect(Screen.TankArea), burst: false);
 		}
 
 		public override float Speed

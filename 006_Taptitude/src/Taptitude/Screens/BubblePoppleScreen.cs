@@ -2268,7 +2268,7 @@ namespace Taptitude.Screens
 
 			var page = new Page(OverlayLayer, "Elemental Bubble");
 			var description = new Group(OverlayLayer, TaptitudeGame.ZoomUIFont);
-			description.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(OverlayLayer, "Choose an elemental to use."));
+			description.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(OverlayLayer, new string[] { "Choose an elemental to use." }));
 			page.AddGroup(description);
 
 			var group = new Group(OverlayLayer, TaptitudeGame.ZoomUIFont);
@@ -2439,9 +2439,9 @@ namespace Taptitude.Screens
 					}
 					else
 					{
-						subOptionGroup.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(OverlayLayer,
+						subOptionGroup.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(OverlayLayer, new string[] {
 							"You do not have the necessary resources to use that element.",
-							"Resources can be crafted in Craftitude."));
+							"Resources can be crafted in Craftitude." }));
 					}
 					optionButton.SubPage = subPage;
 				};

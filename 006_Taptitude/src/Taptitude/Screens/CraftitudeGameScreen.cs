@@ -1060,12 +1060,12 @@ namespace Taptitude.Screens
 
                 if (output.RecipesThatProduceThis.Count > 0)
                 {
-                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, "No Recipes Unlocked"));
+                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, new string[] { "No Recipes Unlocked" }));
                 }
                 else
                 {
-                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, "This is a fundamental ingredient and it cannot be crafted.",
-                                                                                      "You are given up to 100 each time you start Craftitude (or 500 with Master Work Bench upgrade)."));
+                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, new string[] { "This is a fundamental ingredient and it cannot be crafted.",
+                                                                                      "You are given up to 100 each time you start Craftitude (or 500 with Master Work Bench upgrade)." }));
                 }
 
                 page.AddGroup(group);
@@ -1203,10 +1203,10 @@ namespace Taptitude.Screens
 
                     pipelineGroup.AddItem(pipelineButton);
 
-                    var description = TaptitudeGame.ZoomUiBuilder.BuildDescription(layer,
+                    var description = TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, new string[] {
                         "Since you have crafted this before, you can spend coins to start a Pipeline for this recipe.",
                         "A Pipeline crafts the recipe using the total CP cost of crafting every ingredient involved from scratch."
-                    );
+                    });
 
                     pipelineGroup.AddItem(description);
                     page.AddGroup(pipelineGroup);

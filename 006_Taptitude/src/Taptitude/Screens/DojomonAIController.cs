@@ -76,7 +76,7 @@ namespace Taptitude.Screens
                     // which limits heals to abilities that can reach an ally.
                     bool justHealOther = preferEnemyOverSelf && !preferSelfOverEnemy;
 
-                    List<DojomonAbility> heals = evaluatedAbilities.SelectMany(a => a.Effects, (a, e) => new { a, e }).Where(a => (a.e.Qualifier == DojomonEffect.EffectQualifier.None || a.e.Qualifier == DojomonEffect.EffectQualifier.Drain) && a.e.Effect == DojomonEffect.EffectType.Health).Select(a => a.a).ToList();
+                    List<DojomonAbility> heals = evaluatedAbilities.SelectMany(a => a.Effects, (a, e) => new { a, e }).Where(a => (a.e.Qualifier == DojomonEffect.EffectQualifier.Increase || a.e.Qualifier == DojomonEffect.EffectQualifier.Drain) && a.e.Effect == DojomonEffect.EffectType.Health).Select(a => a.a).ToList();
 
                     if (heals.Count > 0)
                     {
@@ -100,7 +100,7 @@ namespace Taptitude.Screens
                     bool justAPOther = preferAllyOverSelf && !preferSelfOverAly;
                     // Abilities that cost no AP are left out, so a free ability never counts as an
                     // energy spell.
-                    List<DojomonAbility> energySpells = evaluatedAbilities.Where(a => a.AP > 0).SelectMany(a => a.Effects, (a, e) => new { a, e }).Where(a => (a.e.Qualifier == DojomonEffect.EffectQualifier.None || a.e.Qualifier == DojomonEffect.EffectQualifier.Drain) && a.e.Effect == DojomonEffect.EffectType.AP).Select(a => a.a).ToList();
+                    List<DojomonAbility> energySpells = evaluatedAbilities.Where(a => a.AP > 0).SelectMany(a => a.Effects, (a, e) => new { a, e }).Where(a => (a.e.Qualifier == DojomonEffect.EffectQualifier.Increase || a.e.Qualifier == DojomonEffect.EffectQualifier.Drain) && a.e.Effect == DojomonEffect.EffectType.AP).Select(a => a.a).ToList();
                     if (actionDecided == false && energySpells.Count > 0)
                     {
                         if (preferSelfOverAly || preferAllyOverSelf) //taptitude: if target is valid

@@ -138,7 +138,7 @@ namespace Taptitude.Screens {
 		}
 
 		public void Update (GameEngineTime time) {
-			if (BattleSystem.Mode == BattleMode.Ticking) { // Do we allow initiative changes while members are choosing?  Would be fun...
+			if (BattleSystem.Mode == DojomonBattleSystem.BattleSystemMode.Waiting) { // Do we allow initiative changes while members are choosing?  Would be fun...
 				_elapsedInitiativeTime += (float)time.ElapsedGameTime.TotalSeconds;
 				if (_elapsedInitiativeTime >= RequiredInitiativeTime) {
 					// Capped so InitiativeProgress stays at 1 while waiting in the pending queue,

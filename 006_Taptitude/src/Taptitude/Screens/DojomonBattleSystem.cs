@@ -509,7 +509,7 @@ namespace Taptitude.Screens
 			// starts 0.05s after the previous and removes itself when done. The returned operation
 			// waits until all 25 have finished.
 			int numBubbles = 25, numFinished = 0;
-			BoundingRect frame = target.Sprite.BoundingRectangle();
+			BoundingRect frame = target.Sprite.BoundingRectangle(1.0f);
 			for (int i = 0; i < numBubbles; ++i) {
 				Vector2 origPos, desiredPos;
 				origPos = new Vector2(MathUtil.RandomFloat(-frame.Width / 2, frame.Width / 2),  frame.Bottom);

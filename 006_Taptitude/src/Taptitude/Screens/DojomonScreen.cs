@@ -701,7 +701,7 @@ namespace Taptitude.Screens
         /// </summary>
         private void HandleBattleStateMenuExitRequested(object sender, EventArgs e)
         {
-            TryShowMenu(false);
+            ShowPauseMenu(false);
         }
 
         private void HandleRewardsMenuExitRequested(object sender, EventArgs e)
@@ -935,7 +935,7 @@ namespace Taptitude.Screens
             {
                 if(IsRequiredMissionType(mission.RequiredClass, d) &&
                    mission.RequiredElement == d.Elemental &&
-                   d.DojomonStatus == DojomonStatus.Active)
+                   d.DojomonStatus == DojomonStatus.Available)
                 {
                     fCanProvideDojomon = true;
                     break;
@@ -1048,7 +1048,7 @@ namespace Taptitude.Screens
                                     int addedCount = 0;
                                     foreach(Dojomon.Dojomon d in dojomonManager.Dojomons)
                                     {
-                                        if(d.DojomonStatus == DojomonStatus.Active &&
+                                        if(d.DojomonStatus == DojomonStatus.Available &&
                                             IsRequiredMissionType(mission.RequiredClass, d) &&
                                             d.Elemental == mission.RequiredElement &&
                                             !_squad.Contains(d))
@@ -1201,7 +1201,7 @@ namespace Taptitude.Screens
             int maxSquadCount = 3;
             foreach(Dojomon.Dojomon dojomon in dojomonManager.Dojomons)
             {
-                if(dojomon.DojomonStatus == DojomonStatus.Active &&
+                if(dojomon.DojomonStatus == DojomonStatus.Available &&
                    dojomon.UsedInLastBattle)
                 {
                     _squad.Add(dojomon);
@@ -1285,7 +1285,7 @@ namespace Taptitude.Screens
                                 {
                                     // Every active Dojomon not yet in the squad is offered, with
                                     // no class or element filter, unlike missions.
-                                    if(d.DojomonStatus == DojomonStatus.Active &&
+                                    if(d.DojomonStatus == DojomonStatus.Available &&
                                         !_squad.Contains(d))
                                     {
                                         ++addedCount;
@@ -1934,7 +1934,7 @@ namespace Taptitude.Screens
                 // the Dojomon is active, the resources are affordable, it has enough experience,
                 // and every prerequisite is already known.
                 if(fDoDescriptionPage &&
-                   dojomon.DojomonStatus == DojomonStatus.Active &&
+                   dojomon.DojomonStatus == DojomonStatus.Available &&
                    !dojomon.Abilities.Contains(ability))
                 {
                     DojomonTrainingRequirement trainingReq = ability.TrainingRequirement;
@@ -2046,7 +2046,7 @@ namespace Taptitude.Screens
                 Icon = new Frame(Content.Load<Texture2D>("Icons\\Dojomon\\effect")),
                 HideArrow = true
             };
-            if(effect.Modifier == DojomonEffect.ModifierType.Add)
+            if(effect.Modifier == DojomonStats.ValueType.None)
             {
                 eButton.SetValue1(LevelManager.CountConverter((int)effect.Value) + " " + effect.Effect.ToString());
             }
@@ -2185,7 +2185,7 @@ namespace Taptitude.Screens
                Dojomon.Dojomon.UnlockOverride)
             {
                 // buy now!
-                if(dojomon.DojomonStatus == DojomonStatus.Active)
+                if(dojomon.DojomonStatus == DojomonStatus.Available)
                 {
                     SuperSubpageButton buyButton = new SuperSubpageButton(UILayer, "Train Now", TaptitudeGame.ZoomUIFont)
                                                    {

@@ -23,7 +23,7 @@ namespace Taptitude.Screens
             // The callback receives the score and the ideal shape it was compared against.
             ScoreShape(ShapeType.Circle, (score, shape) =>
             {
-                ShowResult(score, shape);
+                ShowResult(score, shape, null);
                 OnLevelComplete();
             });
         }

@@ -23,7 +23,7 @@ namespace Taptitude.Screens
             // The level ends as soon as this single heart has been scored.
             ScoreShape(ShapeType.Heart, (score, shape) =>
             {
-                ShowResult(score, shape);
+                ShowResult(score, shape, null);
                 OnLevelComplete();
             });
         }

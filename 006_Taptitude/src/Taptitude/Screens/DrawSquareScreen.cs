@@ -22,7 +22,7 @@ namespace Taptitude.Screens
 
             ScoreShape(ShapeType.Square, (score, shape) =>
             {
-                ShowResult(score, shape);
+                ShowResult(score, shape, null);
                 OnLevelComplete();
             });
         }

@@ -25,7 +25,7 @@ namespace Taptitude.Screens
 
             ScoreShape(ShapeType.Star, (score, shape) =>
             {
-                ShowResult(score, shape);
+                ShowResult(score, shape, null);
                 OnLevelComplete();
             });
         }

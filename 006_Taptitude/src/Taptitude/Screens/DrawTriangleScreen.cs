@@ -19,7 +19,7 @@ namespace Taptitude.Screens
 
             ScoreShape(ShapeType.Triangle, (score, shape) =>
             {
-                ShowResult(score, shape);
+                ShowResult(score, shape, null);
                 OnLevelComplete();
             });
         }

@@ -146,7 +146,7 @@ namespace Taptitude.Screens
         {
             base.LoadLevel();
 
-            UpgradeInventoryService inventory = TaptitudeGame.Services.GetService<UpgradeInventoryService>();
+            UpgradeInventoryService inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
             var lc = inventory.GetUpgrade("LootCollector");
             lc.SetIsEnabled(LevelDescriptor.ID, true);
 
@@ -232,7 +232,7 @@ namespace Taptitude.Screens
                 if (FishStorage.IsFirstLoad)
                 {
                     FishStorage.IsFirstLoad = false;
-                    UpgradeInventoryService inventory = TaptitudeGame.Services.GetService<UpgradeInventoryService>();
+                    UpgradeInventoryService inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
 
                     var upgrade = inventory.GetUpgrade("FishSprinkles");
                     upgrade.TryAward(upgrade.PurchaseQuantity);
@@ -491,7 +491,7 @@ namespace Taptitude.Screens
                 FishStorage.IsDirty = true;
             }
 
-            StatsService stats = TaptitudeGame.Services.GetService<StatsService>();
+            StatsService stats = ServiceCache<StatsService>.Get(TaptitudeGame);
             UpdateMostFishStat(stats);
         }
 
@@ -618,7 +618,7 @@ namespace Taptitude.Screens
                 }
                 else
                 {
-                    var inventory = TaptitudeGame.Services.GetService<UpgradeInventoryService>();
+                    var inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
                     switch (_currentTool)
                     {
                         case Tool.Collect:
@@ -952,9 +952,9 @@ namespace Taptitude.Screens
 
                         if (status.Length > 0)
                         {
-                            foreach (var s in status)
+                            foreach (var st in status)
                             {
-                                var fs = s;
+                                var fs = st;
                                 var statusIcon = fs.Frame;
                                 var statusButton = BuildStatusButton(layer, statusIcon, fs);
                                 statusMeters.AddItem(statusButton);
@@ -978,10 +978,10 @@ namespace Taptitude.Screens
                             var eventsMeters = new Group(layer, TaptitudeGame.ZoomUIFont) { Text = "Events" };
                             fishButton.SubPage.AddGroup(eventsMeters);
 
-                            foreach (var e in theFish.GetEvents())
+                            foreach (var ev in theFish.GetEvents())
                             {
-                                var statusButton = new ZoomUIButton(layer, e.Name + " in  " + FormatTime(e.Time), TaptitudeGame.ZoomUIFont);
-                                statusButton.Icon = e.Frame;
+                                var statusButton = new ZoomUIButton(layer, ev.Name + " in  " + FormatTime(ev.Time), TaptitudeGame.ZoomUIFont);
+                                statusButton.Icon = ev.Frame;
                                 eventsMeters.AddItem(statusButton);
                             }
                         }
@@ -1055,7 +1055,7 @@ namespace Taptitude.Screens
                                 upgradeButton.SubPage.AddGroup(buyGroup);
 
                                 var cost = upgrade.Price;
-                                var coins = TaptitudeGame.Services.GetService<UpgradeInventoryService>().GetCoinCount();
+                                var coins = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetCoinCount();
                                 var canAfford = coins >= cost;
 
                                 string buttonText = "Purchase Now";
@@ -1095,7 +1095,7 @@ namespace Taptitude.Screens
                                 if (!canAfford || !allRequirementsMet)
                                 {
                                     bool canPurchaseWithCredits = true;
-                                    StoreService store = TaptitudeGame.Services.GetService<StoreService>();
+                                    StoreService store = ServiceCache<StoreService>.Get(TaptitudeGame);
                                     var purhcaseWithCreditsButton = TaptitudeGame.ZoomUiBuilder.BuildPurchaseWithCreditsButton(layer, "fish_upgrade", () => (int)store.ExchangeCoinsForCredits(cost), TaptitudeGame.ZoomUiBuilder.CreditIcon, null, () =>
                                     {
                                         // Guards against a double purchase from repeated presses.
@@ -1175,7 +1175,7 @@ namespace Taptitude.Screens
             var craftitudeLevelDescriptor = TaptitudeGame.LevelManager.AllLevels.Where(lvl => lvl.ID == "craftitude").FirstOrDefault();
             if (craftitudeLevelDescriptor != null)
             {
-                var inventory = TaptitudeGame.Services.GetService<UpgradeInventoryService>();
+                var inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
                 var fishUpgrades = new List<Upgrade>();
                 var fishTypes = new[] {
                     "guppy",
@@ -1314,7 +1314,7 @@ namespace Taptitude.Screens
                     yes.Icon = new Frame(Content.Load<Texture2D>(@"Icons\check"));
                     yes.Pressed += (s, e) =>
                         {
-                            var inventory = TaptitudeGame.Services.GetService<UpgradeInventoryService>();
+                            var inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
                             // Reviving costs one Phoenix Down. The page closes whether or not one
                             // was available.
                             if (inventory.TryConsume("PhoenixDown", LevelDescriptor.ID, 1))
@@ -1641,7 +1641,7 @@ namespace Taptitude.Screens
                 }
                 closestDrop.Collect();
                 RemoveDrop(closestDrop, CurrentTankIndex);
-                var stats = TaptitudeGame.Services.GetService<StatsService>();
+                var stats = ServiceCache<StatsService>.Get(TaptitudeGame);
                 stats.AddStatValue("DropsCollected", 1);
             }
 
@@ -1903,7 +1903,7 @@ namespace Taptitude.Screens
             if (_timeUntilStatsUpdate < 0)
             {
                 _timeUntilStatsUpdate = 5;
-                var stats = TaptitudeGame.Services.GetService<StatsService>();
+                var stats = ServiceCache<StatsService>.Get(TaptitudeGame);
                 UpdateOldestFishStat(stats);
                 UpdateMostFishStat(stats);
             }
@@ -1937,13 +1937,13 @@ namespace Taptitude.Screens
 
         public void OnBirth()
         {
-            StatsService stats = TaptitudeGame.Services.GetService<StatsService>();
+            StatsService stats = ServiceCache<StatsService>.Get(TaptitudeGame);
             stats.AddStatValue("BabiesBorn", 1);
         }
 
         public void OnFishEaten()
         {
-            StatsService stats = TaptitudeGame.Services.GetService<StatsService>();
+            StatsService stats = ServiceCache<StatsService>.Get(TaptitudeGame);
             stats.AddStatValue("FishEaten", 1);
         }
 

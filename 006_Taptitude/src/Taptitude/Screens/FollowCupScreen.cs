@@ -385,10 +385,10 @@ namespace Taptitude.Screens
         {
             // The diamond's cup drops 0.5s after the other two. The loot is still visible at that
             // point, so the player can see which cup covers the diamond.
-            return BasicOps.Parallel(
+            return BasicOps.Parallel(new IOperation[] {
                 BasicOps.SubSequence(new IOperation[] { BasicOps.Wait(.5f), LowerCup(_winningLoot) }),
                 LowerCup((_winningLoot + 1) % 3),
-                LowerCup((_winningLoot + 2) % 3));
+                LowerCup((_winningLoot + 2) % 3) });
         }
         private IOperation RaiseCup(int indexCup)
         {
@@ -457,7 +457,7 @@ namespace Taptitude.Screens
         {
             // Runs only after the Parallel completes, because this is an iterator and the caller
             // waits on each yielded operation before resuming.
-            yield return BasicOps.Parallel(
+            yield return BasicOps.Parallel(new IOperation[] {
                 BasicOps.SubSequence(new IOperation[] {
                     BasicOps.RunClock(new Vector2Arc90Animation(ClockManager)
                     {
@@ -492,7 +492,7 @@ namespace Taptitude.Screens
                         IsBackwards = true
                     })
                 })
-            );
+            });
             // A fake swap returns both cups to where they started, so slots and _winningLoot stay
             // as they are.
             if (!fake)
@@ -515,7 +515,7 @@ namespace Taptitude.Screens
                 yFromIndex = 1; yToIndex = 2;
                 zFromIndex = 0; zToIndex = 1;
             }
-            yield return BasicOps.Parallel(
+            yield return BasicOps.Parallel(new IOperation[] {
                 BasicOps.SubSequence(new IOperation[] {
                     BasicOps.RunClock(new Vector2Arc90Animation(ClockManager)
                     {
@@ -549,7 +549,7 @@ namespace Taptitude.Screens
                     ProgressTransform = ProgressTransforms.Snake,
                     Apply = v => _cups[zFromIndex].Position = v
                 })
-            );
+            });
             // A slide moves the cup in slot x to slot z's old place, and y and z each shift one
             // place toward x. Two swaps rotate the three slots to match, e.g. unflipped:
             // x=0,y=1,z=2 gives [a,b,c] -> [c,b,a] -> [b,c,a], so slot 2 holds a.

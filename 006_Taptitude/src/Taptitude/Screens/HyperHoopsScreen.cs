@@ -155,7 +155,7 @@ namespace Taptitude.Screens
         {
             base.LoadLevel();
 
-            OverlayCamera ocam = CameraManager.CreateOverlay(ScreenManager.Game.GraphicsDevice.PresentationParameters);
+            CameraManager ocam = CameraManager.CreateOverlay(ScreenManager.Game.GraphicsDevice.PresentationParameters);
             UILayer = AddLayer(ocam);
 
             ocam = CameraManager.CreateOverlay(ScreenManager.Game.GraphicsDevice.PresentationParameters);

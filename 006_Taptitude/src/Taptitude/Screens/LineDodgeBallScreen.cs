@@ -128,7 +128,7 @@ namespace Taptitude.Screens
                 }
 
                 TaptitudeCircleSprite circleSprite = null;
-                circleSprite = new TaptitudeCircleSprite(Game.Content)
+                circleSprite = new TaptitudeCircleSprite(Content)
                 {
                     Color = Theme.CircleColor,
                     StrokeColor = Theme.CircleStrokeColor,

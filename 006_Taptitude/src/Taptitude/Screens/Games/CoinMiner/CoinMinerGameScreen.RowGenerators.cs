@@ -38,7 +38,7 @@ namespace Taptitude.Screens.Games.CoinMiner
         {
             for (int i = 0; i < 10; i++)
             {
-                yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.GrassGroud2 : MinerTileType.GrassGround3, screen);
+                yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.Grass1 : MinerTileType.Grass2, screen);
             }
         }
 
@@ -50,11 +50,11 @@ namespace Taptitude.Screens.Games.CoinMiner
                 // variant picked 50/50.
                 if (MathUtil.RandomBool(0.8f))
                 {
-                    yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.GrassGroud2 : MinerTileType.GrassGround3, screen);
+                    yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.Grass1 : MinerTileType.Grass2, screen);
                 }
                 else
                 {
-                    yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.SoftGround2 : MinerTileType.SoftGround3, screen);
+                    yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.Dirt1 : MinerTileType.Dirt2, screen);
                 }
             }
         }
@@ -81,24 +81,24 @@ namespace Taptitude.Screens.Games.CoinMiner
                     case 'g':
                         // The powerup chance grows with ground hardness: 1% for grass, 2% for soft
                         // ground, 5% for stone. The variant split among the rest is 50/50.
-                        yield return MinerTile.Create(MathUtil.RandomBool(.01F) ? MinerTileType.ExplosivePowerUp : MathUtil.RandomBool() ? MinerTileType.GrassGroud2 : MinerTileType.GrassGround3, 
+                        yield return MinerTile.Create(MathUtil.RandomBool(.01F) ? MinerTileType.TnT : MathUtil.RandomBool() ? MinerTileType.Grass1 : MinerTileType.Grass2, 
                             screen);
                         break;
                     case 'd':
-                        yield return MinerTile.Create(MathUtil.RandomBool(.02F) ? MinerTileType.ExplosivePowerUp : MathUtil.RandomBool() ? MinerTileType.SoftGround2 : MinerTileType.SoftGround3, 
+                        yield return MinerTile.Create(MathUtil.RandomBool(.02F) ? MinerTileType.TnT : MathUtil.RandomBool() ? MinerTileType.Dirt1 : MinerTileType.Dirt2, 
                             screen);
                         break;
                     case 'r':
-                        yield return MinerTile.Create(MathUtil.RandomBool(.05F) ? MinerTileType.ExplosivePowerUp : MathUtil.RandomBool() ? MinerTileType.SoftStone1 : MinerTileType.SoftStone1Dark, 
+                        yield return MinerTile.Create(MathUtil.RandomBool(.05F) ? MinerTileType.TnT : MathUtil.RandomBool() ? MinerTileType.Rock1 : MinerTileType.Rock2, 
                             screen);
                         break;
                     case '$':
-                        yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.DoubleCoin1 : MinerTileType.DoubleCoin2, 
+                        yield return MinerTile.Create(MathUtil.RandomBool() ? MinerTileType.Gold1 : MinerTileType.Gold2, 
                             screen);
                         break;
                     case 'G': // Tree
                         // Trees lean 80/20 toward Tree1.
-                        yield return MinerTile.Create(MathUtil.RandomBool(.8F) ? MinerTileType.Tree1 : MinerTileType.Tree2, 
+                        yield return MinerTile.Create(MathUtil.RandomBool(.8F) ? MinerTileType.Gem : MinerTileType.Gem2, 
                             screen);
                         break;
                     case 'T':
