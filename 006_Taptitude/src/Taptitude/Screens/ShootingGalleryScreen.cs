@@ -484,10 +484,10 @@ namespace Taptitude.Screens
             ani2.Duration = slideDuration;
             ani2.Apply = v => { target.Position = v; };
 
-            return BasicOps.SubSequence(
+            return BasicOps.SubSequence(new IOperation[] {
                 BasicOps.RunClock(ani1),
                 BasicOps.WaitUntil(f => { return f >= pauseDuration || !track.HasActiveTarget; }),
-                BasicOps.RunClock(ani2));
+                BasicOps.RunClock(ani2) });
         }
 
         /// <summary>
@@ -523,10 +523,10 @@ namespace Taptitude.Screens
             downanim.ProgressTransform = ProgressTransforms.Snake;
             downanim.Apply = v => { target.Scale = v; };
 
-            return BasicOps.SubSequence(
+            return BasicOps.SubSequence(new IOperation[] {
                 BasicOps.RunClock(upanim),
                 BasicOps.WaitUntil(f => { return f >= showDuration || !track.HasActiveTarget; }),
-                BasicOps.RunClock(downanim));
+                BasicOps.RunClock(downanim) });
         }
 
         protected override void OnUpdate(GameEngineTime time)
@@ -601,7 +601,7 @@ namespace Taptitude.Screens
                 if (position.Y > 700)
                 {
                     DoReload();
-                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.Background);
+                    ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.None);
                 }
                 else
                 {
@@ -686,7 +686,7 @@ namespace Taptitude.Screens
             else if (_fReloading && _clickBlockedRemaining <= TimeSpan.Zero)
             {
                 _clickBlockedRemaining = _clickSoundDelay;
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.Background);
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\click", SoundEffectPlayFlags.None);
             }
         }
 
@@ -745,9 +745,9 @@ namespace Taptitude.Screens
             bool fPlayWhiz = MathUtil.RandomBool(0.2f);
             if (fPlayWhiz)
             {
-                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_whiz", SoundEffectPlayFlags.Background);
+                ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_whiz", SoundEffectPlayFlags.None);
             }
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_shot", SoundEffectPlayFlags.Background);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect(@"Sounds\gun_shot", SoundEffectPlayFlags.None);
 
             DoExplosion(position);
 

@@ -9,6 +9,7 @@ using Taptitude.Store;
 using MiveNix.Storage;
 using MiveNix.Util;
 using Taptitude.Upgrades;
+using ServiceBus;
 
 namespace Taptitude.Storage
 {
@@ -58,7 +59,7 @@ namespace Taptitude.Storage
         {
             TaptitudeGame = game as TaptitudeGame;
 
-            bool enableObfuscation = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.StorageObfuscation);
+            bool enableObfuscation = ServiceCache<PlatformServices>.Get(TaptitudeGame).IsFeatureEnabled(PlatformFeatures.ObfuscateStorage);
             // Registration order does not matter, but each StorageName must be unique or
             // RegisterStorageSystem throws.
             RegisterStorageSystem(new StorageSystem(TaptitudeGame, TaptitudeGameStorageName, TaptitudeGameStorageRootNode, enableObfuscation));
