@@ -1545,7 +1545,7 @@ namespace Taptitude.Screens
             {
                 CraftSlot slot = workBench.CraftSlots[i];
 
-                CraftSlotButton workBenchSlot = TaptitudeGame.ZoomUiBuilder.BuildCraftSlotButton(layer, ZoomUI, slot, () =>
+                TwoRowSubPageButton workBenchSlot = TaptitudeGame.ZoomUiBuilder.BuildCraftSlotButton(layer, ZoomUI, slot, () =>
                 {
                     _slot = slot;
                     page.ZoomUI.Close();
