@@ -264,7 +264,7 @@ namespace Taptitude.Screens
 
         void OnCategoryChanged()
         {
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.ForceReplay);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.None);
             ExecuteSequence(ShowIngredientSpinner());
             _categoryNotifier.SetText(_categorySpinner.SelectedSlice.Children[0].Tag as string, 0.75f, ClockManager);              
         }
@@ -272,7 +272,7 @@ namespace Taptitude.Screens
         void OnIngredientChanged()
         {
 
-            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.ForceReplay);
+            ServiceCache<SoundManager>.Get(TaptitudeGame).PlayEffect("Sounds\\pop2", SoundEffectPlayFlags.None);
             _ingredientNotifier.SetText((_ingredientSpinner.SelectedSlice.Tag as Upgrade).DisplayName, 0.75f, ClockManager);
         }
 
@@ -922,7 +922,7 @@ namespace Taptitude.Screens
             {
                 if (_slot == null)
                 {
-                    OnExitRequested(new ExitRequestEventArgs(ExitRequestType.LoadMenu));
+                    OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
                 }
                 else
                 {
@@ -1060,12 +1060,12 @@ namespace Taptitude.Screens
 
                 if (output.RecipesThatProduceThis.Count > 0)
                 {
-                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, "No Recipes Unlocked"));
+                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, new string[] { "No Recipes Unlocked" }));
                 }
                 else
                 {
-                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, "This is a fundamental ingredient and it cannot be crafted.",
-                                                                                      "You are given up to 100 each time you start Craftitude (or 500 with Master Work Bench upgrade)."));
+                    group.AddItem(TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, new string[] { "This is a fundamental ingredient and it cannot be crafted.",
+                                                                                      "You are given up to 100 each time you start Craftitude (or 500 with Master Work Bench upgrade)." }));
                 }
 
                 page.AddGroup(group);
@@ -1203,10 +1203,10 @@ namespace Taptitude.Screens
 
                     pipelineGroup.AddItem(pipelineButton);
 
-                    var description = TaptitudeGame.ZoomUiBuilder.BuildDescription(layer,
+                    var description = TaptitudeGame.ZoomUiBuilder.BuildDescription(layer, new string[] {
                         "Since you have crafted this before, you can spend coins to start a Pipeline for this recipe.",
                         "A Pipeline crafts the recipe using the total CP cost of crafting every ingredient involved from scratch."
-                    );
+                    });
 
                     pipelineGroup.AddItem(description);
                     page.AddGroup(pipelineGroup);
@@ -1545,7 +1545,7 @@ namespace Taptitude.Screens
             {
                 CraftSlot slot = workBench.CraftSlots[i];
 
-                CraftSlotButton workBenchSlot = TaptitudeGame.ZoomUiBuilder.BuildCraftSlotButton(layer, ZoomUI, slot, () =>
+                TwoRowSubPageButton workBenchSlot = TaptitudeGame.ZoomUiBuilder.BuildCraftSlotButton(layer, ZoomUI, slot, () =>
                 {
                     _slot = slot;
                     page.ZoomUI.Close();
