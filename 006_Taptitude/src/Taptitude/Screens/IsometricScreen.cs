@@ -584,23 +584,23 @@ namespace Taptitude.Screens
 			if(l==1)
 			{
 				if(percent < 0.2)
-					return new DiamondLoot(this);
+					return new DiamondLoot(this, null, Vector2.Zero);
 				else
-					return new CoinLoot(this);
+					return new CoinLoot(this, null, Vector2.Zero);
 			}
 			
 			// From round 2 on: 30% craftable upgrade, 30% loot upgrade, 40% coin.
 			if(percent < 0.3)
 			{
-				return new UpgradeLoot(this, ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetRandomCraftableUpgrade());
+				return new UpgradeLoot(this, ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetRandomCraftableUpgrade(), null, Vector2.Zero);
 			}
 			else if(percent < 0.60)
 			{
-				return new UpgradeLoot(this, ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetRandomLootUpgrade());
+				return new UpgradeLoot(this, ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetRandomLootUpgrade(), null, Vector2.Zero);
 			}
 			else
 			{
-				return new CoinLoot(this);
+				return new CoinLoot(this, null, Vector2.Zero);
 			}
 		}
 		

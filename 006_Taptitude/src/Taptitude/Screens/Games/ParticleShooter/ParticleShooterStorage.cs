@@ -63,7 +63,7 @@ namespace Taptitude.Screens.Games.ParticleShooter
         {
             this.screen = screen;
             
-            _storage = screen.TaptitudeGame.GetService<CloudStorageManager>().GetStorageSystem(CloudStorageManager.ParticleShooterStorageName);
+            _storage = ServiceCache<CloudStorageManager>.Get(screen.TaptitudeGame).GetStorageSystem(CloudStorageManager.ParticleShooterStorageName);
         }        
 
         public void LoadAsync(Action continuation)
