@@ -19,6 +19,10 @@ static class Program
         GameServers.ServiceBusServer.Start(port);
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 
+        // The phone's touch screen: the mouse touches the window.
+        Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
+        Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseGestures = true;
+
         var activity = new TaptitudeGameActivity();
         Call(activity, "OnCreate", new Bundle());
         Call(activity, "OnResume");
