@@ -51,7 +51,7 @@ namespace Taptitude.Screens.Games.NomMan
 		{
 			if (frightened)
 				return GhostState.Scared;
-			else if (engine.DesiredBehavior != NomManEngine.DesiredGhostBehavior.Scatter)
+			else if (engine.DesiredBehavior != NomManEngine.BehaviorMode.Scatter)
 				return GhostState.Chase;
 			else
 				return GhostState.Scatter;

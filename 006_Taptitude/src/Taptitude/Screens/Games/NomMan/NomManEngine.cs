@@ -384,7 +384,7 @@ namespace Taptitude.Screens.Games.NomMan
         }
         private void playSoundEffect(string effect, float volume)
         {
-            ServiceCache<SoundManager>.Get(this.Screen.TaptitudeGame).PlayEffect(effect, SoundEffectPlayFlags.Restart, volume);
+            ServiceCache<SoundManager>.Get(this.Screen.TaptitudeGame).PlayEffect(effect, SoundEffectPlayFlags.None, volume);
         }
         /// <summary>
         /// Rebuilds the whole maze and resets all per-level state. Every timer and counter must be
@@ -924,7 +924,7 @@ namespace Taptitude.Screens.Games.NomMan
                 }
                 this.timeSincePelletEatern = 0;
                 // Any pellet eaten releases Inky immediately if Inky is still in the pen.
-                if (this.Inky.State == GhostSprite.GhostState.InPen)
+                if (this.Inky.State == GhostSprite.GhostState.WaitingInPen)
                 {
                     this.Inky.ExitHouse();
                 }
@@ -973,15 +973,15 @@ namespace Taptitude.Screens.Games.NomMan
                 if (this.individualCounter)
                 {
                     // no global counter - test against the individual ghosts
-                    if (this.Pinky.State == GhostSprite.GhostState.InPen)
+                    if (this.Pinky.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Pinky.CountPellet();
                     }
-                    else if (this.Inky.State == GhostSprite.GhostState.InPen)
+                    else if (this.Inky.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Inky.CountPellet();
                     }
-                    else if (this.Clyde.State == GhostSprite.GhostState.InPen)
+                    else if (this.Clyde.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Clyde.CountPellet();
                     }
@@ -992,15 +992,15 @@ namespace Taptitude.Screens.Games.NomMan
                     // The global counter releases ghosts at 7, 17 and 32 pellets, but only if the
                     // ghost is still penned at that exact count. Clyde leaving turns individual
                     // counting back on.
-                    if (this.globalPelletCounter == 7 && this.Pinky.State == GhostSprite.GhostState.InPen)
+                    if (this.globalPelletCounter == 7 && this.Pinky.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Pinky.ExitHouse();
                     }
-                    else if (this.globalPelletCounter == 17 && this.Inky.State == GhostSprite.GhostState.InPen)
+                    else if (this.globalPelletCounter == 17 && this.Inky.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Inky.ExitHouse();
                     }
-                    else if (this.globalPelletCounter == 32 && this.Clyde.State == GhostSprite.GhostState.InPen)
+                    else if (this.globalPelletCounter == 32 && this.Clyde.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Clyde.ExitHouse();
                         this.individualCounter = true;
@@ -1015,15 +1015,15 @@ namespace Taptitude.Screens.Games.NomMan
                     // The threshold is subtracted instead of resetting to zero, so leftover time
                     // carries into the next release.
                     this.timeSincePelletEatern -= this.noPelletThreshhold;
-                    if (this.Pinky.State == GhostSprite.GhostState.InPen)
+                    if (this.Pinky.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Pinky.ExitHouse();
                     }
-                    else if (this.Inky.State == GhostSprite.GhostState.InPen)
+                    else if (this.Inky.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Inky.ExitHouse();
                     }
-                    else if (this.Clyde.State == GhostSprite.GhostState.InPen)
+                    else if (this.Clyde.State == GhostSprite.GhostState.WaitingInPen)
                     {
                         this.Clyde.ExitHouse();
                     }
