@@ -6,6 +6,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using Android.OS;
+using Android.Views;
+using Microsoft.Xna.Framework;
 using TaptitudeAndroidHost;
 
 static class Program
@@ -19,19 +21,29 @@ static class Program
         GameServers.ServiceBusServer.Start(port);
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 
-        // The phone's touch screen: the mouse touches the window.
-        Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
-        Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseGestures = true;
-
         var activity = new TaptitudeGameActivity();
         Call(activity, "OnCreate", new Bundle());
         Call(activity, "OnResume");
 
         var game = (TaptitudeXnaGame)typeof(TaptitudeGameActivity).GetField("_game", NonPublic).GetValue(activity);
+
+        // The phone's touch screen: the mouse touches the window.
+        game.Components.Add(new MouseTouch(game));
+
         game.Run();
 
         Call(activity, "OnPause");
         Call(activity, "OnDestroy");
+    }
+
+    class MouseTouch : GameComponent
+    {
+        public MouseTouch(Game game) : base(game) { }
+
+        public override void Update(GameTime gameTime)
+        {
+            TouchScreen.FollowMouse();
+        }
     }
 
     static void Call(TaptitudeGameActivity activity, string name, params object[] args)

@@ -321,12 +321,12 @@ namespace MiveNix.Layout
         }
 
         /// <summary>
-        /// True while a scroll animation is running. The preview handlers return its negation, so
-        /// they return false during a slide.
+        /// False while a scroll animation is running. The preview handlers return its negation, so
+        /// they swallow input during a slide and pass it on otherwise.
         /// </summary>
         private bool CanProcessTouch()
         {
-            return (_desiredScrollXAnimation != null && _desiredScrollXAnimation.State != ClockState.Stopped);
+            return !(_desiredScrollXAnimation != null && _desiredScrollXAnimation.State != ClockState.Stopped);
         }
 
         public bool KeyboardNavigationMode { get; set; }

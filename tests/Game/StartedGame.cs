@@ -1,0 +1,149 @@
+using System;
+using System.IO.IsolatedStorage;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Android.OS;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using MiveNix.Layout;
+using MiveNix.Screens;
+using Taptitude;
+using TaptitudeAndroidHost;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>
+    /// The game as the launcher starts it: the game-server stand-ins on loopback with http_proxy
+    /// pointing at them, then TaptitudeGameActivity created and its lifecycle called. Frames are
+    /// stepped by hand at 30 a second of game time, through the XNA game's own Update and Draw.
+    /// </summary>
+    public class StartedGame : IDisposable
+    {
+        private const BindingFlags NonPublic = BindingFlags.Instance | BindingFlags.NonPublic;
+        private static readonly TimeSpan Frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 30);
+        private TimeSpan _total;
+
+        public StartedGame()
+        {
+            // A phone that never ran the game: no saved data.
+            IsolatedStorageFile.GetUserStoreForApplication().Remove();
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            GameServers.TalreRiaServer.Start(port);
+            GameServers.ServiceBusServer.Start(port);
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+
+            Activity = new TaptitudeGameActivity();
+            Call("OnCreate", new Bundle());
+            Call("OnResume");
+            Xna = (TaptitudeXnaGame)typeof(TaptitudeGameActivity).GetField("_game", NonPublic).GetValue(Activity);
+            Xna.RunOneFrame();
+        }
+
+        public TaptitudeGameActivity Activity { get; private set; }
+        public TaptitudeXnaGame Xna { get; private set; }
+        public TaptitudeGame Game { get { return Xna.TaptitudeGame; } }
+        public Screen Current { get { return Game.ScreenManager.CurrentScreen; } }
+
+        public void Call(string lifecycleMethod, params object[] args)
+        {
+            typeof(TaptitudeGameActivity).GetMethod(lifecycleMethod, NonPublic)
+                .Invoke(Activity, BindingFlags.DoNotWrapExceptions, null, args, null);
+        }
+
+        /// <summary>Runs frames of game time; every frame is drawn too.</summary>
+        public void Run(double seconds)
+        {
+            for (double t = 0; t < seconds; t += Frame.TotalSeconds)
+                Step();
+        }
+
+        public void Step()
+        {
+            _total += Frame;
+            var time = new GameTime(_total, Frame);
+            Invoke("Update", time);
+            Invoke("Draw", time);
+        }
+
+        /// <summary>Runs until the condition holds, at most the given seconds of game time.</summary>
+        public bool RunUntil(Func<bool> condition, double seconds)
+        {
+            for (double t = 0; t < seconds; t += Frame.TotalSeconds)
+            {
+                if (condition())
+                    return true;
+                Step();
+            }
+            return condition();
+        }
+
+        /// <summary>A finger pressed and lifted at a window position.</summary>
+        public void Tap(Vector2 position)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, position);
+            Step();
+            TouchScreen.Touch(0, TouchLocationState.Released, position);
+            Step();
+            Step();
+        }
+
+        /// <summary>A page button of the current screen's ZoomUI, or null.</summary>
+        public ButtonBase Button(string text)
+        {
+            var screen = Current as ZoomUIScreen;
+            return screen == null ? null : Find<ButtonBase>(screen.ZoomUI, b => b.Text == text);
+        }
+
+        /// <summary>Taps the middle of a page button of the current screen's ZoomUI.</summary>
+        public void TapButton(string text)
+        {
+            var button = Button(text);
+            Assert.True(button != null, "no button " + text + " on " + Current);
+            Tap(ScreenPosition(button));
+        }
+
+        public Vector2 ScreenPosition(Element element)
+        {
+            var sprite = element.Sprite;
+            var center = Vector2.Transform(element.DesiredSize / 2, sprite.GetTransformToRoot());
+            return Vector2.Transform(center, Game.ScreenManager.DrawingContext.ViewportMatrix);
+        }
+
+        public static T Find<T>(Element root, Func<T, bool> match) where T : Element
+        {
+            var found = root as T;
+            if (found != null && match(found))
+                return found;
+            foreach (var child in root.Children)
+            {
+                found = Find(child, match);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        private void Invoke(string name, GameTime time)
+        {
+            typeof(Microsoft.Xna.Framework.Game).GetMethod(name, NonPublic)
+                .Invoke(Xna, BindingFlags.DoNotWrapExceptions, null, new object[] { time }, null);
+        }
+
+        public void Dispose()
+        {
+            Call("OnPause");
+            Call("OnDestroy");
+            Xna.Dispose();
+        }
+    }
+
+    [CollectionDefinition("game")]
+    public class GameCollection : ICollectionFixture<StartedGame> { }
+}
