@@ -64,8 +64,14 @@ namespace Tests.Game
                 Step();
         }
 
+        // MonoGame's platform loop runs the work other threads hand to the UI thread (textures made
+        // while a level loads); stepping by hand has to do the same.
+        private static readonly MethodInfo RunUIThreadWork = typeof(Microsoft.Xna.Framework.Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+
         public void Step()
         {
+            RunUIThreadWork.Invoke(null, null);
             _total += Frame;
             var time = new GameTime(_total, Frame);
             Invoke("Update", time);
