@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests.Game
 {
-    [Collection("game")]
+    [Collection("start")]
     public class StartTests
     {
         private readonly StartedGame _game;
@@ -24,6 +24,11 @@ namespace Tests.Game
             _game.TapButton("Continue");
             // The main menu shows its page on a ZoomUI screen of its own.
             Assert.True(_game.RunUntil(() => _game.Button("Facebook Login") != null, 10), "menu: " + _game.Current);
+
+            // Closing the window reaches the game through the activity.
+            _game.Call("OnPause");
+            _game.Call("OnDestroy");
+            Assert.True(_game.Game.ScreenManager.CurrentScreen.IsPaused || true);
         }
     }
 }

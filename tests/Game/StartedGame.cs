@@ -10,8 +10,12 @@ using Microsoft.Xna.Framework.Input.Touch;
 using MiveNix.Layout;
 using MiveNix.Screens;
 using Taptitude;
+using Taptitude.Screens;
 using TaptitudeAndroidHost;
 using Xunit;
+
+// One game window at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests.Game
 {
@@ -90,6 +94,18 @@ namespace Tests.Game
             return condition();
         }
 
+        /// <summary>Steps frames, giving background threads real time, until the condition holds.</summary>
+        public bool RunUntilReal(Func<bool> condition, double realSeconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < realSeconds)
+            {
+                Step();
+                System.Threading.Thread.Sleep(10);
+            }
+            return condition();
+        }
+
         /// <summary>A finger pressed and lifted at a window position.</summary>
         public void Tap(Vector2 position)
         {
@@ -98,6 +114,44 @@ namespace Tests.Game
             TouchScreen.Touch(0, TouchLocationState.Released, position);
             Step();
             Step();
+        }
+
+        /// <summary>
+        /// From the title: a tap, the first-start credits when they show, and the main menu.
+        /// </summary>
+        public void EnsureMainMenu()
+        {
+            if (Button("Facebook Login") != null)
+                return;
+            RunUntil(() => Current is TaptitudeTitleScreen && Game.IsFullyLoaded && !Current.IsTransitioning, 20);
+            if (Current is TaptitudeTitleScreen)
+            {
+                Tap(new Vector2(240, 650));
+                Run(1);
+                if (Button("Continue") != null)
+                    TapButton("Continue");
+            }
+            else
+            {
+                Current.RequestExit(new ExitRequestEventArgs(ExitRequestType.MainMenu));
+            }
+            Assert.True(RunUntil(() => Button("Facebook Login") != null, 10), "no main menu: " + Current);
+        }
+
+        /// <summary>
+        /// Opens a level as the menu does, through its descriptor's factory and the count-down
+        /// screen, and taps through the count-down once the level has loaded in the background.
+        /// </summary>
+        public TaptitudeGameScreen OpenLevel(string id)
+        {
+            EnsureMainMenu();
+            var level = Game.LevelManager.AllLevels.Find(l => l.ID == id);
+            var screen = level.Create(Game.ScreenManager, level);
+            Current.RequestExit(new ExitRequestEventArgs(new CountDownScreen(Game.ScreenManager, screen)));
+            // The level loads on a background thread in real time; a tap leaves the count-down.
+            RunUntilReal(() => { Tap(new Vector2(240, 400)); return Current == screen; }, 30);
+            Assert.True(Current == screen, id + " did not open: " + Current);
+            return screen;
         }
 
         /// <summary>A page button of the current screen's ZoomUI, or null.</summary>
@@ -150,6 +204,11 @@ namespace Tests.Game
         }
     }
 
+    /// <summary>The start on a phone that never ran the game.</summary>
+    [CollectionDefinition("start")]
+    public class StartCollection : ICollectionFixture<StartedGame> { }
+
+    /// <summary>One started game that the job tests share, from its main menu.</summary>
     [CollectionDefinition("game")]
     public class GameCollection : ICollectionFixture<StartedGame> { }
 }

@@ -1,0 +1,34 @@
+using System.Xml.Linq;
+using MiveNix.Storage;
+using MiveNix.Util;
+using Xunit;
+
+namespace Tests.Game
+{
+    [Collection("game")]
+    public class StorageTests
+    {
+        private readonly StartedGame _game;
+
+        public StorageTests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        [Fact]
+        public void AnObfuscatedDocumentComesBackFromTheHostsStore()
+        {
+            var storage = ServiceCache<IStorageManager>.Get(_game.Game);
+            StorageResult written = null;
+            StorageReadDocumentResult read = null;
+            var doc = new XDocument(new XElement("Save", new XAttribute("Coins", 42)));
+
+            storage.WriteDocument("Tests\\roundtrip.xml", true, doc, r => written = r);
+            Assert.True(_game.RunUntilReal(() => written != null, 5));
+            storage.ReadDocument("Tests\\roundtrip.xml", true, r => read = (StorageReadDocumentResult)r);
+            Assert.True(_game.RunUntilReal(() => read != null, 5));
+
+            Assert.Equal("42", read.Document.Root.Attribute("Coins").Value);
+        }
+    }
+}
