@@ -25,10 +25,12 @@ namespace Tests.Game
             // The main menu shows its page on a ZoomUI screen of its own.
             Assert.True(_game.RunUntil(() => _game.Button("Facebook Login") != null, 10), "menu: " + _game.Current);
 
-            // Closing the window reaches the game through the activity.
+            // Closing the window reaches the game through the activity, which saves the player's
+            // data to the phone's store.
             _game.Call("OnPause");
             _game.Call("OnDestroy");
-            Assert.True(_game.Game.ScreenManager.CurrentScreen.IsPaused || true);
+            var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication();
+            Assert.NotEmpty(store.GetFileNames("*"));
         }
     }
 }
