@@ -57,8 +57,9 @@ namespace Taptitude.Sprites
             set
             {
                 base.Color = value;
-                _fill.Color = value;
-                _track.Color = value * 0.25f;
+                // Sprite's constructor sets Color before the bar's parts exist.
+                _fill?.Color = value;
+                _track?.Color = value * 0.25f;
             }
         }
     }

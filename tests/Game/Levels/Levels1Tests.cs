@@ -1,0 +1,120 @@
+using System;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Taptitude;
+using Android.Views;
+using TalreRia;
+using Taptitude.Screens;
+using Xunit;
+
+namespace Tests.Game.Levels
+{
+    /// <summary>Levels of the first group: each opened from the menu, played by touch to its end.</summary>
+    [Collection("game")]
+    public class Levels1Tests
+    {
+        private readonly StartedGame _game;
+        private readonly Random _random = new Random(1);
+        public Levels1Tests(StartedGame game) { _game = game; }
+
+        /// <summary>
+        /// Opens a level as the menu does, with one tap once the count-down is ready to leave, so
+        /// that no further tap reaches the level (StartedGame.OpenLevel taps until it is in).
+        /// </summary>
+        private TaptitudeGameScreen Open(string id)
+        {
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            var countDown = new CountDownScreen(_game.Game.ScreenManager, screen);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(countDown));
+            Func<string, bool> flag = name => (bool)typeof(CountDownScreen).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(countDown);
+            Assert.True(_game.RunUntilReal(() => flag("_fGameReadyToGo") && flag("_fReadyToGo") && flag("_fCountdownComplete"), 30), id + " did not load");
+            _game.Tap(new Vector2(240, 400));
+            Assert.True(_game.RunUntil(() => _game.Current == screen && !screen.IsTransitioning, 5), id + " did not open: " + _game.Current);
+            return screen;
+        }
+
+        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
+        private void Finish(TaptitudeGameScreen screen, string id)
+        {
+            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
+            _game.Run(screen.FinishTransitionLength + 1);
+            // -1 is "no score yet"; the best score is the lowest in ascending levels.
+            var high = _game.Game.GetHighScore(id);
+            bool ascending = screen.LevelDescriptor.SortDirection == SortDirection.Ascending;
+            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
+            _game.EnsureMainMenu();
+        }
+
+        /// <summary>Taps where the given function says until the level ends or the game time runs out.</summary>
+        private void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double seconds, double pause = 0.3)
+        {
+            for (double t = 0; t < seconds && !screen.IsComplete; t += pause + 0.1)
+            {
+                _game.Tap(where());
+                _game.Run(pause);
+            }
+        }
+
+        /// <summary>A finger pressed, moved through the points and lifted.</summary>
+        private void Drag(params Vector2[] points)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
+            _game.Step();
+            for (int i = 1; i < points.Length; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
+            _game.Step();
+            _game.Step();
+        }
+
+        /// <summary>Points along the corners' outline, closed, some between every two corners.</summary>
+        private static Vector2[] Outline(params Vector2[] corners)
+        {
+            const int between = 10;
+            var points = new Vector2[corners.Length * between + 1];
+            for (int i = 0; i < points.Length; i++)
+            {
+                var a = corners[(i / between) % corners.Length];
+                var b = corners[(i / between + 1) % corners.Length];
+                points[i] = Vector2.Lerp(a, b, (i % between) / (float)between);
+            }
+            return points;
+        }
+
+        private Vector2 Anywhere(int top = 150, int bottom = 760)
+        {
+            return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
+        }
+
+        private static T Field<T>(object screen, string name)
+        {
+            return (T)screen.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+        }
+
+        [Fact]
+        public void DrawTriangle()
+        {
+            var screen = Open("drawtriangle");
+            Drag(Outline(new Vector2(240, 250), new Vector2(400, 600), new Vector2(80, 600)));
+            _game.RunUntil(() => screen.IsComplete, 10);
+            Assert.True(screen.Score > 0, "a traced triangle scores nothing");
+            Finish(screen, "drawtriangle");
+        }
+
+        [Fact]
+        public void DrawSquare()
+        {
+            var screen = Open("drawsquare");
+            Drag(Outline(new Vector2(90, 300), new Vector2(390, 300), new Vector2(390, 600), new Vector2(90, 600)));
+            _game.RunUntil(() => screen.IsComplete, 10);
+            Assert.True(screen.Score > 0, "a traced square scores nothing");
+            Finish(screen, "drawsquare");
+        }
+    }
+}
