@@ -58,6 +58,24 @@ namespace Tests.Game.Levels
             _game.EnsureMainMenu();
         }
 
+        // As StartedGame.OpenLevel, but no tap reaches the level once it is current (a traced
+        // shape would take that tap as the whole trace).
+        private TaptitudeGameScreen OpenLevelUntouched(string id)
+        {
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (_game.Current != screen && clock.Elapsed.TotalSeconds < 30)
+            {
+                _game.Tap(new Vector2(240, 400));
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(_game.Current == screen, id + " did not open: " + _game.Current);
+            return screen;
+        }
+
         private static Vector2 Grid(int i, int columns, int rows, Rectangle area)
         {
             return new Vector2(area.Left + area.Width * ((i % columns) + 0.5f) / columns,
@@ -75,6 +93,137 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("nomman");
             var dirs = new[] { new Vector2(0, -120), new Vector2(120, 0), new Vector2(0, 120), new Vector2(-120, 0) };
             PlayUntilComplete(screen, i => { Drag(new Vector2(240, 400), new Vector2(240, 400) + dirs[i % 4]); _game.Run(1); }, 20);
+            Finish(screen);
+        }
+            // Taps over a grid of the play area, a little game time after each.
+        private void TapGrid(string id, int columns, int rows, Rectangle area, double wait, double seconds)
+        {
+            var screen = _game.OpenLevel(id);
+            PlayUntilComplete(screen, i => { _game.Tap(Grid(i * 7, columns, rows, area)); _game.Run(wait); }, seconds);
+            Finish(screen);
+        }
+
+        private static Vector2[] Circle(Vector2 centre, float radius, int points)
+        {
+            var result = new Vector2[points + 1];
+            for (int i = 0; i <= points; i++)
+                result[i] = centre + radius * new Vector2((float)Math.Cos(i * MathHelper.TwoPi / points), (float)Math.Sin(i * MathHelper.TwoPi / points));
+            return result;
+        }
+
+        [Fact]
+        public void Remembory()
+        {
+            TapGrid("remembory", 4, 5, new Rectangle(40, 150, 400, 550), 0.5, 20);
+        }
+
+        [Fact]
+        public void DrawStar()
+        {
+            var screen = OpenLevelUntouched("drawstar");
+            _game.Run(1.5);
+            // A pentagram: every second tip of a star around the middle.
+            var tips = new Vector2[6];
+            for (int i = 0; i < 6; i++)
+                tips[i] = new Vector2(240, 400) + 150 * new Vector2((float)Math.Cos(-MathHelper.PiOver2 + i * 4 * MathHelper.Pi / 5), (float)Math.Sin(-MathHelper.PiOver2 + i * 4 * MathHelper.Pi / 5));
+            Drag(tips);
+            PlayUntilComplete(screen, i => _game.Run(0.5), 10);
+            Assert.True(screen.Score > 0, "a drawn star scores");
+            Finish(screen);
+        }
+
+        [Fact]
+        public void DrawShapes()
+        {
+            var screen = _game.OpenLevel("drawshapes");
+            PlayUntilComplete(screen, i => { _game.Run(1.5); Drag(Circle(new Vector2(240, 400), 130, 24)); }, 20);
+            Assert.True(screen.Score > 0, "drawn shapes score");
+            Finish(screen);
+        }
+
+        [Fact]
+        public void VelranexDefender()
+        {
+            TapGrid("ballydefense", 5, 6, new Rectangle(20, 150, 440, 600), 0.3, 20);
+        }
+
+        [Fact]
+        public void UltraTapper()
+        {
+            var screen = _game.OpenLevel("ultratapper");
+            PlayUntilComplete(screen, i => _game.Tap(new Vector2(240, 400)), 20);
+            Assert.True(screen.Score > 0, "taps score");
+            Finish(screen);
+        }
+
+        [Fact]
+        public void Unlockulator()
+        {
+            // Keys 3 by 4 from (100, 510), 140 by 74 apart: every key in turn.
+            TapGrid("unlockulator", 3, 4, new Rectangle(30, 473, 420, 296), 1.5, 30);
+        }
+
+        [Fact]
+        public void Mathemagician()
+        {
+            TapGrid("mathemagician", 4, 5, new Rectangle(40, 200, 400, 550), 0.3, 20);
+        }
+
+        [Fact]
+        public void CopyCat()
+        {
+            TapGrid("copycat", 2, 2, new Rectangle(40, 200, 400, 500), 0.5, 20);
+        }
+
+        [Fact]
+        public void Blots()
+        {
+            TapGrid("blots", 5, 6, new Rectangle(20, 150, 440, 600), 0.3, 20);
+        }
+
+        [Fact]
+        public void CoinSlots()
+        {
+            ServiceCache<Taptitude.Upgrades.UpgradeInventoryService>.Get(_game.Game).AddCoins(1000);
+            var screen = _game.OpenLevel("coinslots");
+            var spin = _game.ScreenPosition(Field<Element>(screen, "_spin"));
+            var cashOut = _game.ScreenPosition(Field<Element>(screen, "_cashOut"));
+            PlayUntilComplete(screen, i =>
+            {
+                screen.UpdateScore();
+                // Spins until the session is ahead (a loss is no high score), then cashes out.
+                _game.Tap(screen.Score > 0 ? cashOut : spin);
+                _game.Run(3.5);
+            }, 40);
+            Finish(screen);
+        }
+
+        [Fact]
+        public void SplitBall()
+        {
+            var screen = _game.OpenLevel("splitball");
+            PlayUntilComplete(screen, i =>
+            {
+                var from = Grid(i * 3, 4, 5, new Rectangle(60, 200, 360, 450));
+                Drag(from, from + (i % 2 == 0 ? new Vector2(80, 0) : new Vector2(0, 80)));
+                _game.Run(1);
+            }, 20);
+            Finish(screen);
+        }
+
+        [Fact]
+        public void RobotRumble()
+        {
+            var screen = _game.OpenLevel("shooter");
+            PlayUntilComplete(screen, i => { _game.Tap(new Vector2(300, 400)); _game.Run(1); }, 20);
+            Finish(screen);
+        }
+
+        [Fact]
+        public void TapAndField()
+        {
+            var screen = _game.OpenLevel("tapandfield");
+            PlayUntilComplete(screen, i => _game.Tap(new Vector2(240, 730)), 20);
             Finish(screen);
         }
     }

@@ -604,6 +604,8 @@ namespace Taptitude.Screens
 
 			new Timer(ClockManager, 3f, true, (s, e) =>
 			{
+				if (IsComplete)
+					return;
 				// The score uses the round number before it is incremented, scaled by the
 				// percentage covered, e.g. round 2 at 80% adds 160.
 				Score += _currentRound * (RoundProgress * 100f);
