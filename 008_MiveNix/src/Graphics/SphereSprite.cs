@@ -92,7 +92,7 @@ namespace MiveNix.Graphics
             VertexBuffer.SetData(vertices);
 
             // Create an index buffer, and copy our index data into it.
-            IndexBuffer = new IndexBuffer(graphicsDevice, typeof(ushort),
+            IndexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits,
                                           indices.Length, BufferUsage.None);
 
             IndexBuffer.SetData(indices);
