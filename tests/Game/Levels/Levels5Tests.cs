@@ -1,0 +1,135 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using MiveNix.Graphics;
+using Taptitude;
+using Taptitude.Descriptors;
+using Taptitude.Screens;
+using Taptitude.Sprites;
+using Xunit;
+
+namespace Tests.Game.Levels
+{
+    /// <summary>Levels of the fifth group: each opens, is played by touch, ends and keeps its score.</summary>
+    [Collection("game")]
+    public class Levels5Tests
+    {
+        private readonly StartedGame _game;
+
+        public Levels5Tests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        // A private field of the level, read to know where to touch.
+        private static T Field<T>(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                    return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        // A position of the 480x800 game (overlay layers) in window coordinates.
+        private Vector2 Window(Vector2 gamePosition)
+        {
+            return Vector2.Transform(gamePosition, _game.Game.ScreenManager.DrawingContext.ViewportMatrix);
+        }
+
+        private void TapAt(Vector2 gamePosition)
+        {
+            _game.Tap(Window(gamePosition));
+        }
+
+        private void Drag(Vector2 from, Vector2 to, int steps = 8)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, Window(from));
+            _game.Step();
+            for (int i = 1; i <= steps; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, Window(Vector2.Lerp(from, to, i / (float)steps)));
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, Window(to));
+            _game.Step();
+        }
+
+        // The level ended: after the finish transition its score is the stored high score; then
+        // back to the main menu.
+        private void AssertEndsAndKeepsScore(TaptitudeGameScreen screen, string id)
+        {
+            Assert.True(screen.IsComplete, id + " did not end");
+            _game.Run(screen.FinishTransitionLength + 1);
+            var stored = ServiceCacheGet().GetHighScore(id);
+            Assert.Equal(screen.Score, stored);
+            _game.EnsureMainMenu();
+        }
+
+        private TaptitudeGameStorage ServiceCacheGet()
+        {
+            return MiveNix.Util.ServiceCache<TaptitudeGameStorage>.Get(_game.Game);
+        }
+
+        [Fact]
+        public void TapSequence()
+        {
+            var screen = _game.OpenLevel("tapsequence");
+            var circles = Field<IList>(screen, "_circles");
+            for (int i = 0; i < 20 && !screen.IsComplete; i++)
+            {
+                var next = circles.Cast<TaptitudeCircleSprite>().First(c => (int)c.Tag == i);
+                TapAt(next.Position);
+            }
+            _game.Run(0.5);
+            Assert.True(screen.Score > 0);
+            AssertEndsAndKeepsScore(screen, "tapsequence");
+        }
+
+        [Fact]
+        public void ColorSort()
+        {
+            var screen = _game.OpenLevel("colorsort");
+            var red = Field<IList>(screen, "_circlesRed").Cast<TaptitudeCircleSprite>().ToList();
+            var blue = Field<IList>(screen, "_circlesBlue").Cast<TaptitudeCircleSprite>().ToList();
+            for (int round = 0; round < 4 && !screen.IsComplete; round++)
+            {
+                int slot = 0;
+                foreach (var c in red)
+                    Drag(c.Position, new Vector2(50 + 95 * (slot++ % 5), 160));
+                slot = 0;
+                foreach (var c in blue)
+                    Drag(c.Position, new Vector2(50 + 95 * (slot++ % 5), 720));
+                _game.Run(1);
+            }
+            Assert.True(screen.Score > 0);
+            AssertEndsAndKeepsScore(screen, "colorsort");
+        }
+
+        [Fact]
+        public void StayInside()
+        {
+            var screen = _game.OpenLevel("stayinside");
+            var circle = Field<Sprite>(screen, "_circleSprite");
+            TouchScreen.Touch(0, TouchLocationState.Pressed, Window(circle.Position));
+            _game.Step();
+            // The circle wanders: the finger follows it for two seconds.
+            for (int i = 0; i < 60; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, Window(circle.Position));
+                _game.Step();
+            }
+            Assert.False(screen.IsComplete, "ended with the finger inside");
+            TouchScreen.Touch(0, TouchLocationState.Released, Window(circle.Position));
+            _game.Run(0.5);
+            Assert.True(screen.Score >= 1900, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "stayinside");
+        }
+    }
+}
