@@ -115,7 +115,13 @@ namespace Tests.Game.Levels
         [Fact]
         public void StayInside()
         {
-            var screen = _game.OpenLevel("stayinside");
+            // The count-down is left by a tap beside the circle: a tap on it would start and end the level.
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == "stayinside");
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
+            _game.RunUntilReal(() => { if (_game.Current != screen) TapAt(new Vector2(240, 700)); return _game.Current == screen && !screen.IsTransitioning; }, 30);
+            Assert.True(_game.Current == screen && !screen.IsComplete, "stay inside did not open: " + _game.Current);
             var circle = Field<Sprite>(screen, "_circleSprite");
             TouchScreen.Touch(0, TouchLocationState.Pressed, Window(circle.Position));
             _game.Step();
@@ -130,6 +136,78 @@ namespace Tests.Game.Levels
             _game.Run(0.5);
             Assert.True(screen.Score >= 1900, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "stayinside");
+        }
+
+        [Fact]
+        public void Stacker()
+        {
+            var screen = _game.OpenLevel("stacker");
+            int rows = 0;
+            // Three rows dropped right over the one below, then taps at any time until the stack ends.
+            _game.RunUntil(() =>
+            {
+                var current = Field<Sprite>(screen, "_currentBlocks");
+                var last = Field<Sprite>(screen, "_lastBlocks");
+                var animation = Field<MiveNix.Animation.Vector2FromToAnimation>(screen, "_currentAnimation");
+                bool resting = animation == null || animation.State != MiveNix.Animation.ClockState.Playing;
+                if (rows >= 3 || (current != null && last != null && resting && current.Position.X == last.Position.X))
+                {
+                    TapAt(new Vector2(240, 400));
+                    rows++;
+                    _game.Run(0.6);
+                }
+                return screen.IsComplete;
+            }, 60);
+            Assert.True(screen.Score >= 12, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "stacker");
+        }
+
+        [Fact]
+        public void BallJuggler()
+        {
+            var screen = _game.OpenLevel("balljuggler");
+            var balls = Field<IList>(screen, "_balls");
+            // Five seconds of keeping every falling ball up, then the balls are let fall.
+            for (double t = 0; t < 5 && !screen.IsComplete; t += 1 / 30.0)
+            {
+                var falling = balls.Cast<TaptitudeCircleSprite>().FirstOrDefault(b => b.Velocity.Y > 0 && b.Position.Y > 450);
+                if (falling != null)
+                    TapAt(falling.Position + falling.Velocity);
+                else
+                    _game.Step();
+            }
+            Assert.False(screen.IsComplete, "a ball fell while juggled");
+            Assert.True(_game.RunUntil(() => screen.IsComplete, 20));
+            Assert.True(screen.Score > 5000, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "balljuggler");
+        }
+
+        [Fact]
+        public void Buster()
+        {
+            var screen = _game.OpenLevel("buster");
+            var circles = Field<IList>(screen, "_circleSprites");
+            var pads = new[] { "_leftSprite", "_middleSprite", "_rightSprite" }.Select(n => Field<TaptitudeCircleSprite>(screen, n)).ToList();
+            // The falling circles are burst on their pads until six are caught, then let fall.
+            int caught = 0;
+            _game.RunUntil(() =>
+            {
+                if (caught < 6)
+                {
+                    foreach (var pad in pads)
+                    {
+                        if (circles.Cast<TaptitudeCircleSprite>().Any(c => (c.Position - pad.Position).Length() < 80))
+                        {
+                            TapAt(pad.Position);
+                            caught++;
+                            break;
+                        }
+                    }
+                }
+                return screen.IsComplete;
+            }, 60);
+            Assert.True(screen.Score >= 6, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "buster");
         }
     }
 }
