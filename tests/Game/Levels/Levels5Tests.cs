@@ -209,5 +209,23 @@ namespace Tests.Game.Levels
             Assert.True(screen.Score >= 6, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "buster");
         }
+
+        [Fact]
+        public void SwapMatch()
+        {
+            var screen = _game.OpenLevel("swapmatch");
+            var random = new Random(5);
+            // A minute of swipes between neighbouring blocks of the board (80-pixel blocks, rows from y 160).
+            _game.RunUntil(() =>
+            {
+                var from = new Vector2(40 + 80 * random.Next(6), 200 + 80 * random.Next(8));
+                var step = random.Next(2) == 0 ? new Vector2(random.Next(2) * 2 - 1, 0) : new Vector2(0, random.Next(2) * 2 - 1);
+                Drag(from, from + step * 60, 3);
+                _game.Run(0.4);
+                return screen.IsComplete;
+            }, 70);
+            Assert.True(screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "swapmatch");
+        }
     }
 }
