@@ -227,5 +227,43 @@ namespace Tests.Game.Levels
             Assert.True(screen.Score > 0, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "swapmatch");
         }
+
+        [Fact]
+        public void WordUp()
+        {
+            var screen = _game.OpenLevel("wordup");
+            var action = Field<GameButton>(screen, "action");
+            var cashout = Field<GameButton>(screen, "cashout");
+            Func<string> state = () => screen.GetType().GetProperty("State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen).ToString();
+            // Play, spin the wager wheel, confirm the letter the wheel rests on; after a round, cash out.
+            bool played = false;
+            Func<string> Selected = () => { var slice = Field<SpinnerSprite>(screen, "letterSpinner").SelectedSlice; return slice == null ? null : slice.Tag as string; };
+            Func<string[]> missing = () => Field<IList>(screen, "letterSprites").Cast<TextSprite>().Where(l => l.Parent == null).Select(l => l.Text).ToArray();
+            string log = "";
+            _game.RunUntil(() =>
+            {
+                var s = state();
+                if (!log.EndsWith(s + " ")) log += s + " ";
+                if (s == "WaitingForPlay" && played && cashout.IsEnabled)
+                    _game.Tap(_game.ScreenPosition(cashout));
+                else if (s == "WaitingForLetterSelect" && !(action.IsEnabled && missing().Contains(Selected())))
+                {
+                    // The wheel rests on a letter used or not in the words: it is turned on by a drag.
+                    var wheel = Field<Sprite>(screen, "letterSpinner").Position;
+                    Drag(wheel + new Vector2(0, -40), wheel + new Vector2(0, 10), 4);
+                    _game.Run(0.5);
+                }
+                else if (action.IsEnabled)
+                {
+                    played |= s == "WaitingForLetterSelect";
+                    _game.Tap(_game.ScreenPosition(action));
+                    _game.Run(0.5);
+                }
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.IsComplete, "states: " + log);
+            Assert.True(played && screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "wordup");
+        }
     }
 }
