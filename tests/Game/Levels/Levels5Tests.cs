@@ -1,0 +1,269 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using MiveNix.Graphics;
+using Taptitude;
+using Taptitude.Descriptors;
+using Taptitude.Screens;
+using Taptitude.Sprites;
+using Xunit;
+
+namespace Tests.Game.Levels
+{
+    /// <summary>Levels of the fifth group: each opens, is played by touch, ends and keeps its score.</summary>
+    [Collection("game")]
+    public class Levels5Tests
+    {
+        private readonly StartedGame _game;
+
+        public Levels5Tests(StartedGame game)
+        {
+            _game = game;
+        }
+
+        // A private field of the level, read to know where to touch.
+        private static T Field<T>(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                    return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        // A position of the 480x800 game (overlay layers) in window coordinates.
+        private Vector2 Window(Vector2 gamePosition)
+        {
+            return Vector2.Transform(gamePosition, _game.Game.ScreenManager.DrawingContext.ViewportMatrix);
+        }
+
+        private void TapAt(Vector2 gamePosition)
+        {
+            _game.Tap(Window(gamePosition));
+        }
+
+        private void Drag(Vector2 from, Vector2 to, int steps = 8)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, Window(from));
+            _game.Step();
+            for (int i = 1; i <= steps; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, Window(Vector2.Lerp(from, to, i / (float)steps)));
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, Window(to));
+            _game.Step();
+        }
+
+        // The level ended: after the finish transition its score is the stored high score; then
+        // back to the main menu.
+        private void AssertEndsAndKeepsScore(TaptitudeGameScreen screen, string id)
+        {
+            Assert.True(screen.IsComplete, id + " did not end");
+            _game.Run(screen.FinishTransitionLength + 1);
+            var stored = ServiceCacheGet().GetHighScore(id);
+            Assert.Equal(screen.Score, stored);
+            _game.EnsureMainMenu();
+        }
+
+        private TaptitudeGameStorage ServiceCacheGet()
+        {
+            return MiveNix.Util.ServiceCache<TaptitudeGameStorage>.Get(_game.Game);
+        }
+
+        [Fact]
+        public void TapSequence()
+        {
+            var screen = _game.OpenLevel("tapsequence");
+            var circles = Field<IList>(screen, "_circles");
+            for (int i = 0; i < 20 && !screen.IsComplete; i++)
+            {
+                var next = circles.Cast<TaptitudeCircleSprite>().First(c => (int)c.Tag == i);
+                TapAt(next.Position);
+            }
+            _game.Run(0.5);
+            Assert.True(screen.Score > 0);
+            AssertEndsAndKeepsScore(screen, "tapsequence");
+        }
+
+        [Fact]
+        public void ColorSort()
+        {
+            var screen = _game.OpenLevel("colorsort");
+            var red = Field<IList>(screen, "_circlesRed").Cast<TaptitudeCircleSprite>().ToList();
+            var blue = Field<IList>(screen, "_circlesBlue").Cast<TaptitudeCircleSprite>().ToList();
+            for (int round = 0; round < 4 && !screen.IsComplete; round++)
+            {
+                int slot = 0;
+                foreach (var c in red)
+                    Drag(c.Position, new Vector2(50 + 95 * (slot++ % 5), 160));
+                slot = 0;
+                foreach (var c in blue)
+                    Drag(c.Position, new Vector2(50 + 95 * (slot++ % 5), 720));
+                _game.Run(1);
+            }
+            Assert.True(screen.Score > 0);
+            AssertEndsAndKeepsScore(screen, "colorsort");
+        }
+
+        [Fact]
+        public void StayInside()
+        {
+            // The count-down is left by a tap beside the circle: a tap on it would start and end the level.
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == "stayinside");
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
+            _game.RunUntilReal(() => { if (_game.Current != screen) TapAt(new Vector2(240, 700)); return _game.Current == screen && !screen.IsTransitioning; }, 30);
+            Assert.True(_game.Current == screen && !screen.IsComplete, "stay inside did not open: " + _game.Current);
+            var circle = Field<Sprite>(screen, "_circleSprite");
+            TouchScreen.Touch(0, TouchLocationState.Pressed, Window(circle.Position));
+            _game.Step();
+            // The circle wanders: the finger follows it for two seconds.
+            for (int i = 0; i < 60; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, Window(circle.Position));
+                _game.Step();
+            }
+            Assert.False(screen.IsComplete, "ended with the finger inside");
+            TouchScreen.Touch(0, TouchLocationState.Released, Window(circle.Position));
+            _game.Run(0.5);
+            Assert.True(screen.Score >= 1900, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "stayinside");
+        }
+
+        [Fact]
+        public void Stacker()
+        {
+            var screen = _game.OpenLevel("stacker");
+            int rows = 0;
+            // Three rows dropped right over the one below, then taps at any time until the stack ends.
+            _game.RunUntil(() =>
+            {
+                var current = Field<Sprite>(screen, "_currentBlocks");
+                var last = Field<Sprite>(screen, "_lastBlocks");
+                var animation = Field<MiveNix.Animation.Vector2FromToAnimation>(screen, "_currentAnimation");
+                bool resting = animation == null || animation.State != MiveNix.Animation.ClockState.Playing;
+                if (rows >= 3 || (current != null && last != null && resting && current.Position.X == last.Position.X))
+                {
+                    TapAt(new Vector2(240, 400));
+                    rows++;
+                    _game.Run(0.6);
+                }
+                return screen.IsComplete;
+            }, 60);
+            Assert.True(screen.Score >= 12, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "stacker");
+        }
+
+        [Fact]
+        public void BallJuggler()
+        {
+            var screen = _game.OpenLevel("balljuggler");
+            var balls = Field<IList>(screen, "_balls");
+            // Five seconds of keeping every falling ball up, then the balls are let fall.
+            for (double t = 0; t < 5 && !screen.IsComplete; t += 1 / 30.0)
+            {
+                var falling = balls.Cast<TaptitudeCircleSprite>().FirstOrDefault(b => b.Velocity.Y > 0 && b.Position.Y > 450);
+                if (falling != null)
+                    TapAt(falling.Position + falling.Velocity);
+                else
+                    _game.Step();
+            }
+            Assert.False(screen.IsComplete, "a ball fell while juggled");
+            Assert.True(_game.RunUntil(() => screen.IsComplete, 20));
+            Assert.True(screen.Score > 5000, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "balljuggler");
+        }
+
+        [Fact]
+        public void Buster()
+        {
+            var screen = _game.OpenLevel("buster");
+            var circles = Field<IList>(screen, "_circleSprites");
+            var pads = new[] { "_leftSprite", "_middleSprite", "_rightSprite" }.Select(n => Field<TaptitudeCircleSprite>(screen, n)).ToList();
+            // The falling circles are burst on their pads until six are caught, then let fall.
+            int caught = 0;
+            _game.RunUntil(() =>
+            {
+                if (caught < 6)
+                {
+                    foreach (var pad in pads)
+                    {
+                        if (circles.Cast<TaptitudeCircleSprite>().Any(c => (c.Position - pad.Position).Length() < 80))
+                        {
+                            TapAt(pad.Position);
+                            caught++;
+                            break;
+                        }
+                    }
+                }
+                return screen.IsComplete;
+            }, 60);
+            Assert.True(screen.Score >= 6, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "buster");
+        }
+
+        [Fact]
+        public void SwapMatch()
+        {
+            var screen = _game.OpenLevel("swapmatch");
+            var random = new Random(5);
+            // A minute of swipes between neighbouring blocks of the board (80-pixel blocks, rows from y 160).
+            _game.RunUntil(() =>
+            {
+                var from = new Vector2(40 + 80 * random.Next(6), 200 + 80 * random.Next(8));
+                var step = random.Next(2) == 0 ? new Vector2(random.Next(2) * 2 - 1, 0) : new Vector2(0, random.Next(2) * 2 - 1);
+                Drag(from, from + step * 60, 3);
+                _game.Run(0.4);
+                return screen.IsComplete;
+            }, 70);
+            Assert.True(screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "swapmatch");
+        }
+
+        [Fact]
+        public void WordUp()
+        {
+            var screen = _game.OpenLevel("wordup");
+            var action = Field<GameButton>(screen, "action");
+            var cashout = Field<GameButton>(screen, "cashout");
+            Func<string> state = () => screen.GetType().GetProperty("State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen).ToString();
+            // Play, spin the wager wheel, confirm the letter the wheel rests on; after a round, cash out.
+            bool played = false;
+            Func<string> Selected = () => { var slice = Field<SpinnerSprite>(screen, "letterSpinner").SelectedSlice; return slice == null ? null : slice.Tag as string; };
+            Func<string[]> missing = () => Field<IList>(screen, "letterSprites").Cast<TextSprite>().Where(l => l.Parent == null).Select(l => l.Text).ToArray();
+            string log = "";
+            _game.RunUntil(() =>
+            {
+                var s = state();
+                if (!log.EndsWith(s + " ")) log += s + " ";
+                if (s == "WaitingForPlay" && played && cashout.IsEnabled)
+                    _game.Tap(_game.ScreenPosition(cashout));
+                else if (s == "WaitingForLetterSelect" && !(action.IsEnabled && missing().Contains(Selected())))
+                {
+                    // The wheel rests on a letter used or not in the words: it is turned on by a drag.
+                    var wheel = Field<Sprite>(screen, "letterSpinner").Position;
+                    Drag(wheel + new Vector2(0, -40), wheel + new Vector2(0, 10), 4);
+                    _game.Run(0.5);
+                }
+                else if (action.IsEnabled)
+                {
+                    played |= s == "WaitingForLetterSelect";
+                    _game.Tap(_game.ScreenPosition(action));
+                    _game.Run(0.5);
+                }
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.IsComplete, "states: " + log);
+            Assert.True(played && screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "wordup");
+        }
+    }
+}
