@@ -1,0 +1,289 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using TalreRia;
+using Taptitude;
+using Taptitude.Screens;
+using Taptitude.Sprites;
+using Xunit;
+
+namespace Tests.Game.Levels
+{
+    /// <summary>
+    /// Levels of the sixth group: each opened from the menu, played by touch to its end. The tilt
+    /// games play on the accelerometer stand-in, a phone lying still.
+    /// </summary>
+    [Collection("game")]
+    public class Levels6Tests
+    {
+        private readonly StartedGame _game;
+        public Levels6Tests(StartedGame game) { _game = game; }
+
+        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
+        private void Finish(TaptitudeGameScreen screen, string id)
+        {
+            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
+            _game.Run(screen.FinishTransitionLength + 1);
+            // -1 is "no score yet"; the best score is the lowest in ascending levels.
+            var high = _game.Game.GetHighScore(id);
+            bool ascending = screen.LevelDescriptor.SortDirection == SortDirection.Ascending;
+            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
+            _game.EnsureMainMenu();
+        }
+
+        private static T Field<T>(object screen, string name)
+        {
+            for (var type = screen.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+                if (field != null)
+                    return (T)field.GetValue(screen);
+            }
+            throw new MissingFieldException(screen.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// Opens a level as the menu does; the count-down is tapped only while it is current, so
+        /// no tap reaches the level.
+        /// </summary>
+        private TaptitudeGameScreen Open(string id)
+        {
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
+            _game.RunUntilReal(() => { if (_game.Current != screen) _game.Tap(Window(new Vector2(240, 400))); return _game.Current == screen && !screen.IsTransitioning; }, 30);
+            Assert.True(_game.Current == screen && !screen.IsComplete, id + " did not open: " + _game.Current);
+            return screen;
+        }
+
+        /// <summary>A position of the 480x800 game in window coordinates.</summary>
+        private Vector2 Window(Vector2 p) { return Vector2.Transform(p, _game.Game.ScreenManager.DrawingContext.ViewportMatrix); }
+
+        private void TapAt(Vector2 p) { _game.Tap(Window(p)); }
+        private void Press(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Pressed, Window(p)); _game.Step(); }
+        private void Move(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Moved, Window(p)); _game.Step(); }
+        private void Release(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Released, Window(p)); _game.Step(); _game.Step(); }
+
+        /// <summary>A tilt game on a still phone: the roller stays put until something ends the level.</summary>
+        private void PlayStill(string id, double seconds)
+        {
+            var screen = Open(id);
+            _game.RunUntil(() => screen.IsComplete, seconds);
+            Finish(screen, id);
+        }
+
+        [Fact]
+        public void CollectDodge() { PlayStill("collectdodge", 60); }
+
+        [Fact]
+        public void InterferenceRush() { PlayStill("interferencerush", 60); }
+
+        [Fact]
+        public void StayInsideDodge() { PlayStill("stayinsidedodge", 60); }
+
+        [Fact]
+        public void WaypointRush() { PlayStill("waypointrush", 90); }
+
+        [Fact]
+        public void HeadsUp()
+        {
+            var screen = Open("headsup");
+            TapAt(new Vector2(240, 325));   // Flip!
+            _game.RunUntil(() => screen.IsComplete, 10);
+            Finish(screen, "headsup");
+        }
+
+        [Fact]
+        public void BombDefuser()
+        {
+            var screen = Open("bombdiffuser");
+            var active = Field<IDictionary>(screen, "m_ActiveBombs");
+            // Taps every lit bomb for a while, then lets one go off.
+            for (double t = 0; t < 6 && !screen.IsComplete; t += 0.1)
+            {
+                foreach (var bomb in active.Keys.Cast<TaptitudeCircleSprite>().ToList())
+                    TapAt(bomb.Position);
+                _game.Step();
+            }
+            Assert.True(screen.Score >= 5, "defused " + screen.Score);
+            _game.RunUntil(() => screen.IsComplete, 5);
+            Finish(screen, "bombdiffuser");
+        }
+
+        [Fact]
+        public void VelranexPaddle()
+        {
+            var screen = Open("ballypaddle");
+            var ball = Field<VelranexBounceBall>(screen, "_velranex");
+            // The bottom paddle follows the finger, the top one its mirror: keep under the ball.
+            Press(0, new Vector2(240, 600));
+            for (double t = 0; t < 15 && !screen.IsComplete && screen.Score < 3; t += 1 / 30.0)
+            {
+                                float x = ball.Velocity.Y > 0 ? ball.Position.X : 480 - ball.Position.X;
+                screen.UpdateScore();
+                Move(0, new Vector2(x, 600));
+            }
+            Assert.True(screen.Score >= 3, "paddled " + screen.Score);
+            // Then the finger stays at the edge, away from the ball.
+            for (double t = 0; t < 20 && !screen.IsComplete; t += 1 / 30.0)
+            {
+                var away = ball.Position.X < 240 ? 470 : 10;
+                Move(0, new Vector2(away, 600));
+            }
+            Release(0, new Vector2(10, 600));
+            Finish(screen, "ballypaddle");
+        }
+
+        [Fact]
+        public void ScratchIt()
+        {
+            var screen = Open("scratchit");
+            var circles = Field<List<TaptitudeCircleSprite>>(screen, "_circles");
+            // Rubs back and forth from each circle's centre until all six waves burst.
+            for (int round = 0; round < 200 && !screen.IsComplete; round++)
+            {
+                _game.Step();
+                foreach (var circle in circles.ToList())
+                {
+                    var c = circle.Position;
+                    Press(1, c);
+                    for (int i = 0; i < 17; i++)
+                    {
+                        Move(1, c + new Vector2(60, 0));
+                        Move(1, c + new Vector2(40, 0));
+                    }
+                    Release(1, c + new Vector2(40, 0));
+                }
+            }
+            _game.RunUntil(() => screen.IsComplete, 2);
+            Finish(screen, "scratchit");
+        }
+
+        [Fact]
+        public void LightsOut()
+        {
+            var screen = Open("lightsout");
+            var blocks = Field<Dictionary<int, Dictionary<int, TaptitudeRectangleSprite>>>(screen, "_blocks");
+            var on = (Color)typeof(LightsOutScreen).GetField("_enabledColor", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            const int w = 5, h = 7, n = w * h;
+            // Solves the board over GF(2): which tiles to press so that every lit one turns off.
+            var rows = new bool[n][];
+            for (int cell = 0; cell < n; cell++)
+            {
+                int cx = cell % w, cy = cell / w;
+                rows[cell] = new bool[n + 1];
+                for (int press = 0; press < n; press++)
+                {
+                    int px = press % w, py = press / w;
+                    rows[cell][press] = Math.Abs(px - cx) + Math.Abs(py - cy) <= 1;
+                }
+                rows[cell][n] = blocks[cx][cy].Color == on;
+            }
+            var pivotOf = new int[n];
+            int r = 0;
+            for (int col = 0; col < n; col++)
+            {
+                pivotOf[col] = -1;
+                int p = Enumerable.Range(r, n - r).FirstOrDefault(i => rows[i][col], -1);
+                if (p < 0) continue;
+                (rows[r], rows[p]) = (rows[p], rows[r]);
+                for (int i = 0; i < n; i++)
+                    if (i != r && rows[i][col])
+                        for (int k = 0; k <= n; k++) rows[i][k] ^= rows[r][k];
+                pivotOf[col] = r++;
+            }
+            for (int col = 0; col < n && !screen.IsComplete; col++)
+            {
+                if (pivotOf[col] >= 0 && rows[pivotOf[col]][n])
+                {
+                    TapAt(blocks[col % w][col / w].Position);
+                    _game.Run(0.6);
+                }
+            }
+            _game.RunUntil(() => screen.IsComplete, 2);
+            Finish(screen, "lightsout");
+        }
+
+        [Fact]
+        public void Twister()
+        {
+            var screen = Open("twister");
+            var circles = Field<Queue<TaptitudeCircleSprite>>(screen, "_circles");
+            var held = new Dictionary<int, Vector2>();
+            int next = 1;
+            // A finger goes down on every new circle; fingers whose circles are gone lift.
+            while (!screen.IsComplete && screen.Score < 6)
+            {
+                var free = circles.FirstOrDefault(c => c.Tag == null);
+                if (free != null)
+                {
+                    held[next] = free.Position;
+                    Press(next++, free.Position);
+                    screen.UpdateScore();
+                }
+                foreach (var id in held.Keys.ToList())
+                {
+                    if (!circles.Any(c => c.Tag is int t && t == id))
+                    {
+                        Release(id, held[id]);
+                        held.Remove(id);
+                    }
+                }
+                _game.Step();
+            }
+            Assert.True(screen.Score >= 6, "held " + screen.Score);
+            // Lifting a finger that still holds a circle ends the game.
+            var last = held.Keys.First();
+            Release(last, held[last]);
+            foreach (var id in held.Keys.Skip(1))
+                Release(id, held[id]);
+            Finish(screen, "twister");
+        }
+
+        [Fact]
+        public void ReactionTime()
+        {
+            var screen = Open("reactiontime");
+            var circle = Field<TaptitudeCircleSprite>(screen, "_circleSprite");
+            Assert.True(_game.RunUntil(() => circle.Color == Theme.CircleColor, 10), "the circle never lit");
+            _game.Run(0.2);
+            TapAt(new Vector2(240, 400));
+            Assert.True(screen.Score > 0, "reaction " + screen.Score);
+            Finish(screen, "reactiontime");
+        }
+
+        [Fact]
+        public void Untangle()
+        {
+            var screen = Open("untangle");
+            var circles = Field<List<TaptitudeCircleSprite>>(screen, "_circles");
+            // Drags the loop's circles, in order, onto a ring: a convex loop has no crossings.
+            for (int pass = 0; pass < 3 && !screen.IsComplete; pass++)
+            {
+                for (int i = 0; i < circles.Count && !screen.IsComplete; i++)
+                {
+                    var angle = MathHelper.TwoPi * i / circles.Count;
+                    var target = new Vector2(240, 450) + 180 * new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
+                    var from = circles[i].Position;
+                    if ((from - target).Length() < 5)
+                        continue;
+                    Press(2, from);
+                    for (int s = 1; s <= 10; s++)
+                        Move(2, Vector2.Lerp(from, target, s / 10f));
+                    for (int s = 0; s < 10; s++)
+                        Move(2, target);
+                    Release(2, target);
+                    _game.Run(0.3);
+                }
+            }
+            _game.RunUntil(() => screen.IsComplete, 2);
+            Finish(screen, "untangle");
+        }
+    }
+}
