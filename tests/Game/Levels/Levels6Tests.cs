@@ -66,7 +66,7 @@ namespace Tests.Game.Levels
         private Vector2 Window(Vector2 p) { return Vector2.Transform(p, _game.Game.ScreenManager.DrawingContext.ViewportMatrix); }
 
         private void TapAt(Vector2 p) { _game.Tap(Window(p)); }
-        private void Press(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Pressed, Window(p)); _game.Step(); }
+        private void Press(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Pressed, Window(p)); _game.Step(); _game.Step(); }
         private void Move(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Moved, Window(p)); _game.Step(); }
         private void Release(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Released, Window(p)); _game.Step(); _game.Step(); }
 
@@ -105,7 +105,7 @@ namespace Tests.Game.Levels
             var screen = Open("bombdiffuser");
             var active = Field<IDictionary>(screen, "m_ActiveBombs");
             // Taps every lit bomb for a while, then lets one go off.
-            for (double t = 0; t < 6 && !screen.IsComplete; t += 0.1)
+            for (double t = 0; t < 8 && !screen.IsComplete; t += 1 / 30.0)
             {
                 foreach (var bomb in active.Keys.Cast<TaptitudeCircleSprite>().ToList())
                     TapAt(bomb.Position);
@@ -215,7 +215,8 @@ namespace Tests.Game.Levels
         {
             var screen = Open("twister");
             var circles = Field<Queue<TaptitudeCircleSprite>>(screen, "_circles");
-            var held = new Dictionary<int, Vector2>();
+            // Each finger's circle and where it is held (the game numbers fingers its own way).
+            var held = new Dictionary<int, TaptitudeCircleSprite>();
             int next = 1;
             // A finger goes down on every new circle; fingers whose circles are gone lift.
             while (!screen.IsComplete && screen.Score < 6)
@@ -223,26 +224,24 @@ namespace Tests.Game.Levels
                 var free = circles.FirstOrDefault(c => c.Tag == null);
                 if (free != null)
                 {
-                    held[next] = free.Position;
+                    held[next] = free;
                     Press(next++, free.Position);
                     screen.UpdateScore();
                 }
                 foreach (var id in held.Keys.ToList())
                 {
-                    if (!circles.Any(c => c.Tag is int t && t == id))
+                    if (!circles.Contains(held[id]))
                     {
-                        Release(id, held[id]);
+                        Release(id, held[id].Position);
                         held.Remove(id);
                     }
                 }
                 _game.Step();
             }
-            Assert.True(screen.Score >= 6, "held " + screen.Score);
+            Assert.True(screen.Score >= 6, "held " + screen.Score + " " + screen.ReasonText.Text);
             // Lifting a finger that still holds a circle ends the game.
-            var last = held.Keys.First();
-            Release(last, held[last]);
-            foreach (var id in held.Keys.Skip(1))
-                Release(id, held[id]);
+            foreach (var id in held.Keys)
+                Release(id, held[id].Position);
             Finish(screen, "twister");
         }
 
@@ -258,27 +257,41 @@ namespace Tests.Game.Levels
             Finish(screen, "reactiontime");
         }
 
+        private static Vector2 Ring(int i, int count)
+        {
+            var angle = MathHelper.TwoPi * i / count;
+            return new Vector2(240, 450) + 180 * new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
+        }
+
         [Fact]
         public void Untangle()
         {
             var screen = Open("untangle");
             var circles = Field<List<TaptitudeCircleSprite>>(screen, "_circles");
+            var grabbed = Field<IDictionary>(screen, "_circleTrackers");
             // Drags the loop's circles, in order, onto a ring: a convex loop has no crossings.
-            for (int pass = 0; pass < 3 && !screen.IsComplete; pass++)
+            for (int pass = 0; pass < 5 && !screen.IsComplete; pass++)
             {
                 for (int i = 0; i < circles.Count && !screen.IsComplete; i++)
                 {
-                    var angle = MathHelper.TwoPi * i / circles.Count;
-                    var target = new Vector2(240, 450) + 180 * new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
-                    var from = circles[i].Position;
-                    if ((from - target).Length() < 5)
+                    if ((circles[i].Position - Ring(i, circles.Count)).Length() < 5)
                         continue;
-                    Press(2, from);
-                    for (int s = 1; s <= 10; s++)
-                        Move(2, Vector2.Lerp(from, target, s / 10f));
-                    for (int s = 0; s < 10; s++)
-                        Move(2, target);
-                    Release(2, target);
+                    Press(2, circles[i].Position);
+                    // Another circle may lie on top: the one grabbed goes to its own place.
+                    var circle = grabbed.Values.Cast<TaptitudeCircleSprite>().FirstOrDefault();
+                    if (circle != null)
+                    {
+                        var from = circle.Position;
+                        var target = Ring(circles.IndexOf(circle), circles.Count);
+                        for (int s = 1; s <= 15; s++)
+                            Move(2, Vector2.Lerp(from, target, s / 15f));
+                        // Held until the circle has stopped, so that it does not slide on.
+                        for (int s = 0; s < 45; s++)
+                            Move(2, target);
+                        Release(2, target);
+                    }
+                    else
+                        Release(2, circles[i].Position);
                     _game.Run(0.3);
                 }
             }
