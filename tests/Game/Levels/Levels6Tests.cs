@@ -66,6 +66,7 @@ namespace Tests.Game.Levels
         private Vector2 Window(Vector2 p) { return Vector2.Transform(p, _game.Game.ScreenManager.DrawingContext.ViewportMatrix); }
 
         private void TapAt(Vector2 p) { _game.Tap(Window(p)); }
+        // A press reaches the level's OnTouchBegin on the frame after it is made.
         private void Press(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Pressed, Window(p)); _game.Step(); _game.Step(); }
         private void Move(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Moved, Window(p)); _game.Step(); }
         private void Release(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Released, Window(p)); _game.Step(); _game.Step(); }
