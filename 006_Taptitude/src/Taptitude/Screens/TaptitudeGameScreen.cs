@@ -338,6 +338,9 @@ namespace Taptitude.Screens
 		protected override void OnPausedUpdate(GameEngineTime time)
 		{
 			base.OnPausedUpdate(time);
+			// The level's clock stands still while paused, so a menu's page slide is finished at once.
+			if (ZoomUI != null)
+				ZoomUI.FinishHorizontalScrollAnimation();
 
 			if (_wasPausedByTutorial)
 			{

@@ -1,0 +1,230 @@
+using System;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Taptitude;
+using Taptitude.Screens;
+using Xunit;
+
+namespace Tests.Game.Levels
+{
+    /// <summary>Levels of the third group: each opened from the menu, played by touch to its end.</summary>
+    [Collection("game")]
+    public class Levels3Tests
+    {
+        private readonly StartedGame _game;
+        public Levels3Tests(StartedGame game) { _game = game; }
+
+        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
+        private void Finish(TaptitudeGameScreen screen, string id, bool ascending = false)
+        {
+            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
+            _game.Run(screen.FinishTransitionLength + 1);
+            // -1 is "no score yet": the play's score is kept, ranked in the level's sort direction.
+            var high = _game.Game.GetHighScore(id);
+            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
+            _game.EnsureMainMenu();
+        }
+
+        /// <summary>A finger held down at a position for the given seconds of game time.</summary>
+        private void Hold(Vector2 position, double seconds)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, position);
+            _game.Step();
+            for (double t = 0; t < seconds; t += 1 / 30.0)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, position);
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, position);
+            _game.Step();
+        }
+
+
+        /// <summary>
+        /// Opens a level as StartedGame.OpenLevel does, but taps the count-down only once it is ready to
+        /// go, so that no extra tap reaches the level (games that end on a first touch).
+        /// </summary>
+        private TaptitudeGameScreen Open(string id)
+        {
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
+            _game.RunUntilReal(() =>
+            {
+                var cd = _game.Current as CountDownScreen;
+                if (cd != null && !cd.IsTransitioning && Field<bool>(cd, "_fGameReadyToGo") && Field<bool>(cd, "_fCountdownComplete"))
+                    _game.Tap(new Vector2(240, 400));
+                return _game.Current == screen && !screen.IsTransitioning;
+            }, 30);
+            Assert.True(_game.Current == screen, id + " did not open: " + _game.Current);
+            return screen;
+        }
+
+        private void TapButton(string text)
+        {
+            System.Threading.Thread.Sleep(400);
+            _game.TapButton(text);
+        }
+
+        /// <summary>A tap that the gesture reader takes as a single tap: no tap just before it.</summary>
+        private void GestureTap(Vector2 position)
+        {
+            System.Threading.Thread.Sleep(400);
+            _game.Tap(position);
+        }
+
+        private static System.Collections.Generic.IEnumerable<string> Dump(MiveNix.Layout.Element e, string ind = "")
+        {
+            yield return ind + e.GetType().Name + " " + ((e as MiveNix.Layout.ButtonBase)?.Text);
+            foreach (var c in e.Children) foreach (var l in Dump(c, ind + " ")) yield return l;
+        }
+
+        private static T Field<T>(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        /// <summary>A finger pressed at one point, dragged through the others, lifted at the last.</summary>
+        private void Drag(params Vector2[] points)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
+            _game.Step();
+            for (int i = 1; i < points.Length; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
+            _game.Step();
+            _game.Step();
+        }
+
+        /// <summary>Taps at the point every given seconds until the level ends or the time runs out.</summary>
+        private void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double every, double seconds)
+        {
+            for (double t = 0; t < seconds && !screen.IsComplete; t += every)
+            {
+                _game.Tap(where());
+                _game.Run(every);
+            }
+        }
+
+        [Fact]
+        public void HurdleHero()
+        {
+            var screen = Open("hurdlehero");
+            _game.RunUntil(() => _game.Button("Begin Quest") != null, 5);
+            TapButton("Begin Quest");
+            Assert.True(_game.RunUntil(() => _game.Button("Newbtastic") != null, 5), string.Join("|", Dump(((MiveNix.Layout.ZoomUIScreen)_game.Current).ZoomUI)));
+            TapButton("Newbtastic");
+            _game.Run(1);
+            // Run right without jumping until the hurdles wear the runner down.
+            for (int i = 0; i < 60 && !screen.IsComplete; i++)
+                Hold(new Vector2(70, 730), 2);
+            Finish(screen, "hurdlehero");
+        }
+            [Fact]
+        public void SwapCraft()
+        {
+            var screen = Open("swapcraft");
+            _game.Run(1);
+            // Swaps over the grid, then the cash-out button ends the game.
+            for (int x = 60; x < 420; x += 80)
+                for (int y = 200; y < 600; y += 100)
+                {
+                    Drag(new Vector2(x, y), new Vector2(x + 20, y), new Vector2(x + 50, y));
+                    _game.Run(0.5);
+                    // A drag that picked no neighbour is a tap on the tile: its page is closed again.
+                    if (screen.IsPaused) { screen.ZoomUI.Close(); _game.Run(1); }
+                }
+            _game.Run(2);
+            GestureTap(new Vector2(240, 750));
+            Assert.True(_game.RunUntil(() => _game.Button("Yes") != null, 5), "no end game menu " + screen.IsPaused + " " + (_game.Current is MiveNix.Layout.ZoomUIScreen z ? string.Join("|", Dump(z.ZoomUI)) : ""));
+            TapButton("Yes");
+            _game.RunUntil(() => screen.IsComplete, 5);
+            Finish(screen, "swapcraft");
+        }
+
+        [Fact]
+        public void DrawHeart()
+        {
+            var screen = Open("drawheart");
+            _game.Run(1);
+            // A heart traced with one finger: x = 16 sin^3 t, y = 13 cos t - 5 cos 2t - 2 cos 3t - cos 4t.
+            var points = new Vector2[61];
+            for (int i = 0; i <= 60; i++)
+            {
+                double t = Math.PI * 2 * i / 60;
+                double x = 16 * Math.Pow(Math.Sin(t), 3), y = 13 * Math.Cos(t) - 5 * Math.Cos(2 * t) - 2 * Math.Cos(3 * t) - Math.Cos(4 * t);
+                points[i] = new Vector2(240 + (float)x * 11, 400 - (float)y * 11);
+            }
+            Drag(points);
+            _game.RunUntil(() => screen.IsComplete, 5);
+            Assert.True(screen.Score > 0, "heart scored nothing");
+            Finish(screen, "drawheart");
+        }
+
+        [Fact]
+        public void FollowCup()
+        {
+            var screen = Open("followcup");
+            var cups = Field<MiveNix.Graphics.Sprite[]>(screen, "_cups");
+            for (int i = 0; i < 60 && !screen.IsComplete; i++)
+            {
+                GestureTap(cups[0].Position);
+                _game.Run(2);
+            }
+            Finish(screen, "followcup");
+        }
+
+        [Fact]
+        public void BallyDrop()
+        {
+            var screen = _game.OpenLevel("ballydrop");
+            TapUntilComplete(screen, () => new Vector2(240, 600), 1, 40);
+            Finish(screen, "ballydrop");
+        }
+
+        [Fact]
+        public void BlackJack()
+        {
+            var screen = _game.OpenLevel("blackjack");
+            _game.Run(1);
+            _game.Tap(_game.ScreenPosition(Field<MiveNix.Layout.Element>(screen, "_cashout")));
+            _game.RunUntil(() => screen.IsComplete, 3);
+            Finish(screen, "blackjack");
+        }
+
+        [Fact]
+        public void NomNomSnake()
+        {
+            var screen = _game.OpenLevel("nomnomsnake");
+            TapUntilComplete(screen, () => new Vector2(100, 200), 1, 60);
+            Finish(screen, "nomnomsnake");
+        }
+
+        [Fact]
+        public void Quadrop()
+        {
+            var screen = _game.OpenLevel("quadrop");
+            TapUntilComplete(screen, () => new Vector2(240, 400), 0.5, 300);
+            Finish(screen, "quadrop");
+        }
+
+        [Fact]
+        public void ThrowingStar()
+        {
+            var screen = _game.OpenLevel("throwingstar2");
+            var rnd = new Random(3);
+            TapUntilComplete(screen, () => new Vector2(rnd.Next(40, 440), rnd.Next(100, 600)), 0.3, 600);
+            Finish(screen, "throwingstar2");
+        }
+    }
+}
