@@ -205,7 +205,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void NomNomSnake()
         {
-            var screen = _game.OpenLevel("nomnomsnake");
+            var screen = Open("nomnomsnake");
             TapUntilComplete(screen, () => new Vector2(100, 200), 1, 60);
             Finish(screen, "nomnomsnake");
         }
@@ -213,9 +213,37 @@ namespace Tests.Game.Levels
         [Fact]
         public void Quadrop()
         {
-            var screen = _game.OpenLevel("quadrop");
-            TapUntilComplete(screen, () => new Vector2(240, 400), 0.5, 300);
+            var screen = Open("quadrop");
+            // The drop box at the bottom left sends each piece down at once, until the pile reaches the top.
+            TapUntilComplete(screen, () => new Vector2(35, 755), 0.5, 200);
             Finish(screen, "quadrop");
+        }
+
+        [Fact]
+        public void TapSlide()
+        {
+            var screen = Open("tapslide");
+            // The tap rounds: the circles come at the play area's centre and its quarters' centres.
+            var taps = new[] { new Vector2(240, 430), new Vector2(140, 305), new Vector2(340, 305), new Vector2(340, 555), new Vector2(140, 555) };
+            for (int i = 0; i < 200 && !screen.IsComplete && screen.Score == 0; i++)
+            {
+                _game.Tap(taps[i % taps.Length]);
+                _game.Run(0.2);
+            }
+            Assert.True(screen.Score > 0, "no tap scored");
+            // Then the slider rounds: every circle slid to the end of its track ends the game.
+            for (int i = 0; i < 200 && !screen.IsComplete; i++)
+            {
+                foreach (var y in new[] { 120, 200, 280, 360, 440, 520, 600 })
+                {
+                    var points = new Vector2[21];
+                    for (int k = 0; k <= 20; k++)
+                        points[k] = new Vector2(40 + 20 * k, y);
+                    Drag(points);
+                }
+                _game.Run(1);
+            }
+            Finish(screen, "tapslide");
         }
 
         [Fact]

@@ -90,6 +90,8 @@ namespace Taptitude.Screens {
         }
 
         private IEnumerable<IOperation> DoGame() {
+            // The scoring tap rounds (RoundSequence) run first, until their clock runs out.
+            yield return BasicOps.Race(new[] { BasicOps.SubSequence(RoundSequence()), BasicOps.WaitUntil(this.IsTimeUp) });
             RoundInfo[] rounds = new RoundInfo[] {
                 new RoundInfo() {
                     Name = "round1",
