@@ -247,6 +247,78 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void MysticSquare()
+        {
+            var screen = Open("mysticsquare");
+            var cells = Field<int[,]>(screen, "_cells");
+            // Each step taps the tile that slides into the gap, along a path found by a weighted A*.
+            foreach (var tile in SolveFifteen(cells))
+            {
+                for (int y = 0; y < 4; y++)
+                    for (int x = 0; x < 4; x++)
+                        if (cells[x, y] == tile)
+                        {
+                            _game.Tap(new Vector2(75 + x * 110, 260 + y * 110));
+                            _game.Step();
+                            goto next;
+                        }
+                next:;
+            }
+            _game.RunUntil(() => screen.IsComplete, 2);
+            Finish(screen, "mysticsquare", ascending: true);
+        }
+
+        /// <summary>The tiles to slide, in order, that bring a 4x4 board (cells[x, y], 0 the gap) to 1..15 with the gap last.</summary>
+        private static System.Collections.Generic.List<int> SolveFifteen(int[,] cells)
+        {
+            ulong start = 0;
+            for (int i = 0; i < 16; i++)
+                start |= (ulong)cells[i % 4, i / 4] << (4 * i);
+            ulong goal = 0;
+            for (int i = 0; i < 15; i++)
+                goal |= (ulong)(i + 1) << (4 * i);
+            Func<ulong, int> h = st =>
+            {
+                int d = 0;
+                for (int i = 0; i < 16; i++)
+                {
+                    int v = (int)((st >> (4 * i)) & 15);
+                    if (v != 0) d += Math.Abs(i % 4 - (v - 1) % 4) + Math.Abs(i / 4 - (v - 1) / 4);
+                }
+                return d;
+            };
+            var parent = new System.Collections.Generic.Dictionary<ulong, (ulong, int)> { [start] = (0, -1) };
+            var cost = new System.Collections.Generic.Dictionary<ulong, int> { [start] = 0 };
+            var open = new System.Collections.Generic.PriorityQueue<ulong, int>();
+            open.Enqueue(start, 3 * h(start));
+            while (open.Count > 0)
+            {
+                var st = open.Dequeue();
+                if (st == goal) break;
+                int gap = 0;
+                while (((st >> (4 * gap)) & 15) != 0) gap++;
+                foreach (int d in new[] { -4, 4, -1, 1 })
+                {
+                    int j = gap + d;
+                    if (j < 0 || j >= 16 || (d == 1 && gap % 4 == 3) || (d == -1 && gap % 4 == 0)) continue;
+                    ulong v = (st >> (4 * j)) & 15;
+                    ulong nx = (st & ~(15UL << (4 * j))) | (v << (4 * gap));
+                    int c = cost[st] + 1;
+                    if (cost.TryGetValue(nx, out int old) && old <= c) continue;
+                    cost[nx] = c;
+                    parent[nx] = (st, (int)v);
+                    open.Enqueue(nx, c + 3 * h(nx));
+                }
+            }
+            Assert.True(parent.ContainsKey(goal), "no solution");
+            var moves = new System.Collections.Generic.List<int>();
+            for (var st = goal; st != start; st = parent[st].Item1)
+                moves.Add(parent[st].Item2);
+            moves.Reverse();
+            return moves;
+        }
+
+        [Fact]
         public void ThrowingStar()
         {
             var screen = _game.OpenLevel("throwingstar2");
