@@ -319,6 +319,18 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void MazeRaider()
+        {
+            var screen = Open("mazeraider");
+            // The raider walks toward the held finger, a new way every two seconds, until the clock runs out.
+            var ways = new[] { new Vector2(240, 250), new Vector2(390, 400), new Vector2(240, 550), new Vector2(90, 400) };
+            var rnd = new Random(5);
+            for (int i = 0; i < 120 && !screen.IsComplete; i++)
+                Hold(ways[rnd.Next(4)], 2);
+            Finish(screen, "mazeraider");
+        }
+
+        [Fact]
         public void ThrowingStar()
         {
             var screen = _game.OpenLevel("throwingstar2");
