@@ -1,0 +1,361 @@
+using System;
+using Android.Views;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Taptitude;
+using Taptitude.Screens;
+using Xunit;
+
+namespace Tests.Game.Levels
+{
+    /// <summary>Levels of the third group: each opened from the menu, played by touch to its end.</summary>
+    [Collection("game")]
+    public class Levels3Tests
+    {
+        private readonly StartedGame _game;
+        public Levels3Tests(StartedGame game) { _game = game; }
+
+        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
+        private void Finish(TaptitudeGameScreen screen, string id, bool ascending = false)
+        {
+            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
+            _game.Run(screen.FinishTransitionLength + 1);
+            // -1 is "no score yet": the play's score is kept, ranked in the level's sort direction.
+            var high = _game.Game.GetHighScore(id);
+            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
+            _game.EnsureMainMenu();
+        }
+
+        /// <summary>A finger held down at a position for the given seconds of game time.</summary>
+        private void Hold(Vector2 position, double seconds)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, position);
+            _game.Step();
+            for (double t = 0; t < seconds; t += 1 / 30.0)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, position);
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, position);
+            _game.Step();
+        }
+
+
+        /// <summary>
+        /// Opens a level as StartedGame.OpenLevel does, but taps the count-down only once it is ready to
+        /// go, so that no extra tap reaches the level (games that end on a first touch).
+        /// </summary>
+        private TaptitudeGameScreen Open(string id)
+        {
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
+            _game.RunUntilReal(() =>
+            {
+                var cd = _game.Current as CountDownScreen;
+                if (cd != null && !cd.IsTransitioning && Field<bool>(cd, "_fGameReadyToGo") && Field<bool>(cd, "_fCountdownComplete"))
+                    _game.Tap(new Vector2(240, 400));
+                return _game.Current == screen && !screen.IsTransitioning;
+            }, 30);
+            Assert.True(_game.Current == screen, id + " did not open: " + _game.Current);
+            return screen;
+        }
+
+        private void TapButton(string text)
+        {
+            System.Threading.Thread.Sleep(400);
+            _game.TapButton(text);
+        }
+
+        /// <summary>A tap that the gesture reader takes as a single tap: no tap just before it.</summary>
+        private void GestureTap(Vector2 position)
+        {
+            System.Threading.Thread.Sleep(400);
+            _game.Tap(position);
+        }
+
+        private static T Field<T>(object o, string name)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        /// <summary>A finger pressed at one point, dragged through the others, lifted at the last.</summary>
+        private void Drag(params Vector2[] points)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
+            _game.Step();
+            for (int i = 1; i < points.Length; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
+            _game.Step();
+            _game.Step();
+        }
+
+        /// <summary>Taps at the point every given seconds until the level ends or the time runs out.</summary>
+        private void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double every, double seconds)
+        {
+            for (double t = 0; t < seconds && !screen.IsComplete; t += every)
+            {
+                _game.Tap(where());
+                _game.Run(every);
+            }
+        }
+
+        [Fact]
+        public void HurdleHero()
+        {
+            var screen = Open("hurdlehero");
+            _game.RunUntil(() => _game.Button("Begin Quest") != null, 5);
+            TapButton("Begin Quest");
+            Assert.True(_game.RunUntil(() => _game.Button("Newbtastic") != null, 5), "no checkpoints page");
+            TapButton("Newbtastic");
+            _game.Run(1);
+            // Run right without jumping until the hurdles wear the runner down.
+            for (int i = 0; i < 60 && !screen.IsComplete; i++)
+                Hold(new Vector2(70, 730), 2);
+            Finish(screen, "hurdlehero");
+        }
+            [Fact]
+        public void SwapCraft()
+        {
+            var screen = Open("swapcraft");
+            _game.Run(1);
+            // Swaps over the grid, then the cash-out button ends the game.
+            for (int x = 60; x < 420; x += 80)
+                for (int y = 200; y < 600; y += 100)
+                {
+                    Drag(new Vector2(x, y), new Vector2(x + 20, y), new Vector2(x + 50, y));
+                    _game.Run(0.5);
+                    // A drag that picked no neighbour is a tap on the tile: its page is closed again.
+                    if (screen.IsPaused) { screen.ZoomUI.Close(); _game.Run(1); }
+                }
+            _game.Run(2);
+            GestureTap(new Vector2(240, 750));
+            Assert.True(_game.RunUntil(() => _game.Button("Yes") != null, 5), "no end game menu");
+            TapButton("Yes");
+            _game.RunUntil(() => screen.IsComplete, 5);
+            Finish(screen, "swapcraft");
+        }
+
+        [Fact]
+        public void DrawHeart()
+        {
+            var screen = Open("drawheart");
+            _game.Run(1);
+            // A heart traced with one finger: x = 16 sin^3 t, y = 13 cos t - 5 cos 2t - 2 cos 3t - cos 4t.
+            var points = new Vector2[61];
+            for (int i = 0; i <= 60; i++)
+            {
+                double t = Math.PI * 2 * i / 60;
+                double x = 16 * Math.Pow(Math.Sin(t), 3), y = 13 * Math.Cos(t) - 5 * Math.Cos(2 * t) - 2 * Math.Cos(3 * t) - Math.Cos(4 * t);
+                points[i] = new Vector2(240 + (float)x * 11, 400 - (float)y * 11);
+            }
+            Drag(points);
+            _game.RunUntil(() => screen.IsComplete, 5);
+            Assert.True(screen.Score > 0, "heart scored nothing");
+            Finish(screen, "drawheart");
+        }
+
+        [Fact]
+        public void FollowCup()
+        {
+            var screen = Open("followcup");
+            var cups = Field<MiveNix.Graphics.Sprite[]>(screen, "_cups");
+            for (int i = 0; i < 60 && !screen.IsComplete; i++)
+            {
+                // The stepped loop does not move the touch panel's clock, so a second tap at the same
+                // place reads as a double tap: a tap above the cups comes first.
+                _game.Tap(new Vector2(240, 150));
+                _game.Tap(cups[0].Position);
+                _game.Run(2);
+            }
+            Finish(screen, "followcup");
+        }
+
+        [Fact]
+        public void BallyDrop()
+        {
+            var screen = _game.OpenLevel("ballydrop");
+            TapUntilComplete(screen, () => new Vector2(240, 600), 1, 40);
+            Finish(screen, "ballydrop");
+        }
+
+        [Fact]
+        public void BlackJack()
+        {
+            var screen = _game.OpenLevel("blackjack");
+            _game.Run(1);
+            _game.Tap(_game.ScreenPosition(Field<MiveNix.Layout.Element>(screen, "_cashout")));
+            _game.RunUntil(() => screen.IsComplete, 3);
+            Finish(screen, "blackjack");
+        }
+
+        [Fact]
+        public void NomNomSnake()
+        {
+            var screen = Open("nomnomsnake");
+            TapUntilComplete(screen, () => new Vector2(100, 200), 1, 60);
+            Finish(screen, "nomnomsnake");
+        }
+
+        [Fact]
+        public void Quadrop()
+        {
+            var screen = Open("quadrop");
+            // The drop box at the bottom left sends each piece down at once, until the pile reaches the top.
+            TapUntilComplete(screen, () => new Vector2(35, 755), 0.5, 200);
+            Finish(screen, "quadrop");
+        }
+
+        [Fact]
+        public void TapSlide()
+        {
+            var screen = Open("tapslide");
+            // The tap rounds: the circles come at the play area's centre and its quarters' centres.
+            var taps = new[] { new Vector2(240, 430), new Vector2(140, 305), new Vector2(340, 305), new Vector2(340, 555), new Vector2(140, 555) };
+            for (int i = 0; i < 200 && !screen.IsComplete && screen.Score == 0; i++)
+            {
+                _game.Tap(taps[i % taps.Length]);
+                _game.Run(0.2);
+            }
+            Assert.True(screen.Score > 0, "no tap scored");
+            // Then the slider rounds: every circle slid to the end of its track ends the game.
+            for (int i = 0; i < 200 && !screen.IsComplete; i++)
+            {
+                foreach (var y in new[] { 120, 200, 280, 360, 440, 520, 600 })
+                {
+                    var points = new Vector2[21];
+                    for (int k = 0; k <= 20; k++)
+                        points[k] = new Vector2(40 + 20 * k, y);
+                    Drag(points);
+                }
+                _game.Run(1);
+            }
+            Finish(screen, "tapslide");
+        }
+
+        [Fact]
+        public void MysticSquare()
+        {
+            var screen = Open("mysticsquare");
+            var cells = Field<int[,]>(screen, "_cells");
+            // Each step taps the tile that slides into the gap, along a path found by a weighted A*.
+            foreach (var tile in SolveFifteen(cells))
+            {
+                for (int y = 0; y < 4; y++)
+                    for (int x = 0; x < 4; x++)
+                        if (cells[x, y] == tile)
+                        {
+                            _game.Tap(new Vector2(75 + x * 110, 260 + y * 110));
+                            _game.Step();
+                            goto next;
+                        }
+                next:;
+            }
+            _game.RunUntil(() => screen.IsComplete, 2);
+            Finish(screen, "mysticsquare", ascending: true);
+        }
+
+        /// <summary>The tiles to slide, in order, that bring a 4x4 board (cells[x, y], 0 the gap) to 1..15 with the gap last.</summary>
+        private static System.Collections.Generic.List<int> SolveFifteen(int[,] cells)
+        {
+            ulong start = 0;
+            for (int i = 0; i < 16; i++)
+                start |= (ulong)cells[i % 4, i / 4] << (4 * i);
+            ulong goal = 0;
+            for (int i = 0; i < 15; i++)
+                goal |= (ulong)(i + 1) << (4 * i);
+            Func<ulong, int> h = st =>
+            {
+                int d = 0;
+                for (int i = 0; i < 16; i++)
+                {
+                    int v = (int)((st >> (4 * i)) & 15);
+                    if (v != 0) d += Math.Abs(i % 4 - (v - 1) % 4) + Math.Abs(i / 4 - (v - 1) / 4);
+                }
+                return d;
+            };
+            var parent = new System.Collections.Generic.Dictionary<ulong, (ulong, int)> { [start] = (0, -1) };
+            var cost = new System.Collections.Generic.Dictionary<ulong, int> { [start] = 0 };
+            var open = new System.Collections.Generic.PriorityQueue<ulong, int>();
+            open.Enqueue(start, 3 * h(start));
+            while (open.Count > 0)
+            {
+                var st = open.Dequeue();
+                if (st == goal) break;
+                int gap = 0;
+                while (((st >> (4 * gap)) & 15) != 0) gap++;
+                foreach (int d in new[] { -4, 4, -1, 1 })
+                {
+                    int j = gap + d;
+                    if (j < 0 || j >= 16 || (d == 1 && gap % 4 == 3) || (d == -1 && gap % 4 == 0)) continue;
+                    ulong v = (st >> (4 * j)) & 15;
+                    ulong nx = (st & ~(15UL << (4 * j))) | (v << (4 * gap));
+                    int c = cost[st] + 1;
+                    if (cost.TryGetValue(nx, out int old) && old <= c) continue;
+                    cost[nx] = c;
+                    parent[nx] = (st, (int)v);
+                    open.Enqueue(nx, c + 3 * h(nx));
+                }
+            }
+            Assert.True(parent.ContainsKey(goal), "no solution");
+            var moves = new System.Collections.Generic.List<int>();
+            for (var st = goal; st != start; st = parent[st].Item1)
+                moves.Add(parent[st].Item2);
+            moves.Reverse();
+            return moves;
+        }
+
+        [Fact]
+        public void MazeRaider()
+        {
+            var screen = Open("mazeraider");
+            // The raider walks toward the held finger, a new way every two seconds, until the clock runs out.
+            var ways = new[] { new Vector2(240, 250), new Vector2(390, 400), new Vector2(240, 550), new Vector2(90, 400) };
+            var rnd = new Random(5);
+            for (int i = 0; i < 120 && !screen.IsComplete; i++)
+                Hold(ways[rnd.Next(4)], 2);
+            Finish(screen, "mazeraider");
+        }
+
+        [Fact(Skip = "the digit pad (a 53x765 column, centred) lies over the board's middle columns, so their cells cannot be picked by touch")]
+        public void Sudoku()
+        {
+            var screen = Open("sudoku");
+            _game.Run(1);
+            var board = Field<object>(screen, "_board");
+            var solution = (int[,])board.GetType().GetProperty("Solution").GetValue(board);
+            var values = (int[,])board.GetType().GetProperty("Board").GetValue(board);
+            var cells = Field<MiveNix.Layout.Element[,]>(screen, "_cells");
+            var digits = Field<System.Collections.IList>(screen, "_digitButtons");
+            // Every blank cell is picked, then the digit of the solution is pressed.
+            for (int i = 0; i < 9; i++)
+                for (int j = 0; j < 9; j++)
+                    if (values[i, j] == 0)
+                    {
+                        _game.Tap(_game.ScreenPosition(cells[i, j]));
+                        _game.Tap(_game.ScreenPosition((MiveNix.Layout.Element)digits[solution[i, j] - 1]));
+                    }
+            _game.RunUntil(() => screen.IsComplete, 2);
+            Finish(screen, "sudoku");
+        }
+
+        [Fact(Skip = "stage Curve the Star builds its targets from a layout of 13 spaces and then indexes 15 of them (the layout's data is not in the source); the full run of 30 stages also takes far longer than a test")]
+        public void ThrowingStar()
+        {
+            var screen = _game.OpenLevel("throwingstar2");
+            var rnd = new Random(3);
+            TapUntilComplete(screen, () => new Vector2(rnd.Next(40, 440), rnd.Next(100, 600)), 0.3, 600);
+            Finish(screen, "throwingstar2");
+        }
+    }
+}
