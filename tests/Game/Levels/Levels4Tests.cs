@@ -188,14 +188,24 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("coinslots");
             var spin = _game.ScreenPosition(Field<Element>(screen, "_spin"));
             var cashOut = _game.ScreenPosition(Field<Element>(screen, "_cashOut"));
+            // Spins until the session is ahead or ten spins are played, then cashes out.
             PlayUntilComplete(screen, i =>
             {
                 screen.UpdateScore();
-                // Spins until the session is ahead (a loss is no high score), then cashes out.
-                _game.Tap(screen.Score > 0 ? cashOut : spin);
+                _game.Tap(screen.Score > 0 || i >= 10 ? cashOut : spin);
                 _game.Run(3.5);
-            }, 40);
-            Finish(screen);
+            }, 30);
+            if (screen.Score >= 0)
+            {
+                Finish(screen);
+            }
+            else
+            {
+                // A session that lost coins is no high score (below zero is "no score yet").
+                _game.Run(screen.FinishTransitionLength + 1);
+                Assert.Equal(-1f, ServiceCache<TaptitudeGameStorage>.Get(_game.Game).GetHighScore("coinslots"));
+                _game.EnsureMainMenu();
+            }
         }
 
         [Fact]
@@ -223,7 +233,27 @@ namespace Tests.Game.Levels
         public void TapAndField()
         {
             var screen = _game.OpenLevel("tapandfield");
-            PlayUntilComplete(screen, i => _game.Tap(new Vector2(240, 730)), 20);
+            Assert.True(_game.RunUntil(() => _game.Button("Begin Events") != null, 10), "no Begin Events");
+            _game.Run(1);
+            _game.TapButton("Begin Events");
+            // Unspent ability points ask first.
+            if (_game.RunUntil(() => _game.Button("Begin Anyway") != null, 3))
+            {
+                _game.Run(1);
+                _game.TapButton("Begin Anyway");
+            }
+            // Steps as fast as a finger taps through the five events; after each its scores, then
+            // Continue.
+            PlayUntilComplete(screen, i =>
+            {
+                if (screen.IsPaused && _game.Button("Continue") != null)
+                {
+                    _game.Run(0.5);
+                    _game.TapButton("Continue");
+                }
+                else
+                    _game.Tap(new Vector2(240, 730));
+            }, 60);
             Finish(screen);
         }
     }

@@ -289,6 +289,9 @@ namespace Taptitude.Screens
 		{
 			if (ZoomUI != null && ZoomUI.Parent != null)
 				ZoomUI.Parent.Children.Remove(ZoomUI);
+			// Touches go to the focused control: a closed menu's button must not keep it.
+			if (ZoomUI != null)
+				ZoomUI.HasFocus = false;
 
 			if (IsComplete && _resultsShown)
 			{
@@ -338,6 +341,9 @@ namespace Taptitude.Screens
 		protected override void OnPausedUpdate(GameEngineTime time)
 		{
 			base.OnPausedUpdate(time);
+			// The level's clock stands still while paused, so a menu's page slide is finished at once.
+			if (ZoomUI != null)
+				ZoomUI.FinishHorizontalScrollAnimation();
 
 			if (_wasPausedByTutorial)
 			{
