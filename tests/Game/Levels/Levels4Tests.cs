@@ -40,7 +40,7 @@ namespace Tests.Game.Levels
             _game.Step();
         }
 
-        // Plays by the move until the level ends, at most the given seconds of game time.
+        // Plays by the move until the level ends, at most the given seconds of real time.
         private void PlayUntilComplete(TaptitudeGameScreen screen, Action<int> move, double seconds)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
