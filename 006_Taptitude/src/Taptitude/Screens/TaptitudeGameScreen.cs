@@ -289,6 +289,9 @@ namespace Taptitude.Screens
 		{
 			if (ZoomUI != null && ZoomUI.Parent != null)
 				ZoomUI.Parent.Children.Remove(ZoomUI);
+			// Touches go to the focused control: a closed menu's button must not keep it.
+			if (ZoomUI != null)
+				ZoomUI.HasFocus = false;
 
 			if (IsComplete && _resultsShown)
 			{
