@@ -149,7 +149,7 @@ namespace Tests.Game
             var screen = level.Create(Game.ScreenManager, level);
             Current.RequestExit(new ExitRequestEventArgs(new CountDownScreen(Game.ScreenManager, screen)));
             // The level loads on a background thread in real time; a tap leaves the count-down.
-            RunUntilReal(() => { Tap(new Vector2(240, 400)); return Current == screen; }, 30);
+            RunUntilReal(() => { if (Current != screen) Tap(new Vector2(240, 400)); return Current == screen; }, 30);
             Assert.True(Current == screen, id + " did not open: " + Current);
             return screen;
         }
