@@ -133,7 +133,8 @@ namespace Tests.Game
                 Game.DoGetDailyRewards();
                 Assert.True(_game.RunUntilReal(() => messages > 0 && rewards > 0, 10), "messages " + messages + ", rewards " + rewards);
                 Assert.Empty(Game.GameMessages.Messages);
-                Assert.True(Game.DailyRewards.ServerTime >= before.AddMinutes(-1), "server time " + Game.DailyRewards.ServerTime);
+                // The game reads the server's time as a UTC clock.
+                Assert.True(Math.Abs((Game.DailyRewards.ServerTime - before).TotalMinutes) < 5, "server time " + Game.DailyRewards.ServerTime);
                 Assert.Empty(Game.DailyRewards.GoldPrize);
                 Assert.True(Game.LastDailyRewardsCall >= before);
             }
