@@ -196,11 +196,14 @@ namespace Tests.Game
                 .Invoke(Xna, BindingFlags.DoNotWrapExceptions, null, new object[] { time }, null);
         }
 
+        /// <summary>
+        /// Closes the activity. The window is left to the end of the test process: tearing SDL down
+        /// under Xvfb can hang.
+        /// </summary>
         public void Dispose()
         {
             Call("OnPause");
             Call("OnDestroy");
-            Xna.Dispose();
         }
     }
 
