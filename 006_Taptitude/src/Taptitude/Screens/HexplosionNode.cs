@@ -146,7 +146,7 @@ namespace Taptitude.Screens
 						// Scale goes 0 to 3 while alpha falls as 1 - v squared, e.g. v 0.5 gives
 						// scale 1.5 and alpha 0.75.
 						var scaleInOut = new FloatFromToAnimation(ClockManager) { From = 0, To = 1, Duration = 1 * HexplosionScreen.DurationFactor, Apply = v => { text.Scale = new Vector2(v * 3); text.Color = tcolor * (float)(1 - (v * v)); }};
-						scaleInOut.Complete += (s, e) => Sprite.Parent.Children.Remove(text);
+						scaleInOut.Complete += (s, e) => text.Parent.Children.Remove(text);
 						scaleInOut.Start();
 					}
 				}

@@ -1,0 +1,183 @@
+using System;
+using System.Reflection;
+using Android.Views;
+using MiveNix.Screens;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Taptitude;
+using Taptitude.Screens;
+using Xunit;
+
+namespace Tests.Game.Levels
+{
+    /// <summary>Levels of the second group: each opened from the menu, played by touch to its end.</summary>
+    [Collection("game")]
+    public class Levels2Tests
+    {
+        private readonly StartedGame _game;
+        private readonly Random _random = new Random(2);
+        public Levels2Tests(StartedGame game) { _game = game; }
+
+        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
+        private void Finish(TaptitudeGameScreen screen, string id)
+        {
+            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
+            _game.Run(screen.FinishTransitionLength + 1);
+            // -1 is "no score yet"; every level of this group ranks higher scores first.
+            var high = _game.Game.GetHighScore(id);
+            // A score below zero (a net loss) is not kept.
+            Assert.True(screen.Score < 0 || high >= 0 && high >= screen.Score, id + " high " + high + " score " + screen.Score);
+            _game.EnsureMainMenu();
+        }
+
+        /// <summary>
+        /// Opens a level as StartedGame.OpenLevel does, but taps the count-down only while it is
+        /// current, so the level itself gets no stray tap (one would end Draw a Circle at once).
+        /// </summary>
+        private TaptitudeGameScreen Open(string id)
+        {
+            _game.EnsureMainMenu();
+            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
+            var screen = level.Create(_game.Game.ScreenManager, level);
+            _game.Current.RequestExit(new ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (_game.Current != screen && clock.Elapsed.TotalSeconds < 30)
+            {
+                if (_game.Current is CountDownScreen && !_game.Current.IsTransitioning)
+                    _game.Tap(new Vector2(240, 400));
+                _game.Step();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(_game.Current == screen, id + " did not open: " + _game.Current);
+            return screen;
+        }
+
+        /// <summary>Taps where the given function says until the level ends or the game time runs out.</summary>
+        private void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double seconds, double pause = 0.3)
+        {
+            for (double t = 0; t < seconds && !screen.IsComplete; t += pause + 0.1)
+            {
+                _game.Tap(where());
+                _game.Run(pause);
+            }
+        }
+
+        /// <summary>A finger pressed, moved through the points and lifted.</summary>
+        private void Drag(params Vector2[] points)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
+            _game.Step();
+            for (int i = 1; i < points.Length; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
+            _game.Step();
+            _game.Step();
+        }
+
+        private Vector2 Anywhere(int top = 150, int bottom = 760)
+        {
+            return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
+        }
+
+        private static T Field<T>(object screen, string name)
+        {
+            return (T)screen.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+        }
+
+        [Fact]
+        public void Joiners()
+        {
+            var screen = Open("joiners");
+            // Ninety seconds on the clock; drags across the board join what they can.
+            for (double t = 0; t < 100 && !screen.IsComplete; t += 1)
+            {
+                var from = Anywhere(250, 650);
+                Drag(from, from + new Vector2(30, 0), from + new Vector2(60, 0), from + new Vector2(60, 30));
+                _game.Run(0.9);
+            }
+            Finish(screen, "joiners");
+        }
+
+        [Fact]
+        public void BrickBreaker()
+        {
+            var screen = Open("brickbreaker");
+            // The paddle is kept at the left edge until the ball gets past it.
+            TapUntilComplete(screen, () => new Vector2(10, 700), 120);
+            Finish(screen, "brickbreaker");
+        }
+
+        [Fact]
+        public void MineSweeper()
+        {
+            var screen = Open("minesweeper");
+            TapUntilComplete(screen, () => Anywhere(), 120);
+            Finish(screen, "minesweeper");
+        }
+
+        [Fact]
+        public void VideoPoker()
+        {
+            var screen = Open("videopoker");
+            // The buttons along the bottom: Cash Out, Bet One, Bet Max, Deal/Draw.
+            var cashOut = new Vector2(75, 705);
+            var deal = new Vector2(405, 705);
+            _game.Tap(deal);
+            _game.Run(1);
+            _game.Tap(new Vector2(60, 400)); // hold the first card
+            _game.Tap(deal);
+            _game.Run(2);
+            _game.Tap(cashOut);
+            _game.Run(0.5);
+            Finish(screen, "videopoker");
+        }
+
+        [Fact]
+        public void DrawCircle()
+        {
+            var screen = Open("drawcircle");
+            _game.Run(1);
+            Assert.False(screen.IsComplete, "ended before any drawing");
+            var points = new Vector2[41];
+            for (int i = 0; i < points.Length; i++)
+            {
+                double a = i * Math.PI * 2 / (points.Length - 1);
+                points[i] = new Vector2(240 + 150 * (float)Math.Cos(a), 450 + 150 * (float)Math.Sin(a));
+            }
+            Drag(points);
+            _game.RunUntil(() => screen.IsComplete, 10);
+            Assert.True(screen.Score > 0, "a traced circle scores nothing");
+            Finish(screen, "drawcircle");
+        }
+
+        [Fact]
+        public void ShootingGallery()
+        {
+            var screen = Open("shootinggallery");
+            TapUntilComplete(screen, () => Anywhere(), 120);
+            Finish(screen, "shootinggallery");
+        }
+
+        [Fact]
+        public void Hexplosion()
+        {
+            var screen = Open("hexplosion");
+            _game.Run(1);
+            // Taps on nodes short of bursting spend the taps without chains giving any back.
+            var nodes = Field<HexplosionNode[,]>(screen, "_nodes");
+            for (int i = 0; i < 40 && !screen.IsComplete; i++)
+            {
+                HexplosionNode pick = null;
+                foreach (var node in nodes)
+                    if (node.Health > 0 && node.Health < 3)
+                        pick = node;
+                _game.Tap(pick.Position);
+                _game.Run(1);
+            }
+            Finish(screen, "hexplosion");
+        }
+    }
+}
