@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using Android.Views;
+using MiveNix.Layout;
 using MiveNix.Screens;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -80,6 +81,16 @@ namespace Tests.Game.Levels
         private Vector2 Anywhere(int top = 150, int bottom = 760)
         {
             return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
+        }
+
+        /// <summary>The texts of the current ZoomUI's buttons, for failure messages.</summary>
+        private string Buttons()
+        {
+            var screen = _game.Current as ZoomUIScreen;
+            var texts = new System.Collections.Generic.List<string>();
+            if (screen != null)
+                StartedGame.Find<ButtonBase>(screen.ZoomUI, b => { texts.Add(b.Text); return false; });
+            return string.Join("|", texts);
         }
 
         private static T Field<T>(object screen, string name)
@@ -178,6 +189,106 @@ namespace Tests.Game.Levels
                 _game.Run(1);
             }
             Finish(screen, "hexplosion");
+        }
+    
+        [Fact]
+        public void ParticleShooter()
+        {
+            var screen = Open("particleshooter");
+            _game.RunUntil(() => _game.Button("Enter Sector 1-1") != null, 10);
+            _game.Run(1);
+            _game.TapButton("Enter Sector 1-1");
+            // The ship is left where it is until the enemies wreck it.
+            _game.RunUntil(() => _game.Button("End Game") != null || screen.IsComplete, 180);
+            Assert.True(_game.Button("End Game") != null, "no continue menu: " + Buttons());
+            _game.Run(1);
+            _game.TapButton("End Game");
+            _game.RunUntil(() => screen.IsComplete, 5);
+            Finish(screen, "particleshooter");
+        }
+
+        [Fact]
+        public void Dojomon()
+        {
+            var screen = Open("dojomon");
+            for (int i = 0; i < 10; i++)
+            {
+                _game.Run(1);
+                System.IO.File.AppendAllText("/tmp/lv2_dm.txt", i + " " + _game.Current + " " + Buttons() + "\n");
+            }
+            Finish(screen, "dojomon");
+        }
+
+        [Fact]
+        public void VelraRia()
+        {
+            var screen = Open("velraria");
+            _game.Run(3);
+            // The menu button above the play area, the Quit row of the menu, then Okay.
+            _game.Tap(new Vector2(88, 142));
+            _game.Run(1);
+            _game.Tap(new Vector2(240, 296));
+            _game.Run(1);
+            _game.Tap(new Vector2(144, 430));
+            _game.RunUntil(() => screen.IsComplete, 10);
+            Finish(screen, "velraria");
+        }
+    
+        [Fact]
+        public void BallyBounce()
+        {
+            var screen = Open("ballybounce");
+            // A finger held at the right end of the tilt slider drives the ball sideways off its platforms.
+            TouchScreen.Touch(0, TouchLocationState.Pressed, new Vector2(470, 780));
+            _game.Step();
+            for (double t = 0; t < 90 && !screen.IsComplete; t += 1 / 30.0)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, new Vector2(478, 780));
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, new Vector2(478, 780));
+            _game.Step();
+            Finish(screen, "ballybounce");
+        }
+
+        [Fact]
+        public void BallyNinja()
+        {
+            var screen = Open("ballyninja");
+            // A few jumps, then the ball is left behind by the climbing view.
+            for (int i = 0; i < 3; i++)
+            {
+                _game.Tap(new Vector2(240, 400));
+                _game.Run(0.5);
+            }
+            _game.RunUntil(() => screen.IsComplete, 90);
+            Finish(screen, "ballyninja");
+        }
+
+        [Fact]
+        public void BallyMadness()
+        {
+            var screen = Open("ballymadness");
+            // Ten balls shot with the shoot button as aimed, then "End Game" on the continue menu.
+            for (int i = 0; i < 80 && !screen.IsComplete; i++)
+            {
+                if (_game.Button("End Game") != null)
+                    _game.TapButton("End Game");
+                else
+                    _game.Tap(Field<MiveNix.Graphics.Sprite>(screen, "_shootButton").Position);
+                _game.Run(3);
+            }
+            _game.RunUntil(() => screen.IsComplete, 10);
+            Finish(screen, "ballymadness");
+        }
+
+        [Fact]
+        public void BubblePopple()
+        {
+            var screen = Open("bubblepopple");
+            // Every bubble shot the same way stacks up until the pile reaches the bottom.
+            TapUntilComplete(screen, () => new Vector2(40, 300), 150, 0.7);
+            Finish(screen, "bubblepopple");
         }
     }
 }

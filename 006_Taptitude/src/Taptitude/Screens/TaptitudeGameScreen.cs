@@ -339,6 +339,11 @@ namespace Taptitude.Screens
 		{
 			base.OnPausedUpdate(time);
 
+			// The screen's clocks stand still while paused: a menu's slide is ended at once, so its
+			// pages take touches.
+			if (ZoomUI != null && ZoomUI.Parent != null)
+				ZoomUI.FinishHorizontalScrollAnimation();
+
 			if (_wasPausedByTutorial)
 			{
 				var tutorials = ServiceCache<TutorialService>.Get(TaptitudeGame);
