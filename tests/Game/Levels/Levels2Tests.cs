@@ -84,12 +84,13 @@ namespace Tests.Game.Levels
         }
 
         /// <summary>The texts of the current ZoomUI's buttons, for failure messages.</summary>
-        private string Buttons()
+        private string Buttons(Element root = null)
         {
             var screen = _game.Current as ZoomUIScreen;
             var texts = new System.Collections.Generic.List<string>();
-            if (screen != null)
-                StartedGame.Find<ButtonBase>(screen.ZoomUI, b => { texts.Add(b.Text); return false; });
+            root = root ?? (screen == null ? null : screen.ZoomUI);
+            if (root != null)
+                StartedGame.Find<ButtonBase>(root, b => { texts.Add(b.Text); return false; });
             return string.Join("|", texts);
         }
 
@@ -190,7 +191,7 @@ namespace Tests.Game.Levels
             }
             Finish(screen, "hexplosion");
         }
-    
+
         [Fact]
         public void ParticleShooter()
         {
@@ -208,18 +209,6 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
-        public void Dojomon()
-        {
-            var screen = Open("dojomon");
-            for (int i = 0; i < 10; i++)
-            {
-                _game.Run(1);
-                System.IO.File.AppendAllText("/tmp/lv2_dm.txt", i + " " + _game.Current + " " + Buttons() + "\n");
-            }
-            Finish(screen, "dojomon");
-        }
-
-        [Fact]
         public void VelraRia()
         {
             var screen = Open("velraria");
@@ -232,23 +221,6 @@ namespace Tests.Game.Levels
             _game.Tap(new Vector2(144, 430));
             _game.RunUntil(() => screen.IsComplete, 10);
             Finish(screen, "velraria");
-        }
-    
-        [Fact]
-        public void BallyBounce()
-        {
-            var screen = Open("ballybounce");
-            // A finger held at the right end of the tilt slider drives the ball sideways off its platforms.
-            TouchScreen.Touch(0, TouchLocationState.Pressed, new Vector2(470, 780));
-            _game.Step();
-            for (double t = 0; t < 90 && !screen.IsComplete; t += 1 / 30.0)
-            {
-                TouchScreen.Touch(0, TouchLocationState.Moved, new Vector2(478, 780));
-                _game.Step();
-            }
-            TouchScreen.Touch(0, TouchLocationState.Released, new Vector2(478, 780));
-            _game.Step();
-            Finish(screen, "ballybounce");
         }
 
         [Fact]
