@@ -345,6 +345,11 @@ namespace Taptitude.Screens
 			if (ZoomUI != null)
 				ZoomUI.FinishHorizontalScrollAnimation();
 
+			// The screen's clocks stand still while paused: a menu's slide is ended at once, so its
+			// pages take touches.
+			if (ZoomUI != null && ZoomUI.Parent != null)
+				ZoomUI.FinishHorizontalScrollAnimation();
+
 			if (_wasPausedByTutorial)
 			{
 				var tutorials = ServiceCache<TutorialService>.Get(TaptitudeGame);
