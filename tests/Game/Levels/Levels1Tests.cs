@@ -87,6 +87,36 @@ namespace Tests.Game.Levels
             return points;
         }
 
+        /// <summary>A finger held at a position until the level ends or the game time runs out.</summary>
+        private void HoldUntilComplete(TaptitudeGameScreen screen, Vector2 position, double seconds)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, position);
+            _game.Step();
+            for (double t = 0; t < seconds && !screen.IsComplete; t += 0.5)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, position);
+                _game.Run(0.5);
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, position);
+            _game.Step();
+        }
+
+        /// <summary>Taps a button of the level's own menu.</summary>
+        private void TapInLevel(TaptitudeGameScreen screen, string text)
+        {
+            var button = screen.ZoomUI == null ? null : StartedGame.Find<MiveNix.Layout.ButtonBase>(screen.ZoomUI, b => b.Text == text);
+            Assert.True(button != null, "no button " + text + " in " + screen.LevelDescriptor.ID);
+            _game.Tap(_game.ScreenPosition(button));
+        }
+
+        /// <summary>Taps the back arrow of the level's menu (the upgrades page goes back to the pause page).</summary>
+        private void TapBack(TaptitudeGameScreen screen)
+        {
+            // A press near the menu's top-left corner is its back button.
+            var corner = screen.ZoomUI.LayoutOffset + new Vector2(20, 20);
+            _game.Tap(Vector2.Transform(corner, _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
+        }
+
         private Vector2 Anywhere(int top = 150, int bottom = 760)
         {
             return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
@@ -115,6 +145,33 @@ namespace Tests.Game.Levels
             _game.RunUntil(() => screen.IsComplete, 10);
             Assert.True(screen.Score > 0, "a traced square scores nothing");
             Finish(screen, "drawsquare");
+        }
+    
+        [Fact]
+        public void MoonMiner()
+        {
+            var screen = Open("moonminer");
+            // Held below and to the left of the spaceman: he walks and digs away from the ship,
+            // where his air runs out (60 s) and then his health.
+            HoldUntilComplete(screen, new Vector2(60, 720), 100);
+            Finish(screen, "moonminer");
+        }
+    
+        [Fact]
+        public void ShapeNinja()
+        {
+            var screen = Open("shapeninja");
+            // Taps slice what they touch, and sooner or later a bomb, which ends the level.
+            TapUntilComplete(screen, () => Anywhere(), 120);
+            Finish(screen, "shapeninja");
+        }
+
+        [Fact]
+        public void Elematch()
+        {
+            var screen = Open("elematch");
+            TapUntilComplete(screen, () => Anywhere(), 120);
+            Finish(screen, "elematch");
         }
     }
 }
