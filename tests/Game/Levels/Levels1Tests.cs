@@ -173,5 +173,39 @@ namespace Tests.Game.Levels
             TapUntilComplete(screen, () => Anywhere(), 120);
             Finish(screen, "elematch");
         }
+    
+        [Fact]
+        public void CoinMiner()
+        {
+            var screen = Open("coinminer");
+            // Taps dig where they land until the clock runs out (clear of the hud at the bottom left).
+            TapUntilComplete(screen, () => Anywhere(300, 700), 150);
+            Finish(screen, "coinminer");
+        }
+
+        [Fact]
+        public void FishFeeder()
+        {
+            var screen = Open("fishfeeder");
+            // Taps drop food into the tank for the sixty seconds of the session.
+            TapUntilComplete(screen, () => Anywhere(200, 700), 90, 1);
+            Finish(screen, "fishfeeder");
+        }
+
+        [Fact]
+        public void BubbleBooyah()
+        {
+            var screen = Open("bubblebooyah");
+            TapUntilComplete(screen, () => Anywhere(), 200);
+            Finish(screen, "bubblebooyah");
+        }
+
+        [Fact]
+        public void Mahjong()
+        {
+            var screen = Open("mahjong");
+            TapUntilComplete(screen, () => Anywhere(), 120);
+            Finish(screen, "mahjong");
+        }
     }
 }
