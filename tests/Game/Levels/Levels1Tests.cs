@@ -203,8 +203,27 @@ namespace Tests.Game.Levels
         [Fact]
         public void Mahjong()
         {
-            var screen = Open("mahjong");
-            TapUntilComplete(screen, () => Anywhere(), 120);
+            var screen = (MahjongScreen)Open("mahjong");
+            // Pairs of free tiles with the same face, each tapped in turn, until the board is
+            // cleared or no moves are left.
+            for (int i = 0; i < 80 && !screen.IsComplete; i++)
+            {
+                var free = new System.Collections.Generic.List<MahjongNode>();
+                foreach (var structure in screen._structures)
+                    foreach (var node in structure.MahjongNodes)
+                        if (node.Card != null && !structure.RemovedNodes.ContainsKey(node.Id) && node.IsRemovable())
+                            free.Add(node);
+                var pair = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.GroupBy(free, n => n.Card.Tag), g => System.Linq.Enumerable.Count(g) > 1);
+                if (pair == null)
+                {
+                    _game.Run(1);
+                    continue;
+                }
+                foreach (var node in System.Linq.Enumerable.Take(pair, 2))
+                    _game.Tap(Vector2.Transform(node.Card.Position, _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
+                _game.Run(0.3);
+            }
+            _game.RunUntil(() => screen.IsComplete, 5);
             Finish(screen, "mahjong");
         }
     }
