@@ -117,6 +117,18 @@ namespace Tests.Game.Levels
             _game.Tap(Vector2.Transform(corner, _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
         }
 
+        /// <summary>A point near the sprite's position where a hit test finds that sprite.</summary>
+        private static Vector2 Spot(MiveNix.Graphics.Sprite root, MiveNix.Graphics.Sprite sprite)
+        {
+            var at = Vector2.Transform(Vector2.Zero, sprite.GetTransformToRoot());
+            for (int r = 0; r < 40; r += 2)
+                for (int dx = -r; dx <= r; dx += 2)
+                    for (int dy = -r; dy <= r; dy += 2)
+                        if (root.HitTestPoint(at + new Vector2(dx, dy)) == sprite)
+                            return at + new Vector2(dx, dy);
+            return at;
+        }
+
         private Vector2 Anywhere(int top = 150, int bottom = 760)
         {
             return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
@@ -225,6 +237,31 @@ namespace Tests.Game.Levels
             }
             _game.RunUntil(() => screen.IsComplete, 5);
             Finish(screen, "mahjong");
+        }
+    
+        [Fact]
+        public void MemoryMatch()
+        {
+            var screen = Open("memorymatch");
+            // A player with a perfect memory: each card, then the one with the same face.
+            // The cards fly in first.
+            Assert.True(_game.RunUntil(() => Field<bool>(screen, "_started"), 10), "the cards never came in");
+            var cards = Field<Taptitude.Sprites.MemoryMatchCard[]>(screen, "_cards");
+            var matrix = _game.Game.ScreenManager.DrawingContext.ViewportMatrix;
+            var root = Field<MiveNix.Screens.ScreenLayer>(screen, "_cardLayer").SpriteManager.Root;
+            foreach (var card in cards)
+            {
+                if (!card.IsFacingDown)
+                    continue;
+                var partner = Array.Find(cards, c => c != card && c.Tag.Equals(card.Tag));
+                _game.Tap(Vector2.Transform(Spot(root, card), matrix));
+                _game.Run(0.5);
+                _game.Tap(Vector2.Transform(Spot(root, partner), matrix));
+                // Matched cards burst over their neighbours for a while.
+                _game.Run(2.5);
+            }
+            _game.RunUntil(() => screen.IsComplete, 5);
+            Finish(screen, "memorymatch");
         }
     }
 }
