@@ -191,7 +191,15 @@ namespace Tests.Game.Levels
         {
             var screen = Open("coinminer");
             // Taps dig where they land until the clock runs out (clear of the hud at the bottom left).
-            TapUntilComplete(screen, () => Anywhere(300, 700), 150);
+            for (double t = 0; t < 150 && !screen.IsComplete; t += 0.4)
+            {
+                if (screen.IsPaused && screen.ZoomUI != null)
+                    TapBack(screen);
+                else
+                    _game.Tap(Anywhere(300, 700));
+                _game.Run(0.3);
+            }
+
             Finish(screen, "coinminer");
         }
 
