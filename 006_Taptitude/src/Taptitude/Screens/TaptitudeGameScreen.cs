@@ -341,10 +341,6 @@ namespace Taptitude.Screens
 		protected override void OnPausedUpdate(GameEngineTime time)
 		{
 			base.OnPausedUpdate(time);
-			// The level's clock stands still while paused, so a menu's page slide is finished at once.
-			if (ZoomUI != null)
-				ZoomUI.FinishHorizontalScrollAnimation();
-
 			// The screen's clocks stand still while paused: a menu's slide is ended at once, so its
 			// pages take touches.
 			if (ZoomUI != null && ZoomUI.Parent != null)
