@@ -34,7 +34,7 @@ namespace MiveNix.Input {
 			// Only these gesture types are reported; others never show up in Gestures.
 			Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnabledGestures = GestureType.VerticalDrag |
 				GestureType.HorizontalDrag | GestureType.Tap | GestureType.Hold |
-				GestureType.DoubleTap | GestureType.DragComplete;
+				GestureType.DoubleTap | GestureType.DragComplete | GestureType.Flick;
 
 
 			// States are read once here so they are valid before the first Update.

@@ -61,6 +61,24 @@ namespace Tests.Game.Levels
             _game.Step();
         }
 
+        // The touch panel times its touches by the game's clock, which MonoGame's own loop sets
+        // after each update; the stepped loop calls Update directly, so a flick sets it here.
+        private static readonly PropertyInfo TouchClock = typeof(TouchPanel).Assembly
+            .GetType("Microsoft.Xna.Framework.Input.Touch.TouchPanelState")
+            .GetProperty("CurrentTimestamp", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+
+        // A finger swept from one point to another in a tenth of a second of game time.
+        private void Flick(Vector2 from, Vector2 to, int steps = 3)
+        {
+            for (int i = 0; i <= steps + 1; i++)
+            {
+                TouchClock.SetValue(null, (TimeSpan)TouchClock.GetValue(null) + TimeSpan.FromSeconds(1 / 30.0));
+                var state = i == 0 ? TouchLocationState.Pressed : i <= steps ? TouchLocationState.Moved : TouchLocationState.Released;
+                TouchScreen.Touch(0, state, Window(Vector2.Lerp(from, to, Math.Min(i, steps) / (float)steps)));
+                _game.Step();
+            }
+        }
+
         // The level ended: after the finish transition its score is the stored high score; then
         // back to the main menu.
         private void AssertEndsAndKeepsScore(TaptitudeGameScreen screen, string id)
@@ -264,6 +282,30 @@ namespace Tests.Game.Levels
             Assert.True(screen.IsComplete, "states: " + log);
             Assert.True(played && screen.Score > 0, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "wordup");
+        }
+
+        [Fact]
+        public void HyperHoops()
+        {
+            var screen = _game.OpenLevel("hyperhoops");
+            var balls = Field<IList>(screen, "_balls");
+            int throws = 0;
+            // Each ball resting on the floor is flicked straight up the screen until the buzzer.
+            _game.RunUntil(() =>
+            {
+                var ball = balls.Cast<Taptitude.Screens.Games.HyperHoops.BBall>().FirstOrDefault(b => b.Position.Z < 100);
+                if (ball != null && !screen.IsComplete)
+                {
+                    var from = ball.Ball.Position;
+                    Flick(from, from - new Vector2(0, 200));
+                    throws++;
+                    _game.Run(0.5);
+                }
+                return screen.IsComplete;
+            }, 80);
+            Assert.True(throws > 5, "throws " + throws);
+            Assert.True(screen.Score > 0, "no basket in " + throws + " throws");
+            AssertEndsAndKeepsScore(screen, "hyperhoops");
         }
     }
 }
