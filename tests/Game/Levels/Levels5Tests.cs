@@ -79,6 +79,32 @@ namespace Tests.Game.Levels
             }
         }
 
+        // The phone held at a tilt: the accelerometer's reading handed to the host's device as the
+        // sensor hands it, for gravity (x, y) as the games read it (x right, y up, in g). The
+        // stand-in sensor's own readings (lying flat) are stopped first.
+        private void Tilt(float x, float y)
+        {
+            var device = (TaptitudeAndroidHost.AndroidAccelerometerDevice)MiveNix.Util.ServiceCache<MiveNix.Input.IInputManager>.Get(_game.Game).Accelerometer;
+            Field<Microsoft.Devices.Sensors.Accelerometer>(device, "_accelerometer").Stop();
+            var length = Math.Min(1f, new Vector2(x, y).Length());
+            var g = new Vector3(new Vector2(x, y) * (length == 0 ? 0 : Math.Min(1f, length) / new Vector2(x, y).Length()), 0);
+            g.Z = -(float)Math.Sqrt(Math.Max(0, 1 - g.X * g.X - g.Y * g.Y));
+            object reading = new Microsoft.Devices.Sensors.AccelerometerReading();
+            typeof(Microsoft.Devices.Sensors.AccelerometerReading).GetProperty("Acceleration").SetValue(reading, -g * 9.80665f);
+            device.OnCurrentValueChanged(null, new Microsoft.Devices.Sensors.SensorReadingEventArgs<Microsoft.Devices.Sensors.AccelerometerReading> { SensorReading = (Microsoft.Devices.Sensors.AccelerometerReading)reading });
+        }
+
+        // Tilts a rush level so its first balls roll toward a point (world units, y down), braking
+        // on the way; the level's gravity is the tilt times 90.
+        private void SteerRush(TaptitudeGameScreen screen, Vector2 target)
+        {
+            var ball = Field<IList>(screen, "_circleEntities").Cast<Taptitude.Entities.TaptitudeCirclePhysicsEntity>().FirstOrDefault();
+            if (ball == null)
+                return;
+            var accel = (target - ball.Position) * 30 - ball.Body.GetLinearVelocity() * 8;
+            Tilt(accel.X / 90, -accel.Y / 90);
+        }
+
         // The level ended: after the finish transition its score is the stored high score; then
         // back to the main menu.
         private void AssertEndsAndKeepsScore(TaptitudeGameScreen screen, string id)
@@ -306,6 +332,108 @@ namespace Tests.Game.Levels
             Assert.True(throws > 5, "throws " + throws);
             Assert.True(screen.Score > 0, "no basket in " + throws + " throws");
             AssertEndsAndKeepsScore(screen, "hyperhoops");
+        }
+
+        [Fact]
+        public void DodgeBall()
+        {
+            var screen = _game.OpenLevel("dodgeball");
+            var roller = ((DodgeBallScreen)screen).RollerSprite;
+            // The phone tilted round in a circle until a ball hits.
+            double angle = 0;
+            bool moved = false;
+            _game.RunUntil(() =>
+            {
+                angle += 0.05;
+                Tilt(0.3f * (float)Math.Cos(angle), 0.3f * (float)Math.Sin(angle));
+                moved |= (roller.Position - new Vector2(240, 400)).Length() > 100;
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(moved, "the ball did not follow the tilt");
+            AssertEndsAndKeepsScore(screen, "dodgeball");
+        }
+
+        [Fact]
+        public void LineDodge()
+        {
+            var screen = (DodgeBallScreen)_game.OpenLevel("linedodge");
+            // The ball is tilted over the gap of the lowest line rising, for five lines; then held
+            // at the left edge.
+            _game.RunUntil(() =>
+            {
+                var lines = screen.CircleSprites.GroupBy(c => (int)c.Tag).OrderBy(l => l.Key).ToList();
+                if (screen.Score < 5 && lines.Count > 0)
+                {
+                    var taken = lines[0].Select(c => (int)Math.Round((c.Position.X - 20) / 40)).ToList();
+                    var holes = Enumerable.Range(0, 12).Where(i => !taken.Contains(i)).ToList();
+                    float x = 20 + 40 * (float)holes.Average();
+                    Tilt((x - 240) / 480, 0);
+                }
+                else
+                    Tilt(-0.5f, 0);
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.Score >= 5, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "linedodge");
+        }
+
+        [Fact]
+        public void LapRush()
+        {
+            var screen = _game.OpenLevel("laprush");
+            var waypoints = Field<IList>(screen, "_waypoints").Cast<TaptitudeCircleSprite>().ToList();
+            // Five laps: the ball is tilted toward each waypoint in turn.
+            _game.RunUntil(() =>
+            {
+                SteerRush(screen, waypoints[Field<int>(screen, "_curWayPoint")].Position);
+                return screen.IsComplete;
+            }, 120);
+            Assert.True(screen.IsComplete, "laps " + Field<int>(screen, "_lapsComplete"));
+            Assert.True(screen.Score > 0);
+            AssertEndsAndKeepsScore(screen, "laprush");
+        }
+
+        [Fact]
+        public void MadRush()
+        {
+            var screen = _game.OpenLevel("madrush");
+            // The balls are tilted toward each sensor for twelve seconds, then the phone lies flat.
+            double t = 0;
+            _game.RunUntil(() =>
+            {
+                var sensor = Field<TaptitudeCircleSprite>(screen, "_sensorCircle");
+                t += 1 / 30.0;
+                if (sensor != null && t < 12)
+                {
+                    var toward = sensor.Position - new Vector2(3.75f, 6.25f);
+                    Tilt(toward.X / 4, -toward.Y / 4);
+                }
+                else
+                    Tilt(0, 0);
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "madrush");
+        }
+
+        [Fact]
+        public void SplitRush()
+        {
+            var screen = _game.OpenLevel("splitrush");
+            // The first ball is steered onto each sensor for twelve seconds, then the phone lies flat.
+            double t = 0;
+            _game.RunUntil(() =>
+            {
+                var sensor = Field<TaptitudeCircleSprite>(screen, "_sensorCircle");
+                t += 1 / 30.0;
+                if (sensor != null && t < 12)
+                    SteerRush(screen, sensor.Position);
+                else
+                    Tilt(0, 0);
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "splitrush");
         }
     }
 }
