@@ -67,14 +67,14 @@ namespace Tests.Game.Levels
             .GetType("Microsoft.Xna.Framework.Input.Touch.TouchPanelState")
             .GetProperty("CurrentTimestamp", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
 
-        // A finger swept from one point to another in a tenth of a second of game time.
-        private void Flick(Vector2 from, Vector2 to, int steps = 3)
+        // A finger swept from a point at a steady speed (pixels a second) for a few frames.
+        private void Flick(Vector2 from, Vector2 velocity, int frames = 8)
         {
-            for (int i = 0; i <= steps + 1; i++)
+            for (int i = 0; i <= frames; i++)
             {
                 TouchClock.SetValue(null, (TimeSpan)TouchClock.GetValue(null) + TimeSpan.FromSeconds(1 / 30.0));
-                var state = i == 0 ? TouchLocationState.Pressed : i <= steps ? TouchLocationState.Moved : TouchLocationState.Released;
-                TouchScreen.Touch(0, state, Window(Vector2.Lerp(from, to, Math.Min(i, steps) / (float)steps)));
+                var state = i == 0 ? TouchLocationState.Pressed : i < frames ? TouchLocationState.Moved : TouchLocationState.Released;
+                TouchScreen.Touch(0, state, Window(from + velocity * (i / 30f)));
                 _game.Step();
             }
         }
@@ -316,21 +316,23 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("hyperhoops");
             var balls = Field<IList>(screen, "_balls");
             int throws = 0;
-            // Each ball resting on the floor is flicked straight up the screen until the buzzer.
+            // Twelve throws: a ball resting on the floor is flicked up the screen at 3600 pixels a
+            // second, leaning toward the middle by as much as the throw leans away from it, so it
+            // flies straight at the hoop. Then the clock runs out.
             _game.RunUntil(() =>
             {
                 var ball = balls.Cast<Taptitude.Screens.Games.HyperHoops.BBall>().FirstOrDefault(b => b.Position.Z < 100);
-                if (ball != null && !screen.IsComplete)
+                if (ball != null && throws < 12)
                 {
-                    var from = ball.Ball.Position;
-                    Flick(from, from - new Vector2(0, 200));
+                    float lean = (240 - ball.Position.X) / 960f;
+                    Flick(ball.Ball.Position, new Vector2(lean, -(float)Math.Sqrt(1 - lean * lean)) * 3600);
                     throws++;
                     _game.Run(0.5);
                 }
-                return screen.IsComplete;
-            }, 80);
-            Assert.True(throws > 5, "throws " + throws);
-            Assert.True(screen.Score > 0, "no basket in " + throws + " throws");
+                return throws == 12;
+            }, 60);
+            Assert.True(_game.RunUntil(() => screen.IsComplete, 120), "hyper hoops did not end");
+            Assert.True(screen.Score >= 3, screen.Score + " baskets in " + throws + " throws");
             AssertEndsAndKeepsScore(screen, "hyperhoops");
         }
 
