@@ -258,18 +258,51 @@ namespace Tests.Game.Levels
         public void SwapMatch()
         {
             var screen = _game.OpenLevel("swapmatch");
+            var blocks = Field<System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<TaptitudeRectangleSprite>>>(screen, "_blocks");
             var random = new Random(5);
-            // A minute of swipes between neighbouring blocks of the board (80-pixel blocks, rows from y 160).
+            // A minute of swipes: a swap that lines up three of a colour where the board has one,
+            // else a swipe between random neighbours.
             _game.RunUntil(() =>
             {
-                var from = new Vector2(40 + 80 * random.Next(6), 200 + 80 * random.Next(8));
-                var step = random.Next(2) == 0 ? new Vector2(random.Next(2) * 2 - 1, 0) : new Vector2(0, random.Next(2) * 2 - 1);
-                Drag(from, from + step * 60, 3);
-                _game.Run(0.4);
+                var move = FindSwapMatch(blocks);
+                var from = move?.Item1 ?? new Vector2(40 + 80 * random.Next(6), 200 + 80 * random.Next(8));
+                var to = move?.Item2 ?? from + new Vector2(random.Next(2) * 2 - 1, 0) * 60;
+                Drag(from, Vector2.Lerp(from, to, 0.75f), 3);
+                _game.Run(1);
                 return screen.IsComplete;
             }, 70);
             Assert.True(screen.Score > 0, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "swapmatch");
+        }
+
+        // A swap of two neighbouring blocks of Swap Match that makes a run of three, as the
+        // positions of the two blocks, or null.
+        private static Tuple<Vector2, Vector2> FindSwapMatch(System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<TaptitudeRectangleSprite>> blocks)
+        {
+            int w = blocks.Count, h = blocks.Values.Min(c => c.Count);
+            Func<int, int, Color> at = (x, y) => blocks[x][y].Color;
+            for (int x = 0; x < w; x++)
+                for (int y = 0; y < h; y++)
+                    foreach (var (dx, dy) in new[] { (1, 0), (0, 1) })
+                    {
+                        int x2 = x + dx, y2 = y + dy;
+                        if (x2 >= w || y2 >= h)
+                            continue;
+                        Func<int, int, Color> swapped = (i, j) => i == x && j == y ? at(x2, y2) : i == x2 && j == y2 ? at(x, y) : at(i, j);
+                        Func<int, int, bool> run = (i, j) =>
+                        {
+                            var c = swapped(i, j);
+                            int left = 0, right = 0, up = 0, down = 0;
+                            while (i - left - 1 >= 0 && swapped(i - left - 1, j) == c) left++;
+                            while (i + right + 1 < w && swapped(i + right + 1, j) == c) right++;
+                            while (j - up - 1 >= 0 && swapped(i, j - up - 1) == c) up++;
+                            while (j + down + 1 < h && swapped(i, j + down + 1) == c) down++;
+                            return left + right >= 2 || up + down >= 2;
+                        };
+                        if (run(x, y) || run(x2, y2))
+                            return Tuple.Create(blocks[x][y].Position, blocks[x2][y2].Position);
+                    }
+            return null;
         }
 
         [Fact]
