@@ -61,6 +61,50 @@ namespace Tests.Game.Levels
             _game.Step();
         }
 
+        // The touch panel times its touches by the game's clock, which MonoGame's own loop sets
+        // after each update; the stepped loop calls Update directly, so a flick sets it here.
+        private static readonly PropertyInfo TouchClock = typeof(TouchPanel).Assembly
+            .GetType("Microsoft.Xna.Framework.Input.Touch.TouchPanelState")
+            .GetProperty("CurrentTimestamp", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+
+        // A finger swept from a point at a steady speed (pixels a second) for a few frames.
+        private void Flick(Vector2 from, Vector2 velocity, int frames = 8)
+        {
+            for (int i = 0; i <= frames; i++)
+            {
+                TouchClock.SetValue(null, (TimeSpan)TouchClock.GetValue(null) + TimeSpan.FromSeconds(1 / 30.0));
+                var state = i == 0 ? TouchLocationState.Pressed : i < frames ? TouchLocationState.Moved : TouchLocationState.Released;
+                TouchScreen.Touch(0, state, Window(from + velocity * (i / 30f)));
+                _game.Step();
+            }
+        }
+
+        // The phone held at a tilt: the accelerometer's reading handed to the host's device as the
+        // sensor hands it, for gravity (x, y) as the games read it (x right, y up, in g). The
+        // stand-in sensor's own readings (lying flat) are stopped first.
+        private void Tilt(float x, float y)
+        {
+            var device = (TaptitudeAndroidHost.AndroidAccelerometerDevice)MiveNix.Util.ServiceCache<MiveNix.Input.IInputManager>.Get(_game.Game).Accelerometer;
+            Field<Microsoft.Devices.Sensors.Accelerometer>(device, "_accelerometer").Stop();
+            var length = Math.Min(1f, new Vector2(x, y).Length());
+            var g = new Vector3(new Vector2(x, y) * (length == 0 ? 0 : Math.Min(1f, length) / new Vector2(x, y).Length()), 0);
+            g.Z = -(float)Math.Sqrt(Math.Max(0, 1 - g.X * g.X - g.Y * g.Y));
+            object reading = new Microsoft.Devices.Sensors.AccelerometerReading();
+            typeof(Microsoft.Devices.Sensors.AccelerometerReading).GetProperty("Acceleration").SetValue(reading, -g * 9.80665f);
+            device.OnCurrentValueChanged(null, new Microsoft.Devices.Sensors.SensorReadingEventArgs<Microsoft.Devices.Sensors.AccelerometerReading> { SensorReading = (Microsoft.Devices.Sensors.AccelerometerReading)reading });
+        }
+
+        // Tilts a rush level so its first balls roll toward a point (world units, y down), braking
+        // on the way; the level's gravity is the tilt times 90.
+        private void SteerRush(TaptitudeGameScreen screen, Vector2 target)
+        {
+            var ball = Field<IList>(screen, "_circleEntities").Cast<Taptitude.Entities.TaptitudeCirclePhysicsEntity>().FirstOrDefault();
+            if (ball == null)
+                return;
+            var accel = (target - ball.Position) * 30 - ball.Body.GetLinearVelocity() * 8;
+            Tilt(accel.X / 90, -accel.Y / 90);
+        }
+
         // The level ended: after the finish transition its score is the stored high score; then
         // back to the main menu.
         private void AssertEndsAndKeepsScore(TaptitudeGameScreen screen, string id)
@@ -214,18 +258,51 @@ namespace Tests.Game.Levels
         public void SwapMatch()
         {
             var screen = _game.OpenLevel("swapmatch");
+            var blocks = Field<System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<TaptitudeRectangleSprite>>>(screen, "_blocks");
             var random = new Random(5);
-            // A minute of swipes between neighbouring blocks of the board (80-pixel blocks, rows from y 160).
+            // A minute of swipes: a swap that lines up three of a colour where the board has one,
+            // else a swipe between random neighbours.
             _game.RunUntil(() =>
             {
-                var from = new Vector2(40 + 80 * random.Next(6), 200 + 80 * random.Next(8));
-                var step = random.Next(2) == 0 ? new Vector2(random.Next(2) * 2 - 1, 0) : new Vector2(0, random.Next(2) * 2 - 1);
-                Drag(from, from + step * 60, 3);
-                _game.Run(0.4);
+                var move = FindSwapMatch(blocks);
+                var from = move?.Item1 ?? new Vector2(40 + 80 * random.Next(6), 200 + 80 * random.Next(8));
+                var to = move?.Item2 ?? from + new Vector2(random.Next(2) * 2 - 1, 0) * 60;
+                Drag(from, Vector2.Lerp(from, to, 0.75f), 3);
+                _game.Run(1);
                 return screen.IsComplete;
             }, 70);
             Assert.True(screen.Score > 0, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "swapmatch");
+        }
+
+        // A swap of two neighbouring blocks of Swap Match that makes a run of three, as the
+        // positions of the two blocks, or null.
+        private static Tuple<Vector2, Vector2> FindSwapMatch(System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<TaptitudeRectangleSprite>> blocks)
+        {
+            int w = blocks.Count, h = blocks.Values.Min(c => c.Count);
+            Func<int, int, Color> at = (x, y) => blocks[x][y].Color;
+            for (int x = 0; x < w; x++)
+                for (int y = 0; y < h; y++)
+                    foreach (var (dx, dy) in new[] { (1, 0), (0, 1) })
+                    {
+                        int x2 = x + dx, y2 = y + dy;
+                        if (x2 >= w || y2 >= h)
+                            continue;
+                        Func<int, int, Color> swapped = (i, j) => i == x && j == y ? at(x2, y2) : i == x2 && j == y2 ? at(x, y) : at(i, j);
+                        Func<int, int, bool> run = (i, j) =>
+                        {
+                            var c = swapped(i, j);
+                            int left = 0, right = 0, up = 0, down = 0;
+                            while (i - left - 1 >= 0 && swapped(i - left - 1, j) == c) left++;
+                            while (i + right + 1 < w && swapped(i + right + 1, j) == c) right++;
+                            while (j - up - 1 >= 0 && swapped(i, j - up - 1) == c) up++;
+                            while (j + down + 1 < h && swapped(i, j + down + 1) == c) down++;
+                            return left + right >= 2 || up + down >= 2;
+                        };
+                        if (run(x, y) || run(x2, y2))
+                            return Tuple.Create(blocks[x][y].Position, blocks[x2][y2].Position);
+                    }
+            return null;
         }
 
         [Fact]
@@ -264,6 +341,134 @@ namespace Tests.Game.Levels
             Assert.True(screen.IsComplete, "states: " + log);
             Assert.True(played && screen.Score > 0, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "wordup");
+        }
+
+        [Fact]
+        public void HyperHoops()
+        {
+            var screen = _game.OpenLevel("hyperhoops");
+            var balls = Field<IList>(screen, "_balls");
+            int throws = 0;
+            // Twelve throws: a ball resting on the floor is flicked up the screen at 3600 pixels a
+            // second, leaning toward the middle by as much as the throw leans away from it, so it
+            // flies straight at the hoop. Then the clock runs out.
+            _game.RunUntil(() =>
+            {
+                var ball = balls.Cast<Taptitude.Screens.Games.HyperHoops.BBall>().FirstOrDefault(b => b.Position.Z < 100);
+                if (ball != null && throws < 12)
+                {
+                    float lean = (240 - ball.Position.X) / 960f;
+                    Flick(ball.Ball.Position, new Vector2(lean, -(float)Math.Sqrt(1 - lean * lean)) * 3600);
+                    throws++;
+                    _game.Run(0.5);
+                }
+                return throws == 12;
+            }, 60);
+            Assert.True(_game.RunUntil(() => screen.IsComplete, 120), "hyper hoops did not end");
+            Assert.True(screen.Score >= 3, screen.Score + " baskets in " + throws + " throws");
+            AssertEndsAndKeepsScore(screen, "hyperhoops");
+        }
+
+        [Fact]
+        public void DodgeBall()
+        {
+            var screen = _game.OpenLevel("dodgeball");
+            var roller = ((DodgeBallScreen)screen).RollerSprite;
+            // The phone tilted round in a circle until a ball hits.
+            double angle = 0;
+            bool moved = false;
+            _game.RunUntil(() =>
+            {
+                angle += 0.05;
+                Tilt(0.3f * (float)Math.Cos(angle), 0.3f * (float)Math.Sin(angle));
+                moved |= (roller.Position - new Vector2(240, 400)).Length() > 100;
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(moved, "the ball did not follow the tilt");
+            AssertEndsAndKeepsScore(screen, "dodgeball");
+        }
+
+        [Fact]
+        public void LineDodge()
+        {
+            var screen = (DodgeBallScreen)_game.OpenLevel("linedodge");
+            // The ball is tilted over the gap of the lowest line rising, for five lines; then held
+            // at the left edge.
+            _game.RunUntil(() =>
+            {
+                var lines = screen.CircleSprites.GroupBy(c => (int)c.Tag).OrderBy(l => l.Key).ToList();
+                if (screen.Score < 5 && lines.Count > 0)
+                {
+                    var taken = lines[0].Select(c => (int)Math.Round((c.Position.X - 20) / 40)).ToList();
+                    var holes = Enumerable.Range(0, 12).Where(i => !taken.Contains(i)).ToList();
+                    float x = 20 + 40 * (float)holes.Average();
+                    Tilt((x - 240) / 480, 0);
+                }
+                else
+                    Tilt(-0.5f, 0);
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.Score >= 5, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "linedodge");
+        }
+
+        [Fact]
+        public void LapRush()
+        {
+            var screen = _game.OpenLevel("laprush");
+            var waypoints = Field<IList>(screen, "_waypoints").Cast<TaptitudeCircleSprite>().ToList();
+            // Five laps: the ball is tilted toward each waypoint in turn.
+            _game.RunUntil(() =>
+            {
+                SteerRush(screen, waypoints[Field<int>(screen, "_curWayPoint")].Position);
+                return screen.IsComplete;
+            }, 120);
+            Assert.True(screen.IsComplete, "laps " + Field<int>(screen, "_lapsComplete"));
+            Assert.True(screen.Score > 0);
+            AssertEndsAndKeepsScore(screen, "laprush");
+        }
+
+        [Fact]
+        public void MadRush()
+        {
+            var screen = _game.OpenLevel("madrush");
+            // The balls are tilted toward each sensor for twelve seconds, then the phone lies flat.
+            double t = 0;
+            _game.RunUntil(() =>
+            {
+                var sensor = Field<TaptitudeCircleSprite>(screen, "_sensorCircle");
+                t += 1 / 30.0;
+                if (sensor != null && t < 12)
+                {
+                    var toward = sensor.Position - new Vector2(3.75f, 6.25f);
+                    Tilt(toward.X / 4, -toward.Y / 4);
+                }
+                else
+                    Tilt(0, 0);
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "madrush");
+        }
+
+        [Fact]
+        public void SplitRush()
+        {
+            var screen = _game.OpenLevel("splitrush");
+            // The first ball is steered onto each sensor for twelve seconds, then the phone lies flat.
+            double t = 0;
+            _game.RunUntil(() =>
+            {
+                var sensor = Field<TaptitudeCircleSprite>(screen, "_sensorCircle");
+                t += 1 / 30.0;
+                if (sensor != null && t < 12)
+                    SteerRush(screen, sensor.Position);
+                else
+                    Tilt(0, 0);
+                return screen.IsComplete;
+            }, 90);
+            Assert.True(screen.Score > 0, "score " + screen.Score);
+            AssertEndsAndKeepsScore(screen, "splitrush");
         }
     }
 }
