@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using MiveNix.Layout;
+using MiveNix.Util;
+using Taptitude;
+using Taptitude.Advertising;
+using Taptitude.Crafting;
+using Taptitude.Dojomon;
+using Taptitude.ProgressTracker;
+using Taptitude.Screens;
+using Taptitude.Store;
+using Taptitude.Tutorials;
+using Taptitude.Upgrades;
+using TaptitudeAndroidHost;
+using MiveNix.Core;
+using Android.Views;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>Jobs 2, 4, 6 and 7 of the guide, from the started game's main menu.</summary>
+    [Collection("game")]
+    public class MenuJobsTests
+    {
+        private readonly StartedGame _game;
+
+        public MenuJobsTests(StartedGame game)
+        {
+            _game = game;
+            _game.EnsureMainMenu();
+            // The menu slides in; a touch during the slide is not for the page.
+            _game.Run(1);
+        }
+
+        private ZoomUI UI { get { return ((ZoomUIScreen)_game.Current).ZoomUI; } }
+        private string PageText { get { return UI.CurrentPage.Text; } }
+
+        /// <summary>
+        /// A finger on a page button, held until the page has slid the button into view, then
+        /// lifted.
+        /// </summary>
+        private void Press(string text)
+        {
+            var button = StartedGame.Find<ButtonBase>(UI.CurrentPage, b => b.Text == text);
+            Assert.True(button != null, "no button " + text + " on " + PageText);
+            var at = _game.ScreenPosition(button);
+            TouchScreen.Touch(0, TouchLocationState.Pressed, at);
+            _game.Run(1);
+            TouchScreen.Touch(0, TouchLocationState.Released, at);
+            _game.Run(1);
+        }
+
+        private void Back(int pages = 1)
+        {
+            for (int i = 0; i < pages; i++)
+            {
+                UI.HandleBackPressed();
+                _game.Run(1);
+            }
+        }
+
+        [Fact]
+        public void MainMenuOpensTheGameListsSettingsCreditsSignInsAndAGame()
+        {
+            var game = _game.Game;
+            var inventory = ServiceCache<UpgradeInventoryService>.Get(game);
+
+            // Credits, share, Facebook (the host's driver: no sign-in) and redeem (needs sign-in).
+            Press("Credits");
+            Assert.Equal("Credits", PageText);
+            Back();
+            Press("Share This!");
+            Press("Facebook Login");
+            Assert.Equal("Taptitude", PageText);
+            Press("Redeem Code Now!");
+            Assert.Equal("Sign In", PageText);
+            Back();
+
+            // Music: the song setting follows the sound page's toggle.
+            Press("Options");
+            Press("Sound Options");
+            int song = inventory.GetSongSetting();
+            Press(song == 2 ? "Song 1" : "Song 2");
+            Assert.NotEqual(song, inventory.GetSongSetting());
+            Back();
+
+            // Google account: the phone stand-in has no accounts, so the sign-in ends signed out;
+            // a logout leaves it so.
+            var auth = (AndroidAuthManager)ServiceCache<PlatformServices>.Get(game).AuthManager;
+            Press("Cloud Backup");
+            Press("Sign In");
+            Assert.Equal("Options", PageText);
+            Assert.False(auth.IsSignedIn);
+            bool loggedOut = false;
+            auth.Logout(() => loggedOut = true);
+            Assert.True(loggedOut && !auth.IsSignedIn);
+            Back();
+
+            // Unlock: the marketplace stand-in stays in trial, nothing is unlocked.
+            Assert.True(game.TryUnlock());
+            Assert.True(Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode);
+            Assert.False(game.HasTaptitudeGold());
+
+            // Tiers: Play opens the game list; the game of the day and a game open their pages;
+            // the retired tier has its own list; the game's Play button opens it.
+            Press("Play");
+            Assert.Equal("Choose Game", PageText);
+            Press("Game of the Day");
+            Assert.Contains(game.LevelManager.AllLevels, l => l.Name == PageText);
+            Back();
+            Press("Moon Miner");
+            Assert.Equal("Moon Miner", PageText);
+            Press("Play");
+            Assert.True(_game.RunUntilReal(() => _game.Current is CountDownScreen || _game.Current is TaptitudeGameScreen, 10), "no level: " + _game.Current);
+            Assert.True(_game.RunUntilReal(() => { _game.Tap(new Vector2(240, 400)); return _game.Current is MoonMinerGameScreen; }, 30), "" + _game.Current);
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(MiveNix.Screens.ExitRequestType.MainMenu));
+            _game.EnsureMainMenu();
+        }
+    }
+}
