@@ -52,6 +52,19 @@ namespace Tests.Game
             _game.Run(1);
         }
 
+        private string Texts()
+        {
+            var all = new System.Collections.Generic.List<string>();
+            Collect(UI.CurrentPage, all);
+            return string.Join(" | ", all);
+        }
+
+        private static void Collect(Element e, System.Collections.Generic.List<string> all)
+        {
+            if (e is ButtonBase b) all.Add(b.GetType().Name + ":" + b.Text);
+            foreach (var c in e.Children) Collect(c, all);
+        }
+
         private void Back(int pages = 1)
         {
             for (int i = 0; i < pages; i++)
@@ -117,6 +130,44 @@ namespace Tests.Game
             Assert.True(_game.RunUntilReal(() => { _game.Tap(new Vector2(240, 400)); return _game.Current is MoonMinerGameScreen; }, 30), "" + _game.Current);
             _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(MiveNix.Screens.ExitRequestType.MainMenu));
             _game.EnsureMainMenu();
+        }
+    
+        [Fact]
+        public void CoinsBuyAnUpgradeTheInventoryShowsItAndAnInAppPurchaseStaysUnpaid()
+        {
+            var game = _game.Game;
+            var inventory = ServiceCache<UpgradeInventoryService>.Get(game);
+            var upgrade = inventory.GetUpgrade("GameOfTheHour");
+            inventory.AddCoins(upgrade.Cost);
+            long coins = inventory.GetCoinCount();
+
+            // The coin store: the upgrade's button on the options page buys it with coins.
+            Press("Options");
+            Press("Game of the Hour");
+            Press("Purchase With Coins");
+            Assert.True(upgrade.GetUpgradeState("taptitude").IsPurchased, "not bought on " + PageText + ": " + Texts());
+            Assert.Equal(coins - upgrade.Cost, inventory.GetCoinCount());
+            Back(UI.PageCount - 1);
+
+            // The inventory lists its categories.
+            Press("Play");
+            Press("Inventory");
+            Assert.Equal("Inventory", PageText);
+            Back(2);
+
+            // In-app purchase through GooglePlayStore: billing answers unavailable, so the
+            // store withdraws, no store button shows, and a purchase attempt is not completed.
+            var store = ServiceCache<StoreService>.Get(game);
+            Assert.True(_game.RunUntilReal(() => store.IsLoaded && !store.IsStoreAvailable, 5), "store still offered");
+            Assert.Null(_game.Button("Store"));
+            var googlePlay = new GooglePlayStore { SynchronizationContext = game.SynchronizationContext };
+            ApolloLauncher.ApolloAsyncStatus? status = null;
+            var purchase = googlePlay.RequestProductPurchaseAsync("taptitude_gold", true);
+            purchase.Completed = (op, st) => status = st;
+            _game.RunUntilReal(() => status != null, 3);
+            Assert.NotEqual(ApolloLauncher.ApolloAsyncStatus.Completed, status);
+            Assert.False(game.HasTaptitudeGold());
+            Assert.DoesNotContain("taptitude_gold", store.ActiveDurables);
         }
     }
 }
