@@ -169,5 +169,46 @@ namespace Tests.Game
             Assert.False(game.HasTaptitudeGold());
             Assert.DoesNotContain("taptitude_gold", store.ActiveDurables);
         }
+
+        [Fact]
+        public void CraftingDojomonTutorialsAndTheProgressTrackerRun()
+        {
+            var game = _game.Game;
+            var progress = ServiceCache<ProgressTrackerService>.Get(game);
+            var crafting = ServiceCache<CraftingService>.Get(game);
+            var dojomon = ServiceCache<DojomonManagerService>.Get(game);
+            Assert.True(_game.RunUntilReal(() => crafting.IsLoaded && dojomon.IsLoaded, 5));
+
+            // Crafting: a recipe from the book goes on the first workbench slot; the tracker's
+            // seconds and a catalyst from the recipe's game finish it.
+            var recipe = crafting.RecipeBook.Recipes.First(r => r.CatalystLevel != null);
+            var slot = crafting.WorkBench.CraftSlots[0];
+            slot.Unlocked = true;
+            crafting.WorkBench.TryCraft(slot, recipe, 1, false);
+            _game.Run(2.5);
+            Assert.True(slot.CraftPoints >= 1, "no craft progress");
+            progress.Catalyze(recipe.CatalystLevel, recipe.Output.CraftPoints);
+            Assert.True(slot.IsFinished);
+
+            // Dojomon: a starting fighter goes on a mission, which the tracker's seconds complete.
+            var fighter = dojomon.Dojomons[0];
+            var mission = new MissionTrainingRequirement("Test mission") { CPRequirement = 2, Assets = new System.Collections.Generic.List<TalreRia.RedeemAsset>() };
+            fighter.BeginMission(mission);
+            Assert.Equal(DojomonStatus.Mission, fighter.DojomonStatus);
+            _game.Run(3.5);
+            Assert.Equal(2, fighter.TrainingCP);
+            fighter.FinishTraining();
+            Assert.Equal(DojomonStatus.Available, fighter.DojomonStatus);
+
+            // Tutorials: the menu's tutorial list starts one on the overlay screen, and it opens
+            // its game.
+            Press("Tutorials");
+            Press("Memory Match: Basic");
+            Assert.IsType<TutorialScreen>(game.ScreenManager.OverlayScreen);
+            Assert.True(_game.RunUntilReal(() => { _game.Tap(new Vector2(240, 400)); return _game.Current is MemoryMatchScreen; }, 20), "tutorial game: " + _game.Current);
+            ServiceCache<TutorialService>.Get(game).AbortTutorial();
+            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(MiveNix.Screens.ExitRequestType.MainMenu));
+            _game.EnsureMainMenu();
+        }
     }
 }
