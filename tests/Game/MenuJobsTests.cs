@@ -210,5 +210,44 @@ namespace Tests.Game
             _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(MiveNix.Screens.ExitRequestType.MainMenu));
             _game.EnsureMainMenu();
         }
+
+        [Fact]
+        public void TheServersAdStrategyPlacesTheAdSdksAndTheHouseAdBesideTheGame()
+        {
+            var game = _game.Game;
+            var ads = Assert.IsType<AndroidAdManager>(ServiceCache<AdManager>.Get(game));
+            var provider = typeof(CommonAdManager).GetProperty("CurrentAdProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+            // The server stand-in answers the Android ad strategy with no overrides: the two SDK
+            // providers' own units are used once a taller screen leaves room below the game.
+            Newtonsoft.Json.Linq.JObject strategy = null;
+            game.ServiceBus.Get<global::ServiceBus.AdStrategyService>().GetAdUnitsAndroid(r => strategy = r);
+            Assert.True(_game.RunUntilReal(() => strategy != null, 5), "no ad strategy from the server");
+            ads.OnAdStrategyReceived(strategy);
+            SetScreenHeight(900);
+            Assert.True(provider.GetValue(ads) is TaptitudeAndroidHost.AdMob.AdMobAdProvider || provider.GetValue(ads) is TaptitudeAndroidHost.Ralvato.RalvatoAdProvider, "SDK ad: " + provider.GetValue(ads));
+            SetScreenHeight(800);
+            Assert.Null(provider.GetValue(ads));
+
+            // A strategy naming a house unit puts the game's own banner there instead.
+            var house = Newtonsoft.Json.Linq.JObject.Parse(@"{ ""AdUnits"": [ { ""AdUnitType"": ""House"", ""AdUnitId"": ""house"",
+                ""Width"": 320, ""Height"": 50, ""Weight"": 1, ""Tag"": { ""Icon"": ""taptitude"", ""Orientation"": ""Horizontal"",
+                ""Url"": ""http://taptitude.example"", ""Text"": [ ""<Text>Play Taptitude!</Text>"" ] } } ] }");
+            ads.OnAdStrategyReceived(house);
+            SetScreenHeight(900);
+            Assert.IsType<HouseAdProvider>(provider.GetValue(ads));
+            SetScreenHeight(800);
+        }
+
+        /// <summary>The phone's screen at another height, as the window reports it to the game.</summary>
+        private void SetScreenHeight(int height)
+        {
+            var graphics = (GraphicsDeviceManager)_game.Xna.Services.GetService(typeof(IGraphicsDeviceManager));
+            graphics.PreferredBackBufferHeight = height;
+            graphics.ApplyChanges();
+            typeof(TaptitudeXnaGame).GetMethod("OnClientSizeChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(_game.Xna, new object[] { _game.Xna.Window, EventArgs.Empty });
+            _game.Run(1);
+        }
     }
 }
