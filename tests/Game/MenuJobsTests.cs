@@ -30,8 +30,10 @@ namespace Tests.Game
         {
             _game = game;
             _game.EnsureMainMenu();
-            // The menu slides in; a touch during the slide is not for the page.
+            // The menu slides in; a touch during the slide is not for the page. After a game the
+            // menu reopens that game's page: back to the first page.
             _game.Run(1);
+            Back(UI.PageCount - 1);
         }
 
         private ZoomUI UI { get { return ((ZoomUIScreen)_game.Current).ZoomUI; } }
