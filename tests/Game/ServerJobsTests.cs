@@ -89,8 +89,14 @@ namespace Tests.Game
             try
             {
                 _game.Run(1); // the menu's page in place
-                _game.TapButton("Redeem Code Now!");
                 var zoomUI = ((ZoomUIScreen)_game.Current).ZoomUI;
+                // After a game the menu reopens that game's page: back to the first page.
+                while (zoomUI.PageCount > 1)
+                {
+                    zoomUI.HandleBackPressed();
+                    _game.Run(1);
+                }
+                _game.TapButton("Redeem Code Now!");
                 Assert.True(_game.RunUntil(() => zoomUI.CurrentPage.Text == "Enter Redeem", 5), "no redeem page: " + zoomUI.CurrentPage.Text);
                 // The code typed on the game's keyboard, then its done key.
                 var keyboard = StartedGame.Find<KeyboardItem>(zoomUI.CurrentPage, k => true).Keyboard;

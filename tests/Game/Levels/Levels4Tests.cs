@@ -217,7 +217,7 @@ namespace Tests.Game.Levels
                 var from = Grid(i * 3, 4, 5, new Rectangle(60, 200, 360, 450));
                 Drag(from, from + (i % 2 == 0 ? new Vector2(80, 0) : new Vector2(0, 80)));
                 _game.Run(1);
-            }, 20);
+            }, 90);
             Finish(screen);
         }
 
