@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using MiveNix.Layout;
 using MiveNix.Screens;
+using TalreRia;
 using Taptitude;
 using Taptitude.Screens;
 using TaptitudeAndroidHost;
@@ -104,6 +105,43 @@ namespace Tests.Game
                 System.Threading.Thread.Sleep(10);
             }
             return condition();
+        }
+
+        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
+        public void Finish(TaptitudeGameScreen screen, string id)
+        {
+            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
+            Run(screen.FinishTransitionLength + 1);
+            // -1 is "no score yet"; the best score is the lowest in ascending levels.
+            var high = Game.GetHighScore(id);
+            bool ascending = screen.LevelDescriptor.SortDirection == SortDirection.Ascending;
+            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
+            EnsureMainMenu();
+        }
+
+        /// <summary>Taps where the given function says until the level ends or the game time runs out.</summary>
+        public void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double seconds, double pause = 0.3)
+        {
+            for (double t = 0; t < seconds && !screen.IsComplete; t += pause + 0.1)
+            {
+                Tap(where());
+                Run(pause);
+            }
+        }
+
+        /// <summary>A finger pressed, moved through the points and lifted.</summary>
+        public void Drag(params Vector2[] points)
+        {
+            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
+            Step();
+            for (int i = 1; i < points.Length; i++)
+            {
+                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
+                Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
+            Step();
+            Step();
         }
 
         /// <summary>A finger pressed and lifted at a window position.</summary>

@@ -36,42 +36,8 @@ namespace Tests.Game.Levels
             return screen;
         }
 
-        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
-        private void Finish(TaptitudeGameScreen screen, string id)
-        {
-            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
-            _game.Run(screen.FinishTransitionLength + 1);
-            // -1 is "no score yet"; the best score is the lowest in ascending levels.
-            var high = _game.Game.GetHighScore(id);
-            bool ascending = screen.LevelDescriptor.SortDirection == SortDirection.Ascending;
-            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
-            _game.EnsureMainMenu();
-        }
 
-        /// <summary>Taps where the given function says until the level ends or the game time runs out.</summary>
-        private void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double seconds, double pause = 0.3)
-        {
-            for (double t = 0; t < seconds && !screen.IsComplete; t += pause + 0.1)
-            {
-                _game.Tap(where());
-                _game.Run(pause);
-            }
-        }
 
-        /// <summary>A finger pressed, moved through the points and lifted.</summary>
-        private void Drag(params Vector2[] points)
-        {
-            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
-            _game.Step();
-            for (int i = 1; i < points.Length; i++)
-            {
-                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
-                _game.Step();
-            }
-            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
-            _game.Step();
-            _game.Step();
-        }
 
         /// <summary>Points along the corners' outline, closed, some between every two corners.</summary>
         private static Vector2[] Outline(params Vector2[] corners)
@@ -143,20 +109,20 @@ namespace Tests.Game.Levels
         public void DrawTriangle()
         {
             var screen = Open("drawtriangle");
-            Drag(Outline(new Vector2(240, 250), new Vector2(400, 600), new Vector2(80, 600)));
+            _game.Drag(Outline(new Vector2(240, 250), new Vector2(400, 600), new Vector2(80, 600)));
             _game.RunUntil(() => screen.IsComplete, 10);
             Assert.True(screen.Score > 0, "a traced triangle scores nothing");
-            Finish(screen, "drawtriangle");
+            _game.Finish(screen, "drawtriangle");
         }
 
         [Fact]
         public void DrawSquare()
         {
             var screen = Open("drawsquare");
-            Drag(Outline(new Vector2(90, 300), new Vector2(390, 300), new Vector2(390, 600), new Vector2(90, 600)));
+            _game.Drag(Outline(new Vector2(90, 300), new Vector2(390, 300), new Vector2(390, 600), new Vector2(90, 600)));
             _game.RunUntil(() => screen.IsComplete, 10);
             Assert.True(screen.Score > 0, "a traced square scores nothing");
-            Finish(screen, "drawsquare");
+            _game.Finish(screen, "drawsquare");
         }
     
         [Fact]
@@ -166,7 +132,7 @@ namespace Tests.Game.Levels
             // Held below and to the left of the spaceman: he walks and digs away from the ship,
             // where his air runs out (60 s) and then his health.
             HoldUntilComplete(screen, new Vector2(60, 720), 100);
-            Finish(screen, "moonminer");
+            _game.Finish(screen, "moonminer");
         }
     
         [Fact]
@@ -174,16 +140,16 @@ namespace Tests.Game.Levels
         {
             var screen = Open("shapeninja");
             // Taps slice what they touch, and sooner or later a bomb, which ends the level.
-            TapUntilComplete(screen, () => Anywhere(), 120);
-            Finish(screen, "shapeninja");
+            _game.TapUntilComplete(screen, () => Anywhere(), 120);
+            _game.Finish(screen, "shapeninja");
         }
 
         [Fact]
         public void Elematch()
         {
             var screen = Open("elematch");
-            TapUntilComplete(screen, () => Anywhere(), 120);
-            Finish(screen, "elematch");
+            _game.TapUntilComplete(screen, () => Anywhere(), 120);
+            _game.Finish(screen, "elematch");
         }
     
         [Fact]
@@ -200,7 +166,7 @@ namespace Tests.Game.Levels
                 _game.Run(0.3);
             }
 
-            Finish(screen, "coinminer");
+            _game.Finish(screen, "coinminer");
         }
 
         [Fact]
@@ -208,16 +174,16 @@ namespace Tests.Game.Levels
         {
             var screen = Open("fishfeeder");
             // Taps drop food into the tank for the sixty seconds of the session.
-            TapUntilComplete(screen, () => Anywhere(200, 700), 90, 1);
-            Finish(screen, "fishfeeder");
+            _game.TapUntilComplete(screen, () => Anywhere(200, 700), 90, 1);
+            _game.Finish(screen, "fishfeeder");
         }
 
         [Fact]
         public void BubbleBooyah()
         {
             var screen = Open("bubblebooyah");
-            TapUntilComplete(screen, () => Anywhere(), 200);
-            Finish(screen, "bubblebooyah");
+            _game.TapUntilComplete(screen, () => Anywhere(), 200);
+            _game.Finish(screen, "bubblebooyah");
         }
 
         [Fact]
@@ -244,7 +210,7 @@ namespace Tests.Game.Levels
                 _game.Run(0.3);
             }
             _game.RunUntil(() => screen.IsComplete, 5);
-            Finish(screen, "mahjong");
+            _game.Finish(screen, "mahjong");
         }
     
         [Fact]
@@ -269,7 +235,7 @@ namespace Tests.Game.Levels
                 _game.Run(2.5);
             }
             _game.RunUntil(() => screen.IsComplete, 5);
-            Finish(screen, "memorymatch");
+            _game.Finish(screen, "memorymatch");
         }
     }
 }

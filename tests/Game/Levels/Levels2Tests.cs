@@ -53,30 +53,7 @@ namespace Tests.Game.Levels
             return screen;
         }
 
-        /// <summary>Taps where the given function says until the level ends or the game time runs out.</summary>
-        private void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double seconds, double pause = 0.3)
-        {
-            for (double t = 0; t < seconds && !screen.IsComplete; t += pause + 0.1)
-            {
-                _game.Tap(where());
-                _game.Run(pause);
-            }
-        }
 
-        /// <summary>A finger pressed, moved through the points and lifted.</summary>
-        private void Drag(params Vector2[] points)
-        {
-            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
-            _game.Step();
-            for (int i = 1; i < points.Length; i++)
-            {
-                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
-                _game.Step();
-            }
-            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
-            _game.Step();
-            _game.Step();
-        }
 
         private Vector2 Anywhere(int top = 150, int bottom = 760)
         {
@@ -107,7 +84,7 @@ namespace Tests.Game.Levels
             for (double t = 0; t < 100 && !screen.IsComplete; t += 1)
             {
                 var from = Anywhere(250, 650);
-                Drag(from, from + new Vector2(30, 0), from + new Vector2(60, 0), from + new Vector2(60, 30));
+                _game.Drag(from, from + new Vector2(30, 0), from + new Vector2(60, 0), from + new Vector2(60, 30));
                 _game.Run(0.9);
             }
             Finish(screen, "joiners");
@@ -118,7 +95,7 @@ namespace Tests.Game.Levels
         {
             var screen = Open("brickbreaker");
             // The paddle is kept at the left edge until the ball gets past it.
-            TapUntilComplete(screen, () => new Vector2(10, 700), 120);
+            _game.TapUntilComplete(screen, () => new Vector2(10, 700), 120);
             Finish(screen, "brickbreaker");
         }
 
@@ -126,7 +103,7 @@ namespace Tests.Game.Levels
         public void MineSweeper()
         {
             var screen = Open("minesweeper");
-            TapUntilComplete(screen, () => Anywhere(), 120);
+            _game.TapUntilComplete(screen, () => Anywhere(), 120);
             Finish(screen, "minesweeper");
         }
 
@@ -159,7 +136,7 @@ namespace Tests.Game.Levels
                 double a = i * Math.PI * 2 / (points.Length - 1);
                 points[i] = new Vector2(240 + 150 * (float)Math.Cos(a), 450 + 150 * (float)Math.Sin(a));
             }
-            Drag(points);
+            _game.Drag(points);
             _game.RunUntil(() => screen.IsComplete, 10);
             Assert.True(screen.Score > 0, "a traced circle scores nothing");
             Finish(screen, "drawcircle");
@@ -169,7 +146,7 @@ namespace Tests.Game.Levels
         public void ShootingGallery()
         {
             var screen = Open("shootinggallery");
-            TapUntilComplete(screen, () => Anywhere(), 120);
+            _game.TapUntilComplete(screen, () => Anywhere(), 120);
             Finish(screen, "shootinggallery");
         }
 
@@ -259,7 +236,7 @@ namespace Tests.Game.Levels
         {
             var screen = Open("bubblepopple");
             // Every bubble shot the same way stacks up until the pile reaches the bottom.
-            TapUntilComplete(screen, () => new Vector2(40, 300), 150, 0.7);
+            _game.TapUntilComplete(screen, () => new Vector2(40, 300), 150, 0.7);
             Finish(screen, "bubblepopple");
         }
     }

@@ -24,17 +24,6 @@ namespace Tests.Game.Levels
         private readonly StartedGame _game;
         public Levels6Tests(StartedGame game) { _game = game; }
 
-        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
-        private void Finish(TaptitudeGameScreen screen, string id)
-        {
-            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
-            _game.Run(screen.FinishTransitionLength + 1);
-            // -1 is "no score yet"; the best score is the lowest in ascending levels.
-            var high = _game.Game.GetHighScore(id);
-            bool ascending = screen.LevelDescriptor.SortDirection == SortDirection.Ascending;
-            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
-            _game.EnsureMainMenu();
-        }
 
         private static T Field<T>(object screen, string name)
         {
@@ -76,7 +65,7 @@ namespace Tests.Game.Levels
         {
             var screen = Open(id);
             _game.RunUntil(() => screen.IsComplete, seconds);
-            Finish(screen, id);
+            _game.Finish(screen, id);
         }
 
         [Fact]
@@ -97,7 +86,7 @@ namespace Tests.Game.Levels
             var screen = Open("headsup");
             TapAt(new Vector2(240, 325));   // Flip!
             _game.RunUntil(() => screen.IsComplete, 10);
-            Finish(screen, "headsup");
+            _game.Finish(screen, "headsup");
         }
 
         [Fact]
@@ -114,7 +103,7 @@ namespace Tests.Game.Levels
             }
             Assert.True(screen.Score >= 5, "defused " + screen.Score);
             _game.RunUntil(() => screen.IsComplete, 5);
-            Finish(screen, "bombdiffuser");
+            _game.Finish(screen, "bombdiffuser");
         }
 
         [Fact]
@@ -138,7 +127,7 @@ namespace Tests.Game.Levels
                 Move(0, new Vector2(away, 600));
             }
             Release(0, new Vector2(10, 600));
-            Finish(screen, "ballypaddle");
+            _game.Finish(screen, "ballypaddle");
         }
 
         [Fact]
@@ -163,7 +152,7 @@ namespace Tests.Game.Levels
                 }
             }
             _game.RunUntil(() => screen.IsComplete, 2);
-            Finish(screen, "scratchit");
+            _game.Finish(screen, "scratchit");
         }
 
         [Fact]
@@ -208,7 +197,7 @@ namespace Tests.Game.Levels
                 }
             }
             _game.RunUntil(() => screen.IsComplete, 2);
-            Finish(screen, "lightsout");
+            _game.Finish(screen, "lightsout");
         }
 
         [Fact]
@@ -243,7 +232,7 @@ namespace Tests.Game.Levels
             // Lifting a finger that still holds a circle ends the game.
             foreach (var id in held.Keys)
                 Release(id, held[id].Position);
-            Finish(screen, "twister");
+            _game.Finish(screen, "twister");
         }
 
         [Fact]
@@ -255,7 +244,7 @@ namespace Tests.Game.Levels
             _game.Run(0.2);
             TapAt(new Vector2(240, 400));
             Assert.True(screen.Score > 0, "reaction " + screen.Score);
-            Finish(screen, "reactiontime");
+            _game.Finish(screen, "reactiontime");
         }
 
         private static Vector2 Ring(int i, int count)
@@ -297,7 +286,7 @@ namespace Tests.Game.Levels
                 }
             }
             _game.RunUntil(() => screen.IsComplete, 2);
-            Finish(screen, "untangle");
+            _game.Finish(screen, "untangle");
         }
     }
 }
