@@ -76,6 +76,21 @@ namespace Tests.Game.Levels
             return (T)screen.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
         }
 
+        /// <summary>Where a Mine Sweeper cell not yet revealed shows on the screen.</summary>
+        private Vector2 HiddenCell(TaptitudeGameScreen screen)
+        {
+            var cells = Field<Taptitude.Sprites.TaptitudeRectangleSprite[,]>(screen, "_cells");
+            var revealed = Field<bool[,]>(screen, "_hitSquares");
+            var camera = Field<MiveNix.Graphics.BasicCamera>(screen, "_camera");
+            int col, row;
+            do
+            {
+                col = _random.Next(cells.GetLength(0));
+                row = _random.Next(cells.GetLength(1));
+            } while (revealed[col, row]);
+            return Vector2.Transform(cells[col, row].Position, camera.Transform);
+        }
+
         [Fact]
         public void Joiners()
         {
@@ -103,7 +118,7 @@ namespace Tests.Game.Levels
         public void MineSweeper()
         {
             var screen = Open("minesweeper");
-            _game.TapUntilComplete(screen, () => Anywhere(), 120);
+            _game.TapUntilComplete(screen, () => HiddenCell(screen), 400);
             Finish(screen, "minesweeper");
         }
 

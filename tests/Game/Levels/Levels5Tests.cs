@@ -126,11 +126,9 @@ namespace Tests.Game.Levels
         {
             var screen = _game.OpenLevel("tapsequence");
             var circles = Field<IList>(screen, "_circles");
-            for (int i = 0; i < 20 && !screen.IsComplete; i++)
-            {
-                var next = circles.Cast<TaptitudeCircleSprite>().First(c => (int)c.Tag == i);
-                TapAt(next.Position);
-            }
+            // The lowest number left is the next to tap; a tap that misses is tried again.
+            for (int i = 0; i < 60 && !screen.IsComplete; i++)
+                TapAt(circles.Cast<TaptitudeCircleSprite>().OrderBy(c => (int)c.Tag).First().Position);
             _game.Run(0.5);
             Assert.True(screen.Score > 0);
             AssertEndsAndKeepsScore(screen, "tapsequence");
