@@ -1,0 +1,51 @@
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using MiveNix.Util;
+using Taptitude;
+using Taptitude.Sprites;
+using Taptitude.Upgrades;
+using Xunit;
+
+namespace Tests.Game
+{
+    /// <summary>A level paused when the phone leaves the game, resumed from its pause page.</summary>
+    [Collection("game")]
+    public class PauseTests
+    {
+        private readonly StartedGame _game;
+        public PauseTests(StartedGame game) { _game = game; }
+
+        [Fact]
+        public void PausedLevelHoldsItsClockResumesAndPaysItsStars()
+        {
+            var screen = _game.OpenLevel("tapsequence");
+            var inventory = ServiceCache<UpgradeInventoryService>.Get(_game.Game);
+            int oldStars = screen.LevelDescriptor.ScoreToStars(_game.Game.GetHighScore("tapsequence"));
+            long coins = inventory.GetCoinCount();
+
+            _game.Call("OnPause");
+            _game.Call("OnResume");
+            Assert.True(screen.IsPaused);
+            _game.Run(6);
+            _game.TapButton("Resume Playing");
+            Assert.False(screen.IsPaused);
+
+            var circles = (IList)screen.GetType().GetField("_circles", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+            for (int i = 0; i < 60 && !screen.IsComplete; i++)
+                _game.Tap(Vector2.Transform(circles.Cast<TaptitudeCircleSprite>().OrderBy(c => (int)c.Tag).First().Position,
+                    _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
+            Assert.True(screen.IsComplete);
+            // The score is the time played in milliseconds: the six paused seconds are not in it.
+            Assert.InRange(screen.Score, 1, 6000);
+
+            _game.Run(screen.FinishTransitionLength + 1);
+            int stars = screen.LevelDescriptor.ScoreToStars(screen.Score);
+            Assert.Equal(System.Math.Max(0, stars - oldStars), screen.NewStarsEarned);
+            Assert.True(inventory.GetCoinCount() - coins >= stars * _game.Game.CoinsPerStar);
+            Assert.True(_game.Game.GetHighScore("tapsequence") <= screen.Score);
+            _game.EnsureMainMenu();
+        }
+    }
+}
