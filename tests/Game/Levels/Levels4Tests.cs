@@ -186,8 +186,9 @@ namespace Tests.Game.Levels
         {
             ServiceCache<Taptitude.Upgrades.UpgradeInventoryService>.Get(_game.Game).AddCoins(1000);
             var screen = _game.OpenLevel("coinslots");
-            var spin = _game.ScreenPosition(Field<Element>(screen, "_spin"));
-            var cashOut = _game.ScreenPosition(Field<Element>(screen, "_cashOut"));
+            var flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var spin = _game.ScreenPosition((Element)typeof(CoinBetScreen).GetField("_play", flags).GetValue(screen));
+            var cashOut = _game.ScreenPosition((Element)typeof(CoinBetScreen).GetField("_cashOut", flags).GetValue(screen));
             // Spins until the session is ahead or ten spins are played, then cashes out.
             PlayUntilComplete(screen, i =>
             {

@@ -19,51 +19,42 @@ namespace Taptitude.Screens
 	/// Coin Slots: a five reel, nine line slot machine (SlotMachine) played with the player's own
 	/// coins. A bet is spread over the nine lines, Spin takes it and turns the reels, and every
 	/// line pays its bet times the machine's payout for the run of symbols from its left end. A
-	/// bet step is one coin a line, up to five; the stake upgrades multiply it by 10, 100 or
-	/// 1,000. The score is the coins won over the session; Cash Out ends it.
+	/// bet step is one unit a line.
 	/// </summary>
-	public class CoinSlotsScreen : TaptitudeGameScreen
+	public class CoinSlotsScreen : CoinBetScreen
 	{
-		private const int MaxSteps = 5;
 		private const float ReelTop = 231f;
 		private const float SymbolHeight = 123f;
 		private const float SymbolWidth = 74f;
 
 		private readonly SlotMachine _machine = new SlotMachine();
 		private readonly List<ReelSprite> _reels = new List<ReelSprite>();
-		private ScreenLayer _uiLayer;
 		private ScreenLayer _reelLayer;
-		private TextSprite _resultText;
-		private GameButton _cashOut, _betOne, _betMax, _spin;
 		private bool _spinning;
-		private int _unit = 1;
-		private int _bet;
-		private int _totalWinnings;
 
 		public CoinSlotsScreen(ScreenManager manager, LevelDescriptor level)
 			: base(manager, level)
 		{
 		}
 
-		private int Step
+		protected override int Step
 		{
 			get { return _machine.Lines.Count * _unit; }
 		}
 
-		public override void UpdateScore()
+		protected override bool IsBetting
 		{
-			Score = _totalWinnings;
+			get { return !_spinning; }
 		}
 
-		public override void ResetUpgrades(UpgradeInventoryService inventory)
+		protected override string PlayLabel
 		{
-			base.ResetUpgrades(inventory);
+			get { return "Spin"; }
+		}
 
-			// The richest stake enabled sets the unit; a spinning bet keeps its size.
-			_unit = EnabledUpgrades.ContainsKey("TheWhale") ? 1000 : EnabledUpgrades.ContainsKey("HighRoller") ? 100 : EnabledUpgrades.ContainsKey("UpTheStakes") ? 10 : 1;
-			if (!_spinning)
-				_bet = Step;
-			UpdateUI();
+		protected override bool CanPlay(long coins)
+		{
+			return !_spinning && coins >= _bet;
 		}
 
 		public override void LoadLevel()
@@ -98,44 +89,7 @@ namespace Taptitude.Screens
 				});
 			}
 
-			_resultText = new TextSprite(TaptitudeGame.ZoomUIFont) { Position = new Vector2(240, bottom + 40), Scale = new Vector2(0.7f), Color = Theme.CircleStrokeColor, Text = "" };
-			_uiLayer.SpriteManager.Root.Children.Add(_resultText);
-
-			var stack = new StackPanel()
-			{
-				Orientation = Orientation.Horizontal,
-				HorizontalAlignment = HorizontalAlignment.Center,
-				VerticalAlignment = VerticalAlignment.Bottom,
-				Margin = new Thickness(0, 0, 0, 40)
-			};
-			_uiLayer.LayoutManager.RootElement.Children.Add(stack);
-
-			_cashOut = AddButton(stack, () => OnLevelComplete());
-			_betOne = AddButton(stack, () => _bet = _bet >= MaxSteps * Step ? Step : _bet + Step);
-			_betMax = AddButton(stack, () => _bet = MaxSteps * Step);
-			_spin = AddButton(stack, Spin);
-
-			// A player with no coins is given a starting balance so a bet can be made.
-			var inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
-			if (inventory.GetCoinCount() < 1)
-				inventory.AddCoins(100);
-
-			UpdateUI();
-		}
-
-		private GameButton AddButton(StackPanel stack, Action pressed)
-		{
-			var button = new GameButton(this, _uiLayer) { Margin = new Thickness(5) };
-			button.Pressed += (s, e) =>
-			{
-				if (!IsPaused && !IsComplete)
-				{
-					pressed();
-					UpdateUI();
-				}
-			};
-			stack.Children.Add(button);
-			return button;
+			AddBetting(bottom + 40, 0.7f, Spin);
 		}
 
 		private void Spin()
@@ -195,48 +149,6 @@ namespace Taptitude.Screens
 			}
 
 			_spinning = false;
-			UpdateUI();
-		}
-
-		private void UpdateCoins(int amount)
-		{
-			// Flushed at once, so a bet is spent even if play is left mid-spin.
-			ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).AddCoinsAndFlush(amount);
-			_totalWinnings += amount;
-			UpdateUI();
-		}
-
-		private void UpdateUI()
-		{
-			if (_spin == null)
-				return;
-
-			long coins = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetCoinCount();
-			bool idle = !IsComplete && !_spinning;
-			if (idle && _bet > coins)
-				_bet = (int)Math.Max(Step, coins - coins % Step);
-
-			_cashOut.SuperText = Label("Cash Out", _totalWinnings.ToString("n0"));
-			_betOne.SuperText = Label("Bet One", _bet.ToString("n0"));
-			_betMax.SuperText = Label("Bet Max", (MaxSteps * Step).ToString("n0"));
-			_spin.SuperText = Label("Spin");
-
-			_cashOut.IsEnabled = idle;
-			_betOne.IsEnabled = idle && coins >= Step;
-			_betMax.IsEnabled = idle && coins >= MaxSteps * Step;
-			_spin.IsEnabled = idle && coins >= _bet;
-
-			ReasonText.Text = "Coins " + coins.ToString("n0") + "  Bet " + _bet.ToString("n0");
-		}
-
-		private static string Label(params string[] lines)
-		{
-			return string.Format("<Text Align=\"Center\" Font=\"Fonts\\TaptitudeZoomUI\" Color=\"White\" Scale=\"0.35\">{0}</Text>", string.Join("<NewLine/>", lines));
-		}
-
-		public override void OnLevelComplete()
-		{
-			base.OnLevelComplete();
 			UpdateUI();
 		}
 	}

@@ -16,51 +16,47 @@ using Taptitude.Upgrades;
 namespace Taptitude.Screens
 {
 	/// <summary>
-	/// Video Poker, Jacks or Better, played with the player's own coins. Bet one to five units
-	/// (the stake upgrades make a unit 10, 100 or 1,000 coins), Deal takes the bet and deals five
-	/// cards, tapping a card holds it, Draw replaces the others, and the hand pays its bet times
-	/// the pay table. The score is the coins won over the session; Cash Out ends it.
+	/// Video Poker, Jacks or Better, played with the player's own coins. Bet one to five units,
+	/// Deal takes the bet and deals five cards, tapping a card holds it, Draw replaces the others,
+	/// and the hand pays its bet times the pay table.
 	/// </summary>
-	public class VideoPokerScreen : TaptitudeGameScreen
+	public class VideoPokerScreen : CoinBetScreen
 	{
 		private enum PokerState { Betting, Dealing, Holding }
 
 		/// <summary>Coins paid per coin bet, stake included, indexed by PokerHand.</summary>
 		private static readonly int[] PayTable = { 0, 0, 1, 2, 3, 4, 6, 9, 25, 50, 250 };
-		private const int MaxUnits = 5;
 
 		private readonly CardSprite[] _hand = new CardSprite[5];
 		private readonly bool[] _held = new bool[5];
 		private readonly TextSprite[] _heldText = new TextSprite[5];
 		private List<Card> _deck = new List<Card>();
 		private PokerState _state = PokerState.Betting;
-		private ScreenLayer _uiLayer;
 		private ScreenLayer _cardLayer;
-		private TextSprite _resultText;
-		private GameButton _cashOut, _betOne, _betMax, _deal;
-		private int _unit = 1;
-		private int _bet = 1;
-		private int _totalWinnings;
 
 		public VideoPokerScreen(ScreenManager manager, LevelDescriptor level)
 			: base(manager, level)
 		{
 		}
 
-		public override void UpdateScore()
+		protected override int Step
 		{
-			Score = _totalWinnings;
+			get { return _unit; }
 		}
 
-		public override void ResetUpgrades(UpgradeInventoryService inventory)
+		protected override bool IsBetting
 		{
-			base.ResetUpgrades(inventory);
+			get { return _state == PokerState.Betting; }
+		}
 
-			// The richest stake enabled sets the unit; a bet in play keeps its size.
-			_unit = EnabledUpgrades.ContainsKey("TheWhale") ? 1000 : EnabledUpgrades.ContainsKey("HighRoller") ? 100 : EnabledUpgrades.ContainsKey("UpTheStakes") ? 10 : 1;
-			if (_state == PokerState.Betting)
-				_bet = _unit;
-			UpdateUI();
+		protected override string PlayLabel
+		{
+			get { return _state == PokerState.Holding ? "Draw" : "Deal"; }
+		}
+
+		protected override bool CanPlay(long coins)
+		{
+			return _state == PokerState.Holding || (IsBetting && coins >= _bet);
 		}
 
 		public override void LoadLevel()
@@ -72,55 +68,19 @@ namespace Taptitude.Screens
 			_cardLayer = AddLayer(overlay);
 
 			var font = TaptitudeGame.ZoomUIFont;
-			_resultText = new TextSprite(font) { Position = new Vector2(240, 250), Scale = new Vector2(0.8f), Color = Theme.CircleStrokeColor, Text = "" };
-			_uiLayer.SpriteManager.Root.Children.Add(_resultText);
 			for (int i = 0; i < 5; i++)
 			{
 				_heldText[i] = new TextSprite(font) { Position = new Vector2(CardX(i), 500), Scale = new Vector2(0.45f), Color = Color.Gold, Text = "" };
 				_uiLayer.SpriteManager.Root.Children.Add(_heldText[i]);
 			}
 
-			var stack = new StackPanel()
-			{
-				Orientation = Orientation.Horizontal,
-				HorizontalAlignment = HorizontalAlignment.Center,
-				VerticalAlignment = VerticalAlignment.Bottom,
-				Margin = new Thickness(0, 0, 0, 40)
-			};
-			_uiLayer.LayoutManager.RootElement.Children.Add(stack);
-
-			_cashOut = AddButton(stack, () => OnLevelComplete());
-			_betOne = AddButton(stack, () => _bet = _bet >= MaxUnits * _unit ? _unit : _bet + _unit);
-			_betMax = AddButton(stack, () => _bet = MaxUnits * _unit);
-			_deal = AddButton(stack, () =>
+			AddBetting(250, 0.8f, () =>
 			{
 				if (_state == PokerState.Betting)
 					Deal();
 				else if (_state == PokerState.Holding)
 					Draw();
 			});
-
-			// A player with no coins is given a starting balance so a bet can be made.
-			var inventory = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame);
-			if (inventory.GetCoinCount() < 1)
-				inventory.AddCoins(100);
-
-			UpdateUI();
-		}
-
-		private GameButton AddButton(StackPanel stack, Action pressed)
-		{
-			var button = new GameButton(this, _uiLayer) { Margin = new Thickness(5) };
-			button.Pressed += (s, e) =>
-			{
-				if (!IsPaused && !IsComplete)
-				{
-					pressed();
-					UpdateUI();
-				}
-			};
-			stack.Children.Add(button);
-			return button;
 		}
 
 		private static float CardX(int i)
@@ -234,48 +194,6 @@ namespace Taptitude.Screens
 				}
 			}
 			UpgradeHudHandledInput = false;
-		}
-
-		private void UpdateCoins(int amount)
-		{
-			// Flushed at once, so a bet is spent even if play is left mid-hand.
-			ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).AddCoinsAndFlush(amount);
-			_totalWinnings += amount;
-			UpdateUI();
-		}
-
-		private void UpdateUI()
-		{
-			if (_deal == null)
-				return;
-
-			long coins = ServiceCache<UpgradeInventoryService>.Get(TaptitudeGame).GetCoinCount();
-			bool betting = !IsComplete && _state == PokerState.Betting;
-			if (betting && _bet > coins)
-				_bet = (int)Math.Max(_unit, coins - coins % _unit);
-
-			_cashOut.SuperText = Label("Cash Out", _totalWinnings.ToString("n0"));
-			_betOne.SuperText = Label("Bet One", _bet.ToString("n0"));
-			_betMax.SuperText = Label("Bet Max", (MaxUnits * _unit).ToString("n0"));
-			_deal.SuperText = Label(_state == PokerState.Holding ? "Draw" : "Deal");
-
-			_cashOut.IsEnabled = betting;
-			_betOne.IsEnabled = betting && coins >= _unit;
-			_betMax.IsEnabled = betting && coins >= MaxUnits * _unit;
-			_deal.IsEnabled = !IsComplete && (_state == PokerState.Holding || (betting && coins >= _bet));
-
-			ReasonText.Text = "Coins " + coins.ToString("n0") + "  Bet " + _bet.ToString("n0");
-		}
-
-		private static string Label(params string[] lines)
-		{
-			return string.Format("<Text Align=\"Center\" Font=\"Fonts\\TaptitudeZoomUI\" Color=\"White\" Scale=\"0.35\">{0}</Text>", string.Join("<NewLine/>", lines));
-		}
-
-		public override void OnLevelComplete()
-		{
-			base.OnLevelComplete();
-			UpdateUI();
 		}
 	}
 }
