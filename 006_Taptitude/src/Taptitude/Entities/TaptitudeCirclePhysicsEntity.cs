@@ -1,4 +1,3 @@
-using System;
 using Box2D.XNA;
 using Microsoft.Xna.Framework.Content;
 using MiveNix.Entities;
@@ -11,27 +10,15 @@ namespace Taptitude.Entities
     /// A circular Box2D body drawn as a TaptitudeCircleSprite of the same radius. The fixture
     /// user data of each begin contact goes to OnBeginContactAction when it is set.
     /// </summary>
-    public class TaptitudeCirclePhysicsEntity : PhysicsEntity
+    public class TaptitudeCirclePhysicsEntity : TaptitudeShapePhysicsEntity
     {
-        private readonly BodyType _bodyType;
-        private readonly float _density;
-        private readonly float _restitution;
-        private readonly float _friction;
-        private readonly ContentManager _contentManager;
         private float _radius;
 
         public TaptitudeCirclePhysicsEntity(EntityManager manager, BodyType type, float density,
             float restitution, float friction, ContentManager contentManager)
-            : base(manager)
+            : base(manager, type, density, restitution, friction, contentManager)
         {
-            _bodyType = type;
-            _density = density;
-            _restitution = restitution;
-            _friction = friction;
-            _contentManager = contentManager;
         }
-
-        public Action<object, object> OnBeginContactAction { get; set; }
 
         /// <summary>
         /// Keeps the sprite and the physics circle the same size; either may not exist yet.
@@ -61,21 +48,9 @@ namespace Taptitude.Entities
 
         protected override Body CreateBody(World world)
         {
-            BodyDef def = new BodyDef();
-            def.type = _bodyType;
-            def.angularDamping = 0.5f;
-            Body body = world.CreateBody(def);
-
             CircleShape circleShape = new CircleShape();
             circleShape._radius = Radius;
-
-            FixtureDef fixtureDef = new FixtureDef();
-            fixtureDef.shape = circleShape;
-            fixtureDef.density = _density;
-            fixtureDef.restitution = _restitution;
-            fixtureDef.friction = _friction;
-            body.CreateFixture(fixtureDef);
-            return body;
+            return CreateBody(world, circleShape, 0.5f);
         }
 
         protected override Sprite CreateSprite()
@@ -87,18 +62,6 @@ namespace Taptitude.Entities
                 StrokeThickness = Radius / 10f,
                 Radius = Radius
             };
-        }
-
-        public override void BeginContact(Contact contact)
-        {
-            base.BeginContact(contact);
-            if (OnBeginContactAction != null)
-            {
-                Fixture fixtureA = contact.GetFixtureA();
-                Fixture fixtureB = contact.GetFixtureB();
-                OnBeginContactAction(fixtureA != null ? fixtureA.GetUserData() : null,
-                    fixtureB != null ? fixtureB.GetUserData() : null);
-            }
         }
     }
 }

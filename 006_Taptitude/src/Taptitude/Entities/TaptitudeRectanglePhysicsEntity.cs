@@ -1,4 +1,3 @@
-using System;
 using Box2D.XNA;
 using Microsoft.Xna.Framework.Content;
 using MiveNix.Entities;
@@ -11,28 +10,16 @@ namespace Taptitude.Entities
     /// A box-shaped Box2D body drawn as a TaptitudeRectangleSprite of the same size. The fixture
     /// user data of each begin contact goes to OnBeginContactAction when it is set.
     /// </summary>
-    public class TaptitudeRectanglePhysicsEntity : PhysicsEntity
+    public class TaptitudeRectanglePhysicsEntity : TaptitudeShapePhysicsEntity
     {
-        private readonly BodyType _bodyType;
-        private readonly float _density;
-        private readonly float _restitution;
-        private readonly float _friction;
-        private readonly ContentManager _contentManager;
         private float _width;
         private float _height;
 
         public TaptitudeRectanglePhysicsEntity(EntityManager manager, BodyType type, float density,
             float restitution, float friction, ContentManager contentManager)
-            : base(manager)
+            : base(manager, type, density, restitution, friction, contentManager)
         {
-            _bodyType = type;
-            _density = density;
-            _restitution = restitution;
-            _friction = friction;
-            _contentManager = contentManager;
         }
-
-        public Action<object, object> OnBeginContactAction { get; set; }
 
         public TaptitudeRectangleSprite RectangleSprite
         {
@@ -77,20 +64,9 @@ namespace Taptitude.Entities
 
         protected override Body CreateBody(World world)
         {
-            BodyDef def = new BodyDef();
-            def.type = _bodyType;
-            Body body = world.CreateBody(def);
-
             PolygonShape box = new PolygonShape();
             box.SetAsBox(_width / 2, _height / 2);
-
-            FixtureDef fixtureDef = new FixtureDef();
-            fixtureDef.shape = box;
-            fixtureDef.density = _density;
-            fixtureDef.restitution = _restitution;
-            fixtureDef.friction = _friction;
-            body.CreateFixture(fixtureDef);
-            return body;
+            return CreateBody(world, box, 0f);
         }
 
         protected override Sprite CreateSprite()
@@ -102,18 +78,6 @@ namespace Taptitude.Entities
                 Width = _width,
                 Height = _height
             };
-        }
-
-        public override void BeginContact(Contact contact)
-        {
-            base.BeginContact(contact);
-            if (OnBeginContactAction != null)
-            {
-                Fixture fixtureA = contact.GetFixtureA();
-                Fixture fixtureB = contact.GetFixtureB();
-                OnBeginContactAction(fixtureA != null ? fixtureA.GetUserData() : null,
-                    fixtureB != null ? fixtureB.GetUserData() : null);
-            }
         }
     }
 }
