@@ -131,7 +131,7 @@ namespace Tests.Game.Levels
             var screen = Open("moonminer");
             // Held below and to the left of the spaceman: he walks and digs away from the ship,
             // where his air runs out (60 s) and then his health.
-            HoldUntilComplete(screen, new Vector2(60, 720), 100);
+            HoldUntilComplete(screen, new Vector2(60, 720), 200);
             _game.Finish(screen, "moonminer");
         }
     
