@@ -80,7 +80,7 @@ namespace Taptitude.Screens
             _addIngredientButton = new GameButton(this, UILayer)
             {
                 Margin = new Thickness(5f, 400f, 5f, 5f),
-                VerticalAlignment = VerticalAlignment.Bottom,
+                VerticalAlignment = VerticalAlignment.Top,
                 HorizontalAlignment = HorizontalAlignment.Center,
                 SuperText = "<Text Align=\"Center\" Font=\"Fonts\\TaptitudeZoomUI\" Color=\"White\" Scale=\"1.0\">+</Text>",
                 IsEnabled = false
@@ -100,7 +100,7 @@ namespace Taptitude.Screens
             _craftButton = new GameButton(this, UILayer)
             {
                 Margin = new Thickness(5f, 250f, 5f, 5f),
-                VerticalAlignment = VerticalAlignment.Bottom,
+                VerticalAlignment = VerticalAlignment.Top,
                 HorizontalAlignment = HorizontalAlignment.Center,
                 SuperText = "<Text Align=\"Center\" Font=\"Fonts\\TaptitudeZoomUI\" Color=\"White\" Scale=\"0.5\">Try<NewLine/>Craft</Text>",
                 IsEnabled = false
