@@ -327,7 +327,7 @@ namespace Tests.Game.Levels
             Finish(screen, "mazeraider");
         }
 
-        [Fact(Skip = "the digit pad (a 53x765 column, centred) lies over the board's middle columns, so their cells cannot be picked by touch")]
+        [Fact]
         public void Sudoku()
         {
             var screen = Open("sudoku");

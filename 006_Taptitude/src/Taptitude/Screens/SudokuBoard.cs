@@ -15,14 +15,17 @@ namespace Taptitude.Screens {
         public SudokuBoard(ClockManager clockManager, int blanks) {
             _clockManager = clockManager;
 
-            // A random first row always has a completion; the solver fills in the rest.
-            var seed = new int[9, 9];
-            var firstRow = Enumerable.Range(1, 9).OrderBy(v => MathUtil.RandomInt(0, 1000)).ToArray();
-            for (int c = 0; c < 9; ++c)
-                seed[0, c] = firstRow[c];
-            Solution = SudokuSolver.Solve(new SudokuSolution(seed)).Data;
-
-            Board = (int[,])Solution.Clone();
+            // A random first row always has a completion; the solver fills in the rest. Its reduce
+            // can settle two cells of one row, column or block on the same digit in one pass, so a
+            // grid that clashes is drawn again.
+            do {
+                var seed = new int[9, 9];
+                var firstRow = Enumerable.Range(1, 9).OrderBy(v => MathUtil.RandomInt(0, 1000)).ToArray();
+                for (int c = 0; c < 9; ++c)
+                    seed[0, c] = firstRow[c];
+                Solution = SudokuSolver.Solve(new SudokuSolution(seed)).Data;
+                Board = (int[,])Solution.Clone();
+            } while (!IsSolved());
             var cells = Enumerable.Range(0, 81).OrderBy(v => MathUtil.RandomInt(0, 1000)).Take(Math.Min(81, Math.Max(0, blanks)));
             foreach (var cell in cells)
                 Board[cell / 9, cell % 9] = 0;

@@ -231,8 +231,8 @@ namespace Taptitude.Screens
             
             var controlGrid = new StackPanel()
             {
-                Orientation = Orientation.Horizontal,
-                VerticalAlignment = VerticalAlignment.Stretch,
+                Orientation = Orientation.Vertical,
+                VerticalAlignment = VerticalAlignment.Bottom,
                 HorizontalAlignment = HorizontalAlignment.Center
             };
             BoardLayer.LayoutManager.RootElement.Children.Add(controlGrid);
@@ -240,7 +240,7 @@ namespace Taptitude.Screens
             {
                 StackPanel colOne = new StackPanel()
                 {
-                    Orientation = Orientation.Vertical,
+                    Orientation = Orientation.Horizontal,
                 };
                 controlGrid.Children.Add(colOne);
                 {
@@ -309,7 +309,7 @@ namespace Taptitude.Screens
 
                     StackPanel controlGridTwo = new StackPanel()
                     {
-                        Orientation = Orientation.Vertical,
+                        Orientation = Orientation.Horizontal,
                         HorizontalAlignment = HorizontalAlignment.Stretch
                     };
                     controlGrid.Children.Add(controlGridTwo);
