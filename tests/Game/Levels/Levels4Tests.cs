@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using MiveNix.Layout;
 using Taptitude.Screens;
+using Taptitude.Sprites;
 using Taptitude;
 using MiveNix.Util;
 using Xunit;
@@ -208,16 +209,26 @@ namespace Tests.Game.Levels
             }
         }
 
-        [Fact(Skip = "the round ends only when a ball cuts a line while it grows; the drags it plays reach that in some runs and not in others")]
+        [Fact]
         public void SplitBall()
         {
             var screen = _game.OpenLevel("splitball");
+            var balls = Field<System.Collections.IList>(screen, "_balls");
+            var tracks = Field<System.Collections.IList>(screen, "_tracks");
+            // Each line starts where the ball will be as the finger lifts, so the ball cuts it at
+            // once and a life is lost; with no lives left the level ends.
             PlayUntilComplete(screen, i =>
             {
-                var from = Grid(i * 3, 4, 5, new Rectangle(60, 200, 360, 450));
-                Drag(from, from + (i % 2 == 0 ? new Vector2(80, 0) : new Vector2(0, 80)));
+                _game.RunUntil(() => tracks.Count == 0, 5);
+                var ball = (TaptitudeCircleSprite)balls[0];
+                var at = ball.Position + ((Box2D.XNA.Body)ball.Tag).GetLinearVelocity() * 24 * 2 / 30f;
+                var way = new Vector2(0, at.Y < 500 ? 60 : -60);
+                TouchScreen.Touch(0, TouchLocationState.Pressed, at);
+                _game.Step();
+                TouchScreen.Touch(0, TouchLocationState.Released, at + way);
+                _game.Step();
                 _game.Run(1);
-            }, 90);
+            }, 20);
             Finish(screen);
         }
 
