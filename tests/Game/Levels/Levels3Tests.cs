@@ -75,6 +75,21 @@ namespace Tests.Game.Levels
             _game.Tap(position);
         }
 
+        /// <summary>
+        /// A frame of game time through the game's Update alone, for a level that runs several
+        /// minutes of game time: drawing every frame would take most of the test's time.
+        /// </summary>
+        private void UpdateOnly()
+        {
+            const System.Reflection.BindingFlags NonPublic = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 30);
+            var total = typeof(StartedGame).GetField("_total", NonPublic);
+            var time = (TimeSpan)total.GetValue(_game) + frame;
+            total.SetValue(_game, time);
+            typeof(Microsoft.Xna.Framework.Game).GetMethod("Update", NonPublic)
+                .Invoke(_game.Xna, System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { new GameTime(time, frame) }, null);
+        }
+
         private static T Field<T>(object o, string name)
         {
             for (var t = o.GetType(); t != null; t = t.BaseType)
@@ -349,12 +364,28 @@ namespace Tests.Game.Levels
             Finish(screen, "sudoku");
         }
 
-        [Fact(Skip = "stage Curve the Star builds its targets from a layout of 13 spaces and then indexes 15 of them (the layout's data is not in the source); the full run of 30 stages also takes far longer than a test")]
+        [Fact]
         public void ThrowingStar()
         {
             var screen = _game.OpenLevel("throwingstar2");
-            var rnd = new Random(3);
-            TapUntilComplete(screen, () => new Vector2(rnd.Next(40, 440), rnd.Next(100, 600)), 0.3, 600);
+            var targets = Field<System.Collections.IList>(screen, "_targets");
+            // Thirty stages, each over when its targets are broken or its time is up; the Finale
+            // ends the level. Twice a second a star is thrown at a target that can break now.
+            for (int i = 0; i < 2400 && !screen.IsComplete; i++)
+            {
+                ThrowingStarTarget aim = null;
+                foreach (ThrowingStarTarget t in targets)
+                {
+                    var p = t.Position * 100;
+                    if (aim == null && t.Breakable && t.TargetsToClear.TrueForAll(o => !targets.Contains(o)) && p.X > 0 && p.X < 480 && p.Y > 0 && p.Y < 720)
+                        aim = t;
+                }
+                if (aim != null)
+                    _game.Tap(aim.Position * 100);
+                for (int f = 0; f < 15; f++)
+                    UpdateOnly();
+            }
+            Assert.True(screen.Score > 0, "no target broken");
             Finish(screen, "throwingstar2");
         }
     }

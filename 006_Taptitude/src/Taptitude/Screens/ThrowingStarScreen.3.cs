@@ -249,6 +249,7 @@ namespace Taptitude.Screens
         /// this is wrapped in SubSequence, whatever comes next starts only after the last item is
         /// expected to be done.
         /// </summary>
+#if REPEAT_OF_ThrowingStarScreen
         IEnumerable<IOperation> SpawnStream(string def, float delay, float speed, params Vector2[] waypoints) 
         {
             foreach (var c in def)
@@ -276,5 +277,6 @@ namespace Taptitude.Screens
             // delay's worth of travel.
             yield return BasicOps.Wait( Math.Max( 0f, PathLength( waypoints ) / speed - delay ) );
         }
+#endif
     }
 }

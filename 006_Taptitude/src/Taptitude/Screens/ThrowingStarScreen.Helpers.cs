@@ -61,6 +61,12 @@ namespace Taptitude.Screens
             return target;
         }
 
+        /// <summary>The target of a named stream (SpawnStream): the primary stream's is large.</summary>
+        private ThrowingStarTarget CreateTarget(string def)
+        {
+            return CreateTarget(def == "Primary");
+        }
+
         /// <summary>
         /// One target per letter of the layout (T/B large, t/b small), laid out from origin (px) in
         /// cells of spacing px; other characters leave the cell empty.

@@ -93,15 +93,13 @@ namespace Taptitude.Screens
 		/// The target exists from the moment this runs, even while the delay is pending. It is
 		/// destroyed once its waypoint loop returns to the start.
 		/// </summary>
-#if REPEAT_OF_ThrowingStarScreen_3
 		IEnumerable<IOperation> SpawnStream( string def, float delay, float speed, params Vector2[] waypoints )
 		{
 			var spawn = CreateTarget( def );
 			yield return OperationHelper.WaitSeconds( delay );
 			
-			yield return FollowWaypoints( spawn, speed, waypoints, true );
+			yield return BasicOps.SubSequence( FollowWaypoints( spawn, speed, waypoints, true ) );
 		}
-#endif
 		
 		IEnumerable<IOperation> FollowWaypoints( Entity spawn, float speed, Vector2[] waypoints, bool destroyAtEnd )
 		{
@@ -488,7 +486,7 @@ BBTBB
 				t[ 2 ].ForceBreak( b );
 				t[ 3 ].ForceBreak( b );
 				t[ 0 ].ForceBreak( b );
-				t[ 5 ].ForceBreak( b );
+				t[ 1 ].ForceBreak( b );
 				
 				yield return
 					BasicOps.Parallel( FlyInOutObjects(
@@ -509,14 +507,14 @@ BBTBB
 				
 				var b = CreateTargets( "   B    B             B   ", new Vector2( 30, 500 ), 25 );
 
-				t[2].TargetsToClear.Add( b[-1] );
+				t[0].TargetsToClear.Add( b[2] );
+				t[0].TargetsToClear.Add( b[0] );
+				
+				t[1].TargetsToClear.Add( b[0] );
+				t[1].TargetsToClear.Add( b[1] );
+				
 				t[2].TargetsToClear.Add( b[1] );
-				
-				t[6].TargetsToClear.Add( b[1] );
-				t[6].TargetsToClear.Add( b[4] );
-				
-				t[8].TargetsToClear.Add( b[4] );
-				t[8].TargetsToClear.Add( b[13] );
+				t[2].TargetsToClear.Add( b[2] );
 				
 				
 				yield return 
@@ -797,7 +795,7 @@ B   T
 		
 		IEnumerable<IOperation> LevelCurveTheStar()
 		{
-			var t = CreateTargets( "             ", new Vector2( 30, 300 ), 30 );
+			var t = CreateTargets( "ttttttttttttttt", new Vector2( 30, 300 ), 30 );
 			t[0].ForceBreak( t[5] );
 			t[1].ForceBreak( t[4] );
 			t[2].ForceBreak( t[3] );
@@ -840,15 +838,15 @@ B   T
        
        
        
-   b   
-  b b  
+    b    
+ bb  bbb 
        
        
        
        
        
        
-".Trim().Split('\n').Select(s => s.Trim('\r')).ToArray();
+".Trim('\r', '\n').Split('\n').Select(s => s.Trim('\r')).ToArray();
 				
 			var min = new Vector2( 30 / _scale, 210 / _scale);
 			var max = new Vector2( 450 / _scale, 570 / _scale);
