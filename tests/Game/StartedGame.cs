@@ -54,6 +54,8 @@ namespace Tests.Game
         public TaptitudeGameActivity Activity { get; private set; }
         public TaptitudeXnaGame Xna { get; private set; }
         public TaptitudeGame Game { get { return Xna.TaptitudeGame; } }
+        /// <summary>The game time stepped so far.</summary>
+        public TimeSpan GameTime { get { return _total; } }
         public Screen Current { get { return Game.ScreenManager.CurrentScreen; } }
 
         public void Call(string lifecycleMethod, params object[] args)

@@ -42,10 +42,10 @@ namespace Tests.Game.Levels
         }
 
         // Plays by the move until the level ends, at most the given seconds of real time.
-        private void PlayUntilComplete(TaptitudeGameScreen screen, Action<int> move, double seconds)
+        private void PlayUntilComplete(TaptitudeGameScreen screen, Action<int> move, double gameSeconds)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            for (int i = 0; !screen.IsComplete && clock.Elapsed.TotalSeconds < seconds; i++)
+            var start = _game.GameTime.TotalSeconds;
+            for (int i = 0; !screen.IsComplete && _game.GameTime.TotalSeconds - start < gameSeconds; i++)
                 move(i);
             Assert.True(screen.IsComplete, screen.LevelDescriptor.ID + " did not end; score " + screen.Score);
         }
@@ -93,14 +93,14 @@ namespace Tests.Game.Levels
         {
             var screen = _game.OpenLevel("nomman");
             var dirs = new[] { new Vector2(0, -120), new Vector2(120, 0), new Vector2(0, 120), new Vector2(-120, 0) };
-            PlayUntilComplete(screen, i => { Drag(new Vector2(240, 400), new Vector2(240, 400) + dirs[i % 4]); _game.Run(1); }, 20);
+            PlayUntilComplete(screen, i => { Drag(new Vector2(240, 400), new Vector2(240, 400) + dirs[i % 4]); _game.Run(1); }, 200);
             Finish(screen);
         }
             // Taps over a grid of the play area, a little game time after each.
-        private void TapGrid(string id, int columns, int rows, Rectangle area, double wait, double seconds)
+        private void TapGrid(string id, int columns, int rows, Rectangle area, double wait, double gameSeconds)
         {
             var screen = _game.OpenLevel(id);
-            PlayUntilComplete(screen, i => { _game.Tap(Grid(i * 7, columns, rows, area)); _game.Run(wait); }, seconds);
+            PlayUntilComplete(screen, i => { _game.Tap(Grid(i * 7, columns, rows, area)); _game.Run(wait); }, gameSeconds);
             Finish(screen);
         }
 
@@ -115,7 +115,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Remembory()
         {
-            TapGrid("remembory", 4, 5, new Rectangle(40, 150, 400, 550), 0.5, 20);
+            TapGrid("remembory", 4, 5, new Rectangle(40, 150, 400, 550), 0.5, 200);
         }
 
         [Fact]
@@ -128,7 +128,7 @@ namespace Tests.Game.Levels
             for (int i = 0; i < 6; i++)
                 tips[i] = new Vector2(240, 400) + 150 * new Vector2((float)Math.Cos(-MathHelper.PiOver2 + i * 4 * MathHelper.Pi / 5), (float)Math.Sin(-MathHelper.PiOver2 + i * 4 * MathHelper.Pi / 5));
             Drag(tips);
-            PlayUntilComplete(screen, i => _game.Run(0.5), 10);
+            PlayUntilComplete(screen, i => _game.Run(0.5), 100);
             Assert.True(screen.Score > 0, "a drawn star scores");
             Finish(screen);
         }
@@ -137,7 +137,7 @@ namespace Tests.Game.Levels
         public void DrawShapes()
         {
             var screen = _game.OpenLevel("drawshapes");
-            PlayUntilComplete(screen, i => { _game.Run(1.5); Drag(Circle(new Vector2(240, 400), 130, 24)); }, 20);
+            PlayUntilComplete(screen, i => { _game.Run(1.5); Drag(Circle(new Vector2(240, 400), 130, 24)); }, 200);
             Assert.True(screen.Score > 0, "drawn shapes score");
             Finish(screen);
         }
@@ -145,14 +145,14 @@ namespace Tests.Game.Levels
         [Fact]
         public void VelranexDefender()
         {
-            TapGrid("ballydefense", 5, 6, new Rectangle(20, 150, 440, 600), 0.3, 20);
+            TapGrid("ballydefense", 5, 6, new Rectangle(20, 150, 440, 600), 0.3, 200);
         }
 
         [Fact]
         public void UltraTapper()
         {
             var screen = _game.OpenLevel("ultratapper");
-            PlayUntilComplete(screen, i => _game.Tap(new Vector2(240, 400)), 20);
+            PlayUntilComplete(screen, i => _game.Tap(new Vector2(240, 400)), 200);
             Assert.True(screen.Score > 0, "taps score");
             Finish(screen);
         }
@@ -161,25 +161,25 @@ namespace Tests.Game.Levels
         public void Unlockulator()
         {
             // Keys 3 by 4 from (100, 510), 140 by 74 apart: every key in turn.
-            TapGrid("unlockulator", 3, 4, new Rectangle(30, 473, 420, 296), 1.5, 30);
+            TapGrid("unlockulator", 3, 4, new Rectangle(30, 473, 420, 296), 1.5, 300);
         }
 
         [Fact]
         public void Mathemagician()
         {
-            TapGrid("mathemagician", 4, 5, new Rectangle(40, 200, 400, 550), 0.3, 20);
+            TapGrid("mathemagician", 4, 5, new Rectangle(40, 200, 400, 550), 0.3, 200);
         }
 
         [Fact]
         public void CopyCat()
         {
-            TapGrid("copycat", 2, 2, new Rectangle(40, 200, 400, 500), 0.5, 20);
+            TapGrid("copycat", 2, 2, new Rectangle(40, 200, 400, 500), 0.5, 200);
         }
 
         [Fact]
         public void Blots()
         {
-            TapGrid("blots", 5, 6, new Rectangle(20, 150, 440, 600), 0.3, 20);
+            TapGrid("blots", 5, 6, new Rectangle(20, 150, 440, 600), 0.3, 200);
         }
 
         [Fact]
@@ -196,7 +196,7 @@ namespace Tests.Game.Levels
                 screen.UpdateScore();
                 _game.Tap(screen.Score > 0 || i >= 10 ? cashOut : spin);
                 _game.Run(3.5);
-            }, 30);
+            }, 300);
             if (screen.Score >= 0)
             {
                 Finish(screen);
@@ -237,7 +237,7 @@ namespace Tests.Game.Levels
         public void RobotRumble()
         {
             var screen = _game.OpenLevel("shooter");
-            PlayUntilComplete(screen, i => { _game.Tap(new Vector2(300, 400)); _game.Run(1); }, 20);
+            PlayUntilComplete(screen, i => { _game.Tap(new Vector2(300, 400)); _game.Run(1); }, 200);
             Finish(screen);
         }
 
@@ -265,7 +265,7 @@ namespace Tests.Game.Levels
                 }
                 else
                     _game.Tap(new Vector2(240, 730));
-            }, 60);
+            }, 600);
             Finish(screen);
         }
     }
