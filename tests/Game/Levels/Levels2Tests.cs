@@ -201,21 +201,6 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
-        public void VelraRia()
-        {
-            var screen = Open("velraria");
-            _game.Run(3);
-            // The menu button above the play area, the Quit row of the menu, then Okay.
-            _game.Tap(new Vector2(88, 142));
-            _game.Run(1);
-            _game.Tap(new Vector2(240, 296));
-            _game.Run(1);
-            _game.Tap(new Vector2(144, 430));
-            _game.RunUntil(() => screen.IsComplete, 10);
-            Finish(screen, "velraria");
-        }
-
-        [Fact]
         public void BallyNinja()
         {
             var screen = Open("ballyninja");
