@@ -468,5 +468,22 @@ namespace Tests.Game.Levels
             Assert.True(screen.Score > 0, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "splitrush");
         }
+
+        [Fact]
+        public void SplitRushSplitsABallAtRestOnTheSensor()
+        {
+            var screen = _game.OpenLevel("splitrush");
+            _game.RunUntil(() => Field<TaptitudeCircleSprite>(screen, "_sensorCircle") != null, 10);
+            var balls = Field<IList>(screen, "_circleEntities").Cast<Taptitude.Entities.TaptitudeCirclePhysicsEntity>();
+            var ball = balls.First();
+            ball.Body.Position = Field<TaptitudeCircleSprite>(screen, "_sensorCircle").Position;
+            ball.Body.SetLinearVelocity(Vector2.Zero);
+            _game.Run(1);
+            Assert.True(balls.Count() > 1);
+            Assert.All(balls, b => Assert.False(float.IsNaN(b.Position.X)));
+            screen.OnLevelComplete();
+            _game.Run(screen.FinishTransitionLength + 1);
+            _game.EnsureMainMenu();
+        }
     }
 }

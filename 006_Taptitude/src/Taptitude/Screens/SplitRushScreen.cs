@@ -55,7 +55,8 @@ namespace Taptitude.Screens
 							TaptitudeCirclePhysicsEntity newEntity = CloneEntity ( entity );
 
 							var vel = entity.Body.GetLinearVelocity ();
-							vel.Normalize ();
+							if (vel != Vector2.Zero)
+								vel.Normalize ();
 							// The clone is pushed at right angles to the parent's heading so the
 							// two separate instead of overlapping.
 							vel = Vector2.Transform ( vel, Matrix.CreateRotationZ ( MathHelper.PiOver2 ) );
