@@ -39,8 +39,9 @@ namespace MiveNix.Util
 
 		internal void OnRemoveChild(T child)
 		{
-			child.Parent = null;
+			// Detached while the parent is still set, so overrides reach the tree it leaves.
 			child.OnDetached();
+			child.Parent = null;
 		}
 
 		protected internal virtual void OnAttached()
