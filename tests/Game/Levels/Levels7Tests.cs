@@ -186,13 +186,12 @@ namespace Tests.Game.Levels
                     continue;
                 Assert.True(plan != null, "no deal of six could be solved");
                 Func<bool> idle = () => !Field<bool>(screen, "_fAnimationPending") && Field<int>(screen, "_dragTouchID") == -1;
-                string dbg = "";
                 foreach (var m in plan)
                 {
                     CardContainerSprite from = m.Item1 < 0 ? draw : m.Item1 == 7 ? waste : stacks[m.Item1];
                     var press = from.Position + (from is KlondikeStackSprite && from.CardCount > 0 ? Cards(from)[0].Position * from.Scale : Vector2.Zero);
-                    // A card put on a foundation bursts into particles that widen that pile's hit area for a moment.
-                    Assert.True(_game.RunUntil(() => root.HitTestPoint(press) == from, 2), "no press on " + m + ": " + root.HitTestPoint(press));
+                    // A card put on a foundation bursts into particles that widen the pile's hit area over the waste for a second.
+                    Assert.True(_game.RunUntil(() => (from != waste || homes.SelectMany(Cards).All(c => c.Children.Count == 1)) && root.HitTestPoint(press) == from, 3), "no press on " + m);
                     Touch(TouchLocationState.Pressed, press, 2);
                     if (m.Item1 >= 0)
                     {
@@ -215,8 +214,6 @@ namespace Tests.Game.Levels
                         }
                         press = target - offset;
                         Touch(TouchLocationState.Moved, press, 2);
-                        Func<Sprite, string> R = sp => { var r = sp.BoundingRectangle(1f); return sp.Position + ":" + r.Min + "-" + r.Max; };
-                        dbg = moving + " off=" + offset + " target=" + target + " sel=" + Field<object>(screen, "_selectedSprite") + " " + R(Field<Sprite>(screen, "_selectedSprite")) + " homes=" + string.Join(";", homes.Select(R)) + " nearest=" + typeof(SolitaireScreen).GetMethod("GetNearestContainer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, new object[] { moving }) + " kids=" + string.Join(",", moving.Children.Select(c => c.GetType().Name + c.Position)) + " stacks=" + string.Join(";", stacks.Select(R)) + " pend=" + Field<bool>(screen, "_fAnimationPending") + " drag=" + Field<int>(screen, "_dragTouchID");
                     }
                     Touch(TouchLocationState.Released, press, 2);
                     // Once stock, waste and hidden cards are gone the game plays the rest itself, and stays busy.
@@ -230,10 +227,9 @@ namespace Tests.Game.Levels
                         Touch(TouchLocationState.Pressed, p, 2);
                         Touch(TouchLocationState.Released, p, 2);
                     }
-                    _game.Run(0.2);
                     if (deal.Done)
                         break;
-                    Assert.True(deal.Key() == Read(draw, waste, homes, stacks).Key(), m + dbg + "\n" + deal.Key() + "\n" + Read(draw, waste, homes, stacks).Key());
+                    Assert.True(deal.Key() == Read(draw, waste, homes, stacks).Key(), m + "\n" + deal.Key() + "\n" + Read(draw, waste, homes, stacks).Key());
                 }
                 Assert.True(_game.RunUntil(() => screen.IsComplete, 30), "the cleared deal did not end the game");
                 _game.Finish(screen, "solitaire");
