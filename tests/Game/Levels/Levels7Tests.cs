@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Microsoft.Xna.Framework;
 using Android.Views;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using MiveNix.Graphics;
 using MiveNix.Screens;
@@ -236,7 +236,7 @@ namespace Tests.Game.Levels
                 return;
             }
         }
-    
+
         // Craft Quiz -----------------------------------------------------------------------------
 
         /// <summary>Whether the round on screen shows the recipe as it is (the check is right), read from the round's running sequence.</summary>
