@@ -270,8 +270,9 @@ namespace MiveNix.Layout
             // that was just added.
             ScreenLayer.LayoutManager.Update(new GameEngineTime());
 
-            var itemTopLeft = itemBase.TransformToAncestor(_pageStack, Vector2.Zero);
-            var itemBottomRight = itemBase.TransformToAncestor(_pageStack, itemBase.DesiredSize);
+            // The item's row is its group frame, as wide as the group; a button alone may be narrower.
+            var itemTopLeft = itemBase.Parent.TransformToAncestor(_pageStack, Vector2.Zero);
+            var itemBottomRight = itemBase.Parent.TransformToAncestor(_pageStack, itemBase.Parent.DesiredSize);
             var itemRect = new BoundingRect(itemTopLeft, itemBottomRight);
             var halfSize = _scrollViewerPages.DesiredSize / 2;
             // Centres the item in the viewport, clamped between 0 and the largest valid offset.
