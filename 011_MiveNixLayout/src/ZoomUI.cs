@@ -270,9 +270,8 @@ namespace MiveNix.Layout
             // that was just added.
             ScreenLayer.LayoutManager.Update(new GameEngineTime());
 
-            // The item's page is centred: a button may be narrower than its page.
-            var itemTopLeft = itemBase.Group.Page.TransformToAncestor(_pageStack, Vector2.Zero);
-            var itemBottomRight = itemBase.Group.Page.TransformToAncestor(_pageStack, itemBase.Group.Page.DesiredSize);
+            var itemTopLeft = itemBase.TransformToAncestor(_pageStack, Vector2.Zero);
+            var itemBottomRight = itemBase.TransformToAncestor(_pageStack, itemBase.DesiredSize);
             var itemRect = new BoundingRect(itemTopLeft, itemBottomRight);
             var halfSize = _scrollViewerPages.DesiredSize / 2;
             // Centres the item in the viewport, clamped between 0 and the largest valid offset.

@@ -152,10 +152,18 @@ namespace Tests.Game.Levels
 
         private void Press(DojomonScreen screen, string text)
         {
-            var button = DojomonButton(screen, b => b.Text == text);
-            Assert.True(button != null, "no " + text + " on the Dojomon page " + Field<ZoomUI>(screen, "GamePlayZoomUI").CurrentPage.Text);
-            _game.Tap(_game.ScreenPosition(button));
-            _game.Run(1);
+            var ui = Field<ZoomUI>(screen, "GamePlayZoomUI");
+            var page = ui.CurrentPage;
+            int pages = ui.PageCount;
+            for (int i = 0; i < 2 && page == ui.CurrentPage && pages == ui.PageCount && ui.Parent != null && !screen.IsComplete; i++)
+            {
+                // On a later page a tap on a button narrower than the page first slides the pages
+                // to centre it, and the slide swallows the release: the button is tapped again.
+                var button = DojomonButton(screen, b => b.Text == text);
+                Assert.True(button != null, "no " + text + " on the Dojomon page " + page.Text);
+                _game.Tap(_game.ScreenPosition(button));
+                _game.Run(1);
+            }
         }
 
         [Fact]
@@ -228,7 +236,7 @@ namespace Tests.Game.Levels
                     // The ball dies 400 below the camera's target; only platforms above that line can catch it.
                     var line = ((MiveNix.Graphics.BasicCamera)Field<MiveNix.Graphics.CameraManager>(screen, "_cameraManager").Cameras[0]).DesiredPosition.Y + 400;
                     var catching = below.Where(p => p.Position.Y < line + 40).ToList();
-                    x = Enumerable.Range(0, 48).Select(i => i * 10f).OrderByDescending(c => catching.Select(p => Math.Min(Math.Abs(p.Position.X - c), 480 - Math.Abs(p.Position.X - c))).DefaultIfEmpty(480).Min()).First();
+                    x = Enumerable.Range(4, 41).Select(i => i * 10f).OrderByDescending(c => catching.Select(p => Math.Min(Math.Abs(p.Position.X - c), 480 - Math.Abs(p.Position.X - c)) - p.BoundingRectangle(1f).Width / 2).DefaultIfEmpty(480).Min()).First();
                 }
                 Tilt(MathHelper.Clamp((x - ball.Position.X) / 200, -0.9f, 0.9f), 0);
                 _game.Step();
