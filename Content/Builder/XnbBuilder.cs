@@ -58,7 +58,7 @@ public class XnbBuilder : Task
             Write(name, new[] { Xna + "Texture2DReader" }, b =>
             {
                 b.Write(0); b.Write(w); b.Write(h); b.Write(1); b.Write(w * h * 4);
-                for (int i = 0; i < w * h; i++) b.Write(0xFF808080u);
+                for (int i = 0; i < w * h; i++) b.Write(0x80404040u);
             });
         foreach (var (name, w, h) in List(File.ReadAllLines(Path.Combine(place, "colorarrays.txt"))))
             Write(name, new[] { ColorArrayReader }, b =>
