@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Linq;
-using System.Reflection;
-using Microsoft.Xna.Framework;
 using MiveNix.Util;
 using Taptitude;
 using Taptitude.Sprites;
@@ -32,10 +30,9 @@ namespace Tests.Game
             _game.TapButton("Resume Playing");
             Assert.False(screen.IsPaused);
 
-            var circles = (IList)screen.GetType().GetField("_circles", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+            var circles = StartedGame.Field<IList>(screen, "_circles");
             for (int i = 0; i < 60 && !screen.IsComplete; i++)
-                _game.Tap(Vector2.Transform(circles.Cast<TaptitudeCircleSprite>().OrderBy(c => (int)c.Tag).First().Position,
-                    _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
+                _game.TapAt(circles.Cast<TaptitudeCircleSprite>().OrderBy(c => (int)c.Tag).First().Position);
             Assert.True(screen.IsComplete);
             // The score is the time played in milliseconds: the six paused seconds are not in it.
             Assert.InRange(screen.Score, 1, 6000);

@@ -146,6 +146,46 @@ namespace Tests.Game
             Step();
         }
 
+        /// <summary>A field of the object or of its base classes: tests read a game's state to know where to touch.</summary>
+        public static T Field<T>(object o, string name)
+        {
+            for (var type = o.GetType(); type != null; type = type.BaseType)
+            {
+                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return (T)field.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        /// <summary>A position of the 480x800 game (overlay layers) in window coordinates.</summary>
+        public Vector2 Window(Vector2 gamePosition)
+        {
+            return Vector2.Transform(gamePosition, Game.ScreenManager.DrawingContext.ViewportMatrix);
+        }
+
+        public void TapAt(Vector2 gamePosition)
+        {
+            Tap(Window(gamePosition));
+        }
+
+        /// <summary>
+        /// The phone held at a tilt: the accelerometer's reading handed to the host's device as the
+        /// sensor hands it, for gravity (x, y) as the games read it (x right, y up, in g). The
+        /// stand-in sensor's own readings (lying flat) are stopped first.
+        /// </summary>
+        public void Tilt(float x, float y)
+        {
+            var device = (AndroidAccelerometerDevice)MiveNix.Util.ServiceCache<MiveNix.Input.IInputManager>.Get(Game).Accelerometer;
+            Field<Microsoft.Devices.Sensors.Accelerometer>(device, "_accelerometer").Stop();
+            var length = Math.Min(1f, new Vector2(x, y).Length());
+            var g = new Vector3(new Vector2(x, y) * (length == 0 ? 0 : length / new Vector2(x, y).Length()), 0);
+            g.Z = -(float)Math.Sqrt(Math.Max(0, 1 - g.X * g.X - g.Y * g.Y));
+            object reading = new Microsoft.Devices.Sensors.AccelerometerReading();
+            typeof(Microsoft.Devices.Sensors.AccelerometerReading).GetProperty("Acceleration").SetValue(reading, -g * 9.80665f);
+            device.OnCurrentValueChanged(null, new Microsoft.Devices.Sensors.SensorReadingEventArgs<Microsoft.Devices.Sensors.AccelerometerReading> { SensorReading = (Microsoft.Devices.Sensors.AccelerometerReading)reading });
+        }
+
         /// <summary>A finger pressed and lifted at a window position.</summary>
         public void Tap(Vector2 position)
         {

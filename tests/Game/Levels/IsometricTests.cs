@@ -12,6 +12,7 @@ using Taptitude.Screens;
 using Taptitude.Sprites;
 using Taptitude.Upgrades;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -25,25 +26,12 @@ namespace Tests.Game.Levels
         private readonly StartedGame _game;
         public IsometricTests(StartedGame game) { _game = game; }
 
-        private static T Field<T>(object owner, string name)
-        {
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (field != null)
-                    return (T)field.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
         /// <summary>The middle of a layout element that has margins, in window coordinates.</summary>
         private Vector2 Middle(Element element)
         {
             var size = element.DesiredSize - new Vector2(element.Margin.Left + element.Margin.Right, element.Margin.Top + element.Margin.Bottom);
-            return Window(Vector2.Transform(size / 2, element.Sprite.GetTransformToRoot()));
+            return _game.Window(Vector2.Transform(size / 2, element.Sprite.GetTransformToRoot()));
         }
-
-        private Vector2 Window(Vector2 p) { return Vector2.Transform(p, _game.Game.ScreenManager.DrawingContext.ViewportMatrix); }
 
         /// <summary>
         /// Pyramid Raider: hops onto every block not yet gold; once enemies are about, hops at the
@@ -80,7 +68,7 @@ namespace Tests.Game.Levels
                 if (targets.Count > 0 && way != Vector2.Zero)
                 {
                     var at = Field<Sprite>(screen, "terrain").Position + Field<Sprite>(screen, "humanSprite").Position;
-                    _game.Tap(Window(at + way * 50));
+                    _game.Tap(_game.Window(at + way * 50));
                 }
                 _game.Run(0.1);
             }

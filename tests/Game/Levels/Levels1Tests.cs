@@ -7,6 +7,7 @@ using Android.Views;
 using TalreRia;
 using Taptitude.Screens;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -80,7 +81,7 @@ namespace Tests.Game.Levels
         {
             // A press near the menu's top-left corner is its back button.
             var corner = screen.ZoomUI.LayoutOffset + new Vector2(20, 20);
-            _game.Tap(Vector2.Transform(corner, _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
+            _game.TapAt(corner);
         }
 
         /// <summary>A point near the sprite's position where a hit test finds that sprite.</summary>
@@ -98,11 +99,6 @@ namespace Tests.Game.Levels
         private Vector2 Anywhere(int top = 150, int bottom = 760)
         {
             return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
-        }
-
-        private static T Field<T>(object screen, string name)
-        {
-            return (T)screen.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
         }
 
         [Fact]
@@ -139,8 +135,9 @@ namespace Tests.Game.Levels
         public void ShapeNinja()
         {
             var screen = Open("shapeninja");
-            // Taps slice what they touch, and sooner or later a bomb, which ends the level.
-            _game.TapUntilComplete(screen, () => Anywhere(), 120);
+            // Taps slice what they touch, and sooner or later a bomb, which ends the level; they
+            // stay right of the upgrade hud, whose press would pause the level.
+            _game.TapUntilComplete(screen, () => new Vector2(_random.Next(160, 460), _random.Next(150, 760)), 120);
             _game.Finish(screen, "shapeninja");
         }
 
@@ -206,7 +203,7 @@ namespace Tests.Game.Levels
                     continue;
                 }
                 foreach (var node in System.Linq.Enumerable.Take(pair, 2))
-                    _game.Tap(Vector2.Transform(node.Card.Position, _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
+                    _game.TapAt(node.Card.Position);
                 _game.Run(0.3);
             }
             _game.RunUntil(() => screen.IsComplete, 5);

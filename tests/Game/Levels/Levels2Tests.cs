@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Taptitude;
 using Taptitude.Screens;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -69,11 +70,6 @@ namespace Tests.Game.Levels
             if (root != null)
                 StartedGame.Find<ButtonBase>(root, b => { texts.Add(b.Text); return false; });
             return string.Join("|", texts);
-        }
-
-        private static T Field<T>(object screen, string name)
-        {
-            return (T)screen.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
         }
 
         /// <summary>Where a Mine Sweeper cell not yet revealed shows on the screen.</summary>

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Taptitude;
 using Taptitude.Screens;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -88,16 +89,6 @@ namespace Tests.Game.Levels
             total.SetValue(_game, time);
             typeof(Microsoft.Xna.Framework.Game).GetMethod("Update", NonPublic)
                 .Invoke(_game.Xna, System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { new GameTime(time, frame) }, null);
-        }
-
-        private static T Field<T>(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
         }
 
         /// <summary>A finger pressed at one point, dragged through the others, lifted at the last.</summary>

@@ -9,6 +9,7 @@ using Taptitude.Sprites;
 using Taptitude;
 using MiveNix.Util;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -81,11 +82,6 @@ namespace Tests.Game.Levels
         {
             return new Vector2(area.Left + area.Width * ((i % columns) + 0.5f) / columns,
                                area.Top + area.Height * (((i / columns) % rows) + 0.5f) / rows);
-        }
-
-        private static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         }
 
         [Fact]

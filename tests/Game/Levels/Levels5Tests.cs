@@ -11,6 +11,7 @@ using Taptitude.Descriptors;
 using Taptitude.Screens;
 using Taptitude.Sprites;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -25,39 +26,16 @@ namespace Tests.Game.Levels
             _game = game;
         }
 
-        // A private field of the level, read to know where to touch.
-        private static T Field<T>(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                    return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
-        }
-
-        // A position of the 480x800 game (overlay layers) in window coordinates.
-        private Vector2 Window(Vector2 gamePosition)
-        {
-            return Vector2.Transform(gamePosition, _game.Game.ScreenManager.DrawingContext.ViewportMatrix);
-        }
-
-        private void TapAt(Vector2 gamePosition)
-        {
-            _game.Tap(Window(gamePosition));
-        }
-
         private void Drag(Vector2 from, Vector2 to, int steps = 8)
         {
-            TouchScreen.Touch(0, TouchLocationState.Pressed, Window(from));
+            TouchScreen.Touch(0, TouchLocationState.Pressed, _game.Window(from));
             _game.Step();
             for (int i = 1; i <= steps; i++)
             {
-                TouchScreen.Touch(0, TouchLocationState.Moved, Window(Vector2.Lerp(from, to, i / (float)steps)));
+                TouchScreen.Touch(0, TouchLocationState.Moved, _game.Window(Vector2.Lerp(from, to, i / (float)steps)));
                 _game.Step();
             }
-            TouchScreen.Touch(0, TouchLocationState.Released, Window(to));
+            TouchScreen.Touch(0, TouchLocationState.Released, _game.Window(to));
             _game.Step();
         }
 
@@ -74,24 +52,9 @@ namespace Tests.Game.Levels
             {
                 TouchClock.SetValue(null, (TimeSpan)TouchClock.GetValue(null) + TimeSpan.FromSeconds(1 / 30.0));
                 var state = i == 0 ? TouchLocationState.Pressed : i < frames ? TouchLocationState.Moved : TouchLocationState.Released;
-                TouchScreen.Touch(0, state, Window(from + velocity * (i / 30f)));
+                TouchScreen.Touch(0, state, _game.Window(from + velocity * (i / 30f)));
                 _game.Step();
             }
-        }
-
-        // The phone held at a tilt: the accelerometer's reading handed to the host's device as the
-        // sensor hands it, for gravity (x, y) as the games read it (x right, y up, in g). The
-        // stand-in sensor's own readings (lying flat) are stopped first.
-        private void Tilt(float x, float y)
-        {
-            var device = (TaptitudeAndroidHost.AndroidAccelerometerDevice)MiveNix.Util.ServiceCache<MiveNix.Input.IInputManager>.Get(_game.Game).Accelerometer;
-            Field<Microsoft.Devices.Sensors.Accelerometer>(device, "_accelerometer").Stop();
-            var length = Math.Min(1f, new Vector2(x, y).Length());
-            var g = new Vector3(new Vector2(x, y) * (length == 0 ? 0 : Math.Min(1f, length) / new Vector2(x, y).Length()), 0);
-            g.Z = -(float)Math.Sqrt(Math.Max(0, 1 - g.X * g.X - g.Y * g.Y));
-            object reading = new Microsoft.Devices.Sensors.AccelerometerReading();
-            typeof(Microsoft.Devices.Sensors.AccelerometerReading).GetProperty("Acceleration").SetValue(reading, -g * 9.80665f);
-            device.OnCurrentValueChanged(null, new Microsoft.Devices.Sensors.SensorReadingEventArgs<Microsoft.Devices.Sensors.AccelerometerReading> { SensorReading = (Microsoft.Devices.Sensors.AccelerometerReading)reading });
         }
 
         // Tilts a rush level so its first balls roll toward a point (world units, y down), braking
@@ -102,7 +65,7 @@ namespace Tests.Game.Levels
             if (ball == null)
                 return;
             var accel = (target - ball.Position) * 30 - ball.Body.GetLinearVelocity() * 8;
-            Tilt(accel.X / 90, -accel.Y / 90);
+            _game.Tilt(accel.X / 90, -accel.Y / 90);
         }
 
         // The level ended: after the finish transition its score is the stored high score; then
@@ -128,7 +91,7 @@ namespace Tests.Game.Levels
             var circles = Field<IList>(screen, "_circles");
             // The lowest number left is the next to tap; a tap that misses is tried again.
             for (int i = 0; i < 60 && !screen.IsComplete; i++)
-                TapAt(circles.Cast<TaptitudeCircleSprite>().OrderBy(c => (int)c.Tag).First().Position);
+                _game.TapAt(circles.Cast<TaptitudeCircleSprite>().OrderBy(c => (int)c.Tag).First().Position);
             _game.Run(0.5);
             Assert.True(screen.Score > 0);
             AssertEndsAndKeepsScore(screen, "tapsequence");
@@ -162,19 +125,19 @@ namespace Tests.Game.Levels
             var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == "stayinside");
             var screen = level.Create(_game.Game.ScreenManager, level);
             _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            _game.RunUntilReal(() => { if (_game.Current != screen) TapAt(new Vector2(240, 700)); return _game.Current == screen && !screen.IsTransitioning; }, 30);
+            _game.RunUntilReal(() => { if (_game.Current != screen) _game.TapAt(new Vector2(240, 700)); return _game.Current == screen && !screen.IsTransitioning; }, 30);
             Assert.True(_game.Current == screen && !screen.IsComplete, "stay inside did not open: " + _game.Current);
             var circle = Field<Sprite>(screen, "_circleSprite");
-            TouchScreen.Touch(0, TouchLocationState.Pressed, Window(circle.Position));
+            TouchScreen.Touch(0, TouchLocationState.Pressed, _game.Window(circle.Position));
             _game.Step();
             // The circle wanders: the finger follows it for two seconds.
             for (int i = 0; i < 60; i++)
             {
-                TouchScreen.Touch(0, TouchLocationState.Moved, Window(circle.Position));
+                TouchScreen.Touch(0, TouchLocationState.Moved, _game.Window(circle.Position));
                 _game.Step();
             }
             Assert.False(screen.IsComplete, "ended with the finger inside");
-            TouchScreen.Touch(0, TouchLocationState.Released, Window(circle.Position));
+            TouchScreen.Touch(0, TouchLocationState.Released, _game.Window(circle.Position));
             _game.Run(0.5);
             Assert.True(screen.Score >= 1900, "score " + screen.Score);
             AssertEndsAndKeepsScore(screen, "stayinside");
@@ -194,7 +157,7 @@ namespace Tests.Game.Levels
                 bool resting = animation == null || animation.State != MiveNix.Animation.ClockState.Playing;
                 if (rows >= 3 || (current != null && last != null && resting && current.Position.X == last.Position.X))
                 {
-                    TapAt(new Vector2(240, 400));
+                    _game.TapAt(new Vector2(240, 400));
                     rows++;
                     _game.Run(0.6);
                 }
@@ -214,7 +177,7 @@ namespace Tests.Game.Levels
             {
                 var falling = balls.Cast<TaptitudeCircleSprite>().FirstOrDefault(b => b.Velocity.Y > 0 && b.Position.Y > 450);
                 if (falling != null)
-                    TapAt(falling.Position + falling.Velocity);
+                    _game.TapAt(falling.Position + falling.Velocity);
                 else
                     _game.Step();
             }
@@ -240,7 +203,7 @@ namespace Tests.Game.Levels
                     {
                         if (circles.Cast<TaptitudeCircleSprite>().Any(c => (c.Position - pad.Position).Length() < 80))
                         {
-                            TapAt(pad.Position);
+                            _game.TapAt(pad.Position);
                             caught++;
                             break;
                         }
@@ -378,7 +341,7 @@ namespace Tests.Game.Levels
             _game.RunUntil(() =>
             {
                 angle += 0.05;
-                Tilt(0.3f * (float)Math.Cos(angle), 0.3f * (float)Math.Sin(angle));
+                _game.Tilt(0.3f * (float)Math.Cos(angle), 0.3f * (float)Math.Sin(angle));
                 moved |= (roller.Position - new Vector2(240, 400)).Length() > 100;
                 return screen.IsComplete;
             }, 90);
@@ -400,10 +363,10 @@ namespace Tests.Game.Levels
                     var taken = lines[0].Select(c => (int)Math.Round((c.Position.X - 20) / 40)).ToList();
                     var holes = Enumerable.Range(0, 12).Where(i => !taken.Contains(i)).ToList();
                     float x = 20 + 40 * (float)holes.Average();
-                    Tilt((x - 240) / 480, 0);
+                    _game.Tilt((x - 240) / 480, 0);
                 }
                 else
-                    Tilt(-0.5f, 0);
+                    _game.Tilt(-0.5f, 0);
                 return screen.IsComplete;
             }, 90);
             Assert.True(screen.Score >= 5, "score " + screen.Score);
@@ -439,10 +402,10 @@ namespace Tests.Game.Levels
                 if (sensor != null && t < 12)
                 {
                     var toward = sensor.Position - new Vector2(3.75f, 6.25f);
-                    Tilt(toward.X / 4, -toward.Y / 4);
+                    _game.Tilt(toward.X / 4, -toward.Y / 4);
                 }
                 else
-                    Tilt(0, 0);
+                    _game.Tilt(0, 0);
                 return screen.IsComplete;
             }, 90);
             Assert.True(screen.Score > 0, "score " + screen.Score);
@@ -462,7 +425,7 @@ namespace Tests.Game.Levels
                 if (sensor != null && t < 12)
                     SteerRush(screen, sensor.Position);
                 else
-                    Tilt(0, 0);
+                    _game.Tilt(0, 0);
                 return screen.IsComplete;
             }, 90);
             Assert.True(screen.Score > 0, "score " + screen.Score);

@@ -11,6 +11,7 @@ using Taptitude;
 using Taptitude.Screens;
 using Taptitude.Sprites;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -25,17 +26,6 @@ namespace Tests.Game.Levels
         public Levels6Tests(StartedGame game) { _game = game; }
 
 
-        private static T Field<T>(object screen, string name)
-        {
-            for (var type = screen.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-                if (field != null)
-                    return (T)field.GetValue(screen);
-            }
-            throw new MissingFieldException(screen.GetType().Name, name);
-        }
-
         /// <summary>
         /// Opens a level as the menu does; the count-down is tapped only while it is current, so
         /// no tap reaches the level.
@@ -46,19 +36,15 @@ namespace Tests.Game.Levels
             var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
             var screen = level.Create(_game.Game.ScreenManager, level);
             _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            _game.RunUntilReal(() => { if (_game.Current != screen) _game.Tap(Window(new Vector2(240, 400))); return _game.Current == screen && !screen.IsTransitioning; }, 30);
+            _game.RunUntilReal(() => { if (_game.Current != screen) _game.Tap(_game.Window(new Vector2(240, 400))); return _game.Current == screen && !screen.IsTransitioning; }, 30);
             Assert.True(_game.Current == screen && !screen.IsComplete, id + " did not open: " + _game.Current);
             return screen;
         }
 
-        /// <summary>A position of the 480x800 game in window coordinates.</summary>
-        private Vector2 Window(Vector2 p) { return Vector2.Transform(p, _game.Game.ScreenManager.DrawingContext.ViewportMatrix); }
-
-        private void TapAt(Vector2 p) { _game.Tap(Window(p)); }
         // A press reaches the level's OnTouchBegin on the frame after it is made.
-        private void Press(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Pressed, Window(p)); _game.Step(); _game.Step(); }
-        private void Move(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Moved, Window(p)); _game.Step(); }
-        private void Release(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Released, Window(p)); _game.Step(); _game.Step(); }
+        private void Press(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Pressed, _game.Window(p)); _game.Step(); _game.Step(); }
+        private void Move(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Moved, _game.Window(p)); _game.Step(); }
+        private void Release(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Released, _game.Window(p)); _game.Step(); _game.Step(); }
 
         /// <summary>A tilt game on a still phone: the roller stays put until something ends the level.</summary>
         private void PlayStill(string id, double seconds)
@@ -84,7 +70,7 @@ namespace Tests.Game.Levels
         public void HeadsUp()
         {
             var screen = Open("headsup");
-            TapAt(new Vector2(240, 325));   // Flip!
+            _game.TapAt(new Vector2(240, 325));   // Flip!
             _game.RunUntil(() => screen.IsComplete, 10);
             _game.Finish(screen, "headsup");
         }
@@ -98,7 +84,7 @@ namespace Tests.Game.Levels
             for (double t = 0; t < 8 && !screen.IsComplete; t += 1 / 30.0)
             {
                 foreach (var bomb in active.Keys.Cast<TaptitudeCircleSprite>().ToList())
-                    TapAt(bomb.Position);
+                    _game.TapAt(bomb.Position);
                 _game.Step();
             }
             Assert.True(screen.Score >= 5, "defused " + screen.Score);
@@ -192,7 +178,7 @@ namespace Tests.Game.Levels
             {
                 if (pivotOf[col] >= 0 && rows[pivotOf[col]][n])
                 {
-                    TapAt(blocks[col % w][col / w].Position);
+                    _game.TapAt(blocks[col % w][col / w].Position);
                     _game.Run(0.6);
                 }
             }
@@ -242,7 +228,7 @@ namespace Tests.Game.Levels
             var circle = Field<TaptitudeCircleSprite>(screen, "_circleSprite");
             Assert.True(_game.RunUntil(() => circle.Color == Theme.CircleColor, 10), "the circle never lit");
             _game.Run(0.2);
-            TapAt(new Vector2(240, 400));
+            _game.TapAt(new Vector2(240, 400));
             Assert.True(screen.Score > 0, "reaction " + screen.Score);
             _game.Finish(screen, "reactiontime");
         }

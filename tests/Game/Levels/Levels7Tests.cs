@@ -11,6 +11,7 @@ using MiveNix.Screens;
 using Taptitude.Screens;
 using Taptitude.Sprites;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -24,17 +25,6 @@ namespace Tests.Game.Levels
         private readonly StartedGame _game;
         public Levels7Tests(StartedGame game) { _game = game; }
 
-        private static T Field<T>(object o, string name)
-        {
-            for (var type = o.GetType(); type != null; type = type.BaseType)
-            {
-                var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (field != null)
-                    return (T)field.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
-        }
-
         /// <summary>Opens a level as the menu does; the count-down is tapped only while it is current.</summary>
         private TaptitudeGameScreen Open(string id)
         {
@@ -42,13 +32,12 @@ namespace Tests.Game.Levels
             var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
             var screen = level.Create(_game.Game.ScreenManager, level);
             _game.Current.RequestExit(new ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            _game.RunUntilReal(() => { if (_game.Current != screen) _game.Tap(Window(new Vector2(240, 400))); return _game.Current == screen && !screen.IsTransitioning; }, 30);
+            _game.RunUntilReal(() => { if (_game.Current != screen) _game.Tap(_game.Window(new Vector2(240, 400))); return _game.Current == screen && !screen.IsTransitioning; }, 30);
             Assert.True(_game.Current == screen && !screen.IsComplete, id + " did not open: " + _game.Current);
             return screen;
         }
 
-        private Vector2 Window(Vector2 p) { return Vector2.Transform(p, _game.Game.ScreenManager.DrawingContext.ViewportMatrix); }
-        private void Touch(TouchLocationState state, Vector2 p, int steps) { TouchScreen.Touch(0, state, Window(p)); for (int i = 0; i < steps; i++) _game.Step(); }
+        private void Touch(TouchLocationState state, Vector2 p, int steps) { TouchScreen.Touch(0, state, _game.Window(p)); for (int i = 0; i < steps; i++) _game.Step(); }
 
         // Solitaire ----------------------------------------------------------------------------
 

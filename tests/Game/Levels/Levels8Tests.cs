@@ -10,6 +10,7 @@ using Taptitude.Screens;
 using Taptitude.Sprites;
 using Taptitude.Source.Screens.Games.Voltage;
 using Xunit;
+using static Tests.Game.StartedGame;
 
 namespace Tests.Game.Levels
 {
@@ -22,35 +23,6 @@ namespace Tests.Game.Levels
         public Levels8Tests(StartedGame game)
         {
             _game = game;
-        }
-
-        private static T Field<T>(object o, string name)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                    return (T)f.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
-        }
-
-        private void TapAt(Vector2 gamePosition)
-        {
-            _game.Tap(Vector2.Transform(gamePosition, _game.Game.ScreenManager.DrawingContext.ViewportMatrix));
-        }
-
-        // The phone held at a tilt (x right, y up, in g), handed to the host's device as the sensor
-        // hands it; the stand-in sensor's own readings are stopped first (as in Levels5Tests).
-        private void Tilt(float x, float y)
-        {
-            var device = (TaptitudeAndroidHost.AndroidAccelerometerDevice)MiveNix.Util.ServiceCache<MiveNix.Input.IInputManager>.Get(_game.Game).Accelerometer;
-            Field<Microsoft.Devices.Sensors.Accelerometer>(device, "_accelerometer").Stop();
-            var g = new Vector3(x, y, 0);
-            g.Z = -(float)Math.Sqrt(Math.Max(0, 1 - g.X * g.X - g.Y * g.Y));
-            object reading = new Microsoft.Devices.Sensors.AccelerometerReading();
-            typeof(Microsoft.Devices.Sensors.AccelerometerReading).GetProperty("Acceleration").SetValue(reading, -g * 9.80665f);
-            device.OnCurrentValueChanged(null, new Microsoft.Devices.Sensors.SensorReadingEventArgs<Microsoft.Devices.Sensors.AccelerometerReading> { SensorReading = (Microsoft.Devices.Sensors.AccelerometerReading)reading });
         }
 
         // Openings of a Firewall tile as bits: up 1, right 2, down 4, left 8.
@@ -136,7 +108,7 @@ namespace Tests.Game.Levels
                     var free = Enumerable.Range(0, 40).Select(i => new Point(i % 5, i / 5)).Where(p => screen.Board.Grid[p.X, p.Y] != null && screen.Board.Grid[p.X, p.Y].Bug == null).ToList();
                     tile = free[turn % free.Count];
                 }
-                TapAt(screen.Board.GetGridLocation(tile.X, tile.Y));
+                _game.TapAt(screen.Board.GetGridLocation(tile.X, tile.Y));
                 _game.RunUntil(() => !Field<bool>(screen, "waitingForUser"), 0.5);
             }
             Assert.True(screen.Score > 0);
@@ -238,10 +210,10 @@ namespace Tests.Game.Levels
                     var catching = below.Where(p => p.Position.Y < line + 40).ToList();
                     x = Enumerable.Range(4, 41).Select(i => i * 10f).OrderByDescending(c => catching.Select(p => Math.Min(Math.Abs(p.Position.X - c), 480 - Math.Abs(p.Position.X - c)) - p.BoundingRectangle(1f).Width / 2).DefaultIfEmpty(480).Min()).First();
                 }
-                Tilt(MathHelper.Clamp((x - ball.Position.X) / 200, -0.9f, 0.9f), 0);
+                _game.Tilt(MathHelper.Clamp((x - ball.Position.X) / 200, -0.9f, 0.9f), 0);
                 _game.Step();
             }
-            Tilt(0, 0);
+            _game.Tilt(0, 0);
             Assert.True(screen.Score >= 1000, "the ball climbed only " + screen.Score);
             _game.Finish(screen, "ballybounce");
         }
