@@ -220,17 +220,25 @@ namespace Tests.Game
 
         /// <summary>
         /// Opens a level as the menu does, through its descriptor's factory and the count-down
-        /// screen, and taps through the count-down once the level has loaded in the background.
+        /// screen. The level loads on a background thread in real time; one tap leaves the
+        /// count-down once it is ready to go, so no tap reaches the level itself (some levels
+        /// start or end on a first touch).
         /// </summary>
         public TaptitudeGameScreen OpenLevel(string id)
         {
             EnsureMainMenu();
             var level = Game.LevelManager.AllLevels.Find(l => l.ID == id);
             var screen = level.Create(Game.ScreenManager, level);
-            Current.RequestExit(new ExitRequestEventArgs(new CountDownScreen(Game.ScreenManager, screen)));
-            // The level loads on a background thread in real time; a tap leaves the count-down.
-            RunUntilReal(() => { if (Current != screen) Tap(new Vector2(240, 400)); return Current == screen; }, 30);
-            Assert.True(Current == screen, id + " did not open: " + Current);
+            var countDown = new CountDownScreen(Game.ScreenManager, screen);
+            Current.RequestExit(new ExitRequestEventArgs(countDown));
+            RunUntilReal(() =>
+            {
+                if (Current == countDown && !countDown.IsTransitioning && Field<bool>(countDown, "_fGameReadyToGo")
+                    && Field<bool>(countDown, "_fReadyToGo") && Field<bool>(countDown, "_fCountdownComplete"))
+                    Tap(new Vector2(240, 400));
+                return Current == screen && !screen.IsTransitioning;
+            }, 30);
+            Assert.True(Current == screen && !screen.IsComplete, id + " did not open: " + Current);
             return screen;
         }
 

@@ -19,27 +19,6 @@ namespace Tests.Game.Levels
         private readonly Random _random = new Random(1);
         public Levels1Tests(StartedGame game) { _game = game; }
 
-        /// <summary>
-        /// Opens a level as the menu does, with one tap once the count-down is ready to leave, so
-        /// that no further tap reaches the level (StartedGame.OpenLevel taps until it is in).
-        /// </summary>
-        private TaptitudeGameScreen Open(string id)
-        {
-            _game.EnsureMainMenu();
-            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
-            var screen = level.Create(_game.Game.ScreenManager, level);
-            var countDown = new CountDownScreen(_game.Game.ScreenManager, screen);
-            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(countDown));
-            Func<string, bool> flag = name => (bool)typeof(CountDownScreen).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(countDown);
-            Assert.True(_game.RunUntilReal(() => flag("_fGameReadyToGo") && flag("_fReadyToGo") && flag("_fCountdownComplete"), 30), id + " did not load");
-            _game.Tap(new Vector2(240, 400));
-            Assert.True(_game.RunUntil(() => _game.Current == screen && !screen.IsTransitioning, 5), id + " did not open: " + _game.Current);
-            return screen;
-        }
-
-
-
-
         /// <summary>Points along the corners' outline, closed, some between every two corners.</summary>
         private static Vector2[] Outline(params Vector2[] corners)
         {
@@ -104,7 +83,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void DrawTriangle()
         {
-            var screen = Open("drawtriangle");
+            var screen = _game.OpenLevel("drawtriangle");
             _game.Drag(Outline(new Vector2(240, 250), new Vector2(400, 600), new Vector2(80, 600)));
             _game.RunUntil(() => screen.IsComplete, 10);
             Assert.True(screen.Score > 0, "a traced triangle scores nothing");
@@ -114,7 +93,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void DrawSquare()
         {
-            var screen = Open("drawsquare");
+            var screen = _game.OpenLevel("drawsquare");
             _game.Drag(Outline(new Vector2(90, 300), new Vector2(390, 300), new Vector2(390, 600), new Vector2(90, 600)));
             _game.RunUntil(() => screen.IsComplete, 10);
             Assert.True(screen.Score > 0, "a traced square scores nothing");
@@ -124,7 +103,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void MoonMiner()
         {
-            var screen = Open("moonminer");
+            var screen = _game.OpenLevel("moonminer");
             // Held below and to the left of the spaceman: he walks and digs away from the ship,
             // where his air runs out (60 s) and then his health.
             HoldUntilComplete(screen, new Vector2(60, 720), 200);
@@ -134,7 +113,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void ShapeNinja()
         {
-            var screen = Open("shapeninja");
+            var screen = _game.OpenLevel("shapeninja");
             // Taps slice what they touch, and sooner or later a bomb, which ends the level; they
             // stay right of the upgrade hud, whose press would pause the level.
             _game.TapUntilComplete(screen, () => new Vector2(_random.Next(160, 460), _random.Next(150, 760)), 120);
@@ -144,7 +123,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Elematch()
         {
-            var screen = Open("elematch");
+            var screen = _game.OpenLevel("elematch");
             _game.TapUntilComplete(screen, () => Anywhere(), 120);
             _game.Finish(screen, "elematch");
         }
@@ -152,7 +131,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void CoinMiner()
         {
-            var screen = Open("coinminer");
+            var screen = _game.OpenLevel("coinminer");
             // Taps dig where they land until the clock runs out (clear of the hud at the bottom left).
             for (double t = 0; t < 150 && !screen.IsComplete; t += 0.4)
             {
@@ -169,7 +148,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void FishFeeder()
         {
-            var screen = Open("fishfeeder");
+            var screen = _game.OpenLevel("fishfeeder");
             // Taps drop food into the tank for the sixty seconds of the session.
             _game.TapUntilComplete(screen, () => Anywhere(200, 700), 90, 1);
             _game.Finish(screen, "fishfeeder");
@@ -178,7 +157,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void BubbleBooyah()
         {
-            var screen = Open("bubblebooyah");
+            var screen = _game.OpenLevel("bubblebooyah");
             _game.TapUntilComplete(screen, () => Anywhere(), 200);
             _game.Finish(screen, "bubblebooyah");
         }
@@ -186,7 +165,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Mahjong()
         {
-            var screen = (MahjongScreen)Open("mahjong");
+            var screen = (MahjongScreen)_game.OpenLevel("mahjong");
             // Pairs of free tiles with the same face, each tapped in turn, until the board is
             // cleared or no moves are left.
             for (int i = 0; i < 80 && !screen.IsComplete; i++)
@@ -213,7 +192,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void MemoryMatch()
         {
-            var screen = Open("memorymatch");
+            var screen = _game.OpenLevel("memorymatch");
             // A player with a perfect memory: each card, then the one with the same face.
             // The cards fly in first.
             Assert.True(_game.RunUntil(() => Field<bool>(screen, "_started"), 10), "the cards never came in");

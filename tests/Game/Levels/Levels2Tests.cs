@@ -32,30 +32,6 @@ namespace Tests.Game.Levels
             _game.EnsureMainMenu();
         }
 
-        /// <summary>
-        /// Opens a level as StartedGame.OpenLevel does, but taps the count-down only while it is
-        /// current, so the level itself gets no stray tap (one would end Draw a Circle at once).
-        /// </summary>
-        private TaptitudeGameScreen Open(string id)
-        {
-            _game.EnsureMainMenu();
-            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
-            var screen = level.Create(_game.Game.ScreenManager, level);
-            _game.Current.RequestExit(new ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (_game.Current != screen && clock.Elapsed.TotalSeconds < 30)
-            {
-                if (_game.Current is CountDownScreen && !_game.Current.IsTransitioning)
-                    _game.Tap(new Vector2(240, 400));
-                _game.Step();
-                System.Threading.Thread.Sleep(10);
-            }
-            Assert.True(_game.Current == screen, id + " did not open: " + _game.Current);
-            return screen;
-        }
-
-
-
         private Vector2 Anywhere(int top = 150, int bottom = 760)
         {
             return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
@@ -90,7 +66,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Joiners()
         {
-            var screen = Open("joiners");
+            var screen = _game.OpenLevel("joiners");
             // Ninety seconds on the clock; drags across the board join what they can.
             for (double t = 0; t < 100 && !screen.IsComplete; t += 1)
             {
@@ -104,7 +80,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void BrickBreaker()
         {
-            var screen = Open("brickbreaker");
+            var screen = _game.OpenLevel("brickbreaker");
             // The paddle is kept at the left edge until the ball gets past it.
             _game.TapUntilComplete(screen, () => new Vector2(10, 700), 120);
             Finish(screen, "brickbreaker");
@@ -113,7 +89,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void MineSweeper()
         {
-            var screen = Open("minesweeper");
+            var screen = _game.OpenLevel("minesweeper");
             _game.TapUntilComplete(screen, () => HiddenCell(screen), 400);
             Finish(screen, "minesweeper");
         }
@@ -121,7 +97,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void VideoPoker()
         {
-            var screen = Open("videopoker");
+            var screen = _game.OpenLevel("videopoker");
             // The buttons along the bottom: Cash Out, Bet One, Bet Max, Deal/Draw.
             var cashOut = new Vector2(75, 705);
             var deal = new Vector2(405, 705);
@@ -138,7 +114,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void DrawCircle()
         {
-            var screen = Open("drawcircle");
+            var screen = _game.OpenLevel("drawcircle");
             _game.Run(1);
             Assert.False(screen.IsComplete, "ended before any drawing");
             var points = new Vector2[41];
@@ -156,7 +132,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void ShootingGallery()
         {
-            var screen = Open("shootinggallery");
+            var screen = _game.OpenLevel("shootinggallery");
             _game.TapUntilComplete(screen, () => Anywhere(), 120);
             Finish(screen, "shootinggallery");
         }
@@ -164,7 +140,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Hexplosion()
         {
-            var screen = Open("hexplosion");
+            var screen = _game.OpenLevel("hexplosion");
             _game.Run(1);
             // Taps on nodes short of bursting spend the taps without chains giving any back.
             var nodes = Field<HexplosionNode[,]>(screen, "_nodes");
@@ -183,7 +159,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void ParticleShooter()
         {
-            var screen = Open("particleshooter");
+            var screen = _game.OpenLevel("particleshooter");
             _game.RunUntil(() => _game.Button("Enter Sector 1-1") != null, 10);
             _game.Run(1);
             _game.TapButton("Enter Sector 1-1");
@@ -199,7 +175,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void BallyNinja()
         {
-            var screen = Open("ballyninja");
+            var screen = _game.OpenLevel("ballyninja");
             // A few jumps, then the ball is left behind by the climbing view.
             for (int i = 0; i < 3; i++)
             {
@@ -213,7 +189,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void BallyMadness()
         {
-            var screen = Open("ballymadness");
+            var screen = _game.OpenLevel("ballymadness");
             // Ten balls shot with the shoot button as aimed, then "End Game" on the continue menu.
             for (int i = 0; i < 80 && !screen.IsComplete; i++)
             {
@@ -230,7 +206,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void BubblePopple()
         {
-            var screen = Open("bubblepopple");
+            var screen = _game.OpenLevel("bubblepopple");
             // Every bubble shot the same way stacks up until the pile reaches the bottom.
             _game.TapUntilComplete(screen, () => new Vector2(40, 300), 150, 0.7);
             Finish(screen, "bubblepopple");

@@ -42,27 +42,6 @@ namespace Tests.Game.Levels
         }
 
 
-        /// <summary>
-        /// Opens a level as StartedGame.OpenLevel does, but taps the count-down only once it is ready to
-        /// go, so that no extra tap reaches the level (games that end on a first touch).
-        /// </summary>
-        private TaptitudeGameScreen Open(string id)
-        {
-            _game.EnsureMainMenu();
-            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
-            var screen = level.Create(_game.Game.ScreenManager, level);
-            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            _game.RunUntilReal(() =>
-            {
-                var cd = _game.Current as CountDownScreen;
-                if (cd != null && !cd.IsTransitioning && Field<bool>(cd, "_fGameReadyToGo") && Field<bool>(cd, "_fCountdownComplete"))
-                    _game.Tap(new Vector2(240, 400));
-                return _game.Current == screen && !screen.IsTransitioning;
-            }, 30);
-            Assert.True(_game.Current == screen, id + " did not open: " + _game.Current);
-            return screen;
-        }
-
         private void TapButton(string text)
         {
             System.Threading.Thread.Sleep(400);
@@ -119,7 +98,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void HurdleHero()
         {
-            var screen = Open("hurdlehero");
+            var screen = _game.OpenLevel("hurdlehero");
             _game.RunUntil(() => _game.Button("Begin Quest") != null, 5);
             TapButton("Begin Quest");
             Assert.True(_game.RunUntil(() => _game.Button("Newbtastic") != null, 5), "no checkpoints page");
@@ -133,7 +112,7 @@ namespace Tests.Game.Levels
             [Fact]
         public void SwapCraft()
         {
-            var screen = Open("swapcraft");
+            var screen = _game.OpenLevel("swapcraft");
             _game.Run(1);
             // Swaps over the grid, then the cash-out button ends the game.
             for (int x = 60; x < 420; x += 80)
@@ -155,7 +134,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void DrawHeart()
         {
-            var screen = Open("drawheart");
+            var screen = _game.OpenLevel("drawheart");
             _game.Run(1);
             // A heart traced with one finger: x = 16 sin^3 t, y = 13 cos t - 5 cos 2t - 2 cos 3t - cos 4t.
             var points = new Vector2[61];
@@ -174,7 +153,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void FollowCup()
         {
-            var screen = Open("followcup");
+            var screen = _game.OpenLevel("followcup");
             var cups = Field<MiveNix.Graphics.Sprite[]>(screen, "_cups");
             for (int i = 0; i < 60 && !screen.IsComplete; i++)
             {
@@ -208,7 +187,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void NomNomSnake()
         {
-            var screen = Open("nomnomsnake");
+            var screen = _game.OpenLevel("nomnomsnake");
             TapUntilComplete(screen, () => new Vector2(100, 200), 1, 60);
             Finish(screen, "nomnomsnake");
         }
@@ -216,7 +195,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Quadrop()
         {
-            var screen = Open("quadrop");
+            var screen = _game.OpenLevel("quadrop");
             // The drop box at the bottom left sends each piece down at once, until the pile reaches the top.
             TapUntilComplete(screen, () => new Vector2(35, 755), 0.5, 200);
             Finish(screen, "quadrop");
@@ -225,7 +204,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void TapSlide()
         {
-            var screen = Open("tapslide");
+            var screen = _game.OpenLevel("tapslide");
             // The tap rounds: the circles come at the play area's centre and its quarters' centres.
             var taps = new[] { new Vector2(240, 430), new Vector2(140, 305), new Vector2(340, 305), new Vector2(340, 555), new Vector2(140, 555) };
             for (int i = 0; i < 200 && !screen.IsComplete && screen.Score == 0; i++)
@@ -252,7 +231,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void MysticSquare()
         {
-            var screen = Open("mysticsquare");
+            var screen = _game.OpenLevel("mysticsquare");
             var cells = Field<int[,]>(screen, "_cells");
             // Each step taps the tile that slides into the gap, along a path found by a weighted A*.
             foreach (var tile in SolveFifteen(cells))
@@ -324,7 +303,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void MazeRaider()
         {
-            var screen = Open("mazeraider");
+            var screen = _game.OpenLevel("mazeraider");
             // The raider walks toward the held finger, a new way every two seconds, until the clock runs out.
             var ways = new[] { new Vector2(240, 250), new Vector2(390, 400), new Vector2(240, 550), new Vector2(90, 400) };
             var rnd = new Random(5);
@@ -336,7 +315,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Sudoku()
         {
-            var screen = Open("sudoku");
+            var screen = _game.OpenLevel("sudoku");
             _game.Run(1);
             var board = Field<object>(screen, "_board");
             var solution = (int[,])board.GetType().GetProperty("Solution").GetValue(board);

@@ -60,24 +60,6 @@ namespace Tests.Game.Levels
             _game.EnsureMainMenu();
         }
 
-        // As StartedGame.OpenLevel, but no tap reaches the level once it is current (a traced
-        // shape would take that tap as the whole trace).
-        private TaptitudeGameScreen OpenLevelUntouched(string id)
-        {
-            _game.EnsureMainMenu();
-            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
-            var screen = level.Create(_game.Game.ScreenManager, level);
-            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (_game.Current != screen && clock.Elapsed.TotalSeconds < 30)
-            {
-                _game.Tap(new Vector2(240, 400));
-                System.Threading.Thread.Sleep(10);
-            }
-            Assert.True(_game.Current == screen, id + " did not open: " + _game.Current);
-            return screen;
-        }
-
         private static Vector2 Grid(int i, int columns, int rows, Rectangle area)
         {
             return new Vector2(area.Left + area.Width * ((i % columns) + 0.5f) / columns,
@@ -117,7 +99,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void DrawStar()
         {
-            var screen = OpenLevelUntouched("drawstar");
+            var screen = _game.OpenLevel("drawstar");
             _game.Run(1.5);
             // A pentagram: every second tip of a star around the middle.
             var tips = new Vector2[6];

@@ -120,13 +120,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void StayInside()
         {
-            // The count-down is left by a tap beside the circle: a tap on it would start and end the level.
-            _game.EnsureMainMenu();
-            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == "stayinside");
-            var screen = level.Create(_game.Game.ScreenManager, level);
-            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            _game.RunUntilReal(() => { if (_game.Current != screen) _game.TapAt(new Vector2(240, 700)); return _game.Current == screen && !screen.IsTransitioning; }, 30);
-            Assert.True(_game.Current == screen && !screen.IsComplete, "stay inside did not open: " + _game.Current);
+            var screen = _game.OpenLevel("stayinside");
             var circle = Field<Sprite>(screen, "_circleSprite");
             TouchScreen.Touch(0, TouchLocationState.Pressed, _game.Window(circle.Position));
             _game.Step();

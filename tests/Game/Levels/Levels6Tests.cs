@@ -26,21 +26,6 @@ namespace Tests.Game.Levels
         public Levels6Tests(StartedGame game) { _game = game; }
 
 
-        /// <summary>
-        /// Opens a level as the menu does; the count-down is tapped only while it is current, so
-        /// no tap reaches the level.
-        /// </summary>
-        private TaptitudeGameScreen Open(string id)
-        {
-            _game.EnsureMainMenu();
-            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
-            var screen = level.Create(_game.Game.ScreenManager, level);
-            _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            _game.RunUntilReal(() => { if (_game.Current != screen) _game.Tap(_game.Window(new Vector2(240, 400))); return _game.Current == screen && !screen.IsTransitioning; }, 30);
-            Assert.True(_game.Current == screen && !screen.IsComplete, id + " did not open: " + _game.Current);
-            return screen;
-        }
-
         // A press reaches the level's OnTouchBegin on the frame after it is made.
         private void Press(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Pressed, _game.Window(p)); _game.Step(); _game.Step(); }
         private void Move(int id, Vector2 p) { TouchScreen.Touch(id, TouchLocationState.Moved, _game.Window(p)); _game.Step(); }
@@ -49,7 +34,7 @@ namespace Tests.Game.Levels
         /// <summary>A tilt game on a still phone: the roller stays put until something ends the level.</summary>
         private void PlayStill(string id, double seconds)
         {
-            var screen = Open(id);
+            var screen = _game.OpenLevel(id);
             _game.RunUntil(() => screen.IsComplete, seconds);
             _game.Finish(screen, id);
         }
@@ -69,7 +54,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void HeadsUp()
         {
-            var screen = Open("headsup");
+            var screen = _game.OpenLevel("headsup");
             _game.TapAt(new Vector2(240, 325));   // Flip!
             _game.RunUntil(() => screen.IsComplete, 10);
             _game.Finish(screen, "headsup");
@@ -78,7 +63,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void BombDefuser()
         {
-            var screen = Open("bombdiffuser");
+            var screen = _game.OpenLevel("bombdiffuser");
             var active = Field<IDictionary>(screen, "m_ActiveBombs");
             // Taps every lit bomb for a while, then lets one go off.
             for (double t = 0; t < 8 && !screen.IsComplete; t += 1 / 30.0)
@@ -95,7 +80,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void VelranexPaddle()
         {
-            var screen = Open("ballypaddle");
+            var screen = _game.OpenLevel("ballypaddle");
             var ball = Field<VelranexBounceBall>(screen, "_velranex");
             // The bottom paddle follows the finger, the top one its mirror: keep under the ball.
             Press(0, new Vector2(240, 600));
@@ -119,7 +104,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void ScratchIt()
         {
-            var screen = Open("scratchit");
+            var screen = _game.OpenLevel("scratchit");
             var circles = Field<List<TaptitudeCircleSprite>>(screen, "_circles");
             // Rubs back and forth from each circle's centre until all six waves burst.
             for (int round = 0; round < 200 && !screen.IsComplete; round++)
@@ -144,7 +129,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void LightsOut()
         {
-            var screen = Open("lightsout");
+            var screen = _game.OpenLevel("lightsout");
             var blocks = Field<Dictionary<int, Dictionary<int, TaptitudeRectangleSprite>>>(screen, "_blocks");
             var on = (Color)typeof(LightsOutScreen).GetField("_enabledColor", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             const int w = 5, h = 7, n = w * h;
@@ -189,7 +174,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Twister()
         {
-            var screen = Open("twister");
+            var screen = _game.OpenLevel("twister");
             var circles = Field<Queue<TaptitudeCircleSprite>>(screen, "_circles");
             // Each finger's circle and where it is held (the game numbers fingers its own way).
             var held = new Dictionary<int, TaptitudeCircleSprite>();
@@ -224,7 +209,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void ReactionTime()
         {
-            var screen = Open("reactiontime");
+            var screen = _game.OpenLevel("reactiontime");
             var circle = Field<TaptitudeCircleSprite>(screen, "_circleSprite");
             Assert.True(_game.RunUntil(() => circle.Color == Theme.CircleColor, 10), "the circle never lit");
             _game.Run(0.2);
@@ -242,7 +227,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void Untangle()
         {
-            var screen = Open("untangle");
+            var screen = _game.OpenLevel("untangle");
             var circles = Field<List<TaptitudeCircleSprite>>(screen, "_circles");
             var grabbed = Field<IDictionary>(screen, "_circleTrackers");
             // Drags the loop's circles, in order, onto a ring: a convex loop has no crossings.

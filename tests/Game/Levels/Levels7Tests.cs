@@ -25,18 +25,6 @@ namespace Tests.Game.Levels
         private readonly StartedGame _game;
         public Levels7Tests(StartedGame game) { _game = game; }
 
-        /// <summary>Opens a level as the menu does; the count-down is tapped only while it is current.</summary>
-        private TaptitudeGameScreen Open(string id)
-        {
-            _game.EnsureMainMenu();
-            var level = _game.Game.LevelManager.AllLevels.Find(l => l.ID == id);
-            var screen = level.Create(_game.Game.ScreenManager, level);
-            _game.Current.RequestExit(new ExitRequestEventArgs(new CountDownScreen(_game.Game.ScreenManager, screen)));
-            _game.RunUntilReal(() => { if (_game.Current != screen) _game.Tap(_game.Window(new Vector2(240, 400))); return _game.Current == screen && !screen.IsTransitioning; }, 30);
-            Assert.True(_game.Current == screen && !screen.IsComplete, id + " did not open: " + _game.Current);
-            return screen;
-        }
-
         private void Touch(TouchLocationState state, Vector2 p, int steps) { TouchScreen.Touch(0, state, _game.Window(p)); for (int i = 0; i < steps; i++) _game.Step(); }
 
         // Solitaire ----------------------------------------------------------------------------
@@ -163,7 +151,7 @@ namespace Tests.Game.Levels
         {
             for (int attempt = 0; ; attempt++)
             {
-                var screen = Open("solitaire");
+                var screen = _game.OpenLevel("solitaire");
                 var draw = Field<DeckSprite>(screen, "_drawDeck");
                 var waste = Field<DeckSprite>(screen, "_playDeck");
                 var homes = Field<List<KlondikeHomeDeckSprite>>(screen, "_homeBases");
@@ -250,7 +238,7 @@ namespace Tests.Game.Levels
         [Fact]
         public void CraftQuiz()
         {
-            var screen = Open("craftquiz");
+            var screen = _game.OpenLevel("craftquiz");
             // Three rounds answered right, the fourth wrong; the continue menu then ends the game.
             for (int round = 1; round <= 4; round++)
             {
