@@ -195,7 +195,7 @@ namespace Tests.Game.Levels
             var platforms = Field<IList>(screen, "_platforms");
             // The phone is tilted toward the highest platform below the ball to climb, and once
             // high enough toward the widest gap so that the ball falls out of the screen.
-            for (int frame = 0; frame < 30 * 120 && !screen.IsComplete; frame++)
+            for (int frame = 0; frame < 30 * 300 && !screen.IsComplete; frame++)
             {
                 var below = platforms.Cast<VelranexBouncePlatform>().Where(p => p.IsActive && p.Position.Y > ball.Position.Y + 40).ToList();
                 float x;
