@@ -37,12 +37,11 @@ namespace Tests.Game
             // The score is the time played in milliseconds: the six paused seconds are not in it.
             Assert.InRange(screen.Score, 1, 6000);
 
-            _game.Run(screen.FinishTransitionLength + 1);
+            var high = _game.EndLevel(screen);
             int stars = screen.LevelDescriptor.ScoreToStars(screen.Score);
             Assert.Equal(System.Math.Max(0, stars - oldStars), screen.NewStarsEarned);
             Assert.True(inventory.GetCoinCount() - coins >= stars * _game.Game.CoinsPerStar);
-            Assert.True(_game.Game.GetHighScore("tapsequence") <= screen.Score);
-            _game.EnsureMainMenu();
+            Assert.True(high <= screen.Score);
         }
     }
 }

@@ -76,13 +76,18 @@ namespace Tests.Game
         private static readonly MethodInfo RunUIThreadWork = typeof(Microsoft.Xna.Framework.Game).Assembly
             .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
 
-        public void Step()
+        /// <summary>
+        /// One frame. Without drawing, for a level that runs several minutes of game time: drawing
+        /// every frame would take most of the test's time.
+        /// </summary>
+        public void Step(bool draw = true)
         {
             RunUIThreadWork.Invoke(null, null);
             _total += Frame;
             var time = new GameTime(_total, Frame);
             Invoke("Update", time);
-            Invoke("Draw", time);
+            if (draw)
+                Invoke("Draw", time);
         }
 
         /// <summary>Runs until the condition holds, at most the given seconds of game time.</summary>
@@ -109,16 +114,26 @@ namespace Tests.Game
             return condition();
         }
 
-        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
+        /// <summary>
+        /// Asserts the level ended, runs its finish transition, goes back to the menu and returns
+        /// the level's stored high score (-1 is "no score yet").
+        /// </summary>
+        public float EndLevel(TaptitudeGameScreen screen)
+        {
+            Assert.True(screen.IsComplete, screen.LevelDescriptor.ID + " did not end, score " + screen.Score);
+            Run(screen.FinishTransitionLength + 1);
+            var high = Game.GetHighScore(screen.LevelDescriptor.ID);
+            EnsureMainMenu();
+            return high;
+        }
+
+        /// <summary>Asserts the level ended and its score was kept as the high score, and goes back to the menu.</summary>
         public void Finish(TaptitudeGameScreen screen, string id)
         {
-            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
-            Run(screen.FinishTransitionLength + 1);
-            // -1 is "no score yet"; the best score is the lowest in ascending levels.
-            var high = Game.GetHighScore(id);
+            var high = EndLevel(screen);
+            // The best score is the lowest in ascending levels.
             bool ascending = screen.LevelDescriptor.SortDirection == SortDirection.Ascending;
             Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
-            EnsureMainMenu();
         }
 
         /// <summary>Taps where the given function says until the level ends or the game time runs out.</summary>
@@ -156,6 +171,12 @@ namespace Tests.Game
                     return (T)field.GetValue(o);
             }
             throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        /// <summary>A random point of the play area, between the given heights.</summary>
+        public static Vector2 Anywhere(Random random, int top = 150, int bottom = 760)
+        {
+            return new Vector2(random.Next(20, 460), random.Next(top, bottom));
         }
 
         /// <summary>A position of the 480x800 game (overlay layers) in window coordinates.</summary>

@@ -75,11 +75,6 @@ namespace Tests.Game.Levels
             return at;
         }
 
-        private Vector2 Anywhere(int top = 150, int bottom = 760)
-        {
-            return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
-        }
-
         [Fact]
         public void DrawTriangle()
         {
@@ -124,7 +119,7 @@ namespace Tests.Game.Levels
         public void Elematch()
         {
             var screen = _game.OpenLevel("elematch");
-            _game.TapUntilComplete(screen, () => Anywhere(), 120);
+            _game.TapUntilComplete(screen, () => Anywhere(_random), 120);
             _game.Finish(screen, "elematch");
         }
     
@@ -138,7 +133,7 @@ namespace Tests.Game.Levels
                 if (screen.IsPaused && screen.ZoomUI != null)
                     TapBack(screen);
                 else
-                    _game.Tap(Anywhere(300, 700));
+                    _game.Tap(Anywhere(_random, 300, 700));
                 _game.Run(0.3);
             }
 
@@ -150,7 +145,7 @@ namespace Tests.Game.Levels
         {
             var screen = _game.OpenLevel("fishfeeder");
             // Taps drop food into the tank for the sixty seconds of the session.
-            _game.TapUntilComplete(screen, () => Anywhere(200, 700), 90, 1);
+            _game.TapUntilComplete(screen, () => Anywhere(_random, 200, 700), 90, 1);
             _game.Finish(screen, "fishfeeder");
         }
 
@@ -158,7 +153,7 @@ namespace Tests.Game.Levels
         public void BubbleBooyah()
         {
             var screen = _game.OpenLevel("bubblebooyah");
-            _game.TapUntilComplete(screen, () => Anywhere(), 200);
+            _game.TapUntilComplete(screen, () => Anywhere(_random), 200);
             _game.Finish(screen, "bubblebooyah");
         }
 

@@ -23,18 +23,10 @@ namespace Tests.Game.Levels
         /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
         private void Finish(TaptitudeGameScreen screen, string id)
         {
-            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
-            _game.Run(screen.FinishTransitionLength + 1);
             // -1 is "no score yet"; every level of this group ranks higher scores first.
-            var high = _game.Game.GetHighScore(id);
+            var high = _game.EndLevel(screen);
             // A score below zero (a net loss) is not kept.
             Assert.True(screen.Score < 0 || high >= 0 && high >= screen.Score, id + " high " + high + " score " + screen.Score);
-            _game.EnsureMainMenu();
-        }
-
-        private Vector2 Anywhere(int top = 150, int bottom = 760)
-        {
-            return new Vector2(_random.Next(20, 460), _random.Next(top, bottom));
         }
 
         /// <summary>The texts of the current ZoomUI's buttons, for failure messages.</summary>
@@ -70,7 +62,7 @@ namespace Tests.Game.Levels
             // Ninety seconds on the clock; drags across the board join what they can.
             for (double t = 0; t < 100 && !screen.IsComplete; t += 1)
             {
-                var from = Anywhere(250, 650);
+                var from = Anywhere(_random, 250, 650);
                 _game.Drag(from, from + new Vector2(30, 0), from + new Vector2(60, 0), from + new Vector2(60, 30));
                 _game.Run(0.9);
             }
@@ -133,7 +125,7 @@ namespace Tests.Game.Levels
         public void ShootingGallery()
         {
             var screen = _game.OpenLevel("shootinggallery");
-            _game.TapUntilComplete(screen, () => Anywhere(), 120);
+            _game.TapUntilComplete(screen, () => Anywhere(_random), 120);
             Finish(screen, "shootinggallery");
         }
 

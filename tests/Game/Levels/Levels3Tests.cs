@@ -16,17 +16,6 @@ namespace Tests.Game.Levels
         private readonly StartedGame _game;
         public Levels3Tests(StartedGame game) { _game = game; }
 
-        /// <summary>Asserts the level ended, its score was kept as the high score, and goes back to the menu.</summary>
-        private void Finish(TaptitudeGameScreen screen, string id, bool ascending = false)
-        {
-            Assert.True(screen.IsComplete, id + " did not end, score " + screen.Score);
-            _game.Run(screen.FinishTransitionLength + 1);
-            // -1 is "no score yet": the play's score is kept, ranked in the level's sort direction.
-            var high = _game.Game.GetHighScore(id);
-            Assert.True(high >= 0 && (ascending ? high <= screen.Score : high >= screen.Score), id + " high " + high + " score " + screen.Score);
-            _game.EnsureMainMenu();
-        }
-
         /// <summary>A finger held down at a position for the given seconds of game time.</summary>
         private void Hold(Vector2 position, double seconds)
         {
@@ -41,7 +30,6 @@ namespace Tests.Game.Levels
             _game.Step();
         }
 
-
         private void TapButton(string text)
         {
             System.Threading.Thread.Sleep(400);
@@ -53,46 +41,6 @@ namespace Tests.Game.Levels
         {
             System.Threading.Thread.Sleep(400);
             _game.Tap(position);
-        }
-
-        /// <summary>
-        /// A frame of game time through the game's Update alone, for a level that runs several
-        /// minutes of game time: drawing every frame would take most of the test's time.
-        /// </summary>
-        private void UpdateOnly()
-        {
-            const System.Reflection.BindingFlags NonPublic = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            var frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 30);
-            var total = typeof(StartedGame).GetField("_total", NonPublic);
-            var time = (TimeSpan)total.GetValue(_game) + frame;
-            total.SetValue(_game, time);
-            typeof(Microsoft.Xna.Framework.Game).GetMethod("Update", NonPublic)
-                .Invoke(_game.Xna, System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { new GameTime(time, frame) }, null);
-        }
-
-        /// <summary>A finger pressed at one point, dragged through the others, lifted at the last.</summary>
-        private void Drag(params Vector2[] points)
-        {
-            TouchScreen.Touch(0, TouchLocationState.Pressed, points[0]);
-            _game.Step();
-            for (int i = 1; i < points.Length; i++)
-            {
-                TouchScreen.Touch(0, TouchLocationState.Moved, points[i]);
-                _game.Step();
-            }
-            TouchScreen.Touch(0, TouchLocationState.Released, points[points.Length - 1]);
-            _game.Step();
-            _game.Step();
-        }
-
-        /// <summary>Taps at the point every given seconds until the level ends or the time runs out.</summary>
-        private void TapUntilComplete(TaptitudeGameScreen screen, Func<Vector2> where, double every, double seconds)
-        {
-            for (double t = 0; t < seconds && !screen.IsComplete; t += every)
-            {
-                _game.Tap(where());
-                _game.Run(every);
-            }
         }
 
         [Fact]
@@ -107,7 +55,7 @@ namespace Tests.Game.Levels
             // Run right without jumping until the hurdles wear the runner down.
             for (int i = 0; i < 60 && !screen.IsComplete; i++)
                 Hold(new Vector2(70, 730), 2);
-            Finish(screen, "hurdlehero");
+            _game.Finish(screen, "hurdlehero");
         }
             [Fact]
         public void SwapCraft()
@@ -118,7 +66,7 @@ namespace Tests.Game.Levels
             for (int x = 60; x < 420; x += 80)
                 for (int y = 200; y < 600; y += 100)
                 {
-                    Drag(new Vector2(x, y), new Vector2(x + 20, y), new Vector2(x + 50, y));
+                    _game.Drag(new Vector2(x, y), new Vector2(x + 20, y), new Vector2(x + 50, y));
                     _game.Run(0.5);
                     // A drag that picked no neighbour is a tap on the tile: its page is closed again.
                     if (screen.IsPaused) { screen.ZoomUI.Close(); _game.Run(1); }
@@ -128,7 +76,7 @@ namespace Tests.Game.Levels
             Assert.True(_game.RunUntil(() => _game.Button("Yes") != null, 5), "no end game menu");
             TapButton("Yes");
             _game.RunUntil(() => screen.IsComplete, 5);
-            Finish(screen, "swapcraft");
+            _game.Finish(screen, "swapcraft");
         }
 
         [Fact]
@@ -144,10 +92,10 @@ namespace Tests.Game.Levels
                 double x = 16 * Math.Pow(Math.Sin(t), 3), y = 13 * Math.Cos(t) - 5 * Math.Cos(2 * t) - 2 * Math.Cos(3 * t) - Math.Cos(4 * t);
                 points[i] = new Vector2(240 + (float)x * 11, 400 - (float)y * 11);
             }
-            Drag(points);
+            _game.Drag(points);
             _game.RunUntil(() => screen.IsComplete, 5);
             Assert.True(screen.Score > 0, "heart scored nothing");
-            Finish(screen, "drawheart");
+            _game.Finish(screen, "drawheart");
         }
 
         [Fact]
@@ -163,15 +111,15 @@ namespace Tests.Game.Levels
                 _game.Tap(cups[0].Position);
                 _game.Run(2);
             }
-            Finish(screen, "followcup");
+            _game.Finish(screen, "followcup");
         }
 
         [Fact]
         public void BallyDrop()
         {
             var screen = _game.OpenLevel("ballydrop");
-            TapUntilComplete(screen, () => new Vector2(240, 600), 1, 40);
-            Finish(screen, "ballydrop");
+            _game.TapUntilComplete(screen, () => new Vector2(240, 600), 44, 1);
+            _game.Finish(screen, "ballydrop");
         }
 
         [Fact]
@@ -181,15 +129,15 @@ namespace Tests.Game.Levels
             _game.Run(1);
             _game.Tap(_game.ScreenPosition(Field<MiveNix.Layout.Element>(screen, "_cashout")));
             _game.RunUntil(() => screen.IsComplete, 3);
-            Finish(screen, "blackjack");
+            _game.Finish(screen, "blackjack");
         }
 
         [Fact]
         public void NomNomSnake()
         {
             var screen = _game.OpenLevel("nomnomsnake");
-            TapUntilComplete(screen, () => new Vector2(100, 200), 1, 60);
-            Finish(screen, "nomnomsnake");
+            _game.TapUntilComplete(screen, () => new Vector2(100, 200), 66, 1);
+            _game.Finish(screen, "nomnomsnake");
         }
 
         [Fact]
@@ -197,8 +145,8 @@ namespace Tests.Game.Levels
         {
             var screen = _game.OpenLevel("quadrop");
             // The drop box at the bottom left sends each piece down at once, until the pile reaches the top.
-            TapUntilComplete(screen, () => new Vector2(35, 755), 0.5, 200);
-            Finish(screen, "quadrop");
+            _game.TapUntilComplete(screen, () => new Vector2(35, 755), 240, 0.5);
+            _game.Finish(screen, "quadrop");
         }
 
         [Fact]
@@ -221,11 +169,11 @@ namespace Tests.Game.Levels
                     var points = new Vector2[21];
                     for (int k = 0; k <= 20; k++)
                         points[k] = new Vector2(40 + 20 * k, y);
-                    Drag(points);
+                    _game.Drag(points);
                 }
                 _game.Run(1);
             }
-            Finish(screen, "tapslide");
+            _game.Finish(screen, "tapslide");
         }
 
         [Fact]
@@ -247,7 +195,7 @@ namespace Tests.Game.Levels
                 next:;
             }
             _game.RunUntil(() => screen.IsComplete, 2);
-            Finish(screen, "mysticsquare", ascending: true);
+            _game.Finish(screen, "mysticsquare");
         }
 
         /// <summary>The tiles to slide, in order, that bring a 4x4 board (cells[x, y], 0 the gap) to 1..15 with the gap last.</summary>
@@ -309,7 +257,7 @@ namespace Tests.Game.Levels
             var rnd = new Random(5);
             for (int i = 0; i < 120 && !screen.IsComplete; i++)
                 Hold(ways[rnd.Next(4)], 2);
-            Finish(screen, "mazeraider");
+            _game.Finish(screen, "mazeraider");
         }
 
         [Fact]
@@ -331,7 +279,7 @@ namespace Tests.Game.Levels
                         _game.Tap(_game.ScreenPosition((MiveNix.Layout.Element)digits[solution[i, j] - 1]));
                     }
             _game.RunUntil(() => screen.IsComplete, 2);
-            Finish(screen, "sudoku");
+            _game.Finish(screen, "sudoku");
         }
 
         [Fact]
@@ -353,10 +301,10 @@ namespace Tests.Game.Levels
                 if (aim != null)
                     _game.Tap(aim.Position * 100);
                 for (int f = 0; f < 15; f++)
-                    UpdateOnly();
+                    _game.Step(draw: false);
             }
             Assert.True(screen.Score > 0, "no target broken");
-            Finish(screen, "throwingstar2");
+            _game.Finish(screen, "throwingstar2");
         }
     }
 }

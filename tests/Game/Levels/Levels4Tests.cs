@@ -51,15 +51,6 @@ namespace Tests.Game.Levels
             Assert.True(screen.IsComplete, screen.LevelDescriptor.ID + " did not end; score " + screen.Score);
         }
 
-        // The level's end pays out and stores its score as the high score; then the main menu.
-        private void Finish(TaptitudeGameScreen screen)
-        {
-            _game.Run(screen.FinishTransitionLength + 1);
-            var storage = ServiceCache<TaptitudeGameStorage>.Get(_game.Game);
-            Assert.Equal(screen.Score, storage.GetHighScore(screen.LevelDescriptor.ID));
-            _game.EnsureMainMenu();
-        }
-
         private static Vector2 Grid(int i, int columns, int rows, Rectangle area)
         {
             return new Vector2(area.Left + area.Width * ((i % columns) + 0.5f) / columns,
@@ -72,14 +63,14 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("nomman");
             var dirs = new[] { new Vector2(0, -120), new Vector2(120, 0), new Vector2(0, 120), new Vector2(-120, 0) };
             PlayUntilComplete(screen, i => { Drag(new Vector2(240, 400), new Vector2(240, 400) + dirs[i % 4]); _game.Run(1); }, 200);
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
             // Taps over a grid of the play area, a little game time after each.
         private void TapGrid(string id, int columns, int rows, Rectangle area, double wait, double gameSeconds)
         {
             var screen = _game.OpenLevel(id);
             PlayUntilComplete(screen, i => { _game.Tap(Grid(i * 7, columns, rows, area)); _game.Run(wait); }, gameSeconds);
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         private static Vector2[] Circle(Vector2 centre, float radius, int points)
@@ -108,7 +99,7 @@ namespace Tests.Game.Levels
             Drag(tips);
             PlayUntilComplete(screen, i => _game.Run(0.5), 100);
             Assert.True(screen.Score > 0, "a drawn star scores");
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -117,7 +108,7 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("drawshapes");
             PlayUntilComplete(screen, i => { _game.Run(1.5); Drag(Circle(new Vector2(240, 400), 130, 24)); }, 200);
             Assert.True(screen.Score > 0, "drawn shapes score");
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -132,7 +123,7 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("ultratapper");
             PlayUntilComplete(screen, i => _game.Tap(new Vector2(240, 400)), 200);
             Assert.True(screen.Score > 0, "taps score");
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -177,14 +168,12 @@ namespace Tests.Game.Levels
             }, 300);
             if (screen.Score >= 0)
             {
-                Finish(screen);
+                Assert.Equal(screen.Score, _game.EndLevel(screen));
             }
             else
             {
                 // A session that lost coins is no high score (below zero is "no score yet").
-                _game.Run(screen.FinishTransitionLength + 1);
-                Assert.Equal(-1f, ServiceCache<TaptitudeGameStorage>.Get(_game.Game).GetHighScore("coinslots"));
-                _game.EnsureMainMenu();
+                Assert.Equal(-1f, _game.EndLevel(screen));
             }
         }
 
@@ -208,7 +197,7 @@ namespace Tests.Game.Levels
                 _game.Step();
                 _game.Run(1);
             }, 20);
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -216,7 +205,7 @@ namespace Tests.Game.Levels
         {
             var screen = _game.OpenLevel("shooter");
             PlayUntilComplete(screen, i => { _game.Tap(new Vector2(300, 400)); _game.Run(1); }, 200);
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -244,7 +233,7 @@ namespace Tests.Game.Levels
                 else
                     _game.Tap(new Vector2(240, 730));
             }, 600);
-            Finish(screen);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
     }
 }

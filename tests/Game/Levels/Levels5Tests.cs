@@ -68,22 +68,6 @@ namespace Tests.Game.Levels
             _game.Tilt(accel.X / 90, -accel.Y / 90);
         }
 
-        // The level ended: after the finish transition its score is the stored high score; then
-        // back to the main menu.
-        private void AssertEndsAndKeepsScore(TaptitudeGameScreen screen, string id)
-        {
-            Assert.True(screen.IsComplete, id + " did not end");
-            _game.Run(screen.FinishTransitionLength + 1);
-            var stored = ServiceCacheGet().GetHighScore(id);
-            Assert.Equal(screen.Score, stored);
-            _game.EnsureMainMenu();
-        }
-
-        private TaptitudeGameStorage ServiceCacheGet()
-        {
-            return MiveNix.Util.ServiceCache<TaptitudeGameStorage>.Get(_game.Game);
-        }
-
         [Fact]
         public void TapSequence()
         {
@@ -94,7 +78,7 @@ namespace Tests.Game.Levels
                 _game.TapAt(circles.Cast<TaptitudeCircleSprite>().OrderBy(c => (int)c.Tag).First().Position);
             _game.Run(0.5);
             Assert.True(screen.Score > 0);
-            AssertEndsAndKeepsScore(screen, "tapsequence");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -114,7 +98,7 @@ namespace Tests.Game.Levels
                 _game.Run(1);
             }
             Assert.True(screen.Score > 0);
-            AssertEndsAndKeepsScore(screen, "colorsort");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -134,7 +118,7 @@ namespace Tests.Game.Levels
             TouchScreen.Touch(0, TouchLocationState.Released, _game.Window(circle.Position));
             _game.Run(0.5);
             Assert.True(screen.Score >= 1900, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "stayinside");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -158,7 +142,7 @@ namespace Tests.Game.Levels
                 return screen.IsComplete;
             }, 60);
             Assert.True(screen.Score >= 12, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "stacker");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -178,7 +162,7 @@ namespace Tests.Game.Levels
             Assert.False(screen.IsComplete, "a ball fell while juggled");
             Assert.True(_game.RunUntil(() => screen.IsComplete, 20));
             Assert.True(screen.Score > 5000, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "balljuggler");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -206,7 +190,7 @@ namespace Tests.Game.Levels
                 return screen.IsComplete;
             }, 60);
             Assert.True(screen.Score >= 6, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "buster");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -227,7 +211,7 @@ namespace Tests.Game.Levels
                 return screen.IsComplete;
             }, 70);
             Assert.True(screen.Score > 0, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "swapmatch");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         // A swap of two neighbouring blocks of Swap Match that makes a run of three, as the
@@ -295,7 +279,7 @@ namespace Tests.Game.Levels
             }, 90);
             Assert.True(screen.IsComplete, "states: " + log);
             Assert.True(played && screen.Score > 0, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "wordup");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -321,7 +305,7 @@ namespace Tests.Game.Levels
             }, 60);
             Assert.True(_game.RunUntil(() => screen.IsComplete, 120), "hyper hoops did not end");
             Assert.True(screen.Score >= 3, screen.Score + " baskets in " + throws + " throws");
-            AssertEndsAndKeepsScore(screen, "hyperhoops");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -340,7 +324,7 @@ namespace Tests.Game.Levels
                 return screen.IsComplete;
             }, 90);
             Assert.True(moved, "the ball did not follow the tilt");
-            AssertEndsAndKeepsScore(screen, "dodgeball");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -364,7 +348,7 @@ namespace Tests.Game.Levels
                 return screen.IsComplete;
             }, 90);
             Assert.True(screen.Score >= 5, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "linedodge");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -380,7 +364,7 @@ namespace Tests.Game.Levels
             }, 120);
             Assert.True(screen.IsComplete, "laps " + Field<int>(screen, "_lapsComplete"));
             Assert.True(screen.Score > 0);
-            AssertEndsAndKeepsScore(screen, "laprush");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -403,7 +387,7 @@ namespace Tests.Game.Levels
                 return screen.IsComplete;
             }, 90);
             Assert.True(screen.Score > 0, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "madrush");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
@@ -423,7 +407,7 @@ namespace Tests.Game.Levels
                 return screen.IsComplete;
             }, 90);
             Assert.True(screen.Score > 0, "score " + screen.Score);
-            AssertEndsAndKeepsScore(screen, "splitrush");
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
         }
 
         [Fact]
