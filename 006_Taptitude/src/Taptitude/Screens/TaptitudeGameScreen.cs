@@ -341,10 +341,13 @@ namespace Taptitude.Screens
 		protected override void OnPausedUpdate(GameEngineTime time)
 		{
 			base.OnPausedUpdate(time);
-			// The screen's clocks stand still while paused: a menu's slide is ended at once, so its
-			// pages take touches.
+			// The screen's clocks stand still while paused: a menu's slide is ended at once and the
+			// menu laid out again, so its pages show and take touches.
 			if (ZoomUI != null && ZoomUI.Parent != null)
+			{
 				ZoomUI.FinishHorizontalScrollAnimation();
+				OverlayLayer.LayoutManager.Update(new GameEngineTime());
+			}
 
 			if (_wasPausedByTutorial)
 			{
