@@ -95,9 +95,12 @@ namespace Tests.Game.Levels
             var deal = new Vector2(405, 705);
             _game.Tap(deal);
             _game.Run(1);
-            _game.Tap(new Vector2(60, 400)); // hold the first card
+            var hand = Field<Taptitude.Sprites.CardSprite[]>(screen, "_hand");
+            var held = hand[0];
+            _game.TapAt(held.Position); // hold the first card
             _game.Tap(deal);
             _game.Run(2);
+            Assert.Same(held, hand[0]); // Draw kept the held card
             _game.Tap(cashOut);
             _game.Run(0.5);
             Finish(screen, "videopoker");

@@ -183,7 +183,7 @@ namespace Taptitude.Screens
 
 			if (!IsComplete && !IsPaused && !UpgradeHudHandledInput && _state == PokerState.Holding)
 			{
-				var sprite = _cardLayer.SpriteManager.Root.HitTestPoint(position) as CardSprite;
+				var sprite = _cardLayer.SpriteManager.Root.HitTestPoint<CardSprite>(position);
 				int i = Array.IndexOf(_hand, sprite);
 				if (sprite != null && i >= 0)
 				{
