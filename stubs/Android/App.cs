@@ -1,8 +1,9 @@
 // Stand-in for Mono.Android's Android.App, Android.Content, Android.Net, Android.OS, Android.Provider and Android.Accounts
-// types the host and the SDK bindings use. No Android runs here: there is no other activity to answer
-// StartActivity(ForResult), and the device holds no accounts.
+// types the host and the SDK bindings use. No Android runs here: of the other activities only Google
+// Play services' account picker answers StartActivityForResult, and the device holds one Google account.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using Android.Runtime;
 using Android.Views;
 
@@ -84,6 +85,12 @@ namespace Android.Content
         {
             object value;
             return extras.TryGetValue(name, out value) ? value as string : null;
+        }
+
+        public string[] GetStringArrayExtra(string name)
+        {
+            object value;
+            return extras.TryGetValue(name, out value) ? value as string[] : null;
         }
 
         /// <summary>An intent that lets the user pick the activity that handles target.</summary>
@@ -187,8 +194,21 @@ namespace Android.App
         protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 
-        /// <summary>No other activity exists here to start, so none answers.</summary>
-        public virtual void StartActivityForResult(Intent intent, int requestCode) { }
+        // Android hands a started activity's result to the UI thread's loop, after the caller has
+        // returned; here MonoGame's queue of UI-thread work (internal; its loop runs it each frame).
+        static readonly MethodInfo OnUIThread = typeof(Microsoft.Xna.Framework.Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("OnUIThread", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(Action) }, null);
+
+        /// <summary>
+        /// Only the account picker exists here to start: it picks at once and its result comes
+        /// through OnActivityResult on the next turn of the loop. No other activity answers.
+        /// </summary>
+        public virtual void StartActivityForResult(Intent intent, int requestCode)
+        {
+            Intent picked = Com.Google.Android.Gms.Common.AccountPicker.Pick(this, intent);
+            if (picked != null)
+                OnUIThread.Invoke(null, new object[] { (Action)(() => OnActivityResult(requestCode, Result.Ok, picked)) });
+        }
     }
 
     public class Dialog : Java.Lang.Object
@@ -281,10 +301,13 @@ namespace Android.Accounts
             return new AccountManager();
         }
 
-        /// <summary>The accounts of one type; this device holds none.</summary>
+        /// <summary>The device's one account: a Google account under a made-up name.</summary>
+        static readonly Account GoogleAccount = new Account("player@example.com", "com.google");
+
+        /// <summary>The accounts of one type: the Google account, or none.</summary>
         public Account[] GetAccountsByType(string type)
         {
-            return new Account[0];
+            return type == GoogleAccount.Type ? new[] { GoogleAccount } : new Account[0];
         }
     }
 }

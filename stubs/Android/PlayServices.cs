@@ -1,5 +1,6 @@
 // Stand-in for Google Play services (GooglePlayServicesUtil, ConnectionResult, AccountPicker) as
-// the host uses them. Google Play services are not installed here: the check answers ServiceMissing.
+// the host uses them. The phone has Google Play services: the check answers Success, and the account
+// picker, started for a result, picks the phone's one account of an allowed type.
 using System.Collections.Generic;
 using Android.Accounts;
 using Android.App;
@@ -20,7 +21,7 @@ namespace Com.Google.Android.Gms.Common
     {
         public static int IsGooglePlayServicesAvailable(Context context)
         {
-            return ConnectionResult.ServiceMissing;
+            return ConnectionResult.Success;
         }
 
         /// <summary>The dialog that tells the user what is wrong with Google Play services.</summary>
@@ -32,11 +33,26 @@ namespace Com.Google.Android.Gms.Common
 
     public static class AccountPicker
     {
+        const string ActionChooseAccount = "com.google.android.gms.common.account.CHOOSE_ACCOUNT";
+        const string ExtraAllowableAccountTypes = "allowableAccountTypes";
+
         public static Intent NewChooseAccountIntent(Account selectedAccount, IList<Account> allowableAccounts, string[] allowableAccountTypes,
             bool alwaysPromptForAccount, string descriptionOverrideText, string addAccountAuthTokenType,
             string[] addAccountRequiredFeatures, Bundle addAccountOptions)
         {
-            return new Intent();
+            return new Intent(ActionChooseAccount).PutExtra(ExtraAllowableAccountTypes, allowableAccountTypes);
+        }
+
+        /// <summary>
+        /// The picker's answer to an intent started for a result: the name of the phone's first
+        /// account of an allowed type under KeyAccountName; null if the intent is not the picker's.
+        /// </summary>
+        internal static Intent Pick(Context context, Intent intent)
+        {
+            if (intent.Action != ActionChooseAccount)
+                return null;
+            Account account = AccountManager.Get(context).GetAccountsByType(intent.GetStringArrayExtra(ExtraAllowableAccountTypes)[0])[0];
+            return new Intent().PutExtra(AccountManager.KeyAccountName, account.Name);
         }
     }
 }

@@ -82,16 +82,13 @@ namespace Tests.Game
             var game = _game.Game;
             var inventory = ServiceCache<UpgradeInventoryService>.Get(game);
 
-            // Credits, share, Facebook (the host's driver: no sign-in) and redeem (needs sign-in).
+            // Credits, share and Facebook (the host's driver: no sign-in).
             Press("Credits");
             Assert.Equal("Credits", PageText);
             Back();
             Press("Share This!");
             Press("Facebook Login");
             Assert.Equal("Taptitude", PageText);
-            Press("Redeem Code Now!");
-            Assert.Equal("Sign In", PageText);
-            Back();
 
             // Music: the song setting follows the sound page's toggle.
             Press("Options");
@@ -101,17 +98,19 @@ namespace Tests.Game
             Assert.NotEqual(song, inventory.GetSongSetting());
             Back();
 
-            // Google account: the phone stand-in has no accounts, so the sign-in ends signed out;
-            // a logout leaves it so.
+            // Google account: after a logout Cloud Backup asks for a sign-in, which the phone's
+            // account picker answers through the activity; the page then opens signed in.
             var auth = (AndroidAuthManager)ServiceCache<PlatformServices>.Get(game).AuthManager;
-            Press("Cloud Backup");
-            Press("Sign In");
-            Assert.Equal("Options", PageText);
-            Assert.False(auth.IsSignedIn);
             bool loggedOut = false;
             auth.Logout(() => loggedOut = true);
             Assert.True(loggedOut && !auth.IsSignedIn);
-            Back();
+            Press("Cloud Backup");
+            Press("Sign In");
+            Assert.Equal("Options", PageText);
+            Assert.True(auth.IsSignedIn);
+            Press("Cloud Backup");
+            Assert.Equal("Cloud Backup", PageText);
+            Back(2);
 
             // Unlock: the marketplace stand-in stays in trial, nothing is unlocked.
             Assert.True(game.TryUnlock());
@@ -134,6 +133,38 @@ namespace Tests.Game
             _game.EnsureMainMenu();
         }
     
+        [Fact]
+        public void RedeemSignsInThroughTheAccountPickerAndCodesGetTheirAnswers()
+        {
+            var auth = ServiceCache<PlatformServices>.Get(_game.Game).AuthManager;
+            auth.Logout(() => { });
+
+            // Signed out, the button asks for a sign-in; the account picker answers through the
+            // activity and the sign-in page closes.
+            Press("Redeem Code Now!");
+            Press("Sign In");
+            Assert.True(auth.IsSignedIn);
+            Assert.Equal("Taptitude", PageText);
+
+            // Signed in, the code entry opens; an empty code and a made-up one each get an answer.
+            Assert.Equal("Invalid code.", RedeemAnswer(""));
+            Assert.Equal("Invalid code.", RedeemAnswer("NOSUCHCODE"));
+        }
+
+        /// <summary>Enters a code on the redeem page's keyboard and returns the answer shown.</summary>
+        private string RedeemAnswer(string code)
+        {
+            Press("Redeem Code Now!");
+            Assert.Equal("Enter Redeem", PageText);
+            var keyboard = StartedGame.Find<KeyboardItem>(UI.CurrentPage, k => true).Keyboard;
+            keyboard.Result = code;
+            keyboard.OnCompleted();
+            var results = UI.CurrentPage;
+            Assert.True(_game.RunUntilReal(() => results.GroupAtIndex(0).Text == "Error", 10), "no answer: " + results.GroupAtIndex(0).Text);
+            Back(UI.PageCount - 1);
+            return ((TextFlowItem)results.GroupAtIndex(0).ItemAtIndex(0)).TextFlow.Content.Value;
+        }
+
         [Fact]
         public void CoinsBuyAnUpgradeTheInventoryShowsItAndAnInAppPurchaseStaysUnpaid()
         {
