@@ -49,7 +49,9 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("hurdlehero");
             _game.RunUntil(() => _game.Button("Begin Quest") != null, 5);
             TapButton("Begin Quest");
-            Assert.True(_game.RunUntil(() => _game.Button("Newbtastic") != null, 5), "no checkpoints page");
+            // The checkpoints page slides in over the paused game; a finger reaches its buttons
+            // once they show in the 480-wide window.
+            Assert.True(_game.RunUntil(() => _game.Button("Newbtastic") != null && _game.ScreenPosition(_game.Button("Newbtastic")).X < 480, 5), "no checkpoints page on screen");
             TapButton("Newbtastic");
             _game.Run(1);
             // Run right without jumping until the hurdles wear the runner down.

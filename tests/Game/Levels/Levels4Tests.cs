@@ -215,12 +215,10 @@ namespace Tests.Game.Levels
             Assert.True(_game.RunUntil(() => _game.Button("Begin Events") != null, 10), "no Begin Events");
             _game.Run(1);
             _game.TapButton("Begin Events");
-            // Unspent ability points ask first.
-            if (_game.RunUntil(() => _game.Button("Begin Anyway") != null, 3))
-            {
-                _game.Run(1);
-                _game.TapButton("Begin Anyway");
-            }
+            // A new runner's unspent ability points ask first: the warning page slides in over the
+            // paused game and shows in the 480-wide window.
+            Assert.True(_game.RunUntil(() => _game.Button("Begin Anyway") != null && _game.ScreenPosition(_game.Button("Begin Anyway")).X < 480, 3), "no warning page on screen");
+            _game.TapButton("Begin Anyway");
             // Steps as fast as a finger taps through the five events; after each its scores, then
             // Continue.
             PlayUntilComplete(screen, i =>

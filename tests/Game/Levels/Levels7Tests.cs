@@ -239,8 +239,10 @@ namespace Tests.Game.Levels
         public void CraftQuiz()
         {
             var screen = _game.OpenLevel("craftquiz");
-            // Three rounds answered right, the fourth wrong; the continue menu then ends the game.
-            for (int round = 1; round <= 4; round++)
+            // Three rounds answered right, the fourth wrong: the continue menu spends credits to go
+            // on. The fifth wrong; the continue menu then ends the game.
+            var store = MiveNix.Util.ServiceCache<Taptitude.Store.StoreService>.Get(_game.Game);
+            for (int round = 1; round <= 5; round++)
             {
                 Assert.True(_game.RunUntil(() => Field<Sprite>(screen, "_correctButton") != null, 15), "no round " + round);
                 _game.Run(1.2);
@@ -250,6 +252,17 @@ namespace Tests.Game.Levels
                 Touch(TouchLocationState.Released, button.Position, 2);
                 Assert.True(_game.RunUntil(() => Field<Sprite>(screen, "_correctButton") == null, 30), "round " + round + " not answered");
                 Assert.Equal(round < 4, Field<bool>(screen, "_answeredCorrect"));
+                if (round == 4)
+                {
+                    Assert.True(_game.RunUntil(() => _game.Button("Continue with Credits") != null, 30), "no continue menu");
+                    var credits = store.Credits;
+                    _game.TapButton("Continue with Credits");
+                    // The confirm page slides in over the paused game and shows in the 480-wide window.
+                    Assert.True(_game.RunUntil(() => _game.Button("Confirm") != null && _game.ScreenPosition(_game.Button("Confirm")).X < 480, 5), "no Confirm page on screen");
+                    _game.TapButton("Confirm");
+                    Assert.True(_game.RunUntil(() => !screen.IsPaused, 5), "Confirm did not go on");
+                    Assert.Equal(credits - 4, store.Credits);
+                }
             }
             Assert.True(_game.RunUntil(() => _game.Button("End Game") != null, 30), "no continue menu");
             Assert.True(screen.Score > 0, "score " + screen.Score);

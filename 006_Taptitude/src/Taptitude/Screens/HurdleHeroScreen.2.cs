@@ -1271,9 +1271,9 @@ namespace Taptitude.Screens
         {
             base.OnZoomUIExit(sender, e);
 
-            // Leaving the menu before the race starts ends the screen as expired.
+            // Leaving the menu before the race starts goes back to the game's page in the menu.
             if (!_fRaceStarted)
-                this.OnExitRequested(new ExitRequestEventArgs(ExitRequestType.Remove));
+                this.OnExitRequested(new ExitRequestEventArgs(ExitRequestType.MainMenu));
         }
         #endregion
 
