@@ -34,7 +34,7 @@ namespace MiveNix.Layout
         public ButtonBase(ScreenLayer layer, string text, SpriteFont font) : base(layer)
         {
             Height = c_buttonHeight;
-            HorizontalAlignment = HorizontalAlignment.Left;
+            HorizontalAlignment = HorizontalAlignment.Stretch;
             
             // The colour is read once here, while Group is still unset, so it is the own or
             // default text colour; later changes come only through the TextColor setter or focus

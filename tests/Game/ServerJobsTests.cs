@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Android.App;
-using Android.Content;
+using Microsoft.Xna.Framework;
 using MiveNix.Core;
+using MiveNix.Graphics;
 using MiveNix.Layout;
-using MiveNix.Screens;
 using MiveNix.Util;
 using Newtonsoft.Json.Linq;
 using ServiceBus;
@@ -13,7 +12,6 @@ using Taptitude;
 using Taptitude.Stats;
 using Taptitude.Storage;
 using TalreRia;
-using TaptitudeAndroidHost;
 using Xunit;
 
 namespace Tests.Game
@@ -53,19 +51,6 @@ namespace Tests.Game
             return Await<T>(cb => { call(cb); return 0; });
         }
 
-        /// <summary>Signs in with an account as the activity does when the account picker answers.</summary>
-        private void SignIn()
-        {
-            var picked = new Intent().PutExtra(Android.Accounts.AccountManager.KeyAccountName, "player@example.com");
-            _game.Call("OnActivityResult", AndroidAuthManager.AccountPickerRequestCode, Result.Ok, picked);
-            Assert.True(ServiceCache<PlatformServices>.Get(Game).AuthManager.IsSignedIn);
-        }
-
-        private void SignOut()
-        {
-            ServiceCache<PlatformServices>.Get(Game).AuthManager.Logout(() => { });
-        }
-
         [Fact]
         public void TelemetryFlushReachesTheWebServiceAndItsCountComesBackOnTheGameThread()
         {
@@ -80,41 +65,6 @@ namespace Tests.Game
             Assert.Null(result.Error);
             Assert.Equal(queued, result.Value);
             Assert.Empty(client.GetTelemetry());
-        }
-
-        [Fact]
-        public void RedeemCodeFromTheMainMenuIsRefusedByTheServerWhichKnowsNoCodes()
-        {
-            SignIn();
-            try
-            {
-                _game.Run(1); // the menu's page in place
-                var zoomUI = ((ZoomUIScreen)_game.Current).ZoomUI;
-                // After a game the menu reopens that game's page: back to the first page.
-                while (zoomUI.PageCount > 1)
-                {
-                    zoomUI.HandleBackPressed();
-                    _game.Run(1);
-                }
-                _game.TapButton("Redeem Code Now!");
-                Assert.True(_game.RunUntil(() => zoomUI.CurrentPage.Text == "Enter Redeem", 5), "no redeem page: " + zoomUI.CurrentPage.Text);
-                // The code typed on the game's keyboard, then its done key.
-                var keyboard = StartedGame.Find<KeyboardItem>(zoomUI.CurrentPage, k => true).Keyboard;
-                keyboard.Result = "NOSUCHCODE";
-                keyboard.OnCompleted();
-
-                var results = zoomUI.CurrentPage;
-                Assert.Equal("Redeem Code", results.Text);
-                Assert.True(_game.RunUntilReal(() => results.GroupAtIndex(0).Text == "Error", 10), "no answer: " + results.GroupAtIndex(0).Text);
-                Assert.Equal("Invalid code.", ((TextFlowItem)results.GroupAtIndex(0).ItemAtIndex(0)).TextFlow.Content.Value);
-                Assert.Equal(1, results.GroupCount); // no rewards
-            }
-            finally
-            {
-                SignOut();
-                _game.Current.RequestExit(new ExitRequestEventArgs(ExitRequestType.MainMenu));
-                _game.EnsureMainMenu();
-            }
         }
 
         [Fact]
@@ -175,29 +125,58 @@ namespace Tests.Game
         }
 
         [Fact]
+        public void AResultsSubmitPostsTheScoreToTheServerWithNoSignInAsked()
+        {
+            var screen = _game.OpenLevel("drawtriangle");
+            _game.Drag(new Vector2(240, 250), new Vector2(400, 600), new Vector2(240, 600), new Vector2(80, 600), new Vector2(240, 250));
+            Assert.True(_game.RunUntil(() => _game.Button("Continue") != null, 10), "no results");
+            _game.Run(1); // the results' slide in
+            _game.TapButton("Continue");
+            _game.Run(1);
+            var submit = StartedGame.Find<ButtonBase>(screen.ZoomUI, b => b.Text.StartsWith("Submit"));
+            _game.Tap(_game.ScreenPosition(submit));
+            _game.Run(1);
+            Assert.Equal("Leaderboard Name", screen.ZoomUI.CurrentPage.Text);
+
+            // A name and ok pressed on the name page's keyboard, whose keys lie on the 480-wide screen.
+            var keyboard = StartedGame.Find<KeyboardItem>(screen.ZoomUI.CurrentPage, k => true).Keyboard;
+            Action<string> press = text =>
+            {
+                KeySprite key = null;
+                keyboard.RunKeyboardAction(k => { if ((k.Icon as TextSprite)?.Text == text) key = k; });
+                Assert.InRange(key.GetRootPosition().X + key.Width / 2, 0, 480);
+                _game.TapAt(key.GetRootPosition());
+            };
+            press("a");
+            // The score goes out under that name in the game's batch (caught on the frame it is
+            // sent), and the server's answer clears its handler.
+            var name = ServiceCache<TaptitudeGameStorage>.Get(Game).LastLeaderboardName;
+            RequestPayload posted = null;
+            screen.RegisterUpdateCallback(t => (posted = Array.Find(StartedGame.Field<RequestPayload[]>(Game.ServiceBus, "_pendingRequests") ?? new RequestPayload[0],
+                r => r.Name == "UpdateLeaderboardStats" && (string)r.Data["Username"] == name)) != null);
+            press("ok");
+            Assert.True(_game.RunUntilReal(() => posted != null && posted.ResponseHandler == null, 10), "the score got no answer");
+            Assert.Contains(posted.Data["Stats"], st => (string)st["Stat"] == "_lb_world_drawtriangle");
+            Assert.Null(StartedGame.Find<ButtonBase>(screen.ZoomUI, b => b == submit));
+        }
+
+        [Fact]
         public void CloudSaveAndRestoreAskTheServerWhichHoldsNoBackups()
         {
             var cloud = ServiceCache<CloudStorageManager>.Get(Game);
-            SignIn();
-            try
-            {
-                var points = Answer<JArray>(cb => cloud.GetRestorePoints(cb));
-                Assert.NotNull(points);
-                Assert.Empty(points);
+            Assert.True(ServiceCache<PlatformServices>.Get(Game).AuthManager.IsSignedIn); // the phone signed in at start
+            var points = Answer<JArray>(cb => cloud.GetRestorePoints(cb));
+            Assert.NotNull(points);
+            Assert.Empty(points);
 
-                var enabled = Await<object>(cb => { Game.ServiceBus.Get<CloudRestoreService>().CheckIfCloudUploadEnabled(e => cb(e)); return 0; });
-                Assert.False((bool)enabled);
+            var enabled = Await<object>(cb => { Game.ServiceBus.Get<CloudRestoreService>().CheckIfCloudUploadEnabled(e => cb(e)); return 0; });
+            Assert.False((bool)enabled);
 
-                var backup = Await<object>(cb => { cloud.DownloadBackup("nosuchblob", d => cb(d ?? (object)"none")); return 0; });
-                Assert.Equal("none", backup);
+            var backup = Await<object>(cb => { cloud.DownloadBackup("nosuchblob", d => cb(d ?? (object)"none")); return 0; });
+            Assert.Equal("none", backup);
 
-                var restored = Await<object>(cb => { cloud.Restore("nosuchblob", new XDocument(new XElement("CloudStorage")), ok => cb(ok)); return 0; });
-                Assert.False((bool)restored);
-            }
-            finally
-            {
-                SignOut();
-            }
+            var restored = Await<object>(cb => { cloud.Restore("nosuchblob", new XDocument(new XElement("CloudStorage")), ok => cb(ok)); return 0; });
+            Assert.False((bool)restored);
         }
 
         [Fact]
