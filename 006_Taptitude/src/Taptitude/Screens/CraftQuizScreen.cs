@@ -699,12 +699,12 @@ namespace Taptitude.Screens
 
         /// <summary>
         /// Offsets 400 px along the line from the play-area center through the sprite, so parts fly
-        /// in and out radially.
+        /// in and out radially. A part on the center itself (the product a wrong answer's replay
+        /// merges two mirrored parts into) goes right.
         /// </summary>
         Vector2 GetPartTransitionOffset(Sprite p)
         {
-            var v = (p.Position - PlayArea.Center);
-            v.Normalize();
+            var v = MathUtil.RotationToUnitVector(MathUtil.UnitVectorToRotation(p.Position - PlayArea.Center));
             return v * 400;
         }
 
