@@ -270,6 +270,13 @@ namespace Tests.Game
             return screen == null ? null : Find<ButtonBase>(screen.ZoomUI, b => b.Text == text);
         }
 
+        /// <summary>True when a page button of the current screen's ZoomUI shows in the 480-wide window.</summary>
+        public bool ButtonOnScreen(string text)
+        {
+            var button = Button(text);
+            return button != null && ScreenPosition(button).X < 480;
+        }
+
         /// <summary>Taps the middle of a page button of the current screen's ZoomUI.</summary>
         public void TapButton(string text)
         {

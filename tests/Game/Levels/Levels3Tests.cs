@@ -51,7 +51,7 @@ namespace Tests.Game.Levels
             TapButton("Begin Quest");
             // The checkpoints page slides in over the paused game; a finger reaches its buttons
             // once they show in the 480-wide window.
-            Assert.True(_game.RunUntil(() => _game.Button("Newbtastic") != null && _game.ScreenPosition(_game.Button("Newbtastic")).X < 480, 5), "no checkpoints page on screen");
+            Assert.True(_game.RunUntil(() => _game.ButtonOnScreen("Newbtastic"), 5), "no checkpoints page on screen");
             TapButton("Newbtastic");
             _game.Run(1);
             // Run right without jumping until the hurdles wear the runner down.

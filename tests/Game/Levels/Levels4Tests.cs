@@ -217,7 +217,7 @@ namespace Tests.Game.Levels
             _game.TapButton("Begin Events");
             // A new runner's unspent ability points ask first: the warning page slides in over the
             // paused game and shows in the 480-wide window.
-            Assert.True(_game.RunUntil(() => _game.Button("Begin Anyway") != null && _game.ScreenPosition(_game.Button("Begin Anyway")).X < 480, 3), "no warning page on screen");
+            Assert.True(_game.RunUntil(() => _game.ButtonOnScreen("Begin Anyway"), 3), "no warning page on screen");
             _game.TapButton("Begin Anyway");
             // Steps as fast as a finger taps through the five events; after each its scores, then
             // Continue.

@@ -258,7 +258,7 @@ namespace Tests.Game.Levels
                     var credits = store.Credits;
                     _game.TapButton("Continue with Credits");
                     // The confirm page slides in over the paused game and shows in the 480-wide window.
-                    Assert.True(_game.RunUntil(() => _game.Button("Confirm") != null && _game.ScreenPosition(_game.Button("Confirm")).X < 480, 5), "no Confirm page on screen");
+                    Assert.True(_game.RunUntil(() => _game.ButtonOnScreen("Confirm"), 5), "no Confirm page on screen");
                     _game.TapButton("Confirm");
                     Assert.True(_game.RunUntil(() => !screen.IsPaused, 5), "Confirm did not go on");
                     Assert.Equal(credits - 4, store.Credits);
