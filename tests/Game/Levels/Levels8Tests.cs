@@ -73,8 +73,9 @@ namespace Tests.Game.Levels
         {
             var screen = (VoltageScreen)_game.OpenLevel("voltage");
             // Each connection breaks its tiles and brings a bug down from the top; bugs that reach
-            // the bottom cost health, and at none the game ends.
-            for (int turn = 0; turn < 400 && !screen.IsComplete; turn++)
+            // the bottom cost health, and at none the game ends. Played past 400 points, then kept
+            // and ended from the pause menu.
+            for (int turn = 0; turn < 400 && !screen.IsComplete && screen.Score < 400; turn++)
             {
                 if (!_game.RunUntil(() => screen.IsComplete || (Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty), 10) || screen.IsComplete)
                     break;
@@ -111,8 +112,33 @@ namespace Tests.Game.Levels
                 _game.TapAt(screen.Board.GetGridLocation(tile.X, tile.Y));
                 _game.RunUntil(() => !Field<bool>(screen, "waitingForUser"), 0.5);
             }
-            Assert.True(screen.Score > 0);
+            Assert.True(screen.Score >= 400 && !screen.IsComplete, "score " + screen.Score + " health " + screen.Health);
+            Assert.True(_game.RunUntil(() => Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty, 10), "the board stopped taking taps at " + screen.Score);
+            // A tile tapped and the game paused while it turns, then kept: the board comes back
+            // whole and takes taps again.
+            var turning = Enumerable.Range(0, 40).Select(i => new Point(i % 5, i / 5)).Last(p => screen.Board.Grid[p.X, p.Y].Bug == null);
+            _game.TapAt(screen.Board.GetGridLocation(turning.X, turning.Y));
+            _game.Step();
+            EndGame(screen, "Save Current Game");
+            float score = screen.Score;
+            screen = (VoltageScreen)_game.OpenLevel("voltage");
+            Assert.True(_game.RunUntil(() => Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty, 10), "the kept board takes no taps");
+            Assert.Equal(score, screen.Score);
+            EndGame(screen, "End Current Game");
             _game.Finish(screen, "voltage");
+        }
+
+        // "<" opens the pause menu on its upgrades page; Back shows End Game, which asks whether
+        // to keep the board.
+        private void EndGame(VoltageScreen screen, string choice)
+        {
+            _game.Tap(_game.ScreenPosition(Find<InventoryButton>(screen.UpgradeHud, b => true)));
+            Assert.True(_game.RunUntil(() => screen.IsPaused && screen.ZoomUI.PageCount == 2, 2), "no pause menu");
+            screen.ZoomUI.HandleBackPressed();
+            _game.Run(1);
+            _game.TapButton("End Game");
+            _game.Run(1);
+            _game.TapButton(choice);
         }
 
         // A button of the Dojomon menu's current page.

@@ -901,13 +901,14 @@ namespace Taptitude.Screens
             for (int i = 0; i < 5; i++)
             {
                 // Restored tiles in each column are subtracted from the refill count, so the first
-                // refill only fills the gaps.
+                // refill only fills the gaps. They are restored falling, bottom tile first, so a gap
+                // that a tile turning at the save left in the column closes and the gaps are on top.
                 for (int j = 7; j >= 0; j--)
                 {
                     var data = storage.Data[i, j];
                     if (data != null)
                     {
-                        Block block = new Block(this, i, j, data.Type, data.Direction, false);
+                        Block block = new Block(this, i, j, data.Type, data.Direction, true);
                         TileLayer.SpriteManager.Root.Children.Add(block.Sprite);
                         Blocks.Add(block);
                         blocksNeeded[i]--;
