@@ -114,8 +114,8 @@ namespace Tests.Game.Levels
             }
             Assert.True(screen.Score >= 400 && !screen.IsComplete, "score " + screen.Score + " health " + screen.Health);
             Assert.True(_game.RunUntil(() => Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty, 10), "the board stopped taking taps at " + screen.Score);
-            // A tile tapped and the game paused while it turns, then kept: the board comes back
-            // whole and takes taps again.
+            // The lowest tile without a bug tapped and the game paused while it turns, then kept:
+            // the board comes back whole, its gap closed, and takes taps again.
             var turning = Enumerable.Range(0, 40).Select(i => new Point(i % 5, i / 5)).Last(p => screen.Board.Grid[p.X, p.Y].Bug == null);
             _game.TapAt(screen.Board.GetGridLocation(turning.X, turning.Y));
             _game.Step();
