@@ -72,12 +72,14 @@ namespace Tests.Game.Levels
         public void Voltage()
         {
             var screen = (VoltageScreen)_game.OpenLevel("voltage");
+            // The turn loop waits for a tap on a settled board.
+            Func<bool> takesTaps = () => Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty;
             // Each connection breaks its tiles and brings a bug down from the top; bugs that reach
             // the bottom cost health, and at none the game ends. Played past 400 points, then kept
             // and ended from the pause menu.
             for (int turn = 0; turn < 400 && !screen.IsComplete && screen.Score < 400; turn++)
             {
-                if (!_game.RunUntil(() => screen.IsComplete || (Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty), 10) || screen.IsComplete)
+                if (!_game.RunUntil(() => screen.IsComplete || takesTaps(), 10) || screen.IsComplete)
                     break;
                 if (screen.Board.HasGreen)
                 {
@@ -113,7 +115,7 @@ namespace Tests.Game.Levels
                 _game.RunUntil(() => !Field<bool>(screen, "waitingForUser"), 0.5);
             }
             Assert.True(screen.Score >= 400 && !screen.IsComplete, "score " + screen.Score + " health " + screen.Health);
-            Assert.True(_game.RunUntil(() => Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty, 10), "the board stopped taking taps at " + screen.Score);
+            Assert.True(_game.RunUntil(takesTaps, 10), "the board stopped taking taps at " + screen.Score);
             // The lowest tile without a bug tapped and the game paused while it turns, then kept:
             // the board comes back whole, its gap closed, and takes taps again.
             var turning = Enumerable.Range(0, 40).Select(i => new Point(i % 5, i / 5)).Last(p => screen.Board.Grid[p.X, p.Y].Bug == null);
@@ -122,7 +124,7 @@ namespace Tests.Game.Levels
             EndGame(screen, "Save Current Game");
             float score = screen.Score;
             screen = (VoltageScreen)_game.OpenLevel("voltage");
-            Assert.True(_game.RunUntil(() => Field<bool>(screen, "waitingForUser") && !screen.Board.Dirty, 10), "the kept board takes no taps");
+            Assert.True(_game.RunUntil(takesTaps, 10), "the kept board takes no taps");
             Assert.Equal(score, screen.Score);
             EndGame(screen, "End Current Game");
             _game.Finish(screen, "voltage");
