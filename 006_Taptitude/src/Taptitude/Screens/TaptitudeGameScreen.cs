@@ -420,12 +420,16 @@ namespace Taptitude.Screens
 			base.OnBeginAction(sender, e);
 		}
 
-		/// <summary>Back pauses a running level; on a finished level it leaves for the menu.</summary>
+		/// <summary>
+		/// Back pauses a running level; on a finished level it leaves for the menu. A Back that an
+		/// open menu takes is the menu's alone: on its root page it closes the menu and play resumes.
+		/// </summary>
 		protected override void OnEndAction(object sender, ActionEventArgs e)
 		{
+			bool menuShown = ZoomUI != null && ZoomUI.Parent != null;
 			base.OnEndAction(sender, e);
 
-			if (e.Action.Name == "Back" && (ZoomUI == null || ZoomUI.Parent == null))
+			if (e.Action.Name == "Back" && !menuShown)
 			{
 				if (!IsComplete)
 				{
