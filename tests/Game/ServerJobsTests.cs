@@ -134,19 +134,30 @@ namespace Tests.Game
             _game.TapButton("Continue");
             _game.Run(1);
             var submit = StartedGame.Find<ButtonBase>(screen.ZoomUI, b => b.Text.StartsWith("Submit"));
-            _game.Tap(_game.ScreenPosition(submit));
-            _game.Run(1);
-            Assert.Equal("Leaderboard Name", screen.ZoomUI.CurrentPage.Text);
+            Action openNamePage = () =>
+            {
+                _game.Tap(_game.ScreenPosition(submit));
+                _game.Run(1);
+                Assert.Equal("Leaderboard Name", screen.ZoomUI.CurrentPage.Text);
+            };
 
-            // A name and ok pressed on the name page's keyboard, whose keys lie on the 480-wide screen.
-            var keyboard = StartedGame.Find<KeyboardItem>(screen.ZoomUI.CurrentPage, k => true).Keyboard;
+            // Keys pressed on the name page's keyboard, whose keys lie on the 480-wide screen.
             Action<string> press = text =>
             {
+                var keyboard = StartedGame.Find<KeyboardItem>(screen.ZoomUI.CurrentPage, k => true).Keyboard;
                 KeySprite key = null;
                 keyboard.RunKeyboardAction(k => { if ((k.Icon as TextSprite)?.Text == text) key = k; });
                 Assert.InRange(key.GetRootPosition().X + key.Width / 2, 0, 480);
                 _game.TapAt(key.GetRootPosition());
             };
+            // ok with no name yet closes the page and leaves Submit for another try.
+            Assert.True(string.IsNullOrEmpty(ServiceCache<TaptitudeGameStorage>.Get(Game).LastLeaderboardName));
+            openNamePage();
+            press("ok");
+            _game.Run(1);
+            Assert.NotNull(StartedGame.Find<ButtonBase>(screen.ZoomUI, b => b == submit));
+
+            openNamePage();
             press("a");
             // The score goes out under that name in the game's batch (caught on the frame it is
             // sent), and the server's answer clears its handler.
@@ -158,6 +169,9 @@ namespace Tests.Game
             Assert.True(_game.RunUntilReal(() => posted != null && posted.ResponseHandler == null, 10), "the score got no answer");
             Assert.Contains(posted.Data["Stats"], st => (string)st["Stat"] == "_lb_world_drawtriangle");
             Assert.Null(StartedGame.Find<ButtonBase>(screen.ZoomUI, b => b == submit));
+            // My Device lists it.
+            var local = Answer<List<ServiceBusLeaderboardResult>>(cb => screen.LevelDescriptor.GetLocalLeaderboardAsync(Game, cb));
+            Assert.Contains(local, r => r.Username == name && r.Score == screen.Score);
         }
 
         [Fact]

@@ -374,7 +374,8 @@ namespace Taptitude.Screens
 		/// <summary>
 		/// Adds this score under the player's leaderboard name to the level's local table (kept
 		/// sorted in the level's direction) and to the online leaderboard stats. The callback
-		/// gets true when there was no name to submit under.
+		/// gets true when there was no name to submit under; like the other answer, it comes on a
+		/// later update, after this call has returned.
 		/// </summary>
 		public void SubmitLeaderboardEntry(Action<bool> onComplete)
 		{
@@ -383,7 +384,7 @@ namespace Taptitude.Screens
 			if (string.IsNullOrEmpty(name))
 			{
 				if (onComplete != null)
-					onComplete(true);
+					game.SynchronizationContext.Post(state => onComplete(true), null);
 				return;
 			}
 
