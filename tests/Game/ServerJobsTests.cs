@@ -11,6 +11,7 @@ using ServiceBus;
 using Taptitude;
 using Taptitude.Stats;
 using Taptitude.Storage;
+using Taptitude.Upgrades;
 using TalreRia;
 using Xunit;
 
@@ -161,22 +162,33 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void CloudSaveAndRestoreAskTheServerWhichHoldsNoBackups()
+        public void TheGamesCloudBackupIsListedOnTheCloudBackupPageAndItsRestoreBringsTheCoinsBack()
         {
             var cloud = ServiceCache<CloudStorageManager>.Get(Game);
+            var storage = ServiceCache<TaptitudeGameStorage>.Get(Game);
+            var inventory = ServiceCache<UpgradeInventoryService>.Get(Game);
             Assert.True(ServiceCache<PlatformServices>.Get(Game).AuthManager.IsSignedIn); // the phone signed in at start
-            var points = Answer<JArray>(cb => cloud.GetRestorePoints(cb));
-            Assert.NotNull(points);
-            Assert.Empty(points);
+            // The game's upload: its time is stamped once the server has cloud upload on, its
+            // document let go once the upload is sent.
+            var last = storage.LastCloudBackupTime;
+            cloud.UploadBackup();
+            Assert.True(_game.RunUntilReal(() => storage.LastCloudBackupTime != last && StartedGame.Field<XDocument>(cloud, "_doc") == null, 10), "no upload");
+            long coins = inventory.GetCoinCount();
+            inventory.AddCoins(500);
 
-            var enabled = Await<object>(cb => { Game.ServiceBus.Get<CloudRestoreService>().CheckIfCloudUploadEnabled(e => cb(e)); return 0; });
-            Assert.False((bool)enabled);
-
-            var backup = Await<object>(cb => { cloud.DownloadBackup("nosuchblob", d => cb(d ?? (object)"none")); return 0; });
-            Assert.Equal("none", backup);
-
-            var restored = Await<object>(cb => { cloud.Restore("nosuchblob", new XDocument(new XElement("CloudStorage")), ok => cb(ok)); return 0; });
-            Assert.False((bool)restored);
+            // Options > Cloud Backup > the restore point (its label is the backup's date) > Restore Now.
+            var ui = ((ZoomUIScreen)_game.Current).ZoomUI;
+            while (ui.PageCount > 1)
+                ui.HandleBackPressed();
+            foreach (var text in new[] { "Options", "Cloud Backup", string.Format("{0:M/d/yyyy}", DateTime.UtcNow), "Restore Now" })
+            {
+                Assert.True(_game.RunUntilReal(() => _game.Button(text) != null, 10), "no button " + text + " on " + ui.CurrentPage.Text);
+                _game.Run(1);
+                _game.TapButton(text);
+            }
+            Assert.True(_game.RunUntilReal(() => _game.Button("Successfully Restored!") != null, 10), "not restored");
+            Assert.Equal(coins, inventory.GetCoinCount());
+            ui.HandleBackPressed();
         }
 
         [Fact]
