@@ -46,7 +46,7 @@ namespace MiveNix.Layout
 
             // set margin and alignment
             Margin = new Thickness(13, 5, 13, 0);
-            VerticalAlignment = VerticalAlignment.Center;
+            VerticalAlignment = VerticalAlignment.Top;
             HorizontalAlignment = HorizontalAlignment.Left;
             AlwaysClips = true;
             

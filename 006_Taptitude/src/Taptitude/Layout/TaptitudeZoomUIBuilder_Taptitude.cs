@@ -282,7 +282,7 @@ namespace Taptitude.Layout
 			// Shortfall text, e.g. cost 120 with 100 credits gives "Need 20 More Credits"; with no
 			// credit balance known the full cost is the shortfall.
 			spendCreditsText = (canAffordCredits ? spendCreditsText : ("Need " + string.Format("{0:n0}", diffCredits) + " More " + ((diffCredits > 1) ? "Credits" : "Credit")));
-			UpgradeStoreZoomUIButton purchaseCredits = new UpgradeStoreZoomUIButton(layer, spendCreditsText, 0, true, icon, this.TaptitudeGame.ZoomUIFont)
+			UpgradeStoreZoomUIButton purchaseCredits = new UpgradeStoreZoomUIButton(layer, spendCreditsText, 0, false, default(Frame), creditCost(), true, this.CreditIcon, this.TaptitudeGame.ZoomUIFont)
 			{
 				HideArrow = canAffordCredits
 			};

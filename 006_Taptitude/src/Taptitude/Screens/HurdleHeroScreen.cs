@@ -326,7 +326,7 @@ namespace Taptitude.Screens
 
             _progressStack = new StackPanel
             {
-                Orientation = Orientation.Horizontal,
+                Orientation = Orientation.Vertical,
                 Margin = new Thickness(20, 150 - (TaptitudeGame.CanUseTop80Pixels() ? 80 : 0), 20, 0),
                 VerticalAlignment = VerticalAlignment.Top
             };
