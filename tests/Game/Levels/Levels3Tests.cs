@@ -48,12 +48,34 @@ namespace Tests.Game.Levels
         {
             var screen = _game.OpenLevel("hurdlehero");
             _game.RunUntil(() => _game.Button("Begin Quest") != null, 5);
+            // A new hero spends its ability points on Jump.
+            var runner = ((HurdleHeroScreen)screen).RunnerSprite;
+            while (runner.AbilityPoints > 0) runner.IncreaseAbility(runner.Abilities.GetAbility("Jump"));
             TapButton("Begin Quest");
             // The checkpoints page slides in over the paused game; a finger reaches its buttons
             // once they show in the 480-wide window.
             Assert.True(_game.RunUntil(() => _game.ButtonOnScreen("Newbtastic"), 5), "no checkpoints page on screen");
             TapButton("Newbtastic");
             _game.Run(1);
+            // Go held, Jump pressed for half a second just before each hurdle at the runner's
+            // height: Milestone1's column takes two crates off, and the run goes on into Milestone3.
+            var tracks = Field<System.Collections.Generic.List<Taptitude.Sprites.TrackSprite>>(screen, "_tracks");
+            Vector2 go = new Vector2(70, 730), jump = new Vector2(410, 730);
+            TouchScreen.Touch(0, TouchLocationState.Pressed, go);
+            double held = -1;
+            for (double t = 0; t < 15; t += 1 / 30.0)
+            {
+                bool ahead = tracks.Exists(tr => tr.Hurdles.Exists(h => !h.Destroyed && !h.Cleared && h.Position.Y + h.Height / 2 > -tr.Height / 2 - 49
+                    && Math.Abs(tr.Position.X + h.Position.X - h.Width / 2 - runner.Position.X - 25) < 20));
+                if (held < 0 && ahead && !runner.IsJumping) { TouchScreen.Touch(1, TouchLocationState.Pressed, jump); held = 0; }
+                else if (held >= 0) TouchScreen.Touch(1, (held += 1 / 30.0) > 0.5 ? TouchLocationState.Released : TouchLocationState.Moved, jump);
+                if (held > 0.5) held = -1;
+                TouchScreen.Touch(0, TouchLocationState.Moved, go);
+                _game.Step();
+            }
+            TouchScreen.Touch(0, TouchLocationState.Released, go);
+            Assert.False(runner.IsDead, "the hero fell before Milestone3");
+            Assert.True(Field<float>(screen, "_distance") > 25, "the hero did not run past Milestone1");
             // Run right without jumping until the hurdles wear the runner down.
             for (int i = 0; i < 60 && !screen.IsComplete; i++)
                 Hold(new Vector2(70, 730), 2);

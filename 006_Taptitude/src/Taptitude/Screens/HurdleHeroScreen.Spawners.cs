@@ -17,14 +17,17 @@ namespace Taptitude.Screens
         /// <summary>
         /// One track tile from the given parts: a TrackSprite is the tile (a dirt tile when none is
         /// given; further tiles go back to their pools), a hurdle or a sequence of hurdles is
-        /// stacked, a number leaves an opening that high, a null in a sequence an opening one crate
-        /// high.
+        /// stacked, a null in a sequence is an opening one crate high. A number is room along the
+        /// track between this tile's hurdles and its neighbours' (the milestones' 100 to 346): the
+        /// tile is that much wider, its hurdles in the middle.
         /// </summary>
         TrackSprite StandardTrackSpawner(params object[] parts)
         {
             var tiles = parts.OfType<TrackSprite>().ToList();
             foreach (var extra in tiles.Skip(1)) ReleaseTrack(extra);
-            return CombineTrackParts(tiles.Count > 0 ? tiles[0] : CreateDirtTrack(), parts.SelectMany(StackOf), null);
+            var track = CombineTrackParts(tiles.Count > 0 ? tiles[0] : CreateDirtTrack(), parts.SelectMany(StackOf), null);
+            track.Width = 2 * TrackSprite.BaseRadius + parts.Where(p => p is float || p is int).Sum(p => Convert.ToSingle(p));
+            return track;
         }
 
         IEnumerable<HurdleSprite> StackOf(object part)
@@ -32,7 +35,6 @@ namespace Taptitude.Screens
             if (part is HurdleSprite) return new[] { (HurdleSprite)part };
             if (part is IEnumerable<HurdleSprite>)
                 return ((IEnumerable<HurdleSprite>)part).Select(h => h ?? CreateGapHurdle(BoxHurdleSprite.Size));
-            if (part is float || part is int) return new HurdleSprite[] { CreateGapHurdle(Convert.ToSingle(part)) };
             return Enumerable.Empty<HurdleSprite>();
         }
 
