@@ -259,10 +259,11 @@ namespace Taptitude.Screens
                     _tracks.RemoveAt(i);
                     track.Parent.Children.Remove(track);
 
-                    // Hurdles and loot are cleared before the track goes back to its pool, so a
-                    // reused track does not bring back old obstacles.
+                    // Hurdles, loot and the room a milestone widened it by are cleared before the
+                    // track goes back to its pool, so a reused track does not bring them back.
                     track.ClearHurdles();
                     track.ClearLoots();
+                    track.Width = TrackSprite.BaseRadius * 2;
 
                     ReleaseTrack(track);
 
