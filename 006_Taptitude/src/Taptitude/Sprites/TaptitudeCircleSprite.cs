@@ -126,7 +126,7 @@ namespace Taptitude.Sprites {
                         // Each component is the fraction of the path still left. It starts at
                         // (1,1), with length about 1.41, and ends at (0,0). Halfway it is
                         // (0.5,0.5), with length about 0.71.
-                        var amt = (to - v)/(to - from);
+                        var amt = Vector2.One*((to - v).Length()/(to - from).Length());
                         var amtLength = amt.Length();
                         // Colour fades with the square of that length. Halfway, the colour is
                         // scaled by about 0.5 while the radius is scaled by about 0.71.

@@ -141,10 +141,9 @@ namespace Taptitude.Sprites
                         {
                             child.Position = v;
 
-                            // For this division, from and to must differ on both axes. When radius
-                            // is zero, or the direction has a zero component, the result divides
-                            // zero by zero.
-                            Vector2 progress = (to - v) / (to - from);
+                            // Both components are the part of the path still left, measured
+                            // along the path, so a particle flying along an axis gets no 0/0.
+                            Vector2 progress = Vector2.One * ((to - v).Length() / (to - from).Length());
 
                             // The length is about 1.41 at the start and 0 at the end, because both
                             // components go from 1 to 0. So particles can first grow larger than
