@@ -95,7 +95,8 @@ namespace GameServers
                     lock (Backups)
                         return new JsonArray(Backups.Where(b => b.PlayerId == playerId).Select(b => b.Point.DeepClone()).ToArray());
                 case "DownloadBackup":
-                    return Kept(data) == null ? new JsonObject() : new JsonObject { ["Document"] = Kept(data) };
+                    var document = Kept(data);
+                    return document == null ? new JsonObject() : new JsonObject { ["Document"] = document };
                 case "ReportRecovery":
                     return new JsonObject { ["Success"] = Kept(data) != null };
                 case "GetMissions":
