@@ -1,4 +1,7 @@
+using Microsoft.Xna.Framework;
+using MiveNix.Util;
 using Taptitude.Screens;
+using Taptitude.Stats;
 using Xunit;
 
 namespace Tests.Game
@@ -24,6 +27,8 @@ namespace Tests.Game
             _game.TapButton("Continue");
             // The main menu shows its page on a ZoomUI screen of its own.
             Assert.True(_game.RunUntil(() => _game.Button("Facebook Login") != null, 10), "menu: " + _game.Current);
+            // A new phone has earned no gold badge (a completion stat is gold only when all of it is done).
+            Assert.Equal(0, ServiceCache<StatsService>.Get(_game.Game).GetBadgeCompletionCount(Color.Gold));
 
             // Closing the window reaches the game through the activity, which saves the player's
             // data to the phone's store.

@@ -61,6 +61,10 @@ namespace Taptitude.Stats
             AddStat(new CompletionStat(this, displayName, serializeName, current, total)
             {
                 Cost = 0,
+                // Value is the fraction done: a quarter, a half, and gold for all of the set.
+                BronzeValue = 0.25,
+                SilverValue = 0.5,
+                GoldValue = 1,
                 Description = new string[] { displayName + "." },
                 VisibleLevels = new List<string>() { "taptitude" },
             });
