@@ -38,12 +38,11 @@ namespace SelsaVik.Actions
             int x = ui.Mob.TileX;
             int y = ui.Mob.TileY;
 
-            // Tiles[x - 1, y] and the other neighbours are indexed without bounds checks, so the
-            // mob must never stand on the map edge.
-            if (tile == ui.Mob.Level.Tiles[x - 1, y] ||
-                tile == ui.Mob.Level.Tiles[x + 1, y] ||
-                tile == ui.Mob.Level.Tiles[x, y - 1] ||
-                tile == ui.Mob.Level.Tiles[x, y + 1])
+            // Each neighbour is compared only when it lies inside the map.
+            if ((x > 0 && tile == ui.Mob.Level.Tiles[x - 1, y]) ||
+                (x < ui.Mob.Level.Width - 1 && tile == ui.Mob.Level.Tiles[x + 1, y]) ||
+                (y > 0 && tile == ui.Mob.Level.Tiles[x, y - 1]) ||
+                (y < ui.Mob.Level.Height - 1 && tile == ui.Mob.Level.Tiles[x, y + 1]))
             {
                 if (tile != null && tile.Object != null)
                 {
