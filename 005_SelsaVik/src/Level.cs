@@ -263,7 +263,7 @@ namespace SelsaVik
             tiles[x, y].Type = type;
             // The 3x3 block around the tile is refreshed because a tile's sprite depends on its
             // neighbours.
-            UpdateTileSprites(new Rectangle(x - 1, y - 1, 3, 3));   
+            UpdateTileSprites(Rectangle.Intersect(new Rectangle(x - 1, y - 1, 3, 3), new Rectangle(0, 0, Width, Height)));   
         }
 
         public void LoadTiles(TileType[,] tileTypes)
@@ -416,9 +416,9 @@ namespace SelsaVik
                     enemies.Remove(m);
                     allies.Remove(m);
                 }
-                // The tile slot is cleared only if it still points to this object, so a newer
-                // occupant is left in place.
-                if (po.Tile.Object == po) {
+                // The tile slot is cleared only if the object has a tile and it still points to
+                // this object, so a newer occupant is left in place.
+                if (po.Tile != null && po.Tile.Object == po) {
                     po.Tile.Object = null;
                 }
 
@@ -456,7 +456,7 @@ namespace SelsaVik
                     enemies.Remove(m);
                     allies.Remove(m);
                 }
-                if (po.Tile.Object == po) {
+                if (po.Tile != null && po.Tile.Object == po) {
                     po.Tile.Object = null;
                 }
 
