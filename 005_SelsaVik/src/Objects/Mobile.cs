@@ -399,12 +399,12 @@ namespace SelsaVik.Objects
         {
             base.Update(gameTime);
 
+            ApplyPhysics(gameTime);
+
             if (IsAlive)
             {
                 movement = Vector2.Zero;
             }
-
-            ApplyPhysics(gameTime);
         }
 
         /// <summary>
@@ -516,7 +516,8 @@ namespace SelsaVik.Objects
         public virtual void OnKilled()
         {
             IsAlive = false;
-            this.Tile.Object = null;
+            if (this.Tile != null)
+                this.Tile.Object = null;
             Level.RemoveObject(this);
         }
 
