@@ -146,11 +146,13 @@ namespace SelsaVik.UI
 							menuTarget = Target.Closed;
 							transitionTimer = 0;
 							// The action runs after the state is already Closed, so it may call
-							// DisplayMessage to chain another pop-up. Close() leaves any stored
-							// action in place, so it can run again on a later close.
-							if (todo != null)
+							// DisplayMessage to chain another pop-up. The stored action is
+							// cleared before it runs, so a later close does not run it again.
+							var action = todo;
+							todo = null;
+							if (action != null)
 							{
-								todo();
+								action();
 							}
 						}
 						break;
