@@ -35,9 +35,9 @@ namespace Isometric.Actions
 
 			LinkedListNode<BlockPlanner.BlockPlannerNode> prev = null;
 
-			// Walks the path from its second node backward through Previous, so only the first
-			// edge is queued; node becomes prev each pass.
-			for (var node = path.First.Next; node != null; node = prev)
+			// Walks the path from its last node back to the first, queuing one step per edge;
+			// AddAction puts each at the front, so the steps run in walking order.
+			for (var node = path.Last; node != null; node = prev)
 			{
 				prev = node.Previous;
 				if (prev != null)
