@@ -56,14 +56,14 @@ namespace Isometric.View
         public virtual void UpdateFrame(Microsoft.Xna.Framework.Rectangle source)
         {
             // Direction rectangles lie in a 256 x 128 block. RichMan uses the block below,
-            // Skeleton the block to the right, and Zombie the block diagonally below right.
+            // Skeleton the block 384 pixels below, and Zombie the block diagonally below right.
             switch (this.human.Type)
             {
                 case Human.HumanType.RichMan:
                     source.Y += 128;
                     break;
                 case Human.HumanType.Skeleton:
-                    source.X += 256;
+                    source.Y += 384;
                     break;
                 case Human.HumanType.Zombie:
                     source.X += 256;
