@@ -78,10 +78,10 @@ namespace MoonMiner.Components
             //push all the items down.
             for (var yy = 0; yy < internalHeight - 1; yy++)
                 for (var xx = 0; xx < internalWidth; xx++)
-                    items[xx, yy] = items[xx, yy + 1];
+                { items[xx, yy] = items[xx, yy + 1]; loaded[xx, yy] = loaded[xx, yy + 1]; }
 
             //flags the bottom tile.
-            for (var x = 0; x < internalWidth; x++) loaded[x, internalHeight - 1] = false;
+            for (var x = 0; x < internalWidth; x++) { loaded[x, internalHeight - 1] = false; items[x, internalHeight - 1] = null; }
 
             offset.Y++;
         }
@@ -103,10 +103,10 @@ namespace MoonMiner.Components
             //push all the items down.
             for (var yy = internalHeight - 1; yy > 0; yy--)
                 for (var xx = 0; xx < internalWidth; xx++)
-                    items[xx, yy] = items[xx, yy - 1];
+                { items[xx, yy] = items[xx, yy - 1]; loaded[xx, yy] = loaded[xx, yy - 1]; }
 
             //flags the top tile.
-            for (var x = 0; x < internalWidth; x++) loaded[x, 0] = false;
+            for (var x = 0; x < internalWidth; x++) { loaded[x, 0] = false; items[x, 0] = null; }
 
             offset.Y--;
         }
@@ -129,10 +129,10 @@ namespace MoonMiner.Components
             //push all the items down.
             for (var xx = 0; xx < internalWidth - 1; xx++)
                 for (var yy = 0; yy < internalHeight; yy++)
-                    items[xx, yy] = items[xx + 1, yy];
+                { items[xx, yy] = items[xx + 1, yy]; loaded[xx, yy] = loaded[xx + 1, yy]; }
 
             //flags the bottom tile.
-            for (var y = 0; y < internalWidth; y++) loaded[internalWidth-1, y] = false;
+            for (var y = 0; y < internalWidth; y++) { loaded[internalWidth-1, y] = false; items[internalWidth-1, y] = null; }
 
             offset.X++;
             offset.X %= TileWidth;
@@ -156,10 +156,10 @@ namespace MoonMiner.Components
             //push all the items down.
             for (var xx = internalWidth - 1; xx > 0; xx--)
                 for (var yy = 0; yy < internalHeight; yy++)
-                    items[xx, yy] = items[xx - 1, yy];
+                { items[xx, yy] = items[xx - 1, yy]; loaded[xx, yy] = loaded[xx - 1, yy]; }
 
             //flags the right tile.
-            for (var y = 0; y < internalWidth; y++) loaded[0, y] = false;
+            for (var y = 0; y < internalWidth; y++) { loaded[0, y] = false; items[0, y] = null; }
 
             offset.X--;
             if (offset.X < 0) offset.X += TileWidth;
