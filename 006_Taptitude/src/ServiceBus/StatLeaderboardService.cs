@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Taptitude.Stats;
@@ -121,9 +122,9 @@ namespace ServiceBus
 			var arguments = new JObject ();
 			arguments.Add ("Stat", stat);
 			arguments.Add ("ResultCount", resultCount);
-			// ToString() without arguments formats the date with the current thread culture, so
-			// the string sent depends on device locale.
-			arguments.Add ("StartDate", startTime.ToString());
+			// The date is formatted with the invariant culture, so the string sent does not
+			// depend on device locale.
+			arguments.Add ("StartDate", startTime.ToString(CultureInfo.InvariantCulture));
 			arguments.Add ("SortDirection", isDescending ? "Descending":"Ascending");
 
 			Connection.AddRequest (new RequestPayload {
@@ -146,7 +147,7 @@ namespace ServiceBus
 			var arguments = new JObject ();
 			arguments.Add ("Stat", stat);
 			arguments.Add ("ResultCount", resultCount);
-			arguments.Add ("StartDate", startTime.ToString());
+			arguments.Add ("StartDate", startTime.ToString(CultureInfo.InvariantCulture));
 			arguments.Add ("SortDirection", isDescending ? "Descending":"Ascending");
 
 			Connection.AddRequest (new RequestPayload {
