@@ -38,6 +38,7 @@ namespace Taptitude.Dojomon
 			// The roster is cleared before the async load, so until the callback runs it is empty
 			// and IsLoaded is false.
 			IsLoaded = false;
+			_loadFailed = false;
 			Reputation = 0;
 			Dojomons = new List<Dojomon>();
 			_dojomonStorage.LoadAsync(this, () => {
@@ -55,7 +56,7 @@ namespace Taptitude.Dojomon
 
         public void FlushStorage() {
             // Skipped while loading so the temporary empty roster never overwrites saved data.
-            if (IsLoaded) {
+            if (IsLoaded && !_loadFailed) {
                 _dojomonStorage.FlushAsync(this);
             }
         }
@@ -86,6 +87,7 @@ namespace Taptitude.Dojomon
 				}
 			}
 			catch (Exception e) {
+				_loadFailed = true;
 				TaptitudeGame.TalreRia.QueueTelemetry("dojomonloadfailure", e.GetType() + "\n" + e.Message + "\n" + e.StackTrace);
 			}
 			_ignoreDirtyDuringLoad = false;
@@ -161,7 +163,7 @@ namespace Taptitude.Dojomon
         }
 
 		public void MakeDirty() {
-			if (!_ignoreDirtyDuringLoad) {
+			if (!_ignoreDirtyDuringLoad && !_loadFailed) {
 				_dojomonStorage.IsDirty = true;
 			}
 		}
@@ -173,6 +175,7 @@ namespace Taptitude.Dojomon
         public TaptitudeGame TaptitudeGame { get; private set; }
 	
 		bool _ignoreDirtyDuringLoad;
+		bool _loadFailed;
 		StorageSystem _dojomonStorage;
     }
 }
