@@ -13,7 +13,7 @@ namespace Taptitude.Layout
     /// </summary>
     public class EffectTextBlock : Element
     {
-        Vector2 _scale;
+        Vector2 _scale = Vector2.One;
         SpriteFont _font;
         string _text;
 
