@@ -77,11 +77,12 @@ namespace Taptitude.Layout
             };
 
             
-            // True when the root is taller than wide. Only this branch creates _image, so Icon
-            // throws a null reference in the other layout.
+            // True when the root is taller than wide. Only this branch shows _image; the other
+            // layout keeps an image that is never added as a child.
             bool horizontalMode = ScreenLayer.LayoutManager.RootSize.X < ScreenLayer.LayoutManager.RootSize.Y;
             if (!horizontalMode)
             {
+                _image = new Image();
 
                 Children.Add(_itemCountText);
                 Children.Add(_score);
