@@ -238,12 +238,12 @@ namespace Taptitude.Layout
                 // gives 20/50 = 0.4.
                 float dvalue = Value - _min;
                 float drange = _max - _min;
-                // An empty or inverted range would divide by zero. Using _max/_max instead gives a
-                // full bar, or NaN when _max is 0.
+                // An empty or inverted range would divide by zero. Using 1/1 instead gives a
+                // full bar.
                 if (drange <= 0)
                 {
-                    dvalue = _max;
-                    drange = _max;
+                    dvalue = 1;
+                    drange = 1;
                 }
 
                 ShowSlider(dvalue / drange);
