@@ -667,9 +667,10 @@ namespace Taptitude.Layout
 
         void SetRewardDescriptionToAlreadyClaimed(TextFlowItem dailyRewardDescription, DailyRewards rewards)
         {
-            // Time left until the next claim is 24 hours minus the time since the server time; for
+            // Time left until the next claim is 24 hours minus the time since the last claim; for
             // example 9 hours elapsed gives 15 hours left.
-            var diffTime2 = TimeSpan.FromHours(24) - (DateTime.UtcNow - rewards.ServerTime);
+            var storage = ServiceCache<TaptitudeGameStorage>.Get(TaptitudeGame);
+            var diffTime2 = TimeSpan.FromHours(24) - (DateTime.UtcNow - storage.LastClaimedDailyRewardTime);
             // Outside the 0 to 24 hour range the countdown would be negative or over a day, so a
             // generic message is shown instead.
             if (diffTime2 > TimeSpan.Zero && diffTime2 < TimeSpan.FromHours(24))
