@@ -153,7 +153,7 @@ namespace Taptitude.Layout
             var settingsButton = b;
 
             settingsButton.SubPage = BuildSetLeaderboardNamePage(
-                layer, onCompletedAction, true);
+                layer, onCompletedAction, popOnComplete);
 
             return settingsButton;
         }
