@@ -326,6 +326,7 @@ namespace Taptitude.Layout
             {
                 _onOff.Parent.Children.Remove(_onOff);
             }
+            _onOff = null;
 
             // The On/Off label appears only when no status icons are shown. The old label is still
             // removed either way, which leaves UpgradeEnabled false.
