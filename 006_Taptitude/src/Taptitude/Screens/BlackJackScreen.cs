@@ -668,7 +668,7 @@ namespace Taptitude.Screens
 
         private bool CanUseSplit()
         {
-            return _splitCount < 4 && _playerHands[_playerHandIdx].Cards.Count == 2 &&
+            return _splitCount < _playerHands.Length - 1 && _playerHands[_playerHandIdx].Cards.Count == 2 &&
                    _playerHands[_playerHandIdx].Cards[0].Value == _playerHands[_playerHandIdx].Cards[1].Value &&
                    CanDoubleWager();
         }
@@ -1164,7 +1164,7 @@ namespace Taptitude.Screens
 
         private void DoSplit()
         {
-            // A split costs another bet. _splitCount caps splits at four in CanUseSplit.
+            // A split costs another bet. _splitCount caps splits at one fewer than the hand slots in CanUseSplit.
             _splitCount++;
 
             UpdateCoins(-_bet, _playerHands[_playerHandIdx].Position);
@@ -1177,8 +1177,8 @@ namespace Taptitude.Screens
             _playerHands[_playerHandIdx].SetValueText(GetBestValueOfCards(_playerHands[_playerHandIdx]).ToString(), UILayer);
 
             int idx = _playerHandIdx;
-            // The split card goes to the first free slot, one neither valid nor finished. If none
-            // is free idx stays on the current hand and the card goes back there.
+            // The split card goes to the first free slot, one neither valid nor finished.
+            // CanUseSplit keeps a slot free for every split.
             for (int i = 0; i < _playerHands.Length; i++)
             {
                 if(!_playerHands[i].IsValid && !_playerHands[i].IsFinished)
