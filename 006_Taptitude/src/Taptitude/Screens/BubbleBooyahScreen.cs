@@ -236,9 +236,9 @@ namespace Taptitude.Screens
             if (EnabledUpgrades.ContainsKey("TiltBubbles"))
             {
                 var inputService = ServiceCache<IInputManager>.Get(ScreenManager.Game);
-                // Without an accelerometer, Vector3.Up gives (0, -1) after the y flip below, so
+                // Without an accelerometer, Vector3.Down gives (0, 1) after the y flip below, so
                 // gravity still has a defined direction.
-                Vector3 accel = Vector3.Up;
+                Vector3 accel = Vector3.Down;
                 if (inputService.Accelerometer != null)
                     accel = inputService.Accelerometer.Gravity;
                 Vector2 newGravity = new Vector2(accel.X, -accel.Y) * _gravityAffect * _tiltAffect;
