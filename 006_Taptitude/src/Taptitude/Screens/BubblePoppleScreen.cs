@@ -1798,7 +1798,10 @@ namespace Taptitude.Screens
 					}
 					else
 					{
-						resolveCollision(bubble, coordinates);
+						if (!resolveCollision(bubble, coordinates))
+						{
+							Explode(bubble, false);
+						}
 						return true;
 					}
 				}
