@@ -356,7 +356,7 @@ namespace Taptitude.Screens
         {
             base.OnTouchEnd(id, position);
 
-            if (!IsPaused && !IsComplete && _touchID == id)
+            if (_touchID == id)
             {
                 _lastTouchId = _touchID;
                 _touchID = -1;
@@ -1314,9 +1314,9 @@ namespace Taptitude.Screens
                 {
                     // The pipeline quantity is capped by how many full pipelines the player can
                     // afford and by 100 (500 with MasterWorkBench). For example, with 50 coins and
-                    // a cost of 8 per pipeline, 50 / 8 = 6 gives a cap of 6. The divisor is zero
-                    // if the output's sell value or batch size is zero.
-                    maxValue = (int)Math.Min(EnabledUpgrades.ContainsKey("MasterWorkBench") ? 500 : 100,  inventory.GetCoinCount() / (recipe.Output.SellValue * recipe.OutputQuantity));
+                    // a cost of 8 per pipeline, 50 / 8 = 6 gives a cap of 6. The divisor is at
+                    // least 1, as for the pipeline price.
+                    maxValue = (int)Math.Min(EnabledUpgrades.ContainsKey("MasterWorkBench") ? 500 : 100,  inventory.GetCoinCount() / Math.Max(1, recipe.Output.SellValue * recipe.OutputQuantity));
                     coinButton = new UpgradeStoreZoomUIButton(layer, "Cost", recipe.Output.SellValue * recipe.OutputQuantity, true, TaptitudeGame.ZoomUiBuilder.CoinIcon, TaptitudeGame.ZoomUIFont)
                     {
                         Icon = new Frame(Content.Load<Texture2D>("Images\\Craftitude\\pipeline")),
