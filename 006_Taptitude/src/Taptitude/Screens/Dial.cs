@@ -125,7 +125,7 @@ namespace Taptitude.Screens
             int builds = 0;
             _tileRoot.Children.Clear();
 
-            if (Items == null || ItemBackground.Texture == null)
+            if (Items == null || Items.Count == 0 || ItemBackground.Texture == null)
                 return;
 
             float i = ScrollOffset;
@@ -144,13 +144,16 @@ namespace Taptitude.Screens
             float up = sprite.Position.Y - relativeHeight;
             float down = sprite.Position.Y + relativeHeight;
 
-            // Fills upward from the centre tile until the top edge is covered. Each tile's height
+            // Fills upward from the centre tile until the top edge is covered or the tiles flatten to
+            // nothing. Each tile's height
             // depends on its own distortion, so the positions add up tile by tile instead of using
             // a fixed step.
             while (up > 0)
             {
                 i -= 1;
                 sprite = ResizeSprite(i);
+                if (sprite.Scale.Y == 0)
+                    break;
                 sprite.Position = new Vector2(Width / 2f, up - (sprite.Frame.SourceRect.Height * sprite.Scale.Y / 2f));
                 up -= sprite.Frame.SourceRect.Height * sprite.Scale.Y;
                 sprite.Attach(_tileRoot);
@@ -166,6 +169,8 @@ namespace Taptitude.Screens
             {
                 i += 1;
                 sprite = ResizeSprite(i);
+                if (sprite.Scale.Y == 0)
+                    break;
                 sprite.Position = new Vector2(Width / 2f, up + (sprite.Frame.SourceRect.Height * sprite.Scale.Y / 2f));
                 up += sprite.Frame.SourceRect.Height * sprite.Scale.Y;
                 sprite.Attach(_tileRoot);
@@ -316,10 +321,9 @@ namespace Taptitude.Screens
                 _scrollOffset = value;
 
                 //only adjust and rebuild if the are items.
-                if (Items != null)
+                if (Items != null && Items.Count > 0)
                 {
-                    // Keeps the offset in the range [0, Count). An empty list gives NaN from the %
-                    // step.
+                    // Keeps the offset in the range [0, Count). An empty list skips this step.
                     while (_scrollOffset < 0)
                         _scrollOffset += Items.Count;
                     _scrollOffset %= Items.Count;
