@@ -647,6 +647,10 @@ namespace Taptitude.Screens
 			// otherwise; it is kept between 0 and BurstDuration.
 			_burstAmountLeft += IsMoving && _isBursting && !_isBurstSpent ? -elapsed : elapsed;
 			_burstAmountLeft = Math.Max(0, Math.Min(_burstAmountLeft, BurstDuration));
+			if (IsBursting && _burstAmountLeft <= 0)
+			{
+				_isBurstSpent = true;
+			}
 
 			// Once spent, the fish cannot burst again until the reserve has refilled to
 			// BurstRecover, which keeps it from bursting without pause.
