@@ -245,7 +245,7 @@ namespace Taptitude.Screens.Games.Voltage
             // blank board is started.
             if (root.Attribute("Version") != null)
             {
-                Score = float.Parse(root.Attribute("Score").Value);
+                Score = float.Parse(root.Attribute("Score").Value, System.Globalization.CultureInfo.InvariantCulture);
                 Level = Int64.Parse(root.Attribute("Level").Value);
                 Experience = Int64.Parse(root.Attribute("Experience").Value);
                 Health = int.Parse(root.Attribute("Health").Value);
