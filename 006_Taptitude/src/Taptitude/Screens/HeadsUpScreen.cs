@@ -210,9 +210,9 @@ namespace Taptitude.Screens
 					// second the step ramps, e.g. at 1.5 s it is lerp(1,5,0.75)=4, at 6 s
 					// lerp(5,200,0.6)=122.
 					_wager = Math.Min(_totalCoins, Math.Max(0, _captureButton == _increaseWagerSprite ? _wager + delta : _wager - delta));
-					// Second clamp keeps the float wager within a range that still fits the int
-					// casts used for coins and bonus.
-					_wager = Math.Min(1100000000, _wager);
+					// Second clamp keeps the float wager low enough that wager plus doubled wager
+					// still fits the int casts used for coins and bonus.
+					_wager = Math.Min(int.MaxValue / 4, _wager);
 
 				}
 
@@ -269,6 +269,9 @@ namespace Taptitude.Screens
 		protected override void OnTouchEnd(int id, Vector2 position)
 		{
 			base.OnTouchEnd(id, position);
+
+			if (IsPaused && _touchID == id)
+				_touchID = -1;
 
 			if (!IsComplete && !IsPaused)
 			{
