@@ -1151,7 +1151,7 @@ namespace Taptitude.Screens
 		{
 			base.OnTouchEnd(id, position);
 			
-			if(!IsPaused && !IsComplete && _touchID == id)
+			if(_touchID == id)
 			{
 				_touchID = -1;
 			}
