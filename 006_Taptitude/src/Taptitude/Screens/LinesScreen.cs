@@ -579,6 +579,9 @@ namespace Taptitude.Screens
 
         protected override void OnTouchEnd(int id, Vector2 position)
         {
+            if (IsComplete)
+                return;
+
             // The command text must match the strings produced in SpawnCircles exactly. Any other
             // text falls through to the small circle.
             var correctCircle = _commandSprite.Text == "Large" ? _circleLarge : _commandSprite.Text == "Medium" ? _circleMedium : _circleSmall;
