@@ -195,7 +195,7 @@ namespace Taptitude.Screens
             rightWall.Size = new Vector2(2f, 12.5f);
             rightWall.EndInit();
             rightWall.Layer = GameplayLayer;
-            rightWall.Position = new Vector2(7.5f, 6.25f);
+            rightWall.Position = new Vector2(8.5f, 6.25f);
             EntityManager.Entities.Add(rightWall);
             
             var floor = new LanderEntity(EntityManager, BodyType.Static, 1f, 0f, 1f, this);
@@ -311,19 +311,16 @@ namespace Taptitude.Screens
             {
                 // Force is applied only on touch move events, so a finger held still gives no
                 // thrust.
-                lander.Body.ApplyForce(new Vector2(0f, -10f), new Vector2());
+                lander.Body.ApplyForce(new Vector2(0f, -10f), lander.Body.Position);
             }
         }
 
         protected override void OnTouchEnd(int id, Vector2 position)
         {
             base.OnTouchEnd(id, position);
-            if (!IsPaused && !IsComplete)
+            if (_touchID == id)
             {
-                if (_touchID == id)
-                {
-                    _touchID = -1;
-                }
+                _touchID = -1;
             }
         }
 
