@@ -272,6 +272,15 @@ namespace Taptitude.Screens
 			// by a broken path.
 			if (IsComplete || IsPaused)
 			{
+				if (_touchId == id)
+				{
+					foreach (TaptitudeRectangleSprite sprite in _touchedSquares.ToArray())
+					{
+						ClearSquare(sprite);
+					}
+					_touchId = -1;
+					_touchAllowed = true;
+				}
 				return;
 			}
 
