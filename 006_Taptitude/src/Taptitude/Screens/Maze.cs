@@ -199,7 +199,9 @@ namespace Taptitude.Screens
                     /*
                      * Эта строка заставляет генератор упорствовать в проложении пути в каком-то одном направлении.
                      */
-                    if ((r.Next() % 32 < _iSmooth) && ((s.dir & iPrevDir) == 0)) iDir = iPrevDir;
+                    // With no previous direction yet, iDir 0 makes the loop draw again; at smoothness
+                    // 32 that would never end, so there the first draw stands.
+                    if ((r.Next() % 32 < _iSmooth) && (iPrevDir != 0 || _iSmooth < 32) && ((s.dir & iPrevDir) == 0)) iDir = iPrevDir;
 
                     // Redraws when the direction was already tried. The loop stops once all four
                     // bits are set.
