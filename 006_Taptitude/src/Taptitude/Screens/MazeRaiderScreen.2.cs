@@ -492,7 +492,7 @@ namespace Taptitude.Screens{
                         new MazeHole{ 
                             Name = "previous level",
                             Color = Color.White.LerpToBlack(0.25f), 
-                            WarpLevel = _levels[6], GetWarpLocation = l => new Point(crystalsLevelEnd.X, crystalsLevelEnd.Y-2) } },
+                            WarpLevel = _levels[6], GetWarpLocation = l => new Point(crystalsLevelEnd.X, crystalsLevelEnd.Y+2) } },
 
                     {   new Point(0,1), 
                         new MazeHole{ 
