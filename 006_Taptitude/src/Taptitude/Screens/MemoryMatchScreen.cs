@@ -329,8 +329,8 @@ namespace Taptitude.Screens
 		}
 
 		/// <summary>
-		/// Called while card is still face down, so a face-up card with the same Tag can only be
-		/// its partner.
+		/// Called while card is still face down. Only the last flipped card with the same Tag
+		/// counts as its partner.
 		/// </summary>
 		bool TryMatch(MemoryMatchCard card)
 		{
@@ -339,7 +339,7 @@ namespace Taptitude.Screens
 			{
 				if (!card2.IsFacingDown)
 				{
-					if (card2 != card && card2.Tag == card.Tag)
+					if (card2 == _lastFlippedCard && card2 != card && card2.Tag == card.Tag)
 					{
 						retVal = true;
 						break;
