@@ -317,7 +317,7 @@ namespace Taptitude.Screens
             {
                 // The zoom and flag buttons sit in the bottom-right corner of the 480x800 screen;
                 // taps inside that area are left to the buttons.
-                var buttonRect = new BoundingRect(new Vector2(480, 800) - new Vector2(_flagButton.Width + _zoomButton.Width, _flagButton.Height), new Vector2(480, 800));
+                var buttonRect = new BoundingRect(new Vector2(480, 800) - new Vector2(Math.Max(_flagButton.Width, _zoomButton.Width), _flagButton.Height + _zoomButton.Height), new Vector2(480, 800));
 
                 if (!BoundingRect.ContainsPoint(buttonRect, position))
                 {
