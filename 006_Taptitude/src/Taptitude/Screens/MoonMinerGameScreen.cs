@@ -69,6 +69,7 @@ namespace Taptitude.Screens
 		
 		Upgrade pendingUpgrade;
 		float payoff;
+		float coinFraction;
 		public int DeepestGem;
 		
 		RectangleSprite curtain;
@@ -947,17 +948,17 @@ namespace Taptitude.Screens
 						// Capacity 10 drains 2 per second, or 0.06 per 0.03 s frame. The amount
 						// actually removed is what gets scored.
 						float el = player.GetComponent<Inventory>().ReduceBy(player.GetComponent<Inventory>().Capacity/5*deltaTime);
+						long scoredBefore = (long)internalScore;
 						internalScore += el;
-						storage.Score += (long)el;
+						storage.Score += (long)internalScore - scoredBefore;
 						storage.IsDirty = true;
 						
 						MoonMinerStats.SetMineScore(TaptitudeGame, storage.Score);
 						
 						// From here on only a fifth of the cashed value counts toward upgrades and
-						// coins. Coins get a quarter of that fifth, truncated every frame. For
-						// example, 0.06 removed becomes 0.012, then 0.003 coins, which rounds down
-						// to 0. Small per-frame amounts therefore add to payoff but yield no
-						// coins.
+						// coins. Coins get a quarter of that fifth. For example, 0.06 removed
+						// becomes 0.012, then 0.003 coins; fractions carry over between frames, so
+						// small per-frame amounts add up to coins.
 						el /= 5;
 						if (pendingUpgrade == null) {
 							// The next reward is picked while a haul is being cashed in. Its
@@ -967,7 +968,9 @@ namespace Taptitude.Screens
 								MathUtil.RandomBool(0.2f) ? (int)(value/5) : (int)(value/10), 1);
 						}
 						payoff += el;
-						BonusCoins += (int)(el/4);
+						coinFraction += el/4;
+						BonusCoins += (int)coinFraction;
+						coinFraction -= (int)coinFraction;
 						// Only the upgrade's cost is subtracted, so any leftover payoff carries
 						// over toward the next pending upgrade.
 						if (payoff >= pendingUpgrade.UnitCost) {
