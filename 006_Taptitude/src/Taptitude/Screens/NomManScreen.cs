@@ -255,7 +255,7 @@ namespace Taptitude.Screens
         protected override void OnTouchEnd(int id, Vector2 position)
         {
             base.OnTouchEnd(id, position);
-            if (!IsPaused && !IsComplete && _touchID == id)
+            if (_touchID == id)
             {
                 swipe = null;
                 _touchID = -1;
