@@ -524,7 +524,7 @@ namespace Taptitude.Screens
             base.OnTouchEnd(id, position);
 
             // Update touch pos, but only if we're not done
-            if (!IsComplete && !IsPaused)
+            if (!IsComplete)
             {
                 if (id == _touchID)
                 {
