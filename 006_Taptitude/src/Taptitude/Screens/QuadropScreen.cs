@@ -1263,6 +1263,11 @@ namespace Taptitude.Screens
         {
             base.OnTouchEnd(id, position);
 
+            if (_touchID == id && (IsPaused || IsComplete))
+            {
+                _touchID = -1;
+            }
+
             if (!IsPaused && !IsComplete)
             {
                 if (_touchID == id)
