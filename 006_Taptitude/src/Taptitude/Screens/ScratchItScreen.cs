@@ -170,15 +170,15 @@ namespace Taptitude.Screens
                     }
                 }
 
-                // Re-anchors at the current point after a hit, but the assignment just below
-                // always overwrites it, keeping the old anchor with LastDistance = dist.
+                // Re-anchors at the current point after a hit; otherwise keeps the old anchor
+                // with LastDistance = dist.
                 if (hit)
                     _touchData[id] = new ScratchTouchData()
                     {
                         AnchorPosition = position,
                         LastDistance = 0,
                     };
-
+                else
                 _touchData[id] = new ScratchTouchData()
                 {
                     AnchorPosition = data.AnchorPosition,
