@@ -592,6 +592,12 @@ namespace Taptitude.Screens
             _touchEnds.Clear();
             _touchCaptures.Clear();
             _touchLocations.Clear();
+            firstTouch = null;
+            secondTouch = null;
+            if (dpad != null)
+            {
+                dpad.StrokeColor = Color.White * 0.1f;
+            }
         }
 
         protected override void OnUpdate(GameEngineTime time)
