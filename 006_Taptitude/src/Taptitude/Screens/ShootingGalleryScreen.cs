@@ -698,6 +698,12 @@ namespace Taptitude.Screens
                 _touchID = -1;
                 _burstRemaining = 3;
             }
+            else if (id == _touchID)
+            {
+                // A finger lifted while paused still releases the tracked touch.
+                _touchID = -1;
+                _burstRemaining = 3;
+            }
         }
 
         public void AddPoints(int count, Vector2 position)
