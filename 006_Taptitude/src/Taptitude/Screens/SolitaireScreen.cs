@@ -154,9 +154,13 @@ namespace Taptitude.Screens
 			if (_dragEndAction != null)
 				_dragEndAction();
 
-			// Pausing ends any drag as if released, but the begin and end actions are not cleared
+			// Pausing ends any drag as if released, and the begin and end actions are cleared
 			// here.
+			_dragPositionOffset = Vector2.Zero;
 			_dragTouchID = -1;
+			_drawTouchID = -1;
+			_dragBeginAction = null;
+			_dragEndAction = null;
 
 			base.OnPaused();
 		}
