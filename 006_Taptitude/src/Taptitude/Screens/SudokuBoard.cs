@@ -15,9 +15,8 @@ namespace Taptitude.Screens {
         public SudokuBoard(ClockManager clockManager, int blanks) {
             _clockManager = clockManager;
 
-            // A random first row always has a completion; the solver fills in the rest. Its reduce
-            // can settle two cells of one row, column or block on the same digit in one pass, so a
-            // grid that clashes is drawn again.
+            // A random first row always has a completion; the solver fills in the rest, and a grid
+            // that does not come out solved is drawn again.
             do {
                 var seed = new int[9, 9];
                 var firstRow = Enumerable.Range(1, 9).OrderBy(v => MathUtil.RandomInt(0, 1000)).ToArray();

@@ -22,7 +22,21 @@ namespace Taptitude.Screens {
         }
 
         public bool IsInvalid {
-            get { return SudokuHelpers.Enumerate(values).Where(v => v.Count == 0).Count() > 0; }
+            get {
+                if (SudokuHelpers.Enumerate(values).Where(v => v.Count == 0).Count() > 0)
+                    return true;
+                for (int i = 0; i < 9; ++i) {
+                    if (HasDuplicates(SudokuHelpers.GetRow(values, i)) || HasDuplicates(SudokuHelpers.GetColumn(values, i))
+                        || HasDuplicates(SudokuHelpers.Enumerate(SudokuHelpers.SubArray(values, i / 3 * 3, 3, i % 3 * 3, 3))))
+                        return true;
+                }
+                return false;
+            }
+        }
+
+        private static bool HasDuplicates(IEnumerable<List<int>> cells) {
+            var singles = cells.Where(x => x.Count == 1).Select(x => x.First()).ToList();
+            return singles.Distinct().Count() != singles.Count;
         }
 
         public bool IsUnique {
