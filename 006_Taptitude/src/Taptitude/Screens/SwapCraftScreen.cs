@@ -248,7 +248,8 @@ namespace Taptitude.Screens
 				yield return BasicOps.WaitUntil( ( f ) => { return _needsSwapCheck; } );
 				_needsSwapCheck = false;
 
-				foreach( SwapGridSprite<SwapCraftSprite> sprite in _droppedSwaps )
+				List<SwapGridSprite<SwapCraftSprite>> dropped = new List<SwapGridSprite<SwapCraftSprite>>( _droppedSwaps );
+				foreach( SwapGridSprite<SwapCraftSprite> sprite in dropped )
 				{
 					// the sprite tile won't be valid after all this, but we can still carry on
 					// because we've extracted the sprite we wanted, and we haven't messed with the 
@@ -263,7 +264,7 @@ namespace Taptitude.Screens
 					// next one starts, so their crafts never run at the same time.
 					yield return BasicOps.WaitUntil( ( f ) => { return !_craftInProcess; } );
 				}
-				_droppedSwaps.Clear();
+				_droppedSwaps.RemoveRange( 0, dropped.Count );
 
 				// The keys are copied because completed swaps are removed inside the loop.
 				List<int> swapKeys = new List<int>( _swaps.Keys );
