@@ -258,7 +258,11 @@ namespace Taptitude.Screens
                 return;
             }
             bool isLeftRight = false;
+            _touchId = -1;
             Vector2 dif = position - _touchPos;
+            if (dif == Vector2.Zero) {
+                return;
+            }
             dif.Normalize ();
 			// The larger axis of the swipe picks the direction. Left and up are the defaults and
 			// are replaced when X or Y is positive, since screen Y grows downward.
