@@ -282,6 +282,7 @@ namespace Taptitude.Screens {
                 // Sliders from the previous round are dropped from the list before new ones are
                 // built. Each Slider adds itself to _sliders in its own constructor, so the result
                 // of new is not kept.
+                _sliders.ToList().ForEach(slider => slider.Remove());
                 _sliders.Clear();
                 // The clock is reset to the round's length before the sliders exist, so IsTimeUp
                 // does not see the time left over from the previous round.
