@@ -204,7 +204,6 @@ namespace Taptitude.Screens
             for(int i = 0; i < count; i ++)
             {
                 enumerators.Add(Tap(startIndex + i, positions[i]));
-                    yield return ParallelEnumerators(enumerators);
             }
             yield return ParallelEnumerators(enumerators);
         }
@@ -843,15 +842,16 @@ namespace Taptitude.Screens
                 var clockIndexes = new List<int> { MathUtil.RandomInt(1, 5), MathUtil.RandomInt(6, 10), MathUtil.RandomInt(11, 15), MathUtil.RandomInt(16, 20) };
                 var clockCount = MathUtil.RandomInt(1, 3);
                 var lootIndexes = new List<int>();
-                for (int c = 0; c < clockCount; c++)
+                var candidates = Enumerable.Range(i, 5).Where(v => !clockIndexes.Contains(v)).ToList();
+                for (int c = 0; c < clockCount && candidates.Count - lootIndexes.Count >= 2; c++)
                 {
                     int x, y;
                     // Loot indexes are drawn in pairs: two distinct values that are not already
                     // loot and not clocks.
                     do
                     {
-                        x = MathUtil.RandomInt(1, 5);
-                        y = MathUtil.RandomInt(1, 5);
+                        x = candidates[MathUtil.RandomInt(candidates.Count)];
+                        y = candidates[MathUtil.RandomInt(candidates.Count)];
                     } while (x == y || lootIndexes.Contains(x) || lootIndexes.Contains(y) || clockIndexes.Contains(x) || clockIndexes.Contains(y));
                     lootIndexes.Add(x);
                     lootIndexes.Add(y);
@@ -1108,8 +1108,8 @@ namespace Taptitude.Screens
                 // pos cycles 0, 1, 2 across the positions.
                 var pos = i % 3;
                 // Every position except the last two uses the default flags. The last two go
-                // through the switch, which only acts on indexes 10 to 14, so other indexes are
-                // skipped.
+                // through the switch, which sets flags for indexes 10 to 14 and uses the default
+                // flags for other indexes.
                 if(i < positions.Count - 2)
                 {
                     DoTap(startIndex, radius, positions, randomlyMove, i, true, true, pos);
@@ -1127,6 +1127,8 @@ namespace Taptitude.Screens
                         case 13: DoTap(startIndex, radius, positions, randomlyMove, 13, true, true, pos);
                             break;
                         case 14: DoTap(startIndex, radius, positions, randomlyMove, 14, true, true, pos);
+                            break;
+                        default: DoTap(startIndex, radius, positions, randomlyMove, i, true, true, pos);
                             break;
                     }
                 }
