@@ -172,7 +172,7 @@ namespace Taptitude.Screens
 		/// <summary>
 		/// In GameAreaOnly mode the full-screen background is clipped and a non-aspect-locked menu
 		/// image is added behind the UI. In any other mode that image is removed. Each call in
-		/// GameAreaOnly mode adds a new image.
+		/// GameAreaOnly mode replaces any previous image.
 		/// </summary>
 		public void OnBackgroundModeChanged(object sender, EventArgs e)
 		{
@@ -185,6 +185,7 @@ namespace Taptitude.Screens
 			}
 			if (bGameAreaMode)
 			{
+				if (_bgImage != null) BackgroundLayer.LayoutManager.RootElement.Children.Remove(_bgImage);
 				var frame = new Frame(ScreenManager.Game.Content.Load<Texture2D>("Images\\MainMenuBackground"));
 				_bgImage = new Image(frame) { ShouldMaintainAspectRatio = false };
 				BackgroundLayer.LayoutManager.RootElement.Children.Add(_bgImage);
