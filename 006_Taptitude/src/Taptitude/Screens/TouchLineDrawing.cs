@@ -101,7 +101,9 @@ namespace Taptitude.Screens
 
         public float ComputeDistanceAlongRay(Vector2 rayPoint, Vector2 rayDirection)
         {
-            return _normalizedPoints.Where(p => IsPointOnRay(p, rayPoint, rayDirection)).Select(p => (p - rayPoint).Length()).Min();
+            // A ray that meets no traced point, as through the gap of an open stroke, gives the
+            // distance to the nearest point instead.
+            return _normalizedPoints.Where(p => IsPointOnRay(p, rayPoint, rayDirection)).Select(p => (p - rayPoint).Length()).DefaultIfEmpty(ComputeMinRadius(rayPoint)).Min();
         }
 
         public float ComputeMaxRadius(Vector2 center)
@@ -197,8 +199,10 @@ namespace Taptitude.Screens
 
         public bool IsPointOnRay(Vector2 point, Vector2 rayPoint, Vector2 rayDirection)
         {
-            var temp = Vector2.Dot(point - rayPoint, rayDirection);
-            return temp > 0 && temp < MinMoveDistance;
+            var offset = point - rayPoint;
+            var temp = Vector2.Dot(offset, rayDirection);
+            var side = offset.X * rayDirection.Y - offset.Y * rayDirection.X;
+            return temp > 0 && Math.Abs(side) < MinMoveDistance * rayDirection.Length();
         }
 
         public void OnFreeDrag(Vector2 position, Vector2 delta, TimeSpan timeStamp)
