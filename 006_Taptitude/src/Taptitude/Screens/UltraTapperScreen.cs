@@ -97,9 +97,9 @@ namespace Taptitude.Screens
         protected override void OnTouchEnd(int id, Vector2 position)
         {
             base.OnTouchEnd(id, position);
-            // Only releasing the tracked touch frees the slot; while complete or paused the id
+            // Only releasing the tracked touch frees the slot; while complete the id
             // stays held and later taps are ignored.
-            if (IsComplete == false && IsPaused == false && id == _touchID)
+            if (IsComplete == false && id == _touchID)
             {
                 _touchID = -1;
             }
