@@ -1714,7 +1714,7 @@ namespace Taptitude.Screens
 			{
 				// Health is kept in the bar's Progress, clamped to zero. The base dies only when
 				// Progress reaches exactly zero.
-				_healthBar.Progress -= amt;
+				_healthBar.Progress = (float)((decimal)_healthBar.Progress - (decimal)amt);
 				if (_healthBar.Progress < 0f)
 				{
 					_healthBar.Progress = 0f;
