@@ -554,7 +554,7 @@ namespace Taptitude.Screens
                 pinEntity.Position = ((stageOffset + new Vector2(pinX * stageScale.X, pinY * stageScale.Y)) / this._scale);
                 pinEntity.TaptitudeSprite.StrokeThickness = pinEntity.TaptitudeSprite.Radius / 4;
 
-                pinEntity.OnBeginContactAction = (o1, o2) => { PinTouchAction(pinEntity, o1, o2); };
+                if (!isStaticPin) pinEntity.OnBeginContactAction = (o1, o2) => { PinTouchAction(pinEntity, o1, o2); };
 
                 SetColor(pinEntity, null);
             }
