@@ -233,12 +233,12 @@ namespace Taptitude.Screens
 				// blended position forever; fall back to centre.
 				if (float.IsInfinity(topPosition.X) || float.IsNaN(topPosition.X))
 				{
-					topPosition = new Vector2(240, 0);
+					topPosition = new Vector2(240, this._topPaddle.Position.Y);
 				}
 
 				if (float.IsInfinity(bottomPosition.X) || float.IsNaN(bottomPosition.X))
 				{
-					bottomPosition = new Vector2(240, 0);
+					bottomPosition = new Vector2(240, this._bottomPaddle.Position.Y);
 				}
 
 				// Y from the target equals the current Y, so only X moves; the blend eases X
@@ -527,6 +527,11 @@ namespace Taptitude.Screens
 			{
 				this._touchId = -1;
 				this._lastTouchPosition = position.X;
+			}
+
+			if (this._touchId == id)
+			{
+				this._touchId = -1;
 			}
 		}
 
