@@ -154,7 +154,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
 					screen.SoundInterface.PlaySoundEffect("Sounds\\Retro\\hit");
 				}
 			}
-			if (health <= 0)
+			if (Alive && health <= 0)
 			{
 				Tick();
 			}
