@@ -158,7 +158,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
             // Contact damage applies within 48 units of the centre. It is dealt on every Update
             // while in range, so a longer stay costs more. Each hit is 0.5 * difficulty, for
             // example 1 at difficulty 2.
-            if (length <= 48f)
+            if (length <= 48f && !screen.PlayerShip.Invincible)
             {
                 screen.PlayerShip.TakeDamage(0.5f*difficulty);
             }
@@ -449,7 +449,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
             // test for collision with player ship
             Vector2 distance = this.Position - screen.PlayerShip.Position;
             float length = distance.Length();
-            if (length <= 48f)
+            if (length <= 48f && !screen.PlayerShip.Invincible)
             {
                 screen.PlayerShip.TakeDamage(0.5f*difficulty);
             }
@@ -679,7 +679,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
             // test for collision with player ship
             Vector2 distance = this.Position - screen.PlayerShip.Position;
             float length = distance.Length();
-            if (length <= 48f)
+            if (length <= 48f && !screen.PlayerShip.Invincible)
             {
                 screen.PlayerShip.TakeDamage(0.5f*difficulty);
             }

@@ -547,7 +547,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
             {
                 Vector2 diff = Position - screen.PlayerShip.Position;
                 float dist = diff.Length();
-                if (dist <= 48)
+                if (dist <= 48 && !screen.PlayerShip.Invincible)
                 {
                     screen.PlayerShip.TakeDamage(.5f * DamageMultiplier);
                 }
@@ -558,7 +558,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
                     {
                         diff = Position - other.Position;
                         dist = diff.Length();
-                        if (dist <= 48)
+                        if (dist <= 48 && !other.Invincible)
                         {
                             other.TakeDamage(.5f * DamageMultiplier);
                         }

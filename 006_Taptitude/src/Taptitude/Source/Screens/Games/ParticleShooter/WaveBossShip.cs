@@ -139,7 +139,7 @@ namespace Taptitude.Source.Screens.Games.ParticleShooter
 
             // Contact damage is applied every frame while within 48 units, so it scales with frame
             // count as well as difficulty.
-            if (distance <= 48f)
+            if (distance <= 48f && !screen.PlayerShip.Invincible)
                 screen.PlayerShip.TakeDamage(0.5f * difficulty);
 
             foreach (int i in screen.PlayerMiniShips.Keys)
