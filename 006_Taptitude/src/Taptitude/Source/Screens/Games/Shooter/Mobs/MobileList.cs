@@ -71,11 +71,12 @@ namespace Taptitude.Source.Screens.Games.Shooter.Mobs
                 ele.Update(time);
                 if (!ele.Alive)
                 {
-                    this.Remove(ele);
+                    if (!this.toRemove.Contains(ele))
+                        this.Remove(ele);
                 }
                 else if (ele.Moved)
                 {
-                    this.spatialPartition.Update(ele, true);
+                    this.spatialPartition.Update(ele, spatial);
                 }
             }
 
