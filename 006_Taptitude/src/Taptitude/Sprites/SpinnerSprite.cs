@@ -132,9 +132,12 @@ namespace Taptitude.Sprites
                     deselectAnimation.Start();
 
                     // Do the color switch
-                    var temp = deselectSlice.SelectedColor;
-                    deselectSlice.SelectedColor = deselectSlice.Color;
-                    deselectSlice.Color = temp;
+                    if (deselectSlice.IsSelectable)
+                    {
+                        var temp = deselectSlice.SelectedColor;
+                        deselectSlice.SelectedColor = deselectSlice.Color;
+                        deselectSlice.Color = temp;
+                    }
                 }
 
                 // Select slice
