@@ -142,7 +142,7 @@ namespace Taptitude.Sprites {
         }
 
         public override void SetDestinationRect(BoundingRect dest) {
-            Position = (dest.Max - dest.Min)/2.0f;
+            Position = (dest.Max + dest.Min)/2.0f;
             Radius = Math.Min(dest.Width/2, dest.Height/2);
         }
 
