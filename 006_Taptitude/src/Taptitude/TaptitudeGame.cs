@@ -907,7 +907,8 @@ namespace Taptitude
                     // "taptitude" is re-added because the intersection with real level ids removes
                     // it.
                     if (levelsToUse != null 
-                        && upgrade.VisibleLevels.Contains("taptitude"))
+                        && upgrade.VisibleLevels.Contains("taptitude")
+                        && !levelsToUse.Contains("taptitude"))
                         levelsToUse.Add("taptitude");
 
                     if (upgrade.IsSharable)
