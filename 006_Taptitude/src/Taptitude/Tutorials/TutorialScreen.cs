@@ -142,9 +142,9 @@ namespace Taptitude.Tutorials
         this.OverlayLayer.SpriteManager.Root.Children.Add((Sprite) rectangleSprite);
       }
       this.OverlayLayer.SpriteManager.Root.Children.Add(this.OverlayLayer.LayoutManager.RootElement.Sprite);
-      // The tab is always created at its showing offset, even when the dialog itself is hidden.
+      // The tab is created at the offset matching the dialog's current slide state.
       this._showTab = new ShowTab(this);
-      this._showTab.Margin = new Thickness(this._showingTabOffset, 650f, 0.0f, 0.0f);
+      this._showTab.Margin = new Thickness(this._isShowing ? this._showingTabOffset : this._hiddenTabOffset, 650f, 0.0f, 0.0f);
       this.OverlayLayer.LayoutManager.RootElement.Children.Add(this._showTab);
       this._dialog = new Element();
       // The rebuilt dialog keeps its current slide state, but a slide animation still running
