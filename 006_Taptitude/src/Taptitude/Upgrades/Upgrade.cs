@@ -292,6 +292,8 @@ namespace Taptitude.Upgrades
             var element = new XElement(SerializeName);
             foreach (var upgrade in _gameStatus)
             {
+                if (string.IsNullOrEmpty(upgrade.Key))
+                    continue;
                 var node = new XElement(upgrade.Key);
                 node.SetAttributeValue("Enabled", upgrade.Value.IsEnabled);
                 if (IsConsumable)
@@ -347,10 +349,13 @@ namespace Taptitude.Upgrades
                 if (upgradeState.Quantity >= count)
                 {
 
-                    // UpgradeState is copied out of the dictionary, so the new quantity is only
-                    // seen by shared levels that are written back below; lvlID itself is updated
-                    // only when it appears in VisibleLevels.
+                    // UpgradeState is copied out of the dictionary, so the new quantity is
+                    // written back for lvlID here and for the shared levels below.
                     upgradeState.Quantity = upgradeState.Quantity - count;
+                    if (upgradeState.Quantity > 0)
+                        _gameStatus[lvlID] = upgradeState;
+                    else
+                        _gameStatus.Remove(lvlID);
                     // Assumes VisibleLevels is non-null for consumables; a level reaching zero is
                     // removed entirely, so it reads as never purchased afterwards.
                     foreach (var sharedLvl in VisibleLevels)
