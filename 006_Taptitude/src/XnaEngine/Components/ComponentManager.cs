@@ -152,6 +152,8 @@ namespace XnaEngine.Components
                 entity.Dispose();
             }
 
+            this.toDestroy.Clear();
+
             foreach (KeyValuePair<Func<Component, bool>, List<Component>> pair in this.toRemove)
             {
                 foreach (Component component in pair.Value)
