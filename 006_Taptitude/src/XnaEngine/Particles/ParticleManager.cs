@@ -147,9 +147,10 @@ namespace XnaEngine.Particles
                 p.Reserved = true;
             }
 
-            // Reset clears Reserved, so the creator must give the particle life before the next
-            // update or it can be reused.
+            // Reset clears Reserved, so it is set again; the creator must give the particle life
+            // before the next update or it can be reused.
             p.Reset();
+            p.Reserved = true;
             return p;
         }
 
