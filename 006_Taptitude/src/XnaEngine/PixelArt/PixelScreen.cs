@@ -271,10 +271,10 @@ namespace XNAEngine.PixelArt
                         {
                             for (int n = 0; n < scale; n++)
                             {
-                                // The half-cell shift is applied even without outline, so with
-                                // outline off the fill is clipped by ps/2 on the right and bottom.
-                                int _x = (ps / 2) + x + m * ps;
-                                int _y = (ps / 2) + y + n * ps;
+                                // The half-cell shift is applied only with outline, to sit
+                                // centred inside the black rim.
+                                int _x = (outline ? (ps / 2) : 0) + x + m * ps;
+                                int _y = (outline ? (ps / 2) : 0) + y + n * ps;
                                 spriteBatch.Draw(texture, new Rectangle(_x, _y, ps, ps), c);
                             }
                         }
