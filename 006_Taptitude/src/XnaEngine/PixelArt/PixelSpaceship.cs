@@ -785,7 +785,7 @@ namespace XNAEngine.PixelArt
         {
             // Draws centred on the given position and rotated about the texture centre, at layer
             // depth 0.9. Texture must have been built by Rebuild first.
-            spriteBatch.Draw(texture, new Rectangle((int)position.X - texture.Width / 2, (int)position.Y - texture.Height / 2, texture.Width, texture.Height), new Rectangle(0, 0, texture.Width, texture.Height), Color.White, rotation, new Vector2((float)(texture.Width / 2), (float)(texture.Height / 2)), SpriteEffects.None, 0.9f);
+            spriteBatch.Draw(texture, new Rectangle((int)position.X, (int)position.Y, texture.Width, texture.Height), new Rectangle(0, 0, texture.Width, texture.Height), Color.White, rotation, new Vector2((float)(texture.Width / 2), (float)(texture.Height / 2)), SpriteEffects.None, 0.9f);
 
         }
     }
