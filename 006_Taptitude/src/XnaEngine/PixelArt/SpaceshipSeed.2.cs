@@ -100,6 +100,7 @@ namespace XNAEngine.PixelArt
                 }
                 // Now the reverse check: this style's solid cell must be filled in the old design.
                 curCoord = getSolidCell(i);
+                if (curCoord == null) { continue; }
                 curType = oldStyle.getCellType(curCoord);
                 if (curType == CellType.EMPTY) { return null; }
 
