@@ -254,11 +254,11 @@ namespace XNAEngine.PixelArt
                             int? targetIndex = targetStyle.getIndexFor(coord);
                             if (targetIndex.HasValue)
                             {
-                                if (((initialSeed & temp) == 0) && ((targetSeed & temp) != 0))
+                                if (((initialSeed & temp) == 0) && ((targetSeed & (1U << targetIndex.Value)) != 0))
                                 {
                                     return diffIndex;
                                 }
-                                else if (((initialSeed & temp) != 0) && ((targetSeed & temp) == 0))
+                                else if (((initialSeed & temp) != 0) && ((targetSeed & (1U << targetIndex.Value)) == 0))
                                 {
                                     return diffIndex;
                                 }
