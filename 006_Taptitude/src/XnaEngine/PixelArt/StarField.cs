@@ -77,9 +77,10 @@ namespace XNAEngine.PixelArt
                             {
                                 if (random.NextDouble() < .5)
                                 {
-                                    // Pure white stars are left off the star layer; only gray and
-                                    // dark gray stars go into whiteColors.
+                                    // Pure white stars also go into whiteColors, like gray and
+                                    // dark gray stars.
                                     colors[x, y] = Color.White;
+                                    whiteColors[x, y] = Color.White;
                                 }
                                 else
                                 {
