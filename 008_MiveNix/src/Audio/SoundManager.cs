@@ -16,8 +16,8 @@ namespace MiveNix.Audio
         /// </summary>
         private bool _fAddedHandler;
         /// <summary>
-        /// Raised only for the duration of MediaPlayer.Stop() inside StopSong; no code shown here
-        /// reads it.
+        /// Raised only for the duration of MediaPlayer.Stop() inside StopSong, so
+        /// OnMediaStateChanged does not treat that stop as a finished song.
         /// </summary>
         private bool _fIgnoreStopped;
         /// <summary>
@@ -91,16 +91,16 @@ namespace MiveNix.Audio
         }
 
         /// <summary>
-        /// When the player pauses, a fresh random song from the last list starts; errors are
-        /// swallowed.
+        /// When a song stops on its own, the next Update starts a fresh random song from the last
+        /// list; errors are swallowed.
         /// </summary>
         public void OnMediaStateChanged(object sender, EventArgs e)
         {
             try
             {
-                if ( MediaPlayer.State == MediaState.Paused )
+                if ( MediaPlayer.State == MediaState.Stopped && !_fIgnoreStopped )
                 {
-                    ReplaySong();
+                    _fNeedReplay = true;
                 }
             }
             catch ( Exception ex )
