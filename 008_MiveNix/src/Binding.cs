@@ -98,9 +98,11 @@ namespace MiveNix
 
         public void SyncTargetFromSource()
         {
-            // _isSyncing is not reset when a getter, converter or setter throws, and while it
-            // stays set every later change event is ignored.
+            // _isSyncing is reset in a finally block, so a getter, converter or setter that
+            // throws does not leave later change events ignored.
             _isSyncing = true;
+            try
+            {
                 object source = Source;
                 object target = Target;
                 
@@ -121,12 +123,18 @@ namespace MiveNix
 
                     _targetProperty.SetValue( target, sourceValue, null );
                 }
-            _isSyncing = false;
+            }
+            finally
+            {
+                _isSyncing = false;
+            }
         }
 
         public void SyncSourceFromTarget()
         {
             _isSyncing = true;
+            try
+            {
                 object source = Source;
                 object target = Target;
 
@@ -145,7 +153,11 @@ namespace MiveNix
 
                     _sourceProperty.SetValue( source, targetValue, null );
                 }
-            _isSyncing = false;
+            }
+            finally
+            {
+                _isSyncing = false;
+            }
         }
 
 
