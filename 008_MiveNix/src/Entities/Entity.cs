@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using MiveNix.Core;
@@ -47,17 +48,17 @@ namespace MiveNix.Entities
         /// </summary>
         protected static string Vector2ToString( Vector2 v )
         {
-            return v.X + ", " + v.Y;
+            return v.X.ToString( CultureInfo.InvariantCulture ) + ", " + v.Y.ToString( CultureInfo.InvariantCulture );
         }
 
         /// <summary>
-        /// Uses the current culture for floats; a culture with a comma decimal separator breaks the
+        /// Uses the invariant culture for floats, so the decimal separator never clashes with the
         /// comma split.
         /// </summary>
         protected static Vector2 ParseVector2( string s )
         {
             string[] pair = s.Split( new[] {','} );
-            return new Vector2( float.Parse( pair[0].Trim() ), float.Parse( pair[1].Trim() ) );
+            return new Vector2( float.Parse( pair[0].Trim(), CultureInfo.InvariantCulture ), float.Parse( pair[1].Trim(), CultureInfo.InvariantCulture ) );
         }
 
         public virtual XElement Serialize()
@@ -81,15 +82,15 @@ namespace MiveNix.Entities
             Position = a != null ? ParseVector2( a.Value ) : Vector2.Zero;
 
             a = element.Attribute( "Rotation" );
-            Rotation = a != null ? float.Parse( a.Value ) : 0.0f;
+            Rotation = a != null ? float.Parse( a.Value, CultureInfo.InvariantCulture ) : 0.0f;
 
             a = element.Attribute( "Width" );
             // Width and Height setters do nothing in the base class, so these values take effect
             // only in subclasses that override them.
-            Width = a != null ? float.Parse( a.Value ) : 0.0f;
+            Width = a != null ? float.Parse( a.Value, CultureInfo.InvariantCulture ) : 0.0f;
 
             a = element.Attribute( "Height" );
-            Height = a != null ? float.Parse( a.Value ) : 0.0f;
+            Height = a != null ? float.Parse( a.Value, CultureInfo.InvariantCulture ) : 0.0f;
         }
 
         public EntityManager EntityManager { get; private set; }
