@@ -107,7 +107,7 @@ namespace MiveNix.Entities
             return null;
         }
         /// <summary>
-        /// Only the first factory is ever asked; its CreateInstance result is used as is. A missing
+        /// Factories are asked in turn; the first non-null CreateInstance result is used. A missing
         /// "Guid" attribute throws when its Value is read.
         /// </summary>
         public Entity Deserialize(XElement element)
@@ -117,6 +117,7 @@ namespace MiveNix.Entities
             foreach (var factory in EntityFactories)
             {
                 var entity = factory.CreateInstance(guid, this);
+                if (entity == null) continue;
                 // EndInit runs before Deserialize, so the element's state is applied after
                 // initialisation.
                 entity.EndInit();
