@@ -152,11 +152,12 @@ namespace MiveNix.Graphics
             SetClip();
         }
         /// <summary>
-        /// An empty stack throws here. Mode is set to None before SetClip flushes, so an open
-        /// vector batch is not drawn.
+        /// An empty stack throws here. Pending draws are flushed before mode is set to None, so
+        /// they keep the popped clip.
         /// </summary>
         public void PopClip()
         {
+            Flush();
             _drawingMode = DrawingMode.None;
             _clips.RemoveAt(_clips.Count - 1);
             SetClip();
@@ -411,8 +412,8 @@ namespace MiveNix.Graphics
             DrawLineInternal(Vector2.Transform(v1 * RenderScale, transform), Vector2.Transform(v2 * RenderScale, transform), color, thickness);
         }
         /// <summary>
-        /// Round caps at every point hide seams between segments; the caps take identity since
-        /// points are already transformed.
+        /// Round caps at every point hide seams between segments; the caps take identity, with
+        /// RenderScale divided out, since points are already transformed.
         /// </summary>
         public void DrawLines(IList<Vector2> points, Color color, float thickness, ref Matrix transform)
         {
@@ -421,11 +422,11 @@ namespace MiveNix.Graphics
                 EnsureVector();
                 Vector2 v1 = Vector2.Transform(points[0] * RenderScale, transform);
                 Matrix ident = Matrix.Identity;
-                DrawCircle(v1, thickness / 2.0f, color, Color.Transparent, 0, ref ident);
+                DrawCircle(v1 / RenderScale, thickness / 2.0f / RenderScale, color, Color.Transparent, 0, ref ident);
                 for (int i = 1, length = points.Count; i < length; ++i)
                 {
                     Vector2 v2 = Vector2.Transform(points[i] * RenderScale, transform);
-                    DrawCircle(v2, thickness / 2.0f, color, Color.Transparent, 0, ref ident);
+                    DrawCircle(v2 / RenderScale, thickness / 2.0f / RenderScale, color, Color.Transparent, 0, ref ident);
                     DrawLineInternal(v1, v2, color, thickness);
                     v1 = v2;
                 }
@@ -509,12 +510,12 @@ namespace MiveNix.Graphics
                 Vector2 v2 = v1;
                 double theta = interval;
                 // Round caps are filled circles at each stroke point, already transformed, so
-                // identity is passed. Stroke thickness 0 stops the recursion.
-                DrawCircle(v1, strokeThickness / 2.0f, strokeColor, Color.Transparent, 0, ref ident);
+                // identity is passed with RenderScale divided out. Stroke thickness 0 stops the recursion.
+                DrawCircle(v1 / RenderScale, strokeThickness / 2.0f / RenderScale, strokeColor, Color.Transparent, 0, ref ident);
                 for (int i = 1; i < max; ++i)
                 {
                     Vector2 v3 = Vector2.Transform((center + radius * new Vector2((float)Math.Cos(theta), (float)Math.Sin(theta))) * RenderScale, transform);
-                    DrawCircle(v3, strokeThickness / 2.0f, strokeColor, Color.Transparent, 0, ref ident);
+                    DrawCircle(v3 / RenderScale, strokeThickness / 2.0f / RenderScale, strokeColor, Color.Transparent, 0, ref ident);
                     DrawLineInternal(v2, v3, strokeColor, strokeThickness);
                     theta += interval;
                     v2 = v3;
