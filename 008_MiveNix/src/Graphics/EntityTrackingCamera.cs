@@ -65,6 +65,12 @@ namespace MiveNix.Graphics
 				}
 			}
 
+			if (entityCount == 0)
+			{
+				_focus = DesiredPosition;
+				return DesiredZoom;
+			}
+
 			_focus /= entityCount;
 
 			// Focus is clamped before Offset is added, so Offset can move it outside
