@@ -7,7 +7,7 @@ namespace MiveNix.Graphics
     public class NineGridSprite : Sprite
     {
         /// <summary>
-        /// Cleared when Width or Height actually changes. While true, the per-piece matrices in
+        /// Cleared when Width, Height, Scale, Thickness or render scale actually changes. While true, the per-piece matrices in
         /// _transforms are reused and not rebuilt.
         /// </summary>
         private bool _transormsValid;
@@ -17,6 +17,9 @@ namespace MiveNix.Graphics
         /// One local matrix per piece, indexed 0 to 8 in rows from top left to bottom right.
         /// </summary>
         private Matrix[] _transforms = new Matrix[9];
+        private Vector2 _cachedScale;
+        private Vector4 _cachedThickness;
+        private float _cachedRenderScale;
 
         public Texture2D Texture { get; set; }
         public Thickness Thickness { get; set; }
@@ -87,6 +90,14 @@ namespace MiveNix.Graphics
 
             var thickness = this.Thickness;
             var texture = this.Texture;
+            var thicknessKey = new Vector4(thickness.Left, thickness.Top, thickness.Right, thickness.Bottom);
+            if (this.Scale != _cachedScale || context.RenderScale != _cachedRenderScale || thicknessKey != _cachedThickness)
+            {
+                _transormsValid = false;
+                _cachedScale = this.Scale;
+                _cachedRenderScale = context.RenderScale;
+                _cachedThickness = thicknessKey;
+            }
             var frame = new Frame(texture);
             frame.CenterPoint = Vector2.Zero;
             // Source pixel start of the right column and the bottom row. Thickness values are
