@@ -33,6 +33,7 @@ namespace MiveNix.Graphics
 
 		bool _boundingRectValid = false;
 		BoundingRect _boundingRect;
+		float _boundingRectScale;
 
 		#endregion
 
@@ -59,12 +60,12 @@ namespace MiveNix.Graphics
 
 		/// <summary>
 		/// Returns bounds in this sprite's local space: its core bounds times renderScale, merged
-		/// with each child's bounds mapped through that child's local transform. The cache does not
-		/// depend on renderScale, so a stored value is reused until something invalidates it.
+		/// with each child's bounds mapped through that child's local transform. A stored value is
+		/// reused for the same renderScale until something invalidates it.
 		/// </summary>
 		public BoundingRect BoundingRectangle(float renderScale)
 		{
-			if (_boundingRectValid)
+			if (_boundingRectValid && _boundingRectScale == renderScale)
 			{
 				return _boundingRect;
 			}
@@ -88,6 +89,7 @@ namespace MiveNix.Graphics
 			// This is marked valid only after all children are merged, so invalidation from a
 			// child reaches this node.
 			_boundingRectValid = true;
+			_boundingRectScale = renderScale;
 
 			return _boundingRect;
 		}
@@ -340,16 +342,21 @@ namespace MiveNix.Graphics
 
 			var draw = !ViewportCullingEnabled;
 
-			// Only the min and max corners are mapped to screen space, grown by one pixel and
+			// All four corners are mapped to screen space, grown by one pixel and
 			// tested against the current clip. On a miss, both this sprite and its children are
 			// skipped.
 			if (!draw)
 			{
 				var currentClipRect = context.PeekClip();
 				var bounds = BoundingRectangle(context.RenderScale);
+				var screenMatrix = globalTransform * context.ViewportMatrix;
+				var c1 = Vector2.Transform(bounds.Min, screenMatrix);
+				var c2 = Vector2.Transform(bounds.Max, screenMatrix);
+				var c3 = Vector2.Transform(new Vector2(bounds.Min.X, bounds.Max.Y), screenMatrix);
+				var c4 = Vector2.Transform(new Vector2(bounds.Max.X, bounds.Min.Y), screenMatrix);
 				var boundsTransformed = new BoundingRect(
-					Vector2.Transform(bounds.Min, globalTransform * context.ViewportMatrix),
-					Vector2.Transform(bounds.Max, globalTransform * context.ViewportMatrix));
+					Vector2.Min(Vector2.Min(c1, c2), Vector2.Min(c3, c4)),
+					Vector2.Max(Vector2.Max(c1, c2), Vector2.Max(c3, c4)));
 				var bounds2 = new Rectangle(
 					(int)boundsTransformed.Min.X - 1,
 					(int)boundsTransformed.Min.Y - 1,
