@@ -96,9 +96,10 @@ namespace MiveNix.Graphics
             if (background.Texture != null)
             {
                 // Stretches the background's source rect over the measured text. For example,
-                // 100x20 text over a 50x10 source scales by 2.
+                // 100x20 text over a 50x10 source scales by 2. The frame's centre point is placed
+                // so the background covers the text wherever the alignment pivot puts it.
                 Vector2 backgroundScale = this.MeasureSize / new Vector2(background.SourceRect.Width, background.SourceRect.Height);
-                Matrix backgroundTransform = Matrix.CreateScale(new Vector3(backgroundScale.X, backgroundScale.Y, 1)) * transform;
+                Matrix backgroundTransform = Matrix.CreateScale(new Vector3(backgroundScale.X, backgroundScale.Y, 1)) * Matrix.CreateTranslation(background.CenterPoint.X * backgroundScale.X - centerPoint.X, background.CenterPoint.Y * backgroundScale.Y - centerPoint.Y, 0) * transform;
                 context.Draw(ref background, Color.White, ref backgroundTransform);
             }
 
