@@ -160,8 +160,8 @@ namespace MiveNix.Input {
 				if (value != PlayerIndexEx.None) {
 					GamePads.SecondPlayer = GamePads[PlayerIndexHelper.Convert(value)];
 					if (GamePads.SecondPlayer != null) {
-						// Every player property sets PlayerSlot.First, not its own slot.
-						GamePads.SecondPlayer.Slot = PlayerSlot.First;
+						// Every player property sets its own slot.
+						GamePads.SecondPlayer.Slot = PlayerSlot.Second;
 					}
 				}
 			}
@@ -177,7 +177,7 @@ namespace MiveNix.Input {
 				if (value != PlayerIndexEx.None) {
 					GamePads.ThirdPlayer = GamePads[PlayerIndexHelper.Convert(value)];
 					if (GamePads.ThirdPlayer != null) {
-						GamePads.ThirdPlayer.Slot = PlayerSlot.First;
+						GamePads.ThirdPlayer.Slot = PlayerSlot.Third;
 					}
 				}
 			}
@@ -193,7 +193,7 @@ namespace MiveNix.Input {
 				if (value != PlayerIndexEx.None) {
 					GamePads.ForthPlayer = GamePads[PlayerIndexHelper.Convert(value)];
 					if (GamePads.ForthPlayer != null) {
-						GamePads.ForthPlayer.Slot = PlayerSlot.First;
+						GamePads.ForthPlayer.Slot = PlayerSlot.Forth;
 					}
 				}
 			}
