@@ -34,7 +34,7 @@ namespace MiveNix.Input
 
                         // The first element has no timeout; later ones must arrive before the
                         // previous step's time plus this element's timeout.
-                        if (state == 0 || time < _stateTime + seqElement.TimeOutSeconds)
+                        if (_state == 0 || time < _stateTime + seqElement.TimeOutSeconds)
                         {
                             _state = ++state;
                             _stateTime = time;
