@@ -70,11 +70,11 @@ namespace MiveNix.Layout
             // smaller than the children.
             ContentSize = desiredSize;
 
-            // Along a scrollable axis the viewer takes all available space whatever its content;
-            // otherwise it fits the content.
+            // Along a scrollable axis the viewer takes all available space whatever its content,
+            // if that space is finite; otherwise it fits the content.
             return new Vector2(
-                CanScrollHorizontal ? availableSize.X : desiredSize.X,
-                CanScrollVertical ? availableSize.Y : desiredSize.Y
+                CanScrollHorizontal && !float.IsPositiveInfinity(availableSize.X) ? availableSize.X : desiredSize.X,
+                CanScrollVertical && !float.IsPositiveInfinity(availableSize.Y) ? availableSize.Y : desiredSize.Y
             );
         }
 
