@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using System.Xml.Linq;
@@ -120,7 +121,7 @@ namespace MiveNix.Layout {
             }
             var scaleAttribute = text.Attribute( "Scale" );
             if ( scaleAttribute != null ) {
-                scale = Single.Parse( scaleAttribute.Value );
+                scale = Single.Parse( scaleAttribute.Value, CultureInfo.InvariantCulture );
             }
             var dropShadowAttribute = text.Attribute( "DropShadow" );
             if ( dropShadowAttribute != null ) {
@@ -206,16 +207,16 @@ namespace MiveNix.Layout {
             // each overrides just its own axis.
             var scaleAttribute = image.Attribute( "Scale" );
             if ( scaleAttribute != null ) {
-                part.Size = part.Size * Single.Parse( scaleAttribute.Value );
+                part.Size = part.Size * Single.Parse( scaleAttribute.Value, CultureInfo.InvariantCulture );
             }
             else {
                 var widthAttribute = image.Attribute( "Width" );
                 if ( widthAttribute != null ) {
-                    part.Size.X = Single.Parse( widthAttribute.Value );
+                    part.Size.X = Single.Parse( widthAttribute.Value, CultureInfo.InvariantCulture );
                 }
                 var heightAttribute = image.Attribute( "Height" );
                 if ( heightAttribute != null ) {
-                    part.Size.Y = Single.Parse( heightAttribute.Value );
+                    part.Size.Y = Single.Parse( heightAttribute.Value, CultureInfo.InvariantCulture );
                 }
             }
 
@@ -252,7 +253,7 @@ namespace MiveNix.Layout {
                 startIndex = color.IndexOf('B');
                 string b = color.Substring(startIndex + 2, color.IndexOf(',', startIndex) - (startIndex + 2));
                 startIndex = color.IndexOf('A');
-                string a = color.Substring(startIndex + 2, color.IndexOf(',', startIndex) - (startIndex + 2));
+                string a = color.Substring(startIndex + 2, color.IndexOf(']', startIndex) - (startIndex + 2));
                 return new Color(int.Parse(r), int.Parse(g), int.Parse(b), int.Parse(a));
             }
             else {
