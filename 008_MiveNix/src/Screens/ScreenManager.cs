@@ -369,9 +369,10 @@ namespace MiveNix.Screens
                         break;
                     default:
                         // Transition commands are still queued by AddScreen, RemoveScreen and
-                        // ReplaceScreen. A queued transition reaches this throw if Draw runs
-                        // before it completes.
-                        throw new Exception("Transitions no longer supported");
+                        // ReplaceScreen. Until a transition completes, its screen is drawn as a
+                        // plain Draw entry.
+                        finalTarget = screen.Draw(finalTarget, gameTime);
+                        break;
                 }
             }
             _screenCommands.Close();
