@@ -36,9 +36,9 @@ namespace MiveNix.Storage
         {
             base.Serialize(writer);
 
-            // Writes the whole stream from offset 0, ignoring Position, and no length prefix, so
+            // Writes the stream from its Position to its end, with no length prefix, so
             // this must be the last field in the record.
-            writer.Write(this._streamSave.GetBuffer(), 0, (int)this._streamSave.Length);
+            writer.Write(this._streamSave.GetBuffer(), (int)this._streamSave.Position, (int)(this._streamSave.Length - this._streamSave.Position));
         }
 
         public static new StorageAppendResult Deserialize(BinaryReader reader)
