@@ -57,9 +57,9 @@ namespace MiveNix.Storage
         {
             base.Serialize(writer);
 
-            // BinaryWriter.Write(string) throws on null, so a job created without a filter cannot
-            // be serialized.
-            writer.Write(this.ExtensionFilter);
+            // BinaryWriter.Write(string) throws on null, so a job created without a filter writes
+            // an empty filter instead, which Deserialize reads back as no filter.
+            writer.Write(this.ExtensionFilter ?? string.Empty);
             writer.Write(this._resultFiles.Count);
             foreach (string file in this._resultFiles)
             {
@@ -77,6 +77,10 @@ namespace MiveNix.Storage
             // C# evaluates arguments left to right, so path is read before filter, matching
             // Serialize.
             var ret = new StorageQueryDirectoryResult(reader.ReadString(), reader.ReadString(), null);
+            if (ret.ExtensionFilter.Length == 0)
+            {
+                ret.ExtensionFilter = null;
+            }
 
             int count = reader.ReadInt32();
             for (int i = 0; i < count; ++i)
