@@ -102,10 +102,11 @@ namespace MiveNix.Storage
             if (this._document != null)
             {
                 writer.Write(true);
-                // The XmlWriter is not flushed here, so buffered output may not have reached the
-                // stream when this returns.
+                // The XmlWriter is flushed here, so buffered output has reached the stream when
+                // this returns.
                 var wstream = System.Xml.XmlWriter.Create(writer.BaseStream);
                 this._document.WriteTo(wstream);
+                wstream.Flush();
             }
             else
             {
@@ -120,7 +121,7 @@ namespace MiveNix.Storage
             if (hasDoc)
             {
                 var rstream = System.Xml.XmlReader.Create(reader.BaseStream);
-                ret._document = XNode.ReadFrom(rstream) as XDocument;
+                ret._document = XDocument.Load(rstream);
             }
             return ret;
         }
