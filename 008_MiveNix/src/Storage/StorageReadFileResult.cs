@@ -57,7 +57,7 @@ namespace MiveNix.Storage
             if (dataLength > 0)
             {
                 var data = reader.ReadBytes(dataLength);
-                ret._data = new MemoryStream(data);
+                ret._data = new MemoryStream(data, 0, data.Length, true, true);
             }
             return ret;
         }
