@@ -110,12 +110,15 @@ namespace MiveNix.Storage
             // The path is written first, so Deserialize must read the path before parsing XML.
             var wstream = System.Xml.XmlWriter.Create(writer.BaseStream);
             this._docSave.WriteTo(wstream);
+            wstream.Flush();
         }
 
         public new static StorageWriteDocumentResult Deserialize(BinaryReader reader)
         {
+            var path = reader.ReadString();
             var rstream = System.Xml.XmlReader.Create(reader.BaseStream);
-            return new StorageWriteDocumentResult(reader.ReadString(), false, XNode.ReadFrom(rstream) as XDocument, null);
+            rstream.MoveToContent();
+            return new StorageWriteDocumentResult(path, false, new XDocument(XNode.ReadFrom(rstream)), null);
         }
 
         public XDocument Document { get { return this._docSave; } }
