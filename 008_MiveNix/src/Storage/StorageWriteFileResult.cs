@@ -48,7 +48,7 @@ namespace MiveNix.Storage
             base.Serialize(writer);
 
             // No length prefix follows the path; the data runs to the end of the record.
-            writer.Write(this._streamSave.GetBuffer(), 0, (int)this._streamSave.Length);
+            writer.Write(this._streamSave.GetBuffer(), (int)this._streamSave.Position, (int)(this._streamSave.Length - this._streamSave.Position));
         }
 
         public new static StorageWriteFileResult Deserialize(BinaryReader reader)
