@@ -181,6 +181,10 @@ namespace MiveNix.Util {
         }
         public void MergeWith(ref BoundingRect boundingRect)
         {
+            if (boundingRect.IsEmpty)
+            {
+                return;
+            }
             Min = Vector2.Min(Min, boundingRect.Min);
             Max = Vector2.Max(Max, boundingRect.Max);
         }
