@@ -22,9 +22,10 @@ namespace MiveNix.Util {
             EnsureList();
 
             _openedCount += 1;
-            if (_readOnlyList == null)
+            if (_readOnlyList == null || _hasCopied)
             {
                 _readOnlyList = new ReadOnlyCollection<T>(_list);
+                _hasCopied = false;
             }
             return _readOnlyList;
         }
