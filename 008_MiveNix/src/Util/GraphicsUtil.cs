@@ -37,14 +37,16 @@ namespace MiveNix.Util {
 
             spriteBatch.GraphicsDevice.Viewport = vp;
 
+            var scale = new Vector2 (dest.Width / srcRect.Width, dest.Height / srcRect.Height);
+
             spriteBatch.Draw (
                 texture,
-                new Vector2(dest.X - srcRect.Left, dest.Y - srcRect.Top),
+                new Vector2(dest.X - srcRect.Left * scale.X, dest.Y - srcRect.Top * scale.Y),
                 null,
                 color,
                 0f,
                 Vector2.Zero,
-                new Vector2 (dest.Width / srcRect.Width, dest.Height / srcRect.Height),
+                scale,
                 SpriteEffects.None,
                 0f
             );
