@@ -126,6 +126,9 @@ namespace MiveNix.Util {
         /// <param name="max">Maximum value</param>
         public static int Wrap(int value, int min, int max) {
             int range = max - min;
+            if (range == 0) {
+                return min;
+            }
             while (value >= max) {
                 value -= range;
             }
@@ -143,7 +146,7 @@ namespace MiveNix.Util {
         public static void ShuffleInPlace<T>(T[] array) {
             var len = array.Length;
             for (int i = 0; i < len; i++) {
-                Swap (ref array [i], ref array [s_rand.Next () % len]);
+                Swap (ref array [i], ref array [s_rand.Next (i, len)]);
             }
         }
 
