@@ -64,12 +64,20 @@ namespace MiveNix.Util {
 				_callbacks.Clear();
 			}
 
-			foreach (var callback in pending) {
-				callback.Delegate(callback.State);
+			for (int i = 0; i < pending.Count; i++) {
+				var callback = pending[i];
 
-				// Only Send items carry a signal; Post items leave it null.
-				if (callback.Signal != null)
-					callback.Signal.Set();
+				try {
+					callback.Delegate(callback.State);
+				} catch {
+					lock (_syncObject)
+						_callbacks.InsertRange(0, pending.GetRange(i + 1, pending.Count - i - 1));
+					throw;
+				} finally {
+					// Only Send items carry a signal; Post items leave it null.
+					if (callback.Signal != null)
+						callback.Signal.Set();
+				}
 			}
 		}
 
