@@ -255,6 +255,11 @@ namespace MiveNix.Layout
                     }
                     ScrollOffsetY += delta;
                 }
+                if (_touchID == -1)
+                {
+                    _scrollToPoint = false;
+                    _snapToScrollPoint = false;
+                }
             }
 
             if (_scrollThumb != null && _scrollBar != null)
@@ -426,7 +431,7 @@ namespace MiveNix.Layout
                 {
                     pressed = true;
                 }
-                else if (_touchID == 1 && ZoomUI != null)
+                else if (_touchID == id && ZoomUI != null)
                 {
                     Sprite s = ZoomUI.ScreenLayer.SpriteManager.Root.HitTestPoint(position);
                     if (s != null)
@@ -525,6 +530,7 @@ namespace MiveNix.Layout
                         float deltaY = Math.Abs(delta.Y);
                         _moveDelta += deltaY;
                         _moveDeltaHalfSecond += deltaY;
+                        _timeDelta = 0;
                         // Once more than 60 px of total travel has been dragged, the gesture
                         // counts as scrolling. This keeps the scrollbar visible and focus on the
                         // page.
