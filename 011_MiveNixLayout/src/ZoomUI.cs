@@ -317,7 +317,7 @@ namespace MiveNix.Layout
 
         public void PlayPageExitSound()
         {
-            ServiceCache<SoundManager>.Get(base.ScreenLayer.Screen.ScreenManager.Game).PlayEffect("menuPageExit", SoundEffectPlayFlags.Loop);
+            ServiceCache<SoundManager>.Get(base.ScreenLayer.Screen.ScreenManager.Game).PlayEffect("menuPageExit", SoundEffectPlayFlags.None);
         }
 
         /// <summary>
