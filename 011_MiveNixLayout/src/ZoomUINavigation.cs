@@ -61,7 +61,7 @@ namespace MiveNix.Layout
                             { 
                                 Orientation = Orientation.Horizontal, 
                                 VerticalAlignment = VerticalAlignment.Bottom, 
-                                HorizontalAlignment = HorizontalAlignment.Center 
+                                HorizontalAlignment = HorizontalAlignment.Left 
                             };
             Children.Add(_leftStack);
             
