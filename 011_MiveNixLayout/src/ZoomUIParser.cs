@@ -283,7 +283,7 @@ namespace MiveNix.Layout
             {
                 // TextScale multiplies the button's current text scale and height together, e.g.
                 // 1.5 on a 40-high button gives height 60.
-                float xTextScale = float.Parse(xaTextScale.Value);
+                float xTextScale = float.Parse(xaTextScale.Value, System.Globalization.CultureInfo.InvariantCulture);
                 item.TextScale *= xTextScale;
                 item.Height *= xTextScale;
             }
