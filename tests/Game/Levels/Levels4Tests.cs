@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Android.Views;
 using Microsoft.Xna.Framework;
@@ -137,6 +138,33 @@ namespace Tests.Game.Levels
         public void Mathemagician()
         {
             TapGrid("mathemagician", 4, 5, new Rectangle(40, 200, 400, 550), 0.3, 200);
+        }
+
+        [Fact]
+        public void MathemagicianFingerLiftedWhilePaused()
+        {
+            var screen = _game.OpenLevel("mathemagician");
+            _game.Run(2);
+            var squares = Field<System.Collections.Generic.Dictionary<TaptitudeRectangleSprite, int>>(screen, "_blockIndexLookup").Keys.OrderBy(s => s.Position.Y).ToList();
+            var first = _game.Window(squares[0].Position);
+            // A finger on the board when the phone leaves the game, lifted while the level is paused.
+            TouchScreen.Touch(0, TouchLocationState.Pressed, first);
+            _game.Run(0.1);
+            Assert.Equal(Color.Red, squares[0].Color);
+            _game.Call("OnPause");
+            _game.Call("OnResume");
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, first);
+            _game.Run(0.1);
+            _game.TapButton("Resume Playing");
+            Assert.False(screen.IsPaused);
+            // After resuming, a new touch still picks a square: a lone square shows red.
+            var last = _game.Window(squares[squares.Count - 1].Position);
+            TouchScreen.Touch(0, TouchLocationState.Pressed, last);
+            _game.Run(0.1);
+            Assert.Equal(Color.Red, squares[squares.Count - 1].Color);
+            TouchScreen.Touch(0, TouchLocationState.Released, last);
+            _game.Run(0.1);
         }
 
         [Fact]
