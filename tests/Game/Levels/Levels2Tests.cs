@@ -133,6 +133,28 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void ShootingGalleryShootsAfterFingerLiftedWhilePaused()
+        {
+            var screen = _game.OpenLevel("shootinggallery");
+            var ammo = Field<Taptitude.Screens.Games.ShootingGallery.GalleryAmmo>(screen, "_ammo");
+            // A finger is down when the phone leaves the game; it lifts on the pause page.
+            TouchScreen.Touch(0, TouchLocationState.Pressed, new Vector2(240, 400));
+            _game.Run(0.5);
+            _game.Call("OnPause");
+            _game.Call("OnResume");
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, new Vector2(240, 400));
+            _game.Step();
+            _game.TapButton("Resume Playing");
+            Assert.False(screen.IsPaused);
+            _game.Run(1.5);
+            // The next tap fires a shot.
+            int bullets = ammo.BulletsRemaining;
+            _game.Tap(new Vector2(240, 400));
+            Assert.Equal(bullets - 1, ammo.BulletsRemaining);
+        }
+
+        [Fact]
         public void Hexplosion()
         {
             var screen = _game.OpenLevel("hexplosion");
