@@ -237,6 +237,32 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void RobotRumbleSteersAfterPhoneLeftMidSteer()
+        {
+            var screen = _game.OpenLevel("shooter");
+            var player = Field<Taptitude.Source.Screens.Games.Shooter.Body>(screen, "player");
+            // The steering pad is centred at (240, 672). The phone leaves the game while a finger
+            // steers; the finger lifts on the pause page.
+            var pad = new Vector2(240, 672);
+            TouchScreen.Touch(0, TouchLocationState.Pressed, _game.Window(pad + new Vector2(40, 0)));
+            _game.Run(0.5);
+            _game.Call("OnPause");
+            _game.Call("OnResume");
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, _game.Window(pad + new Vector2(40, 0)));
+            _game.Step();
+            _game.TapButton("Resume Playing");
+            Assert.False(screen.IsPaused);
+            // A new finger held on the pad steers the robot up.
+            var start = player.Position;
+            TouchScreen.Touch(0, TouchLocationState.Pressed, _game.Window(pad + new Vector2(0, -40)));
+            _game.Run(1);
+            TouchScreen.Touch(0, TouchLocationState.Released, _game.Window(pad + new Vector2(0, -40)));
+            _game.Step();
+            Assert.True(start.Y - player.Position.Y > 30, "robot did not move up: " + start + " -> " + player.Position);
+        }
+
+        [Fact]
         public void TapAndField()
         {
             var screen = _game.OpenLevel("tapandfield");
