@@ -201,6 +201,21 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void TapSlideDealsItsLootRows()
+        {
+            var screen = _game.OpenLevel("tapslide");
+            var createRandomLoot = typeof(TapSlideScreen).GetMethod("CreateRandomLoot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            // The last round's four rows of clocks, loot and bangs, dealt twenty times over.
+            var dealt = System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int n = 0; n < 20; n++)
+                    foreach (var op in (System.Collections.Generic.IEnumerable<MiveNix.IOperation>)createRandomLoot.Invoke(screen, null)) { }
+            });
+            Assert.True(dealt.Wait(TimeSpan.FromSeconds(10)), "the loot rows were never dealt");
+            _game.EnsureMainMenu();
+        }
+
+        [Fact]
         public void MysticSquare()
         {
             var screen = _game.OpenLevel("mysticsquare");
