@@ -132,6 +132,21 @@ namespace Tests.Game
             _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(MiveNix.Screens.ExitRequestType.MainMenu));
             _game.EnsureMainMenu();
         }
+
+        [Fact]
+        public void BackFromAPagePlaysItsSoundOnceSoOtherSoundsStillPlay()
+        {
+            // More page exits than effects may play at once: each exit sound ends and frees its
+            // place.
+            var sounds = ServiceCache<MiveNix.Audio.SoundManager>.Get(_game.Game);
+            var playing = StartedGame.Field<System.Collections.IList>(sounds, "_soundEffectInstances");
+            for (int i = 0; i <= sounds.MaxSoundEffects; i++)
+            {
+                Press("Credits");
+                Back();
+            }
+            Assert.True(_game.RunUntilReal(() => playing.Count == 0, 5), playing.Count + " effects never end");
+        }
     
         [Fact]
         public void RedeemSignsInThroughTheAccountPickerAndCodesGetTheirAnswers()
