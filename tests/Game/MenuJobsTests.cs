@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Media;
 using MiveNix.Layout;
 using MiveNix.Util;
 using Taptitude;
@@ -146,6 +147,15 @@ namespace Tests.Game
                 Back();
             }
             Assert.True(_game.RunUntilReal(() => playing.Count == 0, 5), playing.Count + " effects never end");
+        }
+
+        [Fact]
+        public void MusicGoesOnAfterASongEnds()
+        {
+            // The menu's song (a 1 s placeholder) ends; another one is then started.
+            _game.RunUntilReal(() => false, 3);
+            Assert.True(_game.RunUntilReal(() => MediaPlayer.State == MediaState.Playing, 2),
+                "music stopped: " + MediaPlayer.State);
         }
     
         [Fact]
