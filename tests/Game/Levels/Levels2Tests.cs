@@ -190,6 +190,20 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void ParticleShooterShipTakesAStyleWithFewerSolidCells()
+        {
+            // Templates of 8 x 16 cells: the old style has a solid cell at the top left, the new
+            // style none, with a hull cell (seed bit 0) there.
+            var oldCells = new Color[8 * 16];
+            var newCells = new Color[8 * 16];
+            oldCells[0] = new Color(0, 0, 0, 255);
+            newCells[0] = new Color(102, 0, 0, 255);
+            var oldStyle = new XNAEngine.PixelArt.BilateralStyle(new MiveNix.Content.ColorArray { Width = 8, Height = 16, Data = oldCells }, "old");
+            var newStyle = new XNAEngine.PixelArt.BilateralStyle(new MiveNix.Content.ColorArray { Width = 8, Height = 16, Data = newCells }, "new");
+            Assert.Equal(1u, newStyle.ConvertSeed(oldStyle, 0));
+        }
+
+        [Fact]
         public void BallyNinja()
         {
             var screen = _game.OpenLevel("ballyninja");
