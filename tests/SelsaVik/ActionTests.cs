@@ -1,7 +1,10 @@
+using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
 using SelsaVik;
 using SelsaVik.Actions;
 using SelsaVik.Objects;
+using SelsaVik.UI;
 using Tests.Game;
 using Xunit;
 
@@ -89,6 +92,35 @@ namespace Tests.SelsaVik
             d.Level.HasKey = true;
             Dungeon.Play(new OpenDoorAction(d.Player, d.Tile(3, 1)));
             Assert.Equal(TileType.OpenDoor, d.Tile(3, 1).Type);
+        }
+
+        [Fact]
+        public void APopUpClosedByBackDoesNotRunTheLastConfirmedActionAgain()
+        {
+            var d = new Dungeon(_game,
+                "####",
+                "#@L#");
+            var ui = d.Game.UserInterface;
+            var viewport = Matrix.Identity;
+            var hack = Matrix.Identity;
+            int okays = 0;
+            var ask = new PopUpMenu.Message("Switch to new Dungeon?");
+            ask.OnOkay += () => okays++;
+            ui.DisplayMessage(ask);
+            ui.Update(1, null, null, ref viewport, ref hack);
+            var okay = StartedGame.Field<Rectangle>(StartedGame.Field<PopUpMenu>(ui, "popup"), "justOkayRect").Center.ToVector2();
+            ui.Update(0, null, new[] { new GestureSample(GestureType.Tap, TimeSpan.Zero, okay, Vector2.Zero, Vector2.Zero, Vector2.Zero) }, ref viewport, ref hack);
+            ui.Update(1, null, null, ref viewport, ref hack);
+            Assert.Equal(1, okays);
+
+            // The locked door's message, opened and then closed by Back.
+            Dungeon.Play(new OpenDoorAction(d.Player, d.Tile(2, 1)));
+            ui.Update(1, null, null, ref viewport, ref hack);
+            ui.CloseMenu();
+            ui.Update(0, null, null, ref viewport, ref hack);
+            ui.Update(1, null, null, ref viewport, ref hack);
+            Assert.False(ui.InMenu);
+            Assert.Equal(1, okays);
         }
     }
 }
