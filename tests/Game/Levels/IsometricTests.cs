@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Isometric.Blocks;
 using Isometric.Objects;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
+using Android.Views;
 using MiveNix.Graphics;
 using MiveNix.Layout;
 using MiveNix.Util;
@@ -74,6 +78,38 @@ namespace Tests.Game.Levels
             }
             Assert.True(Field<int>(screen, "level") > 1, "the first pyramid was not turned gold");
             _game.Finish(screen, "isometric");
+        }
+
+        /// <summary>
+        /// Pyramid Raider: a finger lifted while the game is paused by Back still frees the touch,
+        /// so once play resumes a tap beside the raider hops him.
+        /// </summary>
+        [Fact]
+        public void PyramidRaiderHopsAfterAFingerLiftedWhilePaused()
+        {
+            var screen = _game.OpenLevel("isometric");
+            Assert.True(_game.RunUntil(() => !Field<bool>(screen, "paused") && Field<bool>(screen, "canAct"), 30), "the round never started");
+            var world = Field<BlockWorld>(screen, "world");
+            var human = world.Player;
+            var at = _game.Window(Field<Sprite>(screen, "terrain").Position + Field<Sprite>(screen, "humanSprite").Position);
+            var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Action back = () => { keys.Add(Keys.Escape); _game.Step(); keys.Remove(Keys.Escape); _game.Step(); };
+            // Pressed on the raider himself, where a touch hops nowhere.
+            TouchScreen.Touch(0, TouchLocationState.Pressed, at);
+            _game.Step();
+            back();
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, at);
+            _game.Step();
+            back();
+            Assert.False(screen.IsPaused);
+            _game.Run(0.5);
+            var from = new Point(human.GridX, human.GridY);
+            Func<int, int, bool> land = (x, y) => { var s = world.GetStack(x, y); return s != null && s.Ticks >= 0; };
+            // Down-right hops east (x+1), down-left south (y+1).
+            var way = land(from.X + 1, from.Y) ? new Vector2(1, 1) : new Vector2(-1, 1);
+            _game.Tap(_game.Window(Field<Sprite>(screen, "terrain").Position + Field<Sprite>(screen, "humanSprite").Position + way * 50));
+            Assert.True(_game.RunUntil(() => new Point(human.GridX, human.GridY) != from, 2), "the tap after the pause did not hop the raider");
         }
 
         /// <summary>
