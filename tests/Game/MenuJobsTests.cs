@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Media;
 using MiveNix.Layout;
 using MiveNix.Util;
 using Taptitude;
@@ -131,6 +132,30 @@ namespace Tests.Game
             Assert.True(_game.RunUntilReal(() => { _game.Tap(new Vector2(240, 400)); return _game.Current is MoonMinerGameScreen; }, 30), "" + _game.Current);
             _game.Current.RequestExit(new MiveNix.Screens.ExitRequestEventArgs(MiveNix.Screens.ExitRequestType.MainMenu));
             _game.EnsureMainMenu();
+        }
+
+        [Fact]
+        public void BackFromAPagePlaysItsSoundOnceSoOtherSoundsStillPlay()
+        {
+            // More page exits than effects may play at once: each exit sound ends and frees its
+            // place.
+            var sounds = ServiceCache<MiveNix.Audio.SoundManager>.Get(_game.Game);
+            var playing = StartedGame.Field<System.Collections.IList>(sounds, "_soundEffectInstances");
+            for (int i = 0; i <= sounds.MaxSoundEffects; i++)
+            {
+                Press("Credits");
+                Back();
+            }
+            Assert.True(_game.RunUntilReal(() => playing.Count == 0, 5), playing.Count + " effects never end");
+        }
+
+        [Fact]
+        public void MusicGoesOnAfterASongEnds()
+        {
+            // The menu's song (a 1 s placeholder) ends; another one is then started.
+            _game.RunUntilReal(() => false, 3);
+            Assert.True(_game.RunUntilReal(() => MediaPlayer.State == MediaState.Playing, 2),
+                "music stopped: " + MediaPlayer.State);
         }
     
         [Fact]

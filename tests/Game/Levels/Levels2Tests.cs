@@ -133,6 +133,28 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void ShootingGalleryShootsAfterFingerLiftedWhilePaused()
+        {
+            var screen = _game.OpenLevel("shootinggallery");
+            var ammo = Field<Taptitude.Screens.Games.ShootingGallery.GalleryAmmo>(screen, "_ammo");
+            // A finger is down when the phone leaves the game; it lifts on the pause page.
+            TouchScreen.Touch(0, TouchLocationState.Pressed, new Vector2(240, 400));
+            _game.Run(0.5);
+            _game.Call("OnPause");
+            _game.Call("OnResume");
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, new Vector2(240, 400));
+            _game.Step();
+            _game.TapButton("Resume Playing");
+            Assert.False(screen.IsPaused);
+            _game.Run(1.5);
+            // The next tap fires a shot.
+            int bullets = ammo.BulletsRemaining;
+            _game.Tap(new Vector2(240, 400));
+            Assert.Equal(bullets - 1, ammo.BulletsRemaining);
+        }
+
+        [Fact]
         public void Hexplosion()
         {
             var screen = _game.OpenLevel("hexplosion");
@@ -165,6 +187,20 @@ namespace Tests.Game.Levels
             _game.TapButton("End Game");
             _game.RunUntil(() => screen.IsComplete, 5);
             Finish(screen, "particleshooter");
+        }
+
+        [Fact]
+        public void ParticleShooterShipTakesAStyleWithFewerSolidCells()
+        {
+            // Templates of 8 x 16 cells: the old style has a solid cell at the top left, the new
+            // style none, with a hull cell (seed bit 0) there.
+            var oldCells = new Color[8 * 16];
+            var newCells = new Color[8 * 16];
+            oldCells[0] = new Color(0, 0, 0, 255);
+            newCells[0] = new Color(102, 0, 0, 255);
+            var oldStyle = new XNAEngine.PixelArt.BilateralStyle(new MiveNix.Content.ColorArray { Width = 8, Height = 16, Data = oldCells }, "old");
+            var newStyle = new XNAEngine.PixelArt.BilateralStyle(new MiveNix.Content.ColorArray { Width = 8, Height = 16, Data = newCells }, "new");
+            Assert.Equal(1u, newStyle.ConvertSeed(oldStyle, 0));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Android.Views;
 using Microsoft.Xna.Framework;
@@ -127,6 +128,28 @@ namespace Tests.Game.Levels
         }
 
         [Fact]
+        public void UltraTapperScoresAfterAFingerLiftedWhilePaused()
+        {
+            var screen = _game.OpenLevel("ultratapper");
+            var keys = (System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys>)typeof(Microsoft.Xna.Framework.Input.Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Action back = () => { keys.Add(Microsoft.Xna.Framework.Input.Keys.Escape); _game.Step(); keys.Remove(Microsoft.Xna.Framework.Input.Keys.Escape); _game.Step(); };
+            // A finger down on the level, Back pauses it, the finger lifts on the pause page, Back resumes.
+            TouchScreen.Touch(0, TouchLocationState.Pressed, new Vector2(240, 400));
+            _game.Step();
+            back();
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, new Vector2(240, 400));
+            _game.Step();
+            back();
+            Assert.False(screen.IsPaused);
+            var taps = Field<int>(screen, "_tapCount");
+            _game.Tap(new Vector2(240, 400));
+            Assert.True(Field<int>(screen, "_tapCount") > taps, "a tap after the pause scores");
+            PlayUntilComplete(screen, i => _game.Tap(new Vector2(240, 400)), 200);
+            Assert.Equal(screen.Score, _game.EndLevel(screen));
+        }
+
+        [Fact]
         public void Unlockulator()
         {
             // Keys 3 by 4 from (100, 510), 140 by 74 apart: every key in turn.
@@ -137,6 +160,33 @@ namespace Tests.Game.Levels
         public void Mathemagician()
         {
             TapGrid("mathemagician", 4, 5, new Rectangle(40, 200, 400, 550), 0.3, 200);
+        }
+
+        [Fact]
+        public void MathemagicianFingerLiftedWhilePaused()
+        {
+            var screen = _game.OpenLevel("mathemagician");
+            _game.Run(2);
+            var squares = Field<System.Collections.Generic.Dictionary<TaptitudeRectangleSprite, int>>(screen, "_blockIndexLookup").Keys.OrderBy(s => s.Position.Y).ToList();
+            var first = _game.Window(squares[0].Position);
+            // A finger on the board when the phone leaves the game, lifted while the level is paused.
+            TouchScreen.Touch(0, TouchLocationState.Pressed, first);
+            _game.Run(0.1);
+            Assert.Equal(Color.Red, squares[0].Color);
+            _game.Call("OnPause");
+            _game.Call("OnResume");
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, first);
+            _game.Run(0.1);
+            _game.TapButton("Resume Playing");
+            Assert.False(screen.IsPaused);
+            // After resuming, a new touch still picks a square: a lone square shows red.
+            var last = _game.Window(squares[squares.Count - 1].Position);
+            TouchScreen.Touch(0, TouchLocationState.Pressed, last);
+            _game.Run(0.1);
+            Assert.Equal(Color.Red, squares[squares.Count - 1].Color);
+            TouchScreen.Touch(0, TouchLocationState.Released, last);
+            _game.Run(0.1);
         }
 
         [Fact]
@@ -206,6 +256,32 @@ namespace Tests.Game.Levels
             var screen = _game.OpenLevel("shooter");
             PlayUntilComplete(screen, i => { _game.Tap(new Vector2(300, 400)); _game.Run(1); }, 200);
             Assert.Equal(screen.Score, _game.EndLevel(screen));
+        }
+
+        [Fact]
+        public void RobotRumbleSteersAfterPhoneLeftMidSteer()
+        {
+            var screen = _game.OpenLevel("shooter");
+            var player = Field<Taptitude.Source.Screens.Games.Shooter.Body>(screen, "player");
+            // The steering pad is centred at (240, 672). The phone leaves the game while a finger
+            // steers; the finger lifts on the pause page.
+            var pad = new Vector2(240, 672);
+            TouchScreen.Touch(0, TouchLocationState.Pressed, _game.Window(pad + new Vector2(40, 0)));
+            _game.Run(0.5);
+            _game.Call("OnPause");
+            _game.Call("OnResume");
+            Assert.True(screen.IsPaused);
+            TouchScreen.Touch(0, TouchLocationState.Released, _game.Window(pad + new Vector2(40, 0)));
+            _game.Step();
+            _game.TapButton("Resume Playing");
+            Assert.False(screen.IsPaused);
+            // A new finger held on the pad steers the robot up.
+            var start = player.Position;
+            TouchScreen.Touch(0, TouchLocationState.Pressed, _game.Window(pad + new Vector2(0, -40)));
+            _game.Run(1);
+            TouchScreen.Touch(0, TouchLocationState.Released, _game.Window(pad + new Vector2(0, -40)));
+            _game.Step();
+            Assert.True(start.Y - player.Position.Y > 30, "robot did not move up: " + start + " -> " + player.Position);
         }
 
         [Fact]
