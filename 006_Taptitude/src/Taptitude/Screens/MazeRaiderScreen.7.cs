@@ -11,58 +11,58 @@ using Taptitude.Stats;
 namespace Taptitude.Screens {
 	public partial class MazeRaiderScreen : TaptitudeGameScreen
 	{
-		private sealed partial class aaq : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
+		private sealed partial class LoadingScreenIterator : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
 		{
 			bool System.Collections.IEnumerator.MoveNext()
 			{
-				switch (this.hkk)
+				switch (this.state)
 				{
 				case 0:
-					this.hkk = -1;
-					this.hkp = null;
-					this.hkq = null;
+					this.state = -1;
+					this.applyFadeIn = null;
+					this.applyFadeOut = null;
 					break;
 				case 1:
-					this.hkk = -1;
+					this.state = -1;
 					// Fades back from White to Transparent over 0.25 s after the fade-in, which
 					// makes a full cycle 0.5 s.
-					this.hko = new MiveNix.Animation.ColorFromToAnimation(this.hkm.ClockManager);
-					this.hko.Duration = 0.25;
-					this.hko.From = Microsoft.Xna.Framework.Color.White;
-					this.hko.To = Microsoft.Xna.Framework.Color.Transparent;
+					this.fadeOutAnimation = new MiveNix.Animation.ColorFromToAnimation(this.screen.ClockManager);
+					this.fadeOutAnimation.Duration = 0.25;
+					this.fadeOutAnimation.From = Microsoft.Xna.Framework.Color.White;
+					this.fadeOutAnimation.To = Microsoft.Xna.Framework.Color.Transparent;
 					// The delegate is created once and cached, so repeated cycles reuse the same
 					// Apply target.
-					if (this.hkq == null)
+					if (this.applyFadeOut == null)
 					{
-						this.hkq = new System.Action<Microsoft.Xna.Framework.Color>(this.hkm.SetLoadingSpriteFadeColor);
+						this.applyFadeOut = new System.Action<Microsoft.Xna.Framework.Color>(this.screen.SetLoadingSpriteFadeColor);
 					}
-					this.hko.Apply = this.hkq;
-					this.hkj = MiveNix.BasicOps.RunClock(this.hko);
-					this.hkk = 2;
+					this.fadeOutAnimation.Apply = this.applyFadeOut;
+					this.current = MiveNix.BasicOps.RunClock(this.fadeOutAnimation);
+					this.state = 2;
 					return true;
 				case 2:
-					this.hkk = -1;
+					this.state = -1;
 					break;
 				default:
 					return false;
 				}
 				// After the fade-out, the sequence ends if the maze is now loaded. Otherwise it
 				// fades in again, so the fade keeps cycling for as long as loading continues.
-				if (this.hkm._isCurrentMazeLoaded)
+				if (this.screen._isCurrentMazeLoaded)
 				{
 					return false;
 				}
-				this.hkn = new MiveNix.Animation.ColorFromToAnimation(this.hkm.ClockManager);
-				this.hkn.Duration = 0.25;
-				this.hkn.From = Microsoft.Xna.Framework.Color.Transparent;
-				this.hkn.To = Microsoft.Xna.Framework.Color.White;
-				if (this.hkp == null)
+				this.fadeInAnimation = new MiveNix.Animation.ColorFromToAnimation(this.screen.ClockManager);
+				this.fadeInAnimation.Duration = 0.25;
+				this.fadeInAnimation.From = Microsoft.Xna.Framework.Color.Transparent;
+				this.fadeInAnimation.To = Microsoft.Xna.Framework.Color.White;
+				if (this.applyFadeIn == null)
 				{
-					this.hkp = new System.Action<Microsoft.Xna.Framework.Color>(this.hkm.SetLoadingSpriteColor);
+					this.applyFadeIn = new System.Action<Microsoft.Xna.Framework.Color>(this.screen.SetLoadingSpriteColor);
 				}
-				this.hkn.Apply = this.hkp;
-				this.hkj = MiveNix.BasicOps.RunClock(this.hkn);
-				this.hkk = 1;
+				this.fadeInAnimation.Apply = this.applyFadeIn;
+				this.current = MiveNix.BasicOps.RunClock(this.fadeInAnimation);
+				this.state = 1;
 				return true;
 			}
 			MiveNix.IOperation System.Collections.Generic.IEnumerator<MiveNix.IOperation>.Current
@@ -70,7 +70,7 @@ namespace Taptitude.Screens {
 				[System.Diagnostics.DebuggerHidden]
 				get
 				{
-					return this.hkj;
+					return this.current;
 				}
 			}
 			
@@ -89,18 +89,18 @@ namespace Taptitude.Screens {
 				[System.Diagnostics.DebuggerHidden]
 				get
 				{
-					return this.hkj;
+					return this.current;
 				}
 			}
 			
 			[System.Diagnostics.DebuggerHidden]
-			public aaq(int a)
+			public LoadingScreenIterator(int a)
 			{
-				this.hkk = a;
-				this.hkl = System.Environment.CurrentManagedThreadId;
+				this.state = a;
+				this.initialThreadId = System.Environment.CurrentManagedThreadId;
 			}
 		}
-		private sealed class aar : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
+		private sealed class MoveBulletsIterator : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
 		{
 			private MiveNix.IOperation current;
 			
@@ -108,7 +108,7 @@ namespace Taptitude.Screens {
 			
 			private int initialThreadId;
 			
-			public MazeRaiderScreen hku;
+			public MazeRaiderScreen screen;
 			
 			public System.Func<float, bool> waitCondition;
 			
@@ -119,7 +119,7 @@ namespace Taptitude.Screens {
 			[System.Diagnostics.DebuggerHidden]
 			System.Collections.Generic.IEnumerator<MiveNix.IOperation> System.Collections.Generic.IEnumerable<MiveNix.IOperation>.GetEnumerator()
 			{
-				MazeRaiderScreen.aar result;
+				MazeRaiderScreen.MoveBulletsIterator result;
 				if (System.Environment.CurrentManagedThreadId == this.initialThreadId && this.state == -2)
 				{
 					this.state = 0;
@@ -127,8 +127,8 @@ namespace Taptitude.Screens {
 				}
 				else
 				{
-					result = new MazeRaiderScreen.aar(0);
-					result.hku = this.hku;
+					result = new MazeRaiderScreen.MoveBulletsIterator(0);
+					result.screen = this.screen;
 				}
 				return result;
 			}
@@ -152,23 +152,23 @@ namespace Taptitude.Screens {
 				case 1:
 				{
 					this.state = -1;
-					MazeRaiderScreen mazeRaiderScreen = this.hku;
-					MiveNix.Graphics.CircleSprite[] bullets = new MiveNix.Graphics.CircleSprite[] { this.hku._bullet };
+					MazeRaiderScreen mazeRaiderScreen = this.screen;
+					MiveNix.Graphics.CircleSprite[] bullets = new MiveNix.Graphics.CircleSprite[] { this.screen._bullet };
 					if (this.getMoveTo == null)
 					{
-						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hku.GetMovePosition);
+						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.screen.GetMovePosition);
 					}
-					if (MazeRaiderScreen.cef == null)
+					if (MazeRaiderScreen.cachedNotifyBulletMove == null)
 					{
-						MazeRaiderScreen.cef = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(MazeRaiderScreen.NotifyBulletMove);
+						MazeRaiderScreen.cachedNotifyBulletMove = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(MazeRaiderScreen.NotifyBulletMove);
 					}
 					if (this.onMoved == null)
 					{
-						this.onMoved = new System.Action<MiveNix.Graphics.Sprite, bool>(this.hku.NotifyBulletMoved);
+						this.onMoved = new System.Action<MiveNix.Graphics.Sprite, bool>(this.screen.NotifyBulletMoved);
 					}
 					// The bullet steps every 0.1 s, five times faster than skeletons. This call
-					// passes no direction callback of its own but the shared static cfg instead.
-					this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(bullets, this.getMoveTo, MazeRaiderScreen.cef, this.onMoved, 0.1f));
+					// passes no direction callback of its own but the shared static cachedNotifyBulletMove instead.
+					this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(bullets, this.getMoveTo, MazeRaiderScreen.cachedNotifyBulletMove, this.onMoved, 0.1f));
 					this.state = 2;
 					return true;
 				}
@@ -180,9 +180,9 @@ namespace Taptitude.Screens {
 				}
 				if (this.waitCondition == null)
 				{
-					this.waitCondition = new System.Func<float, bool>(this.hku.IsBulletActive);
+					this.waitCondition = new System.Func<float, bool>(this.screen.IsBulletActive);
 				}
-				// Each loop first waits until cfe reports true, then moves the bullet one cell.
+				// Each loop first waits until IsBulletActive reports true, then moves the bullet one cell.
 				// The sequence never ends by itself, because state 2 always falls through to
 				// another wait.
 				this.current = MiveNix.BasicOps.WaitUntil(this.waitCondition);
@@ -218,13 +218,13 @@ namespace Taptitude.Screens {
 			}
 			
 			[System.Diagnostics.DebuggerHidden]
-			public aar(int a)
+			public MoveBulletsIterator(int a)
 			{
 				this.state = a;
 				this.initialThreadId = System.Environment.CurrentManagedThreadId;
 			}
 		}
-		private sealed class aas : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
+		private sealed class MoveSkeletonsIterator : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
 		{
 			private MiveNix.IOperation current;
 			
@@ -232,7 +232,7 @@ namespace Taptitude.Screens {
 			
 			private int initialThreadId;
 			
-			public MazeRaiderScreen hlb;
+			public MazeRaiderScreen screen;
 			
 			public System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2> getMoveTo;
 			
@@ -241,7 +241,7 @@ namespace Taptitude.Screens {
 			[System.Diagnostics.DebuggerHidden]
 			System.Collections.Generic.IEnumerator<MiveNix.IOperation> System.Collections.Generic.IEnumerable<MiveNix.IOperation>.GetEnumerator()
 			{
-				MazeRaiderScreen.aas result;
+				MazeRaiderScreen.MoveSkeletonsIterator result;
 				if (System.Environment.CurrentManagedThreadId == this.initialThreadId && this.state == -2)
 				{
 					this.state = 0;
@@ -249,8 +249,8 @@ namespace Taptitude.Screens {
 				}
 				else
 				{
-					result = new MazeRaiderScreen.aas(0);
-					result.hlb = this.hlb;
+					result = new MazeRaiderScreen.MoveSkeletonsIterator(0);
+					result.screen = this.screen;
 				}
 				return result;
 			}
@@ -275,26 +275,26 @@ namespace Taptitude.Screens {
 					this.state = -1;
 					// When the maze has no skeletons, this pass just waits again, so the loop
 					// keeps running and picks up skeletons if they appear later.
-					if (this.hlb._currentMazeData.Skeletons != null)
+					if (this.screen._currentMazeData.Skeletons != null)
 					{
-						MazeRaiderScreen mazeRaiderScreen = this.hlb;
-						MiveNix.Graphics.FrameSprite[] skeletons = this.hlb._currentMazeData.Skeletons;
+						MazeRaiderScreen mazeRaiderScreen = this.screen;
+						MiveNix.Graphics.FrameSprite[] skeletons = this.screen._currentMazeData.Skeletons;
 						if (this.getMoveTo == null)
 						{
-							this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hlb.MoveSkeleton);
+							this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.screen.MoveSkeleton);
 						}
 						if (this.onChangeDirection == null)
 						{
-							this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.hlb.NotifySkeletonMove);
+							this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.screen.NotifySkeletonMove);
 						}
-						if (MazeRaiderScreen.ceg == null)
+						if (MazeRaiderScreen.cachedNotifySkeletonMoved == null)
 						{
-							MazeRaiderScreen.ceg = new System.Action<MiveNix.Graphics.Sprite, bool>(MazeRaiderScreen.NotifySkeletonMoved);
+							MazeRaiderScreen.cachedNotifySkeletonMoved = new System.Action<MiveNix.Graphics.Sprite, bool>(MazeRaiderScreen.NotifySkeletonMoved);
 						}
 						// Skeleton steps take 0.5 s each. Because MoveSprites moves the sprites
 						// one at a time, every skeleton finishes its step before the next one
 						// starts.
-						this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(skeletons, this.getMoveTo, this.onChangeDirection, MazeRaiderScreen.ceg, 0.5f));
+						this.current = MiveNix.BasicOps.Parallel(mazeRaiderScreen.MoveSprites(skeletons, this.getMoveTo, this.onChangeDirection, MazeRaiderScreen.cachedNotifySkeletonMoved, 0.5f));
 						this.state = 2;
 						return true;
 					}
@@ -341,19 +341,19 @@ namespace Taptitude.Screens {
 			}
 			
 			[System.Diagnostics.DebuggerHidden]
-			public aas(int a)
+			public MoveSkeletonsIterator(int a)
 			{
 				this.state = a;
 				this.initialThreadId = System.Environment.CurrentManagedThreadId;
 			}
 		}
-		private sealed class aat
+		private sealed class PlayerMoveTracker
 		{
 			public StatsService statService;
 			
 			public MazeRaiderScreen screen;
 			
-			public aat()
+			public PlayerMoveTracker()
 			{
 			}
 			
@@ -368,7 +368,7 @@ namespace Taptitude.Screens {
 				}
 			}
 		}
-		private sealed class aau : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
+		private sealed class MovePlayerIterator : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
 		{
 			private MiveNix.IOperation current;
 			
@@ -376,7 +376,7 @@ namespace Taptitude.Screens {
 			
 			private int initialThreadId;
 			
-			public MazeRaiderScreen hlj;
+			public MazeRaiderScreen screen;
 			
 			public System.Func<float, bool> waitCondition;
 			
@@ -386,12 +386,12 @@ namespace Taptitude.Screens {
 			
 			public System.Action<MiveNix.Graphics.Sprite, bool> onMoved;
 			
-			public MazeRaiderScreen.aat moveTracker;
+			public MazeRaiderScreen.PlayerMoveTracker moveTracker;
 			
 			[System.Diagnostics.DebuggerHidden]
 			System.Collections.Generic.IEnumerator<MiveNix.IOperation> System.Collections.Generic.IEnumerable<MiveNix.IOperation>.GetEnumerator()
 			{
-				MazeRaiderScreen.aau result;
+				MazeRaiderScreen.MovePlayerIterator result;
 				if (System.Environment.CurrentManagedThreadId == this.initialThreadId && this.state == -2)
 				{
 					this.state = 0;
@@ -399,8 +399,8 @@ namespace Taptitude.Screens {
 				}
 				else
 				{
-					result = new MazeRaiderScreen.aau(0);
-					result.hlj = this.hlj;
+					result = new MazeRaiderScreen.MovePlayerIterator(0);
+					result.screen = this.screen;
 				}
 				return result;
 			}
@@ -421,25 +421,25 @@ namespace Taptitude.Screens {
 					this.getMoveTo = null;
 					this.onChangeDirection = null;
 					this.onMoved = null;
-					// A single aat object is created per enumeration, so the move counter and the
+					// A single PlayerMoveTracker object is created per enumeration, so the move counter and the
 					// stat service are resolved once and then shared by every step of the player
 					// loop.
-					this.moveTracker = new MazeRaiderScreen.aat();
-					this.moveTracker.screen = this.hlj;
-					this.moveTracker.statService = MiveNix.Util.ServiceCache<StatsService>.Get(this.hlj.TaptitudeGame);
+					this.moveTracker = new MazeRaiderScreen.PlayerMoveTracker();
+					this.moveTracker.screen = this.screen;
+					this.moveTracker.statService = MiveNix.Util.ServiceCache<StatsService>.Get(this.screen.TaptitudeGame);
 					break;
 				case 1:
 				{
 					this.state = -1;
-					MazeRaiderScreen mazeRaiderScreen = this.hlj;
-					MiveNix.Graphics.FrameSprite[] players = new MiveNix.Graphics.FrameSprite[] { this.hlj._currentMazeData.Player };
+					MazeRaiderScreen mazeRaiderScreen = this.screen;
+					MiveNix.Graphics.FrameSprite[] players = new MiveNix.Graphics.FrameSprite[] { this.screen._currentMazeData.Player };
 					if (this.getMoveTo == null)
 					{
-						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.hlj.GetPlayerMoveTarget);
+						this.getMoveTo = new System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2>(this.screen.GetPlayerMoveTarget);
 					}
 					if (this.onChangeDirection == null)
 					{
-						this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.hlj.NotifyMoveMaze);
+						this.onChangeDirection = new System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point>(this.screen.NotifyMoveMaze);
 					}
 					if (this.onMoved == null)
 					{
@@ -457,9 +457,9 @@ namespace Taptitude.Screens {
 				}
 				if (this.waitCondition == null)
 				{
-					this.waitCondition = new System.Func<float, bool>(this.hlj.ShouldPlayerMove);
+					this.waitCondition = new System.Func<float, bool>(this.screen.ShouldPlayerMove);
 				}
-				// The player loop waits for cfl before each one-cell step of 0.1 s.
+				// The player loop waits for ShouldPlayerMove before each one-cell step of 0.1 s.
 				this.current = MiveNix.BasicOps.WaitUntil(this.waitCondition);
 				this.state = 1;
 				return true;
@@ -493,29 +493,29 @@ namespace Taptitude.Screens {
 			}
 			
 			[System.Diagnostics.DebuggerHidden]
-			public aau(int a)
+			public MovePlayerIterator(int a)
 			{
 				this.state = a;
 				this.initialThreadId = System.Environment.CurrentManagedThreadId;
 			}
 		}
-		private sealed class aav
+		private sealed class MoveSpritesSharedState
 		{
 			public System.Action<MiveNix.Graphics.Sprite, bool> onComplete;
 			
-			public aav()
+			public MoveSpritesSharedState()
 			{
 			}
 		}
-		private sealed class aaw
+		private sealed class SpriteMoveState
 		{
-			public MazeRaiderScreen.aav shared;
+			public MazeRaiderScreen.MoveSpritesSharedState shared;
 			
 			public MiveNix.Graphics.Sprite sprite;
 			
 			public bool moved;
 			
-			public aaw()
+			public SpriteMoveState()
 			{
 			}
 			
@@ -532,7 +532,7 @@ namespace Taptitude.Screens {
 				}
 			}
 		}
-		private sealed class aax : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
+		private sealed class MoveSpritesIterator : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
 		{
 			private MiveNix.IOperation current;
 			
@@ -540,27 +540,27 @@ namespace Taptitude.Screens {
 			
 			private int initialThreadId;
 			
-			public MazeRaiderScreen hlv;
+			public MazeRaiderScreen screen;
 			
 			public MiveNix.Graphics.Sprite[] spritesToProcess;
 			
-			public MiveNix.Graphics.Sprite[] hlw;
+			public MiveNix.Graphics.Sprite[] spritesArgument;
 			
 			public System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2> getMoveTo;
 			
-			public System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2> hlx;
+			public System.Func<MiveNix.Graphics.Sprite, Microsoft.Xna.Framework.Vector2> getMoveToArgument;
 			
 			public System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point> onChangeDirection;
 			
-			public System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point> hly;
+			public System.Action<MiveNix.Graphics.Sprite, int, bool, Microsoft.Xna.Framework.Point> onChangeDirectionArgument;
 			
 			public System.Action<MiveNix.Graphics.Sprite, bool> onComplete;
 			
-			public System.Action<MiveNix.Graphics.Sprite, bool> hlz;
+			public System.Action<MiveNix.Graphics.Sprite, bool> onCompleteArgument;
 			
 			public float duration;
 			
-			public float hma;
+			public float durationArgument;
 			
 			public int index;
 			
@@ -574,14 +574,14 @@ namespace Taptitude.Screens {
 			
 			public MiveNix.Animation.Vector2FromToAnimation moveAnimation;
 			
-			public MazeRaiderScreen.aaw spriteState;
+			public MazeRaiderScreen.SpriteMoveState spriteState;
 			
-			public MazeRaiderScreen.aav completeState;
+			public MazeRaiderScreen.MoveSpritesSharedState completeState;
 			
 			[System.Diagnostics.DebuggerHidden]
 			System.Collections.Generic.IEnumerator<MiveNix.IOperation> System.Collections.Generic.IEnumerable<MiveNix.IOperation>.GetEnumerator()
 			{
-				MazeRaiderScreen.aax result;
+				MazeRaiderScreen.MoveSpritesIterator result;
 				// The instance reuses itself only for the first enumeration on the thread that
 				// created it (state -2). Every other enumeration gets a fresh copy, so concurrent
 				// or repeated enumerations never share a cursor.
@@ -592,16 +592,16 @@ namespace Taptitude.Screens {
 				}
 				else
 				{
-					result = new MazeRaiderScreen.aax(0);
-					result.hlv = this.hlv;
+					result = new MazeRaiderScreen.MoveSpritesIterator(0);
+					result.screen = this.screen;
 				}
-				// Arguments are copied from the hl* fields into the working fields on every
+				// Arguments are copied from the *Argument fields into the working fields on every
 				// enumeration, so each enumerator starts from the values originally passed in.
-				result.spritesToProcess = this.hlw;
-				result.getMoveTo = this.hlx;
-				result.onChangeDirection = this.hly;
-				result.onComplete = this.hlz;
-				result.duration = this.hma;
+				result.spritesToProcess = this.spritesArgument;
+				result.getMoveTo = this.getMoveToArgument;
+				result.onChangeDirection = this.onChangeDirectionArgument;
+				result.onComplete = this.onCompleteArgument;
+				result.duration = this.durationArgument;
 				return result;
 			}
 			
@@ -617,7 +617,7 @@ namespace Taptitude.Screens {
 				{
 				case 0:
 					this.state = -1;
-					this.completeState = new MazeRaiderScreen.aav();
+					this.completeState = new MazeRaiderScreen.MoveSpritesSharedState();
 					this.completeState.onComplete = this.onComplete;
 					this.index = 0;
 					break;
@@ -635,19 +635,19 @@ namespace Taptitude.Screens {
 				{
 					return false;
 				}
-				this.spriteState = new MazeRaiderScreen.aaw();
+				this.spriteState = new MazeRaiderScreen.SpriteMoveState();
 				this.spriteState.shared = this.completeState;
 				this.spriteState.sprite = this.spritesToProcess[this.index];
 				// The sprite's current cell is the default target, so a sprite with no requested
 				// move, or one blocked by a wall, still runs an animation back to the snapped
 				// centre of its own cell.
-				this.cell = this.hlv.GetIndex(this.spriteState.sprite.Position);
+				this.cell = this.screen.GetIndex(this.spriteState.sprite.Position);
 				this.targetX = this.cell.X;
 				this.targetY = this.cell.Y;
 				this.spriteState.moved = false;
 				// While no maze is loaded, or when no target function is supplied, no direction is
 				// chosen and onChangeDirection is never called.
-				if (this.hlv._isCurrentMazeLoaded && this.getMoveTo != null)
+				if (this.screen._isCurrentMazeLoaded && this.getMoveTo != null)
 				{
 					Microsoft.Xna.Framework.Vector2 vector = this.getMoveTo.Invoke(this.spriteState.sprite);
 					// A target equal to the current position means "stay put": no direction is
@@ -665,7 +665,7 @@ namespace Taptitude.Screens {
 						// chooses west.
 						if (vector2.X < 0f && System.Math.Abs((double)vector2.X) > System.Math.Abs((double)vector2.Y))
 						{
-							if (!this.hlv._currentMazeData.Maze.HasWestWall(this.cell.X, this.cell.Y))
+							if (!this.screen._currentMazeData.Maze.HasWestWall(this.cell.X, this.cell.Y))
 							{
 								this.targetX--;
 								this.spriteState.moved = true;
@@ -678,7 +678,7 @@ namespace Taptitude.Screens {
 							{
 								// The maze stores only west and north walls, so the east edge of
 								// cell X is read as the west wall of cell X + 1.
-								if (!this.hlv._currentMazeData.Maze.HasWestWall(this.cell.X + 1, this.cell.Y))
+								if (!this.screen._currentMazeData.Maze.HasWestWall(this.cell.X + 1, this.cell.Y))
 								{
 									this.targetX++;
 									this.spriteState.moved = true;
@@ -689,7 +689,7 @@ namespace Taptitude.Screens {
 							{
 								if (vector2.Y < 0f && System.Math.Abs((double)vector2.Y) > System.Math.Abs((double)vector2.X))
 								{
-									if (!this.hlv._currentMazeData.Maze.HasNorthWall(this.cell.X, this.cell.Y))
+									if (!this.screen._currentMazeData.Maze.HasNorthWall(this.cell.X, this.cell.Y))
 									{
 										this.targetY--;
 										this.spriteState.moved = true;
@@ -704,7 +704,7 @@ namespace Taptitude.Screens {
 									{
 										// The south edge of cell Y is read as the north wall of
 										// cell Y + 1.
-										if (!this.hlv._currentMazeData.Maze.HasNorthWall(this.cell.X, this.cell.Y + 1))
+										if (!this.screen._currentMazeData.Maze.HasNorthWall(this.cell.X, this.cell.Y + 1))
 										{
 											this.targetY++;
 											this.spriteState.moved = true;
@@ -722,16 +722,16 @@ namespace Taptitude.Screens {
 						}
 					}
 				}
-				this.moveAnimation = new MiveNix.Animation.Vector2FromToAnimation(this.hlv.ClockManager);
+				this.moveAnimation = new MiveNix.Animation.Vector2FromToAnimation(this.screen.ClockManager);
 				this.moveAnimation.From = this.spriteState.sprite.Position;
 				// The target position comes from cell indices, so each step snaps the sprite to a
 				// cell position even if it started slightly off-centre.
-				this.moveAnimation.To = this.hlv.GetPosition(this.targetX, this.targetY, true);
+				this.moveAnimation.To = this.screen.GetPosition(this.targetX, this.targetY, true);
 				this.moveAnimation.Duration = (double)this.duration;
 				this.moveAnimation.Apply = new System.Action<Microsoft.Xna.Framework.Vector2>(this.spriteState.ApplyPosition);
 				this.runningAnimation = this.moveAnimation;
 				// onComplete fires from the animation's Complete event and receives the moved flag
-				// captured for this sprite. Each sprite gets its own aaw object, so one sprite's
+				// captured for this sprite. Each sprite gets its own SpriteMoveState object, so one sprite's
 				// flag cannot leak to another.
 				this.runningAnimation.Complete += new System.EventHandler(this.spriteState.OnMoveComplete);
 				this.current = MiveNix.BasicOps.RunClock(this.runningAnimation);
@@ -767,23 +767,23 @@ namespace Taptitude.Screens {
 			}
 			
 			[System.Diagnostics.DebuggerHidden]
-			public aax(int a)
+			public MoveSpritesIterator(int a)
 			{
 				this.state = a;
 				this.initialThreadId = System.Environment.CurrentManagedThreadId;
 			}
 		}
-		private sealed class aay
+		private sealed class SlideTextState
 		{
 			public MiveNix.Graphics.TextSprite textSprite;
 			
 			public MazeRaiderScreen.TextSlideData data;
 			
-			public aay()
+			public SlideTextState()
 			{
 			}
 			
-			public void hmj(Microsoft.Xna.Framework.Vector2 v)
+			public void ApplySlideInPosition(Microsoft.Xna.Framework.Vector2 v)
 			{
 				// Once the slide condition turns false, the text is removed from its parent. The
 				// position is still written afterward, and the Parent check stops the removal from
@@ -795,7 +795,7 @@ namespace Taptitude.Screens {
 				this.textSprite.Position = v;
 			}
 			
-			public void hmk(Microsoft.Xna.Framework.Vector2 v)
+			public void ApplyDriftPosition(Microsoft.Xna.Framework.Vector2 v)
 			{
 				if (this.data.Condition != null && this.textSprite.Parent != null && !this.data.Condition.Invoke())
 				{
@@ -804,7 +804,7 @@ namespace Taptitude.Screens {
 				this.textSprite.Position = v;
 			}
 			
-			public void hml(Microsoft.Xna.Framework.Vector2 v)
+			public void ApplySlideOutPosition(Microsoft.Xna.Framework.Vector2 v)
 			{
 				if (this.data.Condition != null && this.textSprite.Parent != null && !this.data.Condition.Invoke())
 				{
@@ -813,59 +813,59 @@ namespace Taptitude.Screens {
 				this.textSprite.Position = v;
 			}
 		}
-		private sealed partial class aaz : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
+		private sealed partial class SlideTextIterator : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
 		{
-			private MiveNix.IOperation hmm;
+			private MiveNix.IOperation current;
 			
-			private int hmn;
+			private int state;
 			
-			private int hmo;
+			private int initialThreadId;
 			
-			public MazeRaiderScreen hmp;
+			public MazeRaiderScreen screen;
 			
 			public MazeRaiderScreen.TextSlideData data;
 			
-			public MazeRaiderScreen.TextSlideData hmq;
+			public MazeRaiderScreen.TextSlideData dataArgument;
 			
-			public float hmr;
+			public float entryOffset;
 			
-			public float hms;
+			public float driftOffset;
 			
-			public float hmt;
+			public float exitOffset;
 			
-			public MiveNix.Animation.Vector2FromToAnimation hmu;
+			public MiveNix.Animation.Vector2FromToAnimation slideInAnimation;
 			
-			public MiveNix.Animation.Vector2FromToAnimation hmv;
+			public MiveNix.Animation.Vector2FromToAnimation driftAnimation;
 			
-			public MiveNix.Animation.Vector2FromToAnimation hmw;
+			public MiveNix.Animation.Vector2FromToAnimation slideOutAnimation;
 			
-			public MiveNix.Graphics.TextSprite hmx;
+			public MiveNix.Graphics.TextSprite textSprite;
 			
-			public System.Action<Microsoft.Xna.Framework.Vector2> hmy;
+			public System.Action<Microsoft.Xna.Framework.Vector2> applySlideIn;
 			
-			public System.Action<Microsoft.Xna.Framework.Vector2> hmz;
+			public System.Action<Microsoft.Xna.Framework.Vector2> applyDrift;
 			
-			public System.Action<Microsoft.Xna.Framework.Vector2> hna;
+			public System.Action<Microsoft.Xna.Framework.Vector2> applySlideOut;
 			
-			public MazeRaiderScreen.aay hnb;
+			public MazeRaiderScreen.SlideTextState slideState;
 			
 			[System.Diagnostics.DebuggerHidden]
 			System.Collections.Generic.IEnumerator<MiveNix.IOperation> System.Collections.Generic.IEnumerable<MiveNix.IOperation>.GetEnumerator()
 			{
-				MazeRaiderScreen.aaz result;
+				MazeRaiderScreen.SlideTextIterator result;
 				// The instance reuses itself only for the first enumeration on its own thread; any
-				// other enumeration gets a new instance that takes its data from hmq.
-				if (System.Environment.CurrentManagedThreadId == this.hmo && this.hmn == -2)
+				// other enumeration gets a new instance that takes its data from dataArgument.
+				if (System.Environment.CurrentManagedThreadId == this.initialThreadId && this.state == -2)
 				{
-					this.hmn = 0;
+					this.state = 0;
 					result = this;
 				}
 				else
 				{
-					result = new MazeRaiderScreen.aaz(0);
-					result.hmp = this.hmp;
+					result = new MazeRaiderScreen.SlideTextIterator(0);
+					result.screen = this.screen;
 				}
-				result.data = this.hmq;
+				result.data = this.dataArgument;
 				return result;
 			}
 			

@@ -2,7 +2,7 @@ namespace Taptitude.Screens
 {
     public partial class MazeRaiderScreen : TaptitudeGameScreen
     {
-        private sealed partial class aaz : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
+        private sealed partial class SlideTextIterator : System.Collections.Generic.IEnumerable<MiveNix.IOperation>, System.Collections.IEnumerable, System.Collections.Generic.IEnumerator<MiveNix.IOperation>, System.Collections.IEnumerator, System.IDisposable
         {
             /// <summary>
             /// Resumes the three-phase caption sequence; state 0 sets up the sprite, states 1 to 3
@@ -13,53 +13,53 @@ namespace Taptitude.Screens
             {
                 int stage;
 
-                switch (hmn)
+                switch (state)
                 {
                     case 0:
-                        hmn = -1;
-                        hmy = null;
-                        hmz = null;
-                        hna = null;
+                        state = -1;
+                        applySlideIn = null;
+                        applyDrift = null;
+                        applySlideOut = null;
 
-                        hnb = new Taptitude.Screens.MazeRaiderScreen.aay();
-                        hnb.data = this.data;
+                        slideState = new Taptitude.Screens.MazeRaiderScreen.SlideTextState();
+                        slideState.data = this.data;
                         // Start 480 units off to the right of the target, or to the left when
                         // LeftAlign is set, so the text enters from the side it is anchored to.
-                        hmr = 480f * ((!hnb.data.LeftAlign) ? 1 : -1);
-                        Taptitude.Screens.MazeRaiderScreen.aay slide = hnb;
-                        this.hmx = new MiveNix.Graphics.TextSprite(this.hmp.TaptitudeGame.ZoomUIFont);
-                        this.hmx.Position = new Microsoft.Xna.Framework.Vector2(hnb.data.Position.X + this.hmr, hnb.data.Position.Y);
-                        this.hmx.HorizontalAlignment = ((!hnb.data.LeftAlign) ? MiveNix.Graphics.TextHorizontalAlignment.Right : MiveNix.Graphics.TextHorizontalAlignment.Left);
-                        this.hmx.Text = hnb.data.Text;
-                        this.hmx.Scale = new Microsoft.Xna.Framework.Vector2(hnb.data.Scale);
-                        this.hmx.DropShadow = new Microsoft.Xna.Framework.Vector2(hnb.data.Scale) * 3f;
-                        slide.textSprite = this.hmx;
-                        this.hmp.TextLayer.SpriteManager.Root.Children.Add(hnb.textSprite);
+                        entryOffset = 480f * ((!slideState.data.LeftAlign) ? 1 : -1);
+                        Taptitude.Screens.MazeRaiderScreen.SlideTextState slide = slideState;
+                        this.textSprite = new MiveNix.Graphics.TextSprite(this.screen.TaptitudeGame.ZoomUIFont);
+                        this.textSprite.Position = new Microsoft.Xna.Framework.Vector2(slideState.data.Position.X + this.entryOffset, slideState.data.Position.Y);
+                        this.textSprite.HorizontalAlignment = ((!slideState.data.LeftAlign) ? MiveNix.Graphics.TextHorizontalAlignment.Right : MiveNix.Graphics.TextHorizontalAlignment.Left);
+                        this.textSprite.Text = slideState.data.Text;
+                        this.textSprite.Scale = new Microsoft.Xna.Framework.Vector2(slideState.data.Scale);
+                        this.textSprite.DropShadow = new Microsoft.Xna.Framework.Vector2(slideState.data.Scale) * 3f;
+                        slide.textSprite = this.textSprite;
+                        this.screen.TextLayer.SpriteManager.Root.Children.Add(slideState.textSprite);
                         // Drift offset is a quarter of the scaled text width, but at least 50
                         // units. With a 400-wide text at scale 1 this gives -100, moving
                         // right-aligned text left and left-aligned text right.
-                        this.hms = System.Math.Min(-hnb.textSprite.MeasureSize.X * hnb.data.Scale / 4f, -50f) * ((!hnb.data.LeftAlign) ? 1f : -1f);
+                        this.driftOffset = System.Math.Min(-slideState.textSprite.MeasureSize.X * slideState.data.Scale / 4f, -50f) * ((!slideState.data.LeftAlign) ? 1f : -1f);
                         // Exit target lies 600 units past the anchor, beyond the 480 entry offset,
                         // so the text leaves the screen on the far side.
-                        this.hmt = -600f * ((!hnb.data.LeftAlign) ? 1 : -1);
+                        this.exitOffset = -600f * ((!slideState.data.LeftAlign) ? 1 : -1);
                         // Each phase runs only while Condition is null or returns true; a false
                         // result skips to the next check.
-                        if (hnb.data.Condition == null || hnb.data.Condition())
+                        if (slideState.data.Condition == null || slideState.data.Condition())
                         {
-                            this.hmu = new MiveNix.Animation.Vector2FromToAnimation(this.hmp.ClockManager);
-                            this.hmu.From = hnb.textSprite.Position;
-                            this.hmu.To = new Microsoft.Xna.Framework.Vector2(hnb.data.Position.X, hnb.data.Position.Y);
+                            this.slideInAnimation = new MiveNix.Animation.Vector2FromToAnimation(this.screen.ClockManager);
+                            this.slideInAnimation.From = slideState.textSprite.Position;
+                            this.slideInAnimation.To = new Microsoft.Xna.Framework.Vector2(slideState.data.Position.X, slideState.data.Position.Y);
                             // Duration is split 1:3:1 between slide-in, drift and slide-out, so
                             // the three phases together take the full Duration.
-                            this.hmu.Duration = (double)(hnb.data.Duration / 5f * 1f);
-                            this.hmu.ProgressTransform = MiveNix.Animation.ProgressTransforms.Accelerate(2f);
-                            if (this.hmy == null)
+                            this.slideInAnimation.Duration = (double)(slideState.data.Duration / 5f * 1f);
+                            this.slideInAnimation.ProgressTransform = MiveNix.Animation.ProgressTransforms.Accelerate(2f);
+                            if (this.applySlideIn == null)
                             {
-                                this.hmy = new System.Action<Microsoft.Xna.Framework.Vector2>(hnb.hmj);
+                                this.applySlideIn = new System.Action<Microsoft.Xna.Framework.Vector2>(slideState.ApplySlideInPosition);
                             }
-                            this.hmu.Apply = this.hmy;
-                            this.hmm = MiveNix.BasicOps.RunClock(this.hmu);
-                            hmn = 1;
+                            this.slideInAnimation.Apply = this.applySlideIn;
+                            this.current = MiveNix.BasicOps.RunClock(this.slideInAnimation);
+                            state = 1;
                             return true;
                         }
                         // When the slide-in is skipped, fall through to the drift check as if
@@ -70,17 +70,17 @@ namespace Taptitude.Screens
                     case 1:
                         // State is set to -1 while running so a reentrant call cannot replay the
                         // same phase.
-                        hmn = -1;
+                        state = -1;
                         stage = 1;
                         break;
 
                     case 2:
-                        hmn = -1;
+                        state = -1;
                         stage = 2;
                         break;
 
                     case 3:
-                        hmn = -1;
+                        state = -1;
                         stage = 3;
                         break;
 
@@ -90,46 +90,46 @@ namespace Taptitude.Screens
 
                 // Stage limits which checks apply: resuming from state 2 skips the drift, from
                 // state 3 skips every phase and goes straight to removal.
-                if (stage <= 1 && (hnb.data.Condition == null || hnb.data.Condition()))
+                if (stage <= 1 && (slideState.data.Condition == null || slideState.data.Condition()))
                 {
-                    this.hmv = new MiveNix.Animation.Vector2FromToAnimation(this.hmp.ClockManager);
+                    this.driftAnimation = new MiveNix.Animation.Vector2FromToAnimation(this.screen.ClockManager);
                     // Each phase starts from the sprite's current position, so a skipped earlier
                     // phase leaves no jump.
-                    this.hmv.From = hnb.textSprite.Position;
-                    this.hmv.To = new Microsoft.Xna.Framework.Vector2(hnb.data.Position.X + this.hms, hnb.data.Position.Y);
-                    this.hmv.Duration = (double)(hnb.data.Duration / 5f * 3f);
-                    if (this.hmz == null)
+                    this.driftAnimation.From = slideState.textSprite.Position;
+                    this.driftAnimation.To = new Microsoft.Xna.Framework.Vector2(slideState.data.Position.X + this.driftOffset, slideState.data.Position.Y);
+                    this.driftAnimation.Duration = (double)(slideState.data.Duration / 5f * 3f);
+                    if (this.applyDrift == null)
                     {
-                        this.hmz = new System.Action<Microsoft.Xna.Framework.Vector2>(hnb.hmk);
+                        this.applyDrift = new System.Action<Microsoft.Xna.Framework.Vector2>(slideState.ApplyDriftPosition);
                     }
-                    this.hmv.Apply = this.hmz;
-                    this.hmm = MiveNix.BasicOps.RunClock(this.hmv);
-                    hmn = 2;
+                    this.driftAnimation.Apply = this.applyDrift;
+                    this.current = MiveNix.BasicOps.RunClock(this.driftAnimation);
+                    state = 2;
                     return true;
                 }
 
-                if (stage <= 2 && (hnb.data.Condition == null || hnb.data.Condition()))
+                if (stage <= 2 && (slideState.data.Condition == null || slideState.data.Condition()))
                 {
-                    this.hmw = new MiveNix.Animation.Vector2FromToAnimation(this.hmp.ClockManager);
-                    this.hmw.From = hnb.textSprite.Position;
-                    this.hmw.To = new Microsoft.Xna.Framework.Vector2(hnb.data.Position.X + this.hmt, hnb.data.Position.Y);
-                    this.hmw.Duration = (double)(hnb.data.Duration / 5f * 1f);
-                    this.hmw.ProgressTransform = MiveNix.Animation.ProgressTransforms.Decelerate(2f);
-                    if (this.hna == null)
+                    this.slideOutAnimation = new MiveNix.Animation.Vector2FromToAnimation(this.screen.ClockManager);
+                    this.slideOutAnimation.From = slideState.textSprite.Position;
+                    this.slideOutAnimation.To = new Microsoft.Xna.Framework.Vector2(slideState.data.Position.X + this.exitOffset, slideState.data.Position.Y);
+                    this.slideOutAnimation.Duration = (double)(slideState.data.Duration / 5f * 1f);
+                    this.slideOutAnimation.ProgressTransform = MiveNix.Animation.ProgressTransforms.Decelerate(2f);
+                    if (this.applySlideOut == null)
                     {
-                        this.hna = new System.Action<Microsoft.Xna.Framework.Vector2>(hnb.hml);
+                        this.applySlideOut = new System.Action<Microsoft.Xna.Framework.Vector2>(slideState.ApplySlideOutPosition);
                     }
-                    this.hmw.Apply = this.hna;
-                    this.hmm = MiveNix.BasicOps.RunClock(this.hmw);
-                    hmn = 3;
+                    this.slideOutAnimation.Apply = this.applySlideOut;
+                    this.current = MiveNix.BasicOps.RunClock(this.slideOutAnimation);
+                    state = 3;
                     return true;
                 }
 
                 // Runs once every enabled phase is done or skipped; the sprite is detached only if
                 // it is still attached.
-                if (hnb.textSprite.Parent != null)
+                if (slideState.textSprite.Parent != null)
                 {
-                    hnb.textSprite.Parent.Children.Remove(hnb.textSprite);
+                    slideState.textSprite.Parent.Children.Remove(slideState.textSprite);
                 }
                 return false;
             }
@@ -139,7 +139,7 @@ namespace Taptitude.Screens
                 [System.Diagnostics.DebuggerHiddenAttribute]
                 get
                 {
-                    return hmm;
+                    return current;
                 }
             }
             [System.Diagnostics.DebuggerHiddenAttribute]
@@ -156,15 +156,15 @@ namespace Taptitude.Screens
                 [System.Diagnostics.DebuggerHiddenAttribute]
                 get
                 {
-                    return hmm;
+                    return current;
                 }
             }
             [System.Diagnostics.DebuggerHiddenAttribute]
-            public aaz(int state)
+            public SlideTextIterator(int state)
             {
-                hmn = state;
+                this.state = state;
                 // Records the creating thread.
-                hmo = System.Environment.CurrentManagedThreadId;
+                initialThreadId = System.Environment.CurrentManagedThreadId;
             }
         };
 

@@ -7,47 +7,47 @@ using MiveNix.Graphics;
 namespace Taptitude.Screens
 {
     /// <summary>
-    /// Hands out the iterators of MazeRaiderScreen.7.cs and .8.cs (aaq, aar, aas, aau, aax, aaz)
+    /// Hands out the iterators of MazeRaiderScreen.7.cs and .8.cs (LoadingScreenIterator, MoveBulletsIterator, MoveSkeletonsIterator, MovePlayerIterator, MoveSpritesIterator, SlideTextIterator)
     /// under the names the screen's sequences call, and holds the two cached static delegates they
     /// fill in.
     /// </summary>
     public partial class MazeRaiderScreen
     {
-        private static Action<Sprite, int, bool, Point> cef;
-        private static Action<Sprite, bool> ceg;
+        private static Action<Sprite, int, bool, Point> cachedNotifyBulletMove;
+        private static Action<Sprite, bool> cachedNotifySkeletonMoved;
 
         /// <summary>Flashes the loading text until the current maze is loaded.</summary>
         private IEnumerable<IOperation> LoadingScreen()
         {
-            return new aaq(-2) { hkm = this };
+            return new LoadingScreenIterator(-2) { screen = this };
         }
 
         private IEnumerable<IOperation> MoveBulletsSequence()
         {
-            return new aar(-2) { hku = this };
+            return new MoveBulletsIterator(-2) { screen = this };
         }
 
         private IEnumerable<IOperation> MoveSkeletonsSequence()
         {
-            return new aas(-2) { hlb = this };
+            return new MoveSkeletonsIterator(-2) { screen = this };
         }
 
         private IEnumerable<IOperation> MovePlayerSequence()
         {
-            return new aau(-2) { hlj = this };
+            return new MovePlayerIterator(-2) { screen = this };
         }
 
         /// <summary>Moves each sprite one cell toward getMoveTo's answer, walls permitting.</summary>
         private IEnumerable<IOperation> MoveSprites(Sprite[] sprites, Func<Sprite, Vector2> getMoveTo,
             Action<Sprite, int, bool, Point> onChangeDirection, Action<Sprite, bool> onComplete, float duration)
         {
-            return new aax(-2) { hlv = this, hlw = sprites, hlx = getMoveTo, hly = onChangeDirection, hlz = onComplete, hma = duration };
+            return new MoveSpritesIterator(-2) { screen = this, spritesArgument = sprites, getMoveToArgument = getMoveTo, onChangeDirectionArgument = onChangeDirection, onCompleteArgument = onComplete, durationArgument = duration };
         }
 
         /// <summary>Slides one queued caption in, lets it drift, and slides it out.</summary>
         private IEnumerable<IOperation> SlideText(TextSlideData data)
         {
-            return new aaz(-2) { hmp = this, hmq = data };
+            return new SlideTextIterator(-2) { screen = this, dataArgument = data };
         }
     }
 

@@ -5,37 +5,37 @@ namespace Taptitude.Screens {
 		/// The rest of the flash iterator in MazeRaiderScreen.7.cs: its state fields and the
 		/// enumerator hand-out, in the same form as the iterators beside it.
 		/// </summary>
-		private sealed partial class aaq
+		private sealed partial class LoadingScreenIterator
 		{
-			private MiveNix.IOperation hkj;
+			private MiveNix.IOperation current;
 
-			private int hkk;
+			private int state;
 
-			private int hkl;
+			private int initialThreadId;
 
-			public MazeRaiderScreen hkm;
+			public MazeRaiderScreen screen;
 
-			private MiveNix.Animation.ColorFromToAnimation hkn;
+			private MiveNix.Animation.ColorFromToAnimation fadeInAnimation;
 
-			private MiveNix.Animation.ColorFromToAnimation hko;
+			private MiveNix.Animation.ColorFromToAnimation fadeOutAnimation;
 
-			private System.Action<Microsoft.Xna.Framework.Color> hkp;
+			private System.Action<Microsoft.Xna.Framework.Color> applyFadeIn;
 
-			private System.Action<Microsoft.Xna.Framework.Color> hkq;
+			private System.Action<Microsoft.Xna.Framework.Color> applyFadeOut;
 
 			[System.Diagnostics.DebuggerHidden]
 			System.Collections.Generic.IEnumerator<MiveNix.IOperation> System.Collections.Generic.IEnumerable<MiveNix.IOperation>.GetEnumerator()
 			{
-				MazeRaiderScreen.aaq result;
-				if (System.Environment.CurrentManagedThreadId == this.hkl && this.hkk == -2)
+				MazeRaiderScreen.LoadingScreenIterator result;
+				if (System.Environment.CurrentManagedThreadId == this.initialThreadId && this.state == -2)
 				{
-					this.hkk = 0;
+					this.state = 0;
 					result = this;
 				}
 				else
 				{
-					result = new MazeRaiderScreen.aaq(0);
-					result.hkm = this.hkm;
+					result = new MazeRaiderScreen.LoadingScreenIterator(0);
+					result.screen = this.screen;
 				}
 				return result;
 			}
