@@ -35,7 +35,7 @@ namespace Taptitude.Sprites
 		{
 			bool didBounce = true;
 
-			// A breakable platform lets the ball through unless karate training is on, and breaks
+			// A breakable platform bounces the ball unless karate training is on, and breaks
 			// unless ninja boots are on.
 			if (IsBreakable) {
 				if (!ball.KarateTrainingEnabled) {
