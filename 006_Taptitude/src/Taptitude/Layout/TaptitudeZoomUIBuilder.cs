@@ -56,7 +56,7 @@ namespace Taptitude.Layout
 
         private float _lastLevelSelectOffsetY = -1.0f;
 
-#if REPEAT_OF_TaptitudeZoomUIBuilder_10 // .10.cs holds CoinIcon and CreditIcon with loading on first use
+#if REPEAT_OF_TaptitudeZoomUIBuilder_CraftingPages // TaptitudeZoomUIBuilder.CraftingPages.cs holds CoinIcon and CreditIcon with loading on first use
         public MiveNix.Graphics.Frame CoinIcon
         {
             get { return _coin; }

@@ -357,7 +357,7 @@ namespace Taptitude.Layout
 			return purchaseCredits;
 		}
 
-#if REPEAT_OF_TaptitudeZoomUIBuilder_8 // no caller: .8.cs builds the requirement rows and the unlock button inline; BuildIconUnlockButton, Requirement.IsRequirementMet/DisplayName and a five-argument SuperSubpageButton exist nowhere
+#if REPEAT_OF_TaptitudeZoomUIBuilder_CloudBackupAndIconPages // no caller: TaptitudeZoomUIBuilder.CloudBackupAndIconPages.cs builds the requirement rows and the unlock button inline; BuildIconUnlockButton, Requirement.IsRequirementMet/DisplayName and a five-argument SuperSubpageButton exist nowhere
 		public SuperSubpageButton BuildRequirementPage(ScreenLayer layer, IconDescriptor icon, Requirement r, Action onUnlocked)
 		{
 			ZoomUIButton unlockButton = BuildIconUnlockButton(layer, icon);

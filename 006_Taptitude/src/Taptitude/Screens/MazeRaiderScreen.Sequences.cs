@@ -7,7 +7,7 @@ using MiveNix.Graphics;
 namespace Taptitude.Screens
 {
     /// <summary>
-    /// Hands out the iterators of MazeRaiderScreen.7.cs and .8.cs (LoadingScreenIterator, MoveBulletsIterator, MoveSkeletonsIterator, MovePlayerIterator, MoveSpritesIterator, SlideTextIterator)
+    /// Hands out the iterators of MazeRaiderScreen.Iterators.cs and .8.cs (LoadingScreenIterator, MoveBulletsIterator, MoveSkeletonsIterator, MovePlayerIterator, MoveSpritesIterator, SlideTextIterator)
     /// under the names the screen's sequences call, and holds the two cached static delegates they
     /// fill in.
     /// </summary>

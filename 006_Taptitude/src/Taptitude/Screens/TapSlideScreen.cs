@@ -105,7 +105,7 @@ namespace Taptitude.Screens
 #endif
 
 
-#if REPEAT_OF_TapSlideScreen_3 // .3 holds RoundIntroSequence, RoundCompleteSequence, TheEndSequence and SlideText in the forms its callers use; these use TinyTownText/Delay, which exist nowhere
+#if REPEAT_OF_TapSlideScreen_RoundSequences // TapSlideScreen.RoundSequences.cs holds RoundIntroSequence, RoundCompleteSequence, TheEndSequence and SlideText in the forms its callers use; these use TinyTownText/Delay, which exist nowhere
         private IEnumerable<IOperation> RoundIntroSequence(int round, string description)
         {
             yield return TinyTownText("ROUND " + round).NumClicks(1).ShowRevealAll().Atop(this);
@@ -283,7 +283,7 @@ namespace Taptitude.Screens
                 posiitons[b] = temp;
             }
         }
-#if REPEAT_OF_TapSlideScreen_8 // .8 holds DualTapSlide
+#if REPEAT_OF_TapSlideScreen_TapPatternsAndSpawns // TapSlideScreen.TapPatternsAndSpawns.cs holds DualTapSlide
         private IEnumerable<IOperation> DualTapSlide(int startIndex, Vector2 start1, Vector2 end1, Vector2 start2, Vector2 end2)
         {
             // The lock operation holds until DualTap's onFinished sets done.
@@ -803,7 +803,7 @@ namespace Taptitude.Screens
                 yield return SubSequence(CreateRandomLoot());
             }
         }
-#if REPEAT_OF_TapSlideScreen_7 // .7 holds CharacterGrid (taps the pattern, races clocks); this one uses TinyTownText, which exists nowhere
+#if REPEAT_OF_TapSlideScreen_DemosAndSpawnLoops // TapSlideScreen.DemosAndSpawnLoops.cs holds CharacterGrid (taps the pattern, races clocks); this one uses TinyTownText, which exists nowhere
         private IEnumerable<IOperation> CharacterGrid(List<string[]> chars)
         {
             for (int c = 0; c < chars.Count; c++)
@@ -1022,7 +1022,7 @@ namespace Taptitude.Screens
         }
 
 
-#if REPEAT_OF_TapSlideScreen_8 // a slide is built by SlideSequence (.8) with one start and end; this copy uses TapArea, SlideTo, OnClick, BeforeDraw and circle beacons, which exist nowhere
+#if REPEAT_OF_TapSlideScreen_TapPatternsAndSpawns // a slide is built by SlideSequence (TapSlideScreen.TapPatternsAndSpawns.cs) with one start and end; this copy uses TapArea, SlideTo, OnClick, BeforeDraw and circle beacons, which exist nowhere
         private IEnumerable<IOperation> Slide(int index, Vector2 start, Vector2 end)
         {
             {
@@ -1055,7 +1055,7 @@ namespace Taptitude.Screens
         }
 #endif
 
-#if REPEAT_OF_TapSlideScreen_10 // .10 holds DualSlide (two touch-driven Sliders); this copy uses a Slider API (Start, Sprite, StoppedMoving, RemoveSprite), TapArea and SlideTo, which exist nowhere
+#if REPEAT_OF_TapSlideScreen_DualTapsAndDrags // TapSlideScreen.DualTapsAndDrags.cs holds DualSlide (two touch-driven Sliders); this copy uses a Slider API (Start, Sprite, StoppedMoving, RemoveSprite), TapArea and SlideTo, which exist nowhere
         private IEnumerable<IOperation> DualSlide(int index, Vector2 start1, Vector2 end1, Vector2 start2,
                                                   Vector2 end2)
         {
@@ -1100,7 +1100,7 @@ namespace Taptitude.Screens
         }
 #endif
 
-#if REPEAT_OF_TapSlideScreen_11 // .11 holds TapSequence (numbered circles tapped in order); this copy hands out to DoTap, which exists nowhere
+#if REPEAT_OF_TapSlideScreen_MainGameAndTapSequence // TapSlideScreen.MainGameAndTapSequence.cs holds TapSequence (numbered circles tapped in order); this copy hands out to DoTap, which exists nowhere
         private IEnumerable<IOperation> TapSequence(int startIndex, List<Vector2> positions, float radius = 40, bool randomlyMove = false)
         {
             for (int i = 0; i < positions.Count; i++)
@@ -1144,7 +1144,7 @@ namespace Taptitude.Screens
             }
         }
 
-#if REPEAT_OF_TapSlideScreen_9 // .9 holds Tap (a numbered circle scored when touched); this copy uses TapArea, ScaleTimed and circle beacons, which exist nowhere
+#if REPEAT_OF_TapSlideScreen_Spawners // TapSlideScreen.Spawners.cs holds Tap (a numbered circle scored when touched); this copy uses TapArea, ScaleTimed and circle beacons, which exist nowhere
         private IEnumerable<IOperation> Tap(int index, Vector2 position, float radius = 40)
         {
             var target = new TaptitudeCircleSprite

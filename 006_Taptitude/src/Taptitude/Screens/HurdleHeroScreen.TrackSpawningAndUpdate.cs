@@ -894,7 +894,7 @@ namespace Taptitude.Screens
 
         #region Helpers
 
-#if REPEAT_OF_HurdleHeroScreen_28
+#if REPEAT_OF_HurdleHeroScreen_TrackPartsAndGapGroups
         // assumes equal number of hurdles in each spawner
         IEnumerable<HurdleSprite> SpawnGapGroup(
             IEnumerable<HurdleSprite> bottom, IEnumerable<HurdleSprite> top, float gap)

@@ -70,7 +70,7 @@ namespace Taptitude.Screens
 		}
 #endif
 
-#if REPEAT_OF_TapSlideScreen_10 // .10 holds DualSlide (start1, end1, start2, end2), which most callers match; this copy uses TapShot/TapShotDesc/m_tapShots/Dt, which exist nowhere
+#if REPEAT_OF_TapSlideScreen_DualTapsAndDrags // TapSlideScreen.DualTapsAndDrags.cs holds DualSlide (start1, end1, start2, end2), which most callers match; this copy uses TapShot/TapShotDesc/m_tapShots/Dt, which exist nowhere
 		public IEnumerable<IOperation> DualSlide(int id, Vector2 source1, Vector2 source2,
 			Vector2 destination, Vector2 destination2)
 		{

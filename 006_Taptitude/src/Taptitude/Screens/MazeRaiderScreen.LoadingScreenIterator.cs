@@ -2,7 +2,7 @@ namespace Taptitude.Screens {
 	public partial class MazeRaiderScreen
 	{
 		/// <summary>
-		/// The rest of the flash iterator in MazeRaiderScreen.7.cs: its state fields and the
+		/// The rest of the flash iterator in MazeRaiderScreen.Iterators.cs: its state fields and the
 		/// enumerator hand-out, in the same form as the iterators beside it.
 		/// </summary>
 		private sealed partial class LoadingScreenIterator

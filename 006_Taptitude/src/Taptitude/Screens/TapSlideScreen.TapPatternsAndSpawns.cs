@@ -186,7 +186,7 @@ namespace Taptitude.Screens
 			}
 		}
 		
-#if REPEAT_OF_TapSlideScreen_9 // .9 holds SpawnBang (a bang sprite handled by HandleTappedBang); this copy spawns an upgrade loot and hands it to HandleTappedLoot, which exists nowhere
+#if REPEAT_OF_TapSlideScreen_Spawners // TapSlideScreen.Spawners.cs holds SpawnBang (a bang sprite handled by HandleTappedBang); this copy spawns an upgrade loot and hands it to HandleTappedLoot, which exists nowhere
 		public IEnumerable<IOperation> SpawnBang(Vector2 position, float duration)
 		{
 			int radius = 40;
