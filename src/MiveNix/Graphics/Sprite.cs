@@ -348,15 +348,9 @@ namespace MiveNix.Graphics
 			if (!draw)
 			{
 				var currentClipRect = context.PeekClip();
-				var bounds = BoundingRectangle(context.RenderScale);
+				var boundsTransformed = BoundingRectangle(context.RenderScale);
 				var screenMatrix = globalTransform * context.ViewportMatrix;
-				var c1 = Vector2.Transform(bounds.Min, screenMatrix);
-				var c2 = Vector2.Transform(bounds.Max, screenMatrix);
-				var c3 = Vector2.Transform(new Vector2(bounds.Min.X, bounds.Max.Y), screenMatrix);
-				var c4 = Vector2.Transform(new Vector2(bounds.Max.X, bounds.Min.Y), screenMatrix);
-				var boundsTransformed = new BoundingRect(
-					Vector2.Min(Vector2.Min(c1, c2), Vector2.Min(c3, c4)),
-					Vector2.Max(Vector2.Max(c1, c2), Vector2.Max(c3, c4)));
+				boundsTransformed.Transform(ref screenMatrix);
 				var bounds2 = new Rectangle(
 					(int)boundsTransformed.Min.X - 1,
 					(int)boundsTransformed.Min.Y - 1,

@@ -269,25 +269,21 @@ namespace Taptitude.Screens
 			base.OnTouchEnd(id, position);
 
 			// _touchAllowed is not checked here, so lifting the finger always clears the lock set
-			// by a broken path.
-			if (IsComplete || IsPaused)
+			// by a broken path. While complete or paused the unfinished path is cleared unscored.
+			if (_touchId == id)
 			{
-				if (_touchId == id)
+				if (IsComplete || IsPaused)
 				{
 					foreach (TaptitudeRectangleSprite sprite in _touchedSquares.ToArray())
 					{
 						ClearSquare(sprite);
 					}
-					_touchId = -1;
-					_touchAllowed = true;
 				}
-				return;
-			}
-
-			if (_touchId == id)
-			{
-				HitTestSquares(position);
-				FinishTouch();
+				else
+				{
+					HitTestSquares(position);
+					FinishTouch();
+				}
 
 				_touchId = -1;
 				_touchAllowed = true;

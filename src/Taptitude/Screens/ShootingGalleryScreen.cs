@@ -693,14 +693,9 @@ namespace Taptitude.Screens
         protected override void OnTouchEnd(int id, Vector2 position)
         {
             base.OnTouchEnd(id, position);
-            if (!IsPaused && !IsComplete && id == _touchID)
+            // A finger lifted while paused or complete also releases the tracked touch.
+            if (id == _touchID)
             {
-                _touchID = -1;
-                _burstRemaining = 3;
-            }
-            else if (id == _touchID)
-            {
-                // A finger lifted while paused still releases the tracked touch.
                 _touchID = -1;
                 _burstRemaining = 3;
             }

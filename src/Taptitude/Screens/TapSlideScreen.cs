@@ -846,13 +846,13 @@ namespace Taptitude.Screens
                 for (int c = 0; c < clockCount && candidates.Count - lootIndexes.Count >= 2; c++)
                 {
                     int x, y;
-                    // Loot indexes are drawn in pairs: two distinct values that are not already
-                    // loot and not clocks.
+                    // Loot indexes are drawn in pairs from the block's non-clock indexes: two
+                    // distinct values that are not already loot.
                     do
                     {
                         x = candidates[MathUtil.RandomInt(candidates.Count)];
                         y = candidates[MathUtil.RandomInt(candidates.Count)];
-                    } while (x == y || lootIndexes.Contains(x) || lootIndexes.Contains(y) || clockIndexes.Contains(x) || clockIndexes.Contains(y));
+                    } while (x == y || lootIndexes.Contains(x) || lootIndexes.Contains(y));
                     lootIndexes.Add(x);
                     lootIndexes.Add(y);
                 }

@@ -350,15 +350,11 @@ namespace Taptitude.Upgrades
                 {
 
                     // UpgradeState is copied out of the dictionary, so the new quantity is
-                    // written back for lvlID here and for the shared levels below.
+                    // written back below, to lvlID and to the shared levels.
                     upgradeState.Quantity = upgradeState.Quantity - count;
-                    if (upgradeState.Quantity > 0)
-                        _gameStatus[lvlID] = upgradeState;
-                    else
-                        _gameStatus.Remove(lvlID);
                     // Assumes VisibleLevels is non-null for consumables; a level reaching zero is
                     // removed entirely, so it reads as never purchased afterwards.
-                    foreach (var sharedLvl in VisibleLevels)
+                    foreach (var sharedLvl in VisibleLevels.Concat(new[] { lvlID }))
                     {
                         if (_gameStatus.ContainsKey(sharedLvl))
                         {
