@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using Microsoft.Xna.Framework.Input;
 using MiveNix.Util;
 using Taptitude;
 using Taptitude.Sprites;
@@ -34,11 +31,9 @@ namespace Tests.Game
             _game.TapButton("Resume Playing");
             Assert.False(screen.IsPaused);
             // The phone's Back (Escape on the keyboard pad) pauses the level; Back on the pause page resumes it.
-            var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            Action back = () => { keys.Add(Keys.Escape); _game.Step(); keys.Remove(Keys.Escape); _game.Step(); };
-            back();
+            _game.Back();
             Assert.True(screen.IsPaused && screen.ZoomUI.Parent != null);
-            back();
+            _game.Back();
             Assert.False(screen.IsPaused || screen.ZoomUI.Parent != null);
 
             var circles = StartedGame.Field<IList>(screen, "_circles");

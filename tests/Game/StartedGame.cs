@@ -90,6 +90,17 @@ namespace Tests.Game
                 Invoke("Draw", time);
         }
 
+        /// <summary>The phone's Back button: Escape on the engine's keyboard pad for one frame.</summary>
+        public void Back()
+        {
+            var keys = (System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys>)typeof(Microsoft.Xna.Framework.Input.Keyboard)
+                .GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            keys.Add(Microsoft.Xna.Framework.Input.Keys.Escape);
+            Step();
+            keys.Remove(Microsoft.Xna.Framework.Input.Keys.Escape);
+            Step();
+        }
+
         /// <summary>Runs until the condition holds, at most the given seconds of game time.</summary>
         public bool RunUntil(Func<bool> condition, double seconds)
         {

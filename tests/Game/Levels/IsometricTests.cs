@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Isometric.Blocks;
 using Isometric.Objects;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Android.Views;
 using MiveNix.Graphics;
@@ -92,16 +90,14 @@ namespace Tests.Game.Levels
             var world = Field<BlockWorld>(screen, "world");
             var human = world.Player;
             var at = _game.Window(Field<Sprite>(screen, "terrain").Position + Field<Sprite>(screen, "humanSprite").Position);
-            var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            Action back = () => { keys.Add(Keys.Escape); _game.Step(); keys.Remove(Keys.Escape); _game.Step(); };
             // Pressed on the raider himself, where a touch hops nowhere.
             TouchScreen.Touch(0, TouchLocationState.Pressed, at);
             _game.Step();
-            back();
+            _game.Back();
             Assert.True(screen.IsPaused);
             TouchScreen.Touch(0, TouchLocationState.Released, at);
             _game.Step();
-            back();
+            _game.Back();
             Assert.False(screen.IsPaused);
             _game.Run(0.5);
             var from = new Point(human.GridX, human.GridY);

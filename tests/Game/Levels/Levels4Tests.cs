@@ -131,16 +131,14 @@ namespace Tests.Game.Levels
         public void UltraTapperScoresAfterAFingerLiftedWhilePaused()
         {
             var screen = _game.OpenLevel("ultratapper");
-            var keys = (System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys>)typeof(Microsoft.Xna.Framework.Input.Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            Action back = () => { keys.Add(Microsoft.Xna.Framework.Input.Keys.Escape); _game.Step(); keys.Remove(Microsoft.Xna.Framework.Input.Keys.Escape); _game.Step(); };
             // A finger down on the level, Back pauses it, the finger lifts on the pause page, Back resumes.
             TouchScreen.Touch(0, TouchLocationState.Pressed, new Vector2(240, 400));
             _game.Step();
-            back();
+            _game.Back();
             Assert.True(screen.IsPaused);
             TouchScreen.Touch(0, TouchLocationState.Released, new Vector2(240, 400));
             _game.Step();
-            back();
+            _game.Back();
             Assert.False(screen.IsPaused);
             var taps = Field<int>(screen, "_tapCount");
             _game.Tap(new Vector2(240, 400));
