@@ -329,7 +329,7 @@ namespace SelsaVik.Objects
                         {
                             temp = this.Textures["BodyHuman"];
 
-                            colorChange.Add(new Color(237, 266, 167), new Color(184, 222, 146));
+                            colorChange.Add(new Color(237, 206, 167), new Color(184, 222, 146));
                             colorChange.Add(new Color(223, 178, 123), new Color(116, 150, 84));
                         }
 
