@@ -107,21 +107,13 @@ namespace Isometric.Actions
             }
             else
             {
-                // Outward leg takes Speed times MoveSpeed, matching the fall; the return leg takes
-                // 0.2 times MoveSpeed.
+                // The outward leg takes Speed times MoveSpeed, as the fall does, so the mover ends
+                // one tile out and one tile lower.
                 Vector2FromToAnimation spacialAnimation = new Vector2FromToAnimation(actionManager.ClockManager) { From = new Vector2(obj.X, obj.Y), To = lateral, Duration = Speed * obj.MoveSpeed, ProgressTransform = ProgressTransforms.Snake, Apply = (v) => { obj.UpdatePosition((int)v.X, (int)v.Y, obj.Z); } };
-                // The return leg to origin starts only after the outward leg ends, so the mover
-                // finishes at its starting X and Y but lower.
                 spacialAnimation.Complete += (s, e) =>
                 {
-                    Vector2FromToAnimation spacialAnimation2 = new Vector2FromToAnimation(actionManager.ClockManager) { From = lateral, To = origin, Duration = 0.2f * obj.MoveSpeed, ProgressTransform = ProgressTransforms.Snake, Apply = (v) => { obj.UpdatePosition((int)v.X, (int)v.Y, obj.Z); } };
-                    spacialAnimation2.Complete += (s2, e2) =>
-                    {
-                        moveComplete = true;
-                        checkComplete(actionManager);
-                    };
-                    spacialAnimation2.Start();
-                    Animations.Add(spacialAnimation2);
+                    moveComplete = true;
+                    checkComplete(actionManager);
                 };
                 spacialAnimation.Start();
                 Animations.Add(spacialAnimation);

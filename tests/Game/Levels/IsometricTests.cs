@@ -109,6 +109,22 @@ namespace Tests.Game.Levels
         }
 
         /// <summary>
+        /// Pyramid Raider: a slime at the foot of the pyramid jumps off one tile out the way it
+        /// faces, and is gone there when its fall ends.
+        /// </summary>
+        [Fact]
+        public void PyramidRaiderSlimeJumpsOffOneTileOut()
+        {
+            var screen = _game.OpenLevel("isometric");
+            Mobile slime = null;
+            Assert.True(_game.RunUntil(() => (slime = Field<BlockWorld>(screen, "world").Mobs.FirstOrDefault(m => m.ActionManager.currentAction is Isometric.Actions.JumpOffAction)) != null, 60), "no slime jumped off");
+            var from = new Point(slime.GridX, slime.GridY);
+            var way = slime.Direction == Mobile.FacingDirection.East ? new Point(1, 0) : new Point(0, 1);
+            Assert.True(_game.RunUntil(() => !slime.Alive, 2), "the jump never ended");
+            Assert.Equal(from + way, new Point(slime.GridX, slime.GridY));
+        }
+
+        /// <summary>
         /// Craftitude: an empty work-bench slot, quark added twice from the wheels, Try Craft and
         /// Craft make an electron; once it is built (one craft point a second) the claim ends the
         /// game. The bench page is laid out again when touched, so the claim may take a second tap.
