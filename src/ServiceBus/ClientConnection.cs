@@ -68,19 +68,22 @@ namespace ServiceBus
 
         public void AddRequest(RequestPayload request, bool replaceExisting = false)
         {
-            if (replaceExisting)
+            lock (_queuedRequests)
             {
-                for (int i = 0; i < _queuedRequests.Count; i++)
+                if (replaceExisting)
                 {
-                    if (_queuedRequests[i].Name == request.Name)
+                    for (int i = 0; i < _queuedRequests.Count; i++)
                     {
-                        _queuedRequests[i] = request;
-                        return;
+                        if (_queuedRequests[i].Name == request.Name)
+                        {
+                            _queuedRequests[i] = request;
+                            return;
+                        }
                     }
                 }
-            }
 
-            _queuedRequests.Add(request);
+                _queuedRequests.Add(request);
+            }
         }
 
         public T Get<T>() where T : RequestProvider
@@ -119,20 +122,23 @@ namespace ServiceBus
 
         private void FlushCore()
         {
-            if (!_isRequestPending)
+            lock (_queuedRequests)
             {
-                _isRequestPending = true;
+                if (!_isRequestPending)
+                {
+                    _isRequestPending = true;
 
-                _pendingRequests = _queuedRequests.ToArray();
-                _queuedRequests.Clear();
+                    _pendingRequests = _queuedRequests.ToArray();
+                    _queuedRequests.Clear();
 
-                var request = HttpWebRequest.Create(_service.ToString()) as HttpWebRequest;
+                    var request = HttpWebRequest.Create(_service.ToString()) as HttpWebRequest;
 
-                PostRequest(request, GetRequestStream(), ProcessResponseStream); 
-            }
-            else
-            {
-                _needsFlush = true;
+                    PostRequest(request, GetRequestStream(), ProcessResponseStream); 
+                }
+                else
+                {
+                    _needsFlush = true;
+                }
             }
         }
 
@@ -297,12 +303,15 @@ namespace ServiceBus
                 }
             }
 
-            _isRequestPending = false;
-
-            if (_needsFlush)
+            lock (_queuedRequests)
             {
-                _needsFlush = false;
-                FlushCore();
+                _isRequestPending = false;
+
+                if (_needsFlush)
+                {
+                    _needsFlush = false;
+                    FlushCore();
+                }
             }
         }
 
