@@ -96,10 +96,10 @@ namespace MiveNix.Input {
                 rightVector += new Vector2(-1f, 0f);
             }
             if (keyboard.IsKeyDown(Keys.I)) {
-                rightVector += new Vector2(1f, 0f);
+                rightVector += new Vector2(0f, 1f);
             }
             if (keyboard.IsKeyDown(Keys.L)) {
-                rightVector += new Vector2(0f, 1f);
+                rightVector += new Vector2(1f, 0f);
             }
             if (keyboard.IsKeyDown(Keys.K)) {
                 rightVector += new Vector2(0f, -1f);
