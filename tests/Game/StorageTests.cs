@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Linq;
 using MiveNix.Storage;
 using MiveNix.Util;
@@ -33,6 +34,45 @@ namespace Tests.Game
             Assert.True(_game.RunUntilReal(() => read != null, 5));
 
             Assert.Equal("42", read.Document.Root.Attribute("Coins").Value);
+        }
+
+        [Fact]
+        public void AFileWriteWhereAFolderStandsReportsItsError()
+        {
+            var storage = ServiceCache<IStorageManager>.Get(_game.Game);
+            StorageResult made = null, written = null;
+            var data = new MemoryStream();
+            data.WriteByte(42);
+
+            storage.CreateDirectory("Taken", r => made = r);
+            Assert.True(_game.RunUntilReal(() => made != null, 5));
+            storage.WriteFile("Taken", data, true, r => written = r);
+            Assert.True(_game.RunUntilReal(() => written != null, 5));
+
+            Assert.NotNull(written.Error);
+        }
+
+        [Fact]
+        public void QueryFilesAndCreateDirectoryRecordsReadBackAsTheirResults()
+        {
+            var storage = ServiceCache<IStorageManager>.Get(_game.Game);
+            StorageResult made = null, query = null;
+
+            storage.CreateDirectory("Records", r => made = r);
+            storage.QueryDirectory("Records", ".xml", r => query = r);
+            Assert.True(_game.RunUntilReal(() => made != null && query != null, 5));
+
+            var files = Assert.IsType<StorageQueryDirectoryResult>(ReadBack(StorageResult.StorageResultType.QueryFiles, query));
+            Assert.Equal(".xml", files.ExtensionFilter);
+            Assert.Equal("Records", Assert.IsType<StorageCreateDirectoryResult>(ReadBack(StorageResult.StorageResultType.CreateDirectory, made)).Path);
+        }
+
+        private static StorageResult ReadBack(StorageResult.StorageResultType type, StorageResult result)
+        {
+            var record = new MemoryStream();
+            result.Serialize(new BinaryWriter(record));
+            record.Seek(0, SeekOrigin.Begin);
+            return StorageResult.Deserialize(type, new BinaryReader(record));
         }
 
         [Fact]

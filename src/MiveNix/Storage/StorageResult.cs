@@ -42,8 +42,8 @@ namespace MiveNix.Storage
             deserializers.Add(data => StorageReadResult.Deserialize(data));
             deserializers.Add(data => StorageDeleteFileResult.Deserialize(data));
             deserializers.Add(data => StorageQueryDirectoryResult.Deserialize(data));
-            // Only seven deserializers cover eight enum members, so QueryFiles and CreateDirectory
-            // fall out of step with their indexes and CreateDirectory is out of range.
+            // QueryFiles: a directory query with an extension filter, written by the same result.
+            deserializers.Add(data => StorageQueryDirectoryResult.Deserialize(data));
             deserializers.Add(data => StorageCreateDirectoryResult.Deserialize(data));
 
             _deserializers = deserializers;

@@ -38,8 +38,9 @@ namespace MiveNix.Storage
                     dest.Write(this._streamSave.GetBuffer(), (int)position, (int)(length - position));
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception exception)
             {
+                this.Error = exception;
             }
         }
 
