@@ -1157,16 +1157,16 @@ namespace Taptitude.Screens
             // passed to AddScore, so the "+N" text starts inside that band even when the circle
             // sits elsewhere.
             position = Vector2.Clamp(position, new Vector2(16, 300), new Vector2(360, TapArea.Size.Y - 160));
-            // The circle scales up from 0 to 1 over 0.3 s before its label and parent are set and
-            // its score is added.
+            // The circle scales up from 0 to 1 over 0.3 s before its label, parent and click
+            // handler are set.
             yield return (target.ScaleTimed(1, 0.3f).FromValue(0f));
             target.IsHiglightBeaconEnabled = false;
             target.IsFlashingBeaconCurrent = true;
             target.Label = "TaptitudeCircle-" + index;
             target.Parent = TapArea;
-            // The start time passed is _elapsedTime itself, so timePassed in AddScore is zero here
-            // and the bonus is 200.
-            AddScore(position, _elapsedTime, 2f);
+            // The score is added when the circle is clicked. The start time passed is
+            // _elapsedTime itself, so timePassed in AddScore is zero and the bonus is 200.
+            target.OnClick(e => AddScore(position, _elapsedTime, 2f));
         }
 #endif
 
