@@ -82,11 +82,10 @@ namespace Taptitude.Advertising
         /// </summary>
         public override void OnAdStrategyReceived(Newtonsoft.Json.Linq.JObject result)
         {
-            _fAdStrategyReceived = true;
-
             var storeService = ServiceCache<StoreService>.Get(TaptitudeGame);
             if (storeService.IsLoaded  || _fPingTimeoutHit)
             {
+                _fAdStrategyReceived = true;
                 if (TaptitudeGame.HasTaptitudeGold())
                     DisableAds();
                 else
@@ -193,7 +192,7 @@ namespace Taptitude.Advertising
         private List<Rectangle> _availableSpaces = new List<Rectangle>();
         /// <summary>
         /// Spaces change with the client size, so the current space is dropped and, once a strategy
-        /// has arrived, a fresh placement is chosen.
+        /// has been applied, a fresh placement is chosen.
         /// </summary>
         public override void OnClientSizeChanged(SpacialManager spacialManager)
         {
