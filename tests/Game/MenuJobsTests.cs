@@ -297,6 +297,51 @@ namespace Tests.Game
             SetScreenHeight(800);
         }
 
+        [Fact]
+        public void AStrategyThatFailsWhileTheStoreReloadsLeavesTheBuiltInAdsAfterTheTimeout()
+        {
+            var game = _game.Game;
+            var store = ServiceCache<StoreService>.Get(game);
+            var provider = typeof(CommonAdManager).GetProperty("CurrentAdProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+            // An ad manager as the platform makes it, on a screen with room below the game; the
+            // store reloads its data (as after a restore) when the strategy request fails.
+            SetScreenHeight(900);
+            var ads = new AndroidAdManager(ServiceCache<PlatformServices>.Get(game), game);
+            ads.OnClientSizeChanged(game.SpacialManager);
+            typeof(StoreService).GetMethod("TryLoad", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(store, null);
+            Assert.False(store.IsLoaded);
+            ads.OnAdStrategyReceived(null);
+
+            // The five second timeout goes on with the built-in units.
+            _game.Run(6);
+            var shown = provider.GetValue(ads);
+            ads.DisableAds();
+            SetScreenHeight(800);
+            Assert.True(shown is TaptitudeAndroidHost.AdMob.AdMobAdProvider || shown is TaptitudeAndroidHost.Ralvato.RalvatoAdProvider, "SDK ad: " + shown);
+        }
+
+        [Fact]
+        public void AnUnmetIconRequirementOpensItsUnlockPage()
+        {
+            var store = ServiceCache<StoreService>.Get(_game.Game);
+            Assert.True(_game.RunUntilReal(() => store.IsLoaded && !store.IsStoreAvailable, 5), "store still offered");
+            long credits = store.Credits.Value;
+            store.SpendCredits("test", credits, null);
+
+            // A flag costs 10 credits: with none its requirement is red, and pressing it opens the
+            // page that gets credits (here without a store, the notice).
+            Press("Options");
+            Press("Leaderboard Options");
+            Press("Choose Icon");
+            Press("Canada Flag");
+            Assert.Equal("Unlock Icon", PageText);
+            Press("Credits x10");
+            Assert.Equal("Need credits.", PageText);
+            Back(UI.PageCount - 1);
+            store.AddCredits((int)credits);
+        }
+
         /// <summary>The phone's screen at another height, as the window reports it to the game.</summary>
         private void SetScreenHeight(int height)
         {

@@ -719,7 +719,9 @@ namespace Taptitude.Layout
                 var r = requirement;
                 var requirementIconName = r.Icon;
 
-                EventHandler unlockIsNotMetHandler = null;
+                // The requirement's unlock page is built on each press, as the icon's own is.
+                EventHandler unlockIsNotMetHandler = (s, e) =>
+                    ((SuperSubpageButton)s).SubPage = r.UnlockPage(layer, null);
 
                 // A requirement with no IsMet check counts as met and is shown in green.
                 var met = true;
