@@ -114,16 +114,13 @@ namespace Taptitude.Screens
 				// therefore flown twice as fast, and each leg takes roughly 1/speed seconds.
 				SetVelocity( spawn, delta * speed );
 				
-				// The lambda reads i and next while this wait is pending. The loop does not
+				// The lambda reads next and delta while this wait is pending. The loop does not
 				// advance until the wait completes, so it sees this leg's values.
 				yield return new WaitForPredicate( () =>
 				{
-					// This compares the X sign toward the next waypoint with the X sign toward the
-					// current one. When they cancel, the entity lies between them on X. The
-					// predicate only watches X, so a leg that is purely vertical is judged by X
-					// alone.
-					int path = (Math.Sign((next - spawn.Position).X) + Math.Sign( (waypoints[i]-spawn.Position).X ) == 0) ? 1 : 0;
-					return Math.Sign( (next - spawn.Position).X ) == path;
+					// The leg is done once the offset to the next waypoint no longer points along
+					// the leg, that is once the entity has reached or passed it, in any direction.
+					return Vector2.Dot( next - spawn.Position, delta ) <= 0;
 				});
 				
 				// The entity is snapped onto the waypoint and stopped. Overshoot from the last
@@ -308,7 +305,7 @@ BTTTB
 BTTTB
 BTTTB
  BBB
-     ".Trim().Split('\n').Select(s => s.Trim('\r')).ToArray();
+     ".TrimStart('\r', '\n').TrimEnd().Split('\n').Select(s => s.Trim('\r')).ToArray();
 				
 				var min = new Vector2( 120 / _scale, 160 / _scale);
 				var max = new Vector2( 360 / _scale, 560 / _scale);
@@ -400,7 +397,7 @@ BTTTB
 BBTBB
  BBB 
   B  
-".Trim().Split('\n').Select(s => s.Trim('\r')).ToArray();
+".TrimStart('\r', '\n').TrimEnd().Split('\n').Select(s => s.Trim('\r')).ToArray();
 				
 			var min = new Vector2( 240 / _scale, 160 / _scale);
 			var max = new Vector2( 240 / _scale, 560 / _scale);
@@ -538,7 +535,7 @@ BBTBB
 			
 			yield return BasicOps.Parallel( FlyInOutObjects( all, true ) );
 			
-			yield return OperationHelper.WaitSecondsOrPredicate( 10, () => targets.All( t => t.TargetsToClear.Count == 0 ) );
+			yield return OperationHelper.WaitSecondsOrPredicate( 10, () => blueTargets.All( t => IsCleared( t ) ) );
 		}
 		
 		IEnumerable<IOperation> LevelFish()

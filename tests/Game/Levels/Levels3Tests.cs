@@ -345,5 +345,42 @@ namespace Tests.Game.Levels
             Assert.True(screen.Score > 0, "no target broken");
             _game.Finish(screen, "throwingstar2");
         }
+
+        [Fact]
+        public void ThrowingStarStagesRunTheirCourse()
+        {
+            var screen = _game.OpenLevel("throwingstar2");
+            var targets = Field<System.Collections.IList>(screen, "_targets");
+            var notify = Field<Taptitude.Sprites.NotificationSprite>(screen, "_notify");
+            // No star is thrown: each stage runs until its script or its time is over.
+            Action<double> run = seconds => { for (double t = 0; t < seconds && !screen.IsComplete; t += 1 / 30.0) _game.Step(draw: false); };
+            Action<string> runTo = stage => { for (int i = 0; i < 30 * 600 && notify.Text != stage; i++) _game.Step(draw: false); Assert.Equal(stage, notify.Text); };
+
+            // Open Space's streams fly their legs, leftward and upward ones too, and end long before its 30 s.
+            runTo("Open Space");
+            var start = _game.GameTime;
+            runTo("Choose Sides");
+            Assert.True((_game.GameTime - start).TotalSeconds < 10, "Open Space ran " + (_game.GameTime - start));
+
+            // Rows waits for its rows to be broken: 5 s on, its 14 targets are still there.
+            runTo("Rows");
+            run(5);
+            Assert.Equal(14, targets.Count);
+
+            // Puzzle's top row " BBB" sits over the same columns as its bottom row " BBB".
+            runTo("Puzzle");
+            run(1.5);
+            float top = float.MaxValue, bottom = float.MinValue, topX = 0, bottomX = 0;
+            foreach (ThrowingStarTarget t in targets) { top = Math.Min(top, t.Position.Y); bottom = Math.Max(bottom, t.Position.Y); }
+            foreach (ThrowingStarTarget t in targets)
+            {
+                if (Math.Abs(t.Position.Y - top) < 0.01f) topX += t.Position.X;
+                if (Math.Abs(t.Position.Y - bottom) < 0.01f) bottomX += t.Position.X;
+            }
+            Assert.Equal(bottomX, topX, 2);
+
+            run(600);
+            _game.EndLevel(screen);
+        }
     }
 }
