@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using MiveNix.Input;
@@ -22,7 +20,7 @@ namespace Tests.Engine
         [Fact]
         public void TheRightStickKeysMoveItAsTheLeftStickKeysMoveTheLeftStick()
         {
-            var keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            var keys = StartedGame.HeldKeys;
             var pad = ServiceCache<IInputManager>.Get(_game.Game).GamePads[PlayerIndex.One];
 
             // Top, right, left and bottom key of each cluster: T F G H on the left, I J K L on the right.

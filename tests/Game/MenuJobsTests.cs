@@ -274,7 +274,6 @@ namespace Tests.Game
         {
             var game = _game.Game;
             var ads = Assert.IsType<AndroidAdManager>(ServiceCache<AdManager>.Get(game));
-            var provider = typeof(CommonAdManager).GetProperty("CurrentAdProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
             // The server stand-in answers the Android ad strategy with no overrides: the two SDK
             // providers' own units are used once a taller screen leaves room below the game.
@@ -283,9 +282,9 @@ namespace Tests.Game
             Assert.True(_game.RunUntilReal(() => strategy != null, 5), "no ad strategy from the server");
             ads.OnAdStrategyReceived(strategy);
             SetScreenHeight(900);
-            Assert.True(provider.GetValue(ads) is TaptitudeAndroidHost.AdMob.AdMobAdProvider || provider.GetValue(ads) is TaptitudeAndroidHost.Ralvato.RalvatoAdProvider, "SDK ad: " + provider.GetValue(ads));
+            Assert.True(CurrentAdProvider.GetValue(ads) is TaptitudeAndroidHost.AdMob.AdMobAdProvider || CurrentAdProvider.GetValue(ads) is TaptitudeAndroidHost.Ralvato.RalvatoAdProvider, "SDK ad: " + CurrentAdProvider.GetValue(ads));
             SetScreenHeight(800);
-            Assert.Null(provider.GetValue(ads));
+            Assert.Null(CurrentAdProvider.GetValue(ads));
 
             // A strategy naming a house unit puts the game's own banner there instead.
             var house = Newtonsoft.Json.Linq.JObject.Parse(@"{ ""AdUnits"": [ { ""AdUnitType"": ""House"", ""AdUnitId"": ""house"",
@@ -293,7 +292,7 @@ namespace Tests.Game
                 ""Url"": ""http://taptitude.example"", ""Text"": [ ""<Text>Play Taptitude!</Text>"" ] } } ] }");
             ads.OnAdStrategyReceived(house);
             SetScreenHeight(900);
-            Assert.IsType<HouseAdProvider>(provider.GetValue(ads));
+            Assert.IsType<HouseAdProvider>(CurrentAdProvider.GetValue(ads));
             SetScreenHeight(800);
         }
 
@@ -302,7 +301,6 @@ namespace Tests.Game
         {
             var game = _game.Game;
             var store = ServiceCache<StoreService>.Get(game);
-            var provider = typeof(CommonAdManager).GetProperty("CurrentAdProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
             // An ad manager as the platform makes it, on a screen with room below the game; the
             // store reloads its data (as after a restore) when the strategy request fails.
@@ -315,7 +313,7 @@ namespace Tests.Game
 
             // The five second timeout goes on with the built-in units.
             _game.Run(6);
-            var shown = provider.GetValue(ads);
+            var shown = CurrentAdProvider.GetValue(ads);
             ads.DisableAds();
             SetScreenHeight(800);
             Assert.True(shown is TaptitudeAndroidHost.AdMob.AdMobAdProvider || shown is TaptitudeAndroidHost.Ralvato.RalvatoAdProvider, "SDK ad: " + shown);
@@ -341,6 +339,10 @@ namespace Tests.Game
             Back(UI.PageCount - 1);
             store.AddCredits((int)credits);
         }
+
+        /// <summary>The ad provider an ad manager shows now (null while it shows none).</summary>
+        private static readonly System.Reflection.PropertyInfo CurrentAdProvider =
+            typeof(CommonAdManager).GetProperty("CurrentAdProvider", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
         /// <summary>The phone's screen at another height, as the window reports it to the game.</summary>
         private void SetScreenHeight(int height)

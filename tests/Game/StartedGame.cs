@@ -90,25 +90,33 @@ namespace Tests.Game
                 Invoke("Draw", time);
         }
 
+        /// <summary>The keys MonoGame's keyboard reports held: a key added here is down until removed.</summary>
+        public static System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys> HeldKeys
+        {
+            get
+            {
+                return (System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys>)typeof(Microsoft.Xna.Framework.Input.Keyboard)
+                    .GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            }
+        }
+
         /// <summary>The phone's Back button: Escape on the engine's keyboard pad for one frame.</summary>
         public void Back()
         {
-            var keys = (System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys>)typeof(Microsoft.Xna.Framework.Input.Keyboard)
-                .GetField("_keys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            keys.Add(Microsoft.Xna.Framework.Input.Keys.Escape);
+            HeldKeys.Add(Microsoft.Xna.Framework.Input.Keys.Escape);
             Step();
-            keys.Remove(Microsoft.Xna.Framework.Input.Keys.Escape);
+            HeldKeys.Remove(Microsoft.Xna.Framework.Input.Keys.Escape);
             Step();
         }
 
         /// <summary>Runs until the condition holds, at most the given seconds of game time.</summary>
-        public bool RunUntil(Func<bool> condition, double seconds)
+        public bool RunUntil(Func<bool> condition, double seconds, bool draw = true)
         {
             for (double t = 0; t < seconds; t += Frame.TotalSeconds)
             {
                 if (condition())
                     return true;
-                Step();
+                Step(draw);
             }
             return condition();
         }

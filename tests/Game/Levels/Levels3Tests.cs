@@ -353,8 +353,8 @@ namespace Tests.Game.Levels
             var targets = Field<System.Collections.IList>(screen, "_targets");
             var notify = Field<Taptitude.Sprites.NotificationSprite>(screen, "_notify");
             // No star is thrown: each stage runs until its script or its time is over.
-            Action<double> run = seconds => { for (double t = 0; t < seconds && !screen.IsComplete; t += 1 / 30.0) _game.Step(draw: false); };
-            Action<string> runTo = stage => { for (int i = 0; i < 30 * 600 && notify.Text != stage; i++) _game.Step(draw: false); Assert.Equal(stage, notify.Text); };
+            Action<double> run = seconds => _game.RunUntil(() => screen.IsComplete, seconds, draw: false);
+            Action<string> runTo = stage => Assert.True(_game.RunUntil(() => notify.Text == stage, 600, draw: false), "no stage " + stage + ", at " + notify.Text);
 
             // Open Space's streams fly their legs, leftward and upward ones too, and end long before its 30 s.
             runTo("Open Space");
